@@ -7,12 +7,11 @@ using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
 using NationalInstruments.TestStand.TSApplicationFramework;
 using NationalInstruments.TestStand.TSUtils;
 using ControlsApi = NationalInstruments.TestStand.Interop.Controls;
-using DocumentBase = NationalInstruments.TestStand.SeqEdit.DocumentBase;
+using DocumentBase = SeqEdit.DocumentBase;
 using ITSFileHolder = NationalInstruments.TestStand.SeqEdit.Support.ITSFileHolder;
-using MainForm = NationalInstruments.TestStand.SeqEdit.MainForm;
+using MainForm = SeqEdit.MainForm;
 using RefreshInfoFlags = NationalInstruments.TestStand.SeqEdit.Support.RefreshInfoFlags;
-using SequenceFileDocument = NationalInstruments.TestStand.SeqEdit.SequenceFileDocument;
-using ServiceManager = NationalInstruments.TestStand.SeqEdit.ServiceManager;
+using SequenceFileDocument = SeqEdit.SequenceFileDocument;
 
 //==============================================================================
 //	SeqEdit Analyzer API
@@ -20,7 +19,7 @@ using ServiceManager = NationalInstruments.TestStand.SeqEdit.ServiceManager;
 namespace SeqEdit
 {
 	public class AnalyzerPane :
-		NationalInstruments.TestStand.SeqEdit.MainFormDockedCtrlBase,
+		MainFormDockedCtrlBase,
 		AnalyzerUI.IAnalyzerHostApplication,
 		IHelpSupport
 	{

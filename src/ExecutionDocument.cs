@@ -619,7 +619,7 @@ namespace SeqEdit
                 this.mExecutionViewControl.RefreshViews((flags & RefreshInfoFlags.Variables) != 0);
 
             if (MainForm.GetMainForm().ActiveMdiChild == this && objToExcludeFromRefreshing != MainForm.GetMainForm().mWatchViewCtrl)
-                MainForm.GetMainForm().RefreshWatchView(((flags & RefreshInfoFlags.WatchEvaluate) != 0) ? MainForm.RefreshWatchKind.Evaluate : MainForm.RefreshWatchKind.Display);
+                MainForm.GetMainForm().RefreshWatchView(((flags & RefreshInfoFlags.WatchEvaluate) != 0) ? MainForm.RefreshWatchKind.Evaluate : MainForm.RefreshWatchKind.Redraw);
 
             if ((flags &
                  (RefreshInfoFlags.ExecutionSettings | RefreshInfoFlags.Variables | RefreshInfoFlags.WatchEvaluate)) != 0)

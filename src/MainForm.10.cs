@@ -215,7 +215,7 @@ namespace SeqEdit
                     // same value unless the setting changes in between.
                     if (this.mConfigFile.SaveBeforeRunning == ConfigFile.SaveBeforeRunningOptions.OPTION_ASK)
                     {
-                        DialogResult result = this.MsgBox(RString("SEQEDIT_DIALOGS", "PROMPT_SAVE_SEQFILES_BEFORE_RUNNING"), RString("SEQEDIT_DIALOGS", "SEQEDIT_DEF_CAPTION"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                        DialogResult result = MsgBox(RString("SEQEDIT_DIALOGS", "PROMPT_SAVE_SEQFILES_BEFORE_RUNNING"), RString("SEQEDIT_DIALOGS", "SEQEDIT_DEF_CAPTION"), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                         if (result == DialogResult.Cancel)
                         {
                             return false;
@@ -227,10 +227,10 @@ namespace SeqEdit
                     }
                     // Without the privilege the user is warned and the run still continues without
                     // saving.
-                    if (!this.GetTSEngine().CurrentUserHasPrivilege("SaveSequenceFiles"))
+                    if (!GetTSEngine().CurrentUserHasPrivilege("SaveSequenceFiles"))
                     {
                         string message = RString("SEQEDIT_DIALOGS", "NO_PRIVS_TO_SAVE_SEQFILES_BEFORE_RUNNING");
-                        this.MsgBox(message, MessageBoxIcon.Exclamation);
+                        MsgBox(message, MessageBoxIcon.Exclamation);
                     }
                     else
                     {
@@ -386,7 +386,7 @@ namespace SeqEdit
 
                 case (CommandKinds)28:
                     this.mAnalyzerSupport.UnloadAllAnalyzerModules();
-                    IOConfigurationManager.GetInstance(this.GetTSEngine()).CallCleanupForPlugins();
+                    IOConfigurationManager.GetInstance(GetTSEngine()).CallCleanupForPlugins();
                     this.StepSettingsControl.RefreshContents();
                     break;
             }
@@ -396,13 +396,13 @@ namespace SeqEdit
         {
             // Runs once per session, in Editor mode only; the done flag is set before the
             // privilege check, so a later user change will not reload the workspace.
-            if (!this.mReloadWorkspaceAtStartupInitializationDone && this.ApplicationMode == AppModes.Editor)
+            if (!this.mReloadWorkspaceAtStartupInitializationDone && this.ApplicationMode == AppModes.Edit)
             {
                 this.mReloadWorkspaceAtStartupInitializationDone = true;
                 // Reloading the last workspace at startup needs the "*" privilege.
-                if (this.GetTSEngine().CurrentUserHasPrivilege("*") && this.GetTSEngine().ReloadWorkspaceAtStartup)
+                if (GetTSEngine().CurrentUserHasPrivilege("*") && GetTSEngine().ReloadWorkspaceAtStartup)
                 {
-                    string workspacePath = this.GetTSEngine().LastWorkspacePath;
+                    string workspacePath = GetTSEngine().LastWorkspacePath;
                     // An empty last path means there is no workspace to reload.
                     if (workspacePath.Length > 0 && this.workspacePaneCtrl.OpenWorkspaceFile(workspacePath))
                     {
@@ -432,7 +432,7 @@ namespace SeqEdit
             // A failing command may never reach its post handler, so the undo/redo flag is reset
             // here to keep it from staying true.
             MiscUtil.IsPerformingUndoOrRedo = false;
-            DisplayException(this.GetMainForm(), e.errorCode, e.errorMessage, "TSAPI");
+            DisplayException(GetMainForm(), e.errorCode, e.errorMessage, "TSAPI");
         }
 
         #region Other Property Accessors
@@ -799,7 +799,7 @@ namespace SeqEdit
             // Dropped files are accepted only while creating a new sequence file is allowed.
             if (this.mApplicationManager.GetCommand(NationalInstruments.TestStand.Interop.UI.Support.CommandKinds.CommandKind_NewSequenceFile).Enabled)
             {
-                this.DoGCNow(false);
+                DoGCNow(false);
                 try
                 {
                     if (TSPath.HasExtension(filePath, "tsw"))
@@ -817,7 +817,7 @@ namespace SeqEdit
                 }
                 catch (COMException ex)
                 {
-                    this.MsgBox(this.GetMainForm(), ex.Message);
+                    MsgBox(GetMainForm(), ex.Message);
                 }
             }
         }
@@ -890,7 +890,7 @@ namespace SeqEdit
             if (e.Data.GetDataPresent(DataFormats.FileDrop) && this.mApplicationManager.IsStarted && this.mApplicationManager.GetCommand(NationalInstruments.TestStand.Interop.UI.Support.CommandKinds.CommandKind_NewSequenceFile).Enabled)
             {
                 // do GC at the start of the drag drop so that references to faded out windows are collected
-                this.DoGCNow(false);
+                DoGCNow(false);
                 string[] paths = (string[])e.Data.GetData(DataFormats.FileDrop);
                 // Every dropped path is opened on its own; a COM error on one file is shown and
                 // the rest still open.
@@ -916,7 +916,7 @@ namespace SeqEdit
                     }
                     catch (COMException ex)
                     {
-                        this.MsgBox(this.GetMainForm(), ex.Message);
+                        MsgBox(GetMainForm(), ex.Message);
                     }
                 }
             }

@@ -22,6 +22,8 @@ namespace SeqEdit
 	{
         public AnalyzerDocument AnalyzerDocument { get { return mAnalyzerSupport.AnalyzerDocument; } }
 
+        public const int WM_KEYDOWN = 0x0100;
+        public const int WM_SYSKEYDOWN = 0x0104;
         private static MainForm sMainForm = null;
         private static Engine sEngine = null;
 
@@ -38,6 +40,15 @@ namespace SeqEdit
             /// exactly one constructor, or redrawing stays off or the count goes negative.
             /// </summary>
             static int sUpdatingCount = 0;
+            // Set by the constructor that pauses one control, which is redrawn on its own, apart from the count.
+            Control mControl;
+
+            public DisablePainting(Control control)
+            {
+                mControl = control;
+                if (control.IsHandleCreated)
+                    Win32Interop.WindowsFunction.SendMessage(new HandleRef(control, control.Handle), 0xB, IntPtr.Zero, IntPtr.Zero);
+            }
 
             public DisablePainting()
             {
@@ -58,6 +69,13 @@ namespace SeqEdit
 
             public void Dispose()
             {
+                if (mControl != null)
+                {
+                    if (mControl.IsHandleCreated)
+                        Win32Interop.WindowsFunction.SendMessage(new HandleRef(mControl, mControl.Handle), 0xB, new IntPtr(-1), IntPtr.Zero);
+                    mControl.Invalidate(true);
+                    return;
+                }
                 sUpdatingCount--;
                 if (sUpdatingCount == 0 && sMainForm.mMdiClient.IsHandleCreated)
                 {
@@ -83,6 +101,7 @@ namespace SeqEdit
 
         public enum AppModes
         {
+            None = -1,
             Edit = 0,
             Break = 1,
             Run = 2,

@@ -76,13 +76,13 @@ namespace SeqEdit
 						case "CREATE_SEQUENCE_PREVIEW":
 							{
 								SequenceFileDocument activeDocument = (SequenceFileDocument)this.ActiveMdiChild;
-								RefactoringTools.SubsequenceFromStepsCreator.CreateSequenceFromSelectedSteps(activeDocument, this.GetTSEngine(), this.GetMainForm().ApplicationManager, true);
+								RefactoringTools.SubsequenceFromStepsCreator.CreateSequenceFromSelectedSteps(activeDocument, GetTSEngine(), GetMainForm().ApplicationManager, true);
 								break;
 							}
 						case "CREATE_SEQUENCE_WITHOUT_PREVIEW":
 							{
 								SequenceFileDocument activeDocument = (SequenceFileDocument)this.ActiveMdiChild;
-								RefactoringTools.SubsequenceFromStepsCreator.CreateSequenceFromSelectedSteps(activeDocument, this.GetTSEngine(), this.GetMainForm().ApplicationManager, false);
+								RefactoringTools.SubsequenceFromStepsCreator.CreateSequenceFromSelectedSteps(activeDocument, GetTSEngine(), GetMainForm().ApplicationManager, false);
 								break;
 							}
 						case "FIND_RESULTS_GOTO_LOCATION":
@@ -763,7 +763,7 @@ namespace SeqEdit
 									break;
 								// Provider options need an open workspace and a workspace root
 								// object.
-								SourceControl.DoSCCOperation(this.GetMainForm(), SourceControlCommands.SC_PROVIDER_OPTIONS, 0, wsObj);
+								SourceControl.DoSCCOperation(GetMainForm(), SourceControlCommands.SC_PROVIDER_OPTIONS, 0, wsObj);
 								break;
 							}
 						case "RUN_SCC":

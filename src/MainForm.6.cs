@@ -64,7 +64,7 @@ namespace SeqEdit
         private System.Windows.Forms.MenuItem CreateStandardMenuItem(string menuKey, System.EventHandler eventCallback)
         {
             System.Windows.Forms.MenuItem mi;
-            mi = new System.Windows.Forms.MenuItem(this.RString("SEQEDIT_MENUS", menuKey), eventCallback);
+            mi = new System.Windows.Forms.MenuItem(RString("SEQEDIT_MENUS", menuKey), eventCallback);
             // The same key drives both the enable rule and the tool lookup, so a key without a
             // matching case in NonCommandToolShouldBeEnabled falls through to the default and is
             // enabled.
@@ -245,7 +245,7 @@ namespace SeqEdit
                 case "FILE_OPEN":
                     // Privilege "*" is passed to CurrentUserHasPrivilege here and in many cases
                     // below, as the general gate for file and view commands.
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "RUN_FIRST_EXE_ENTRYPT":
                     {
@@ -309,7 +309,7 @@ namespace SeqEdit
                         = this.ActiveMdiChild is SeqEdit.SequenceCallGraph.SequenceCallGraphDocument;
                     break;
                 case "VIEW_TYPES":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 // Each document type keeps its own dock manager and container field names
                 // (mDockMgr vs mDockManager). The branch must match the concrete type for the
@@ -469,7 +469,7 @@ namespace SeqEdit
                     result = ShouldAllowViewDockablePane(this.dockManager, this.mAnalyzerPane);
                     break;
                 case "SEQEDIT_OPTIONS_DLG":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "FIND":
                     //unlike standalone default implementation for 
@@ -480,11 +480,11 @@ namespace SeqEdit
                         result = false;
                     break;
                 case "FIND_IN_FILES":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "FIND_NEXT":
                 case "FIND_PREVIOUS":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = GetTSEngine().CurrentUserHasPrivilege("*");
                     // The cheap privilege test runs first, and the find results pane is consulted
                     // only when it passes.
                     if (result)
@@ -496,13 +496,13 @@ namespace SeqEdit
                     }
                     break;
                 case "LOCK_UI_CONFIG":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("ConfigApp");
+                    result = GetTSEngine().CurrentUserHasPrivilege("ConfigApp");
                     break;
                 case "OPEN_WORKSPACE_FILE":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "CLOSE_WORKSPACE_FILE":
-                    result = (this.workspacePaneCtrl.WorkspaceFile != null) && this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = (this.workspacePaneCtrl.WorkspaceFile != null) && GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "SAVE_CURRENT":
                     // When the workspace pane has focus, save targets the workspace file instead
@@ -529,13 +529,13 @@ namespace SeqEdit
                     }
                     break;
                 case "WORKSPACE_MRU_LIST":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "SAVE_ALL":
                     // Save All is offered only in edit or break mode, never while an execution is
                     // running outside a break.
                     result = ((this.ApplicationMode == MainForm.AppModes.Edit) || (this.ApplicationMode == MainForm.AppModes.Break))
-                        && this.GetTSEngine().CurrentUserHasPrivilege("*");
+                        && GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "CLOSE_ALL_WINDOWS":
                     result = true;
@@ -609,7 +609,7 @@ namespace SeqEdit
                     break;
                 case "SHOW_USERS":
                     result = !GetConfigFile().HideUserManager
-                        && this.GetTSEngine().CurrentUserHasPrivilege("*");
+                        && GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "SHOW_PROFILER":
                     result = ProfilerButtonIsEnabled();
@@ -617,25 +617,25 @@ namespace SeqEdit
                 case "SHOW_ANALYZER":
                 case "SHOW_TYPES":
                 case "SHOW_GLOBALS":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "NEW_WORKSPACE_FILE":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("EditWorkspace");
+                    result = GetTSEngine().CurrentUserHasPrivilege("EditWorkspace");
                     break;
                 case "DIFF_SEQUENCE_FILE_WITH_DISK_VERSION":
-                    result = (this.GetTSEngine().CurrentUserHasPrivilege("*")
+                    result = (GetTSEngine().CurrentUserHasPrivilege("*")
                               && (this.ActiveMdiChild is SequenceFileDocument)
                               && (!String.IsNullOrEmpty((this.ActiveMdiChild as SequenceFileDocument).SequenceFile.Path)));
                     break;
                 case "DIFF_SEQUENCE_FILE_WITH":
-                    result = (this.GetTSEngine().CurrentUserHasPrivilege("*")
+                    result = (GetTSEngine().CurrentUserHasPrivilege("*")
                               && (this.ActiveMdiChild is SequenceFileDocument));
                     break;
                 case "SEQFILE_SEQLIST_SHOW_COMMENTS":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("ConfigApp");
+                    result = GetTSEngine().CurrentUserHasPrivilege("ConfigApp");
                     break;
                 case "SEQFILE_SEQLIST_SHOW_REQUIREMENTS":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("ConfigApp");
+                    result = GetTSEngine().CurrentUserHasPrivilege("ConfigApp");
                     break;
                 case "ADD_FILE_TO_WORKSPACE":
                     result = false;
@@ -660,7 +660,7 @@ namespace SeqEdit
                     }
                     break;
                 case "RESET_UI_CONFIG":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("ConfigApp");
+                    result = GetTSEngine().CurrentUserHasPrivilege("ConfigApp");
                     break;
                 case "CUSTOMIZE_TOOLBAR_AND_MENUS":
                     // Customization requires the ConfigApp privilege and stays available unless
@@ -717,7 +717,7 @@ namespace SeqEdit
                     break;
                 case "DISPLAY_HIERARCHY_FOR_SEQUENCE":
                     result = false;
-                    if (this.GetTSEngine().CurrentUserHasPrivilege("*") &&
+                    if (GetTSEngine().CurrentUserHasPrivilege("*") &&
                         this.ActiveMdiChild is SequenceFileDocument)
                     {
                         result = true;
@@ -731,7 +731,7 @@ namespace SeqEdit
                     }
                     break;
                 case "DISPLAY_HIERARCHY_VIEW":
-                    result = this.GetTSEngine().CurrentUserHasPrivilege("*");
+                    result = GetTSEngine().CurrentUserHasPrivilege("*");
                     break;
                 case "DISPLAY_HIERARCHY_VIEW_USING_MENU":
                     result = false;

@@ -554,7 +554,7 @@ namespace SeqEdit
 
 						    // All views are refreshed only in these modes, which
 						    // CheckForAppModeChange has just updated.
-						    if (ApplicationMode == AppModes.StartingTest || ApplicationMode == AppModes.Break)
+						    if (ApplicationMode == AppModes.Edit || ApplicationMode == AppModes.Break)
 						        RefreshAllViews(null, 0);
 							break;
 						}

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using SeqEdit.Support;
+using NationalInstruments.TestStand.SeqEdit.Support;
 
 
 namespace SeqEdit

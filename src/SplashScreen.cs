@@ -3,7 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Utility;
-using SeqEdit.Support;
+using NationalInstruments.TestStand.SeqEdit.Support;
 
 namespace SeqEdit
 {

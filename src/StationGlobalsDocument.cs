@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
-using SeqEdit.Support;
+using NationalInstruments.TestStand.SeqEdit.Support;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Utility;
 
@@ -331,7 +331,7 @@ namespace SeqEdit
 
             protected void ReloadStationGlobals(object sender, System.EventArgs e)
             {
-                (this.FileHolder as StationGlobalsFileHolder).ReloadIfModifiedDiskFile(reloadInitialIfModified: true, recordChangeCount: true);
+                (this.FileHolder as StationGlobalsFileHolder).ReloadIfModifiedDiskFile(reloadDocIfModified: true, userInitiated: true);
             }
 
             public override List<int> BuildIndicesForGotoLocation(NationalInstruments.TestStand.Interop.API.PropertyObjectFile file, Location location, out bool propertyIsHidden)

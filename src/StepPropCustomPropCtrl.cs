@@ -17,6 +17,8 @@ namespace SeqEdit
     {
         #region fields & constructors
 
+        enum Columns { nameColumn, valueColumn, typeColumn, commentColumn }
+
         // Required designer variable.
         private System.ComponentModel.IContainer components = null;
         private StepPropertiesVariablesView VariablesViewControl;

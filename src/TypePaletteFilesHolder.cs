@@ -111,7 +111,7 @@ namespace SeqEdit
         public override bool CanSave()
         {
             MainForm.AppModes appMode = MainForm.GetMainForm().ApplicationMode;
-            return base.CanSave() && ((appMode == MainForm.AppModes.Normal) || (appMode == MainForm.AppModes.Break));
+            return base.CanSave() && ((appMode == MainForm.AppModes.Edit) || (appMode == MainForm.AppModes.Break));
         }
 
         public override bool CanSaveAs()

@@ -4,7 +4,6 @@ using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.TSDotNetUIControls;
 using NationalInstruments.TestStand.TSUtils;
 using NationalInstruments.TestStand.SeqEdit.Support;
-using NationalInstruments.TestStand.SeqEdit4.SeqEditSupport;
 using DragonNet;
 
 namespace SeqEdit

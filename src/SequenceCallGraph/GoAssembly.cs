@@ -62,7 +62,9 @@ namespace SeqEdit.SequenceCallGraph
     {
         SelectedSequences,
         AllSequencesInSequenceFile,
-        DisplayUsingProcessModel
+        DisplayUsingProcessModel,
+        DontDisplay,
+        DisplayUsingSequenceFile
     }
     #endregion    
 }
