@@ -525,7 +525,7 @@ namespace SeqEdit
 	        // We can only display attribute sub-locations.
 	        // Also, if the location does not point into attributes then we can only display it for editable documents.
 
-	        Location location = locations[0];
+	        NationalInstruments.TestStand.Interop.API.Location location = locations[0];
 	        // We can do complex navigation into the attributes only if the "Show Attributes" dialog has been shown.
 	        bool canDisplayDialog = locations.CanDisplayDialog;
 

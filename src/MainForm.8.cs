@@ -630,7 +630,7 @@ namespace SeqEdit
 			if (locations.Count > 0)
 			{
 				// Only the first location decides which document or pane handles the whole set.
-				Location l = locations[0];
+				NationalInstruments.TestStand.Interop.API.Location l = locations[0];
 				if (l.Kind == LocationKinds.File_Location_Kind)
 				{
 					DocumentBase subDoc;

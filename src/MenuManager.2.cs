@@ -842,7 +842,7 @@ namespace SeqEdit
             toolbarsManager.BeginUpdate();
             // Creates the tools, popups and toolbars from the three lists. All of the keyed
             // lookups that follow depend on this call having added those keys.
-            this.AddToolbarItems(toolbarsManager, categoryInfos, popupInfos, toolbarInfos, false);
+            AddToolbarItems(toolbarsManager, categoryInfos, popupInfos, toolbarInfos, false);
             // The engine is used only to look up localized captions for the New submenu.
             NationalInstruments.TestStand.Interop.API.Engine engine = MainForm.GetTSEngine();
             // The cast relies on FILE_NEW_SUBMENU having been declared as a PopupMenuTool in the

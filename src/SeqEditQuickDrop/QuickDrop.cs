@@ -933,7 +933,7 @@ namespace SeqEditQuickDrop
             bool isObjectType = false;
             bool useNameAsIndex = false;
             VariablesViewData varData = data;
-            PropertyObject propertyObject = data.GetParentData() as PropertyObject;
+            PropertyObject propertyObject = (data.GetParentData() as VariablesViewData)?.PropertyObject;
             VariablesViewNet variablesView = new VariablesViewNet();
             bool isParentReference = propertyObject != null && propertyObject.Type.ValueType == PropertyValueTypes.PropValType_Reference;
             // Builds the lookup path from the row up to the root. Names are joined with ".", or

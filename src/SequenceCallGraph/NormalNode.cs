@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.TSUtils;
-using NationalInstruments.TestStand.TSUtils.TSToolTip;
+using static NationalInstruments.TestStand.TSUtils.TSToolTip;
 using NationalInstruments.TestStand.Interop.UI;
 using NationalInstruments.TestStand.Interop.UI.Support;
 using static NationalInstruments.TestStand.Interop.API.SequenceTypes;

@@ -313,8 +313,8 @@ namespace SeqEdit.SequenceCallGraph
             get
             {
                 // Get the bfs distances from the root
-                uint fromDist = (FromNode as NormalNode).BFSNodeDistance;
-                uint toDist = (ToNode as NormalNode).BFSNodeDistance;
+                int fromDist = (FromNode as NormalNode).BFSNodeDistance;
+                int toDist = (ToNode as NormalNode).BFSNodeDistance;
                 // A link counts as a back link only when it points to a node strictly nearer the
                 // root; equal distances, as for self links, return false.
                 if (fromDist > toDist)
