@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using AnalyzerUI;
 using NationalInstruments.TestStand.SeqEdit.Support;
 using NationalInstruments.TestStand.TSUtils;
-using TestStand.Framework;
 
 namespace SeqEdit
 {

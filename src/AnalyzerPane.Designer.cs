@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
-using NationalInstruments.TestStand.TSApplicationFramework;
 using NationalInstruments.TestStand.TSUtils;
 using ControlsApi = NationalInstruments.TestStand.Interop.Controls;
 using DocumentBase = SeqEdit.DocumentBase;

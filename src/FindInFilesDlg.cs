@@ -13,7 +13,6 @@ namespace SeqEdit {
 
 	using NationalInstruments.TestStand.TSUtils;
 	using NationalInstruments.TestStand.SeqEdit.Support;
-	using NationalInstruments.Win32Native;
 
 	public class FindInFilesDlg : System.Windows.Forms.Form {
 		#region class CheckBoxOptionMapEntry

@@ -10,7 +10,6 @@ using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
 using NationalInstruments.TestStand.Interop.UI;
 using NationalInstruments.TestStand.SeqEdit.Support;
-using NationalInstruments.TestStand.Session;
 using NationalInstruments.TestStand.Utility;
 
 namespace SeqEdit

@@ -11,11 +11,9 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Resources;
 using NationalInstruments.TestStand.Interop.API;
-using TS_DotNet_Support;
 using NationalInstruments.TestStand.SeqEdit;
 using NationalInstruments.TestStand.SeqEdit.Support;
 using NationalInstruments.TestStand.TSDotNetUIControls;
-using NationalInstruments.TestStand.SessionMgrRedirect;
 using NationalInstruments.TestStand.Utility;
 using Infragistics.Win.UltraWinDock;
 using System.Xml.Serialization;
@@ -25,7 +23,6 @@ using NationalInstruments.TestStand.TSUtils;
 using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
 using Northwoods.Go;
 using Northwoods.Go.Layout;
-using NationalInstruments.UI.Support;
 using SeqEdit.SequenceCallGraph;
 
 

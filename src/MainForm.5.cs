@@ -18,7 +18,6 @@ using NationalInstruments.TestStand.Interop.UI.Support;
 using NationalInstruments.TestStand.IOConfigurationFramework;
 using NationalInstruments.TestStand.SeqEdit.Support;
 using NationalInstruments.TestStand.TSDotNetControls;
-using NationalInstruments.TestStand.TSDotNetSupport;
 using NationalInstruments.TestStand.TSDotNetUIControls;
 using NationalInstruments.TestStand.TSDotNetTypeControls;
 using NationalInstruments.TestStand.TSUtils;

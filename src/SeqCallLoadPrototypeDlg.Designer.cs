@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using NationalInstruments.Tpc;
 using NationalInstruments.TestStand.SeqEdit.Support;
 
 namespace SeqEdit

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using NationalInstruments.TestStand.SeqEdit;
 using NationalInstruments.TestStand.SeqEdit.Support;
 using NationalInstruments.TestStand.TSUtils;
-using NationalInstruments.TestStand.TSUtils.MenuUtility;
+using static NationalInstruments.TestStand.TSUtils.MenuUtility;
 
 namespace SeqEdit
 {

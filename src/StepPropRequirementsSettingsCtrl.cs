@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.SeqEdit.Support;
-using NationalInstruments.TestStand.SeqEditHost;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.TSUtils;
 

@@ -1,5 +1,4 @@
 using NationalInstruments.TestStand.Interop.API;
-using NationalInstruments.TestStand.LocexWrapper;
 using NationalInstruments.TestStand.SeqEdit.Support;
 using NationalInstruments.TestStand.TSUtils;
 using System;

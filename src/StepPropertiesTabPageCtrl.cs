@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 using NationalInstruments.TestStand.Interop.API;
-using NationalInstruments.TestStand.LocexWrapper;
 using NationalInstruments.TestStand.Utility;
 using NationalInstruments.TestStand.SeqEdit.Support;
 using NationalInstruments.TestStand.TSUtils;

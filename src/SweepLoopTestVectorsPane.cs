@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.SeqEdit.Support;
-using NationalInstruments.TestStand.StepTypeControls;
 using NationalInstruments.TestStand.TSUtils;
 using Infragistics.Win.UltraWinDock;
 

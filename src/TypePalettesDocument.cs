@@ -13,7 +13,6 @@ using NationalInstruments.TestStand.TSDotNetUIControls.Support;
 using NationalInstruments.TestStand.TSUtils;
 using NationalInstruments.TestStand.Shared.TSDotNetLib;
 using NationalInstruments.TestStand.Shared.TSDotNetLib.ThemeServices;
-using NationalInstruments.TestStand.Shared.TSDotNetLib.Logging;
 
 using Infragistics.Win;
 using Infragistics.Win.UltraWinDock;

@@ -1939,7 +1939,7 @@ namespace SeqEdit
 				// available.
 				if ((data as WatchExpressionData).ValueChanged)
 				{
-					textAttr.color = ThemeServices.UITheme.ErrorTextForegroundColor;
+					textAttr.color = NationalInstruments.TestStand.Shared.TSDotNetLib.ThemeServices.UITheme.ErrorTextForegroundColor;
 				}
 				else if (mWatchView.CanAccessPropertyObjects || (data.PropertyObject == null))
 				{

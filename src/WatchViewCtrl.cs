@@ -14,7 +14,6 @@ using NationalInstruments.TestStand.TSUtils;
 using NationalInstruments.TestStand.Interop.AdapterAPI;
 using System.ComponentModel;
 
-using NIWindows;
 
 namespace SeqEdit
 {

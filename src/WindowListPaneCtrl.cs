@@ -9,14 +9,12 @@ using NationalInstruments.TestStand.Interop.UI;
 using NationalInstruments.TestStand.Interop.UI.Support;
 using NationalInstruments.TestStand.TSUtils;
 
-using NationalInstruments.DynamicProperties;
 
 using Infragistics.Win.UltraWinExplorerBar;
 using Infragistics.Win.UltraWinTabbedMdi;
 using NationalInstruments.TestStand.Shared.TSDotNetLib.ThemeServices;
 using System.Collections.Generic;
 
-using NIWindows;
 
 namespace SeqEdit
 {

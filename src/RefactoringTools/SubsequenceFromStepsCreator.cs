@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.UI.Ax;
-using NationalInstruments.TestStand.UI;
 using NationalInstruments.TestStand.TSUtils;
 
 namespace SeqEdit.RefactoringTools

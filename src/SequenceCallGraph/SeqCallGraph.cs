@@ -10,7 +10,6 @@ using Infragistics.Win;
 using OutlookBarRes = Infragistics.Win.UltraWinExplorerBar;
 using NationalInstruments.TestStand.Interop.AdapterAPI;
 using NationalInstruments.TestStand.Interop.UI;
-using NationalInstruments.TestStand.PropertyDialog.UI.SequenceCallConfiguration;
 using NationalInstruments.TestStand.TSUtils;
 using DevExpress.XtraTreeList.Nodes;
 
