@@ -1,0 +1,88 @@
+// Stand-in for the vendor's start-up helper: takes the environment path and feature toggles off the command line, and gives the splash image.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace NationalInstruments.TestStand.Utility
+{
+    public static class TSHelper
+    {
+        private static readonly Dictionary<string, bool> sFeatureToggles = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
+
+        public static IDictionary<string, bool> FeatureToggles
+        {
+            get { return sFeatureToggles; }
+        }
+
+        // Takes "/env <path>" (or "/env=<path>") out of args and returns the path; defaultPath when it is absent.
+        // When keepArgument is true the arguments stay in args.
+        public static string ParseEnvironmentPathFromArgs(ref string[] args, bool keepArgument, string defaultPath)
+        {
+            List<string> rest = new List<string>();
+            string path = defaultPath;
+            for (int i = 0; i < args.Length; i++)
+            {
+                string arg = args[i];
+                if (arg.StartsWith("/env=", StringComparison.OrdinalIgnoreCase))
+                {
+                    path = arg.Substring(5).Trim('"');
+                    if (keepArgument)
+                        rest.Add(arg);
+                }
+                else if (string.Equals(arg, "/env", StringComparison.OrdinalIgnoreCase) && i + 1 < args.Length)
+                {
+                    path = args[i + 1].Trim('"');
+                    if (keepArgument)
+                    {
+                        rest.Add(arg);
+                        rest.Add(args[i + 1]);
+                    }
+                    i++;
+                }
+                else
+                {
+                    rest.Add(arg);
+                }
+            }
+            args = rest.ToArray();
+            return path;
+        }
+
+        // Takes "/featureToggle:Name=true|false" (or just "/featureToggle:Name" for true) out of args and records them.
+        public static void SetFeatureTogglesFromArgs(ref string[] args, bool keepArgument)
+        {
+            const string prefix = "/featureToggle:";
+            List<string> rest = new List<string>();
+            foreach (string arg in args)
+            {
+                if (!arg.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                {
+                    rest.Add(arg);
+                    continue;
+                }
+                string toggle = arg.Substring(prefix.Length);
+                int eq = toggle.IndexOf('=');
+                bool value = true;
+                if (eq >= 0)
+                {
+                    bool.TryParse(toggle.Substring(eq + 1), out value);
+                    toggle = toggle.Substring(0, eq);
+                }
+                if (toggle.Length > 0)
+                    sFeatureToggles[toggle] = value;
+                if (keepArgument)
+                    rest.Add(arg);
+            }
+            args = rest.ToArray();
+        }
+
+        // No splash art ships: a blank placeholder image of the splash size.
+        public static Image GetTestStandAnimatedSplashImage()
+        {
+            Bitmap image = new Bitmap(480, 300);
+            using (Graphics g = Graphics.FromImage(image))
+                g.Clear(SystemColors.Window);
+            return image;
+        }
+    }
+}
