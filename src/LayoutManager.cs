@@ -6,7 +6,7 @@ using System.Collections;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Reflection;
-using NationalInstruments.TestStand.TSDotNetUIControls.StepInsertCtrlNet;
+using static NationalInstruments.TestStand.TSDotNetUIControls.StepInsertCtrlNet;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinDock;
 

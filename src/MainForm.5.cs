@@ -32,7 +32,6 @@ using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTree;
 
-using SeqEdit.Analyzer;
 using SeqEdit.SequenceCallGraph;
 
 namespace SeqEdit

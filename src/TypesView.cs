@@ -556,7 +556,7 @@ namespace SeqEdit
                                             // follows the convention InsertData uses here. For a
                                             // type row, InsertBelow subtracts one from the type
                                             // index in the same way.
-                                            if (DropRecipient.InsertBelow)
+                                            if (VariablesViewNet.InsertBelow)
                                                 index = -1;
                                             else
                                                 index = 0;
@@ -568,7 +568,7 @@ namespace SeqEdit
                                                 index =
                                                     dataToInsertInto.File.TypeUsageList.NumTypes;
                                             }
-                                            else if (DropRecipient.InsertBelow)
+                                            else if (VariablesViewNet.InsertBelow)
                                             {
                                                 index = dataToInsertInto.File.TypeUsageList.
                                                                          GetTypeIndex(viewData.
@@ -583,7 +583,7 @@ namespace SeqEdit
                                         }
                                         else
                                         {
-                                            if (DropRecipient.InsertBelow)
+                                            if (VariablesViewNet.InsertBelow)
                                                 index = viewData.Index - 1;
                                             else
                                                 index = viewData.Index;

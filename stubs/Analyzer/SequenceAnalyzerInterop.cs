@@ -294,6 +294,9 @@ namespace NationalInstruments.TestStand.Interop.SequenceAnalyzer
 
         public void WriteProject(Project project, string path)
         {
+            string directory = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path));
+            if (!Directory.Exists(directory))
+                Directory.CreateDirectory(directory);
             ProjectFileFormat.Write(project, path);
         }
 
