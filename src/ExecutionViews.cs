@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.UI;
 using NationalInstruments.TestStand.Interop.UI.Ax;
+using NationalInstruments.TestStand.Interop.UI.Support;
 using NationalInstruments.TestStand.TSUtils;
 using NationalInstruments.TestStand.Shared.TSDotNetLib.ThemeServices;
 

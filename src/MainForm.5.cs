@@ -75,7 +75,7 @@ namespace SeqEdit
 			}
 			if (control == null)
 			{
-				control = MiscUtil.GetDeepestActiveControlWithType<ListBox>();
+				control = MiscUtil.GetDeepestActiveControlWithType<System.Windows.Forms.ListBox>();
 			}
 			if (control != null)
 			{

@@ -170,7 +170,7 @@ namespace SeqEdit
         /// </summary>
         public void EnableControls(bool enabled)
         {
-            ((AxHost)ComboBox).Enabled = enabled;
+            ComboBox.Enabled = enabled;
             ExprTextBox.Enabled = enabled;
             CommentTextBox.Enabled = enabled;
         }

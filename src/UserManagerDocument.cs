@@ -75,7 +75,7 @@ namespace SeqEdit
                 }; 
             
             mUsersViewControl = new UsersView(columns, MainForm.GetMainForm(), CreateRootForVariablesView(), mFileHolder);
-            mUsersViewControl.ApplicationMgr = ((AxHost)MainForm.GetMainForm().ApplicationManager).GetOcx() as NationalInstruments.TestStand.Interop.UI.ApplicationMgr;
+            mUsersViewControl.ApplicationMgr = MainForm.GetMainForm().ApplicationManager.GetOcx() as NationalInstruments.TestStand.Interop.UI.ApplicationMgr;
             Controls.Add(mUsersViewControl);
             mUsersViewControl.Dock = DockStyle.Fill;
 
