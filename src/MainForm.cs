@@ -25,7 +25,7 @@ using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
 using NationalInstruments.TestStand.SeqEdit.Support;
 using NationalInstruments.TestStand.TSUtils;
-using NationalInstruments.TestStand.SeqEdit.Support.StepTypeSettingsPanel;
+using static NationalInstruments.TestStand.SeqEdit.Support.StepTypeSettingsPanel;
 using NationalInstruments.TestStand.Utility;
 using Win32Interop;
 using Northwoods.Go;

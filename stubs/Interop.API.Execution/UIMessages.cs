@@ -1,0 +1,58 @@
+// Stand-in for the test engine's UI messages and the engine's UI message queue that the application manager reads.
+using System;
+using System.Collections.Generic;
+
+namespace NationalInstruments.TestStand.Interop.API
+{
+    public class UIMessage
+    {
+        internal UIMessage(UIMessageCodes code, Execution execution, Thread thread, double numericData, string stringData, object activeXData, bool synchronous)
+        {
+            Event = code;
+            Execution = execution;
+            Thread = thread;
+            NumericData = numericData;
+            StringData = stringData ?? "";
+            ActiveXData = activeXData;
+            IsSynchronous = synchronous;
+        }
+
+        public UIMessageCodes Event { get; }
+        public Execution Execution { get; }
+        public Thread Thread { get; }
+        public double NumericData { get; }
+        public string StringData { get; }
+        public object ActiveXData { get; }
+        public bool IsSynchronous { get; }
+        public bool IsAcknowledged { get; private set; }
+
+        public void Acknowledge()
+        {
+            IsAcknowledged = true;
+        }
+    }
+
+    // The engine keeps posted UI messages (from any thread, often an execution's) in a queue; the application
+    // manager takes them with GetUIMessage on its own thread.
+    public partial class Engine
+    {
+        private readonly Queue<UIMessage> mUIMessages = new Queue<UIMessage>();
+
+        public UIMessage GetUIMessage()
+        {
+            lock (mUIMessages)
+            {
+                return mUIMessages.Count > 0 ? mUIMessages.Dequeue() : null;
+            }
+        }
+
+        public void PostUIMessage(Execution execution, Thread thread, UIMessageCodes eventCode, double numericDataParam, string stringDataParam, object activeXDataParam, bool synchronous)
+        {
+            var msg = new UIMessage(eventCode, execution, thread, numericDataParam, stringDataParam, activeXDataParam, synchronous);
+            lock (mUIMessages)
+            {
+                mUIMessages.Enqueue(msg);
+            }
+        }
+    }
+}
