@@ -878,12 +878,12 @@ namespace SeqEdit
             configFilePropObj.SetValNumber(
 				SEQUENCE_CALL_GRAPH_LAYOUT_PROP,
 				(int)NationalInstruments.TestStand.Interop.API.PropOption.PropOption_SetOnlyIfDoesNotExist, 
-				(int)SeqEdit.SequenceCallGraph.GraphLayoutOptions.ZeroCrossing);
+				(int)SeqEdit.SequenceCallGraph.GraphLayoutOptions.LayeredDigraphLayout);
 
 			configFilePropObj.SetValNumber(
 				SEQUENCE_CALL_GRAPH_DIRECTION_PROP,
 				(int)NationalInstruments.TestStand.Interop.API.PropOption.PropOption_SetOnlyIfDoesNotExist, 
-				(int)SeqEdit.SequenceCallGraph.GraphDirectionOptions.LeftToRight);
+				(int)SeqEdit.SequenceCallGraph.GraphDirectionOptions.Horizontal);
 
 			configFilePropObj.SetValBoolean(SHOW_PASTE_ATTACHES_TYPE_WARNING,
 				(int)NationalInstruments.TestStand.Interop.API.PropOption.PropOption_SetOnlyIfDoesNotExist, true);

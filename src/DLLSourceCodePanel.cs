@@ -15,7 +15,6 @@ using NationalInstruments.TestStand.Interop.UI;
 using NationalInstruments.TestStand.Interop.UI.Support;
 
 using Path = System.IO.Path;
-using StepProperties = NationalInstruments.TestStand.Interop.API.StepProperties;
 using TSComboBoxItem = NationalInstruments.TestStand.SeqEdit.Support.TSComboBoxItem;
 
 namespace SeqEdit

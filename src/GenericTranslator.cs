@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 using NationalInstruments.TestStand.Interop.API;
-using NationalInstruments.TestStand.Interop.UI.AxControls;
 using NationalInstruments.TestStand.TSUtils;
 using NationalInstruments.TestStand.SeqEdit.Support;
 

@@ -8,7 +8,6 @@ using Infragistics.Win.UltraWinTree;
 using NationalInstruments.TestStand.Analyzer.Interop;
 using NationalInstruments.TestStand.Analyzer.UI;
 using NationalInstruments.TestStand.Interop.API;
-using NationalInstruments.TestStand.Interop.AxControls.NIStepTypeControls;
 using NationalInstruments.TestStand.Interop.UI;
 using NationalInstruments.TestStand.Interop.UI.Ax;
 using NationalInstruments.TestStand.IOConfigurationFramework;

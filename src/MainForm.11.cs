@@ -244,4 +244,10 @@ namespace SeqEdit
             AllDocsExceptGlobalsAndTemplates = AllDocs & ~(GlobalDoc | TemplateDoc),
         }
     }
+
+    // The editor's own UI messages, above the engine's user message base.
+    public enum UIMessageCodesEx
+    {
+        kMessageUpdateOpenSequenceFilesWithoutChangingUndoRedoItem = UIMessageCodes.UIMsg_UserMessageBase + 1
+    }
 }

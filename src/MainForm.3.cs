@@ -21,7 +21,6 @@ using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using NationalInstruments.TestStand.SeqEdit;
 using Microsoft.Win32;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
-using NationalInstruments.TestStand.SeqEdit.Controls;
 
 namespace SeqEdit
 {

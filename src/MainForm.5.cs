@@ -11,15 +11,12 @@ using System.Linq;
 using NationalInstruments.TestStand;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
-using NationalInstruments.TestStand.Interop.TSAxUI;
 using NationalInstruments.TestStand.Interop.UI;
 using NationalInstruments.TestStand.Interop.UI.Ax;
 using NationalInstruments.TestStand.Interop.UI.Support;
 using NationalInstruments.TestStand.IOConfigurationFramework;
 using NationalInstruments.TestStand.SeqEdit.Support;
-using NationalInstruments.TestStand.TSDotNetControls;
 using NationalInstruments.TestStand.TSDotNetUIControls;
-using NationalInstruments.TestStand.TSDotNetTypeControls;
 using NationalInstruments.TestStand.TSUtils;
 using NationalInstruments.TestStand.Utility;
 

@@ -11,7 +11,6 @@ using Infragistics.Win.UltraWinDock;
 
 using NationalInstruments.TestStand.IOConfigurationFramework;
 using NationalInstruments.TestStand.TSUtils;
-using NationalInstruments.TestStand.SeqEdit.StepInsert;
 using NationalInstruments.TestStand.SeqEdit.Support;
 
 namespace SeqEdit

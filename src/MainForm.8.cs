@@ -599,6 +599,22 @@ namespace SeqEdit
 
 						break;
 
+					case (UIMessageCodes)UIMessageCodesEx.kMessageUpdateOpenSequenceFilesWithoutChangingUndoRedoItem:
+						{
+							// The analyzer pane's edit: its undo item takes the place of the plain one on the file's
+							// undo stack, so that undoing it refreshes the views, and the open files are refreshed.
+							IUndoItem wrappingUndoItem = (IUndoItem)e.uiMsg.ActiveXData;
+							SequenceFileDocument editedFileDoc = FindSequenceFileForm(wrappingUndoItem.EditedFile as SequenceFile);
+							UndoStack editedFileUndoStack = (editedFileDoc != null) ? editedFileDoc.UndoStack : null;
+							if (editedFileUndoStack != null && editedFileUndoStack.UndoItems.TopItem != null && editedFileUndoStack.UndoItems.TopItem.EditedFile == wrappingUndoItem.EditedFile)
+							{
+								editedFileUndoStack.UndoItems.Remove(editedFileUndoStack.UndoItems.Count - 1);
+								editedFileUndoStack.Push(wrappingUndoItem);
+							}
+							RefreshAllViews(null, RefreshInfoFlags.kRefreshDocumentUI);
+							break;
+						}
+
 					case UIMessageCodes.UIMsg_GotoLocation:
 						this.DoGotoLocation((Locations)e.uiMsg.ActiveXData);
 						break;

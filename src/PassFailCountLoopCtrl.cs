@@ -97,7 +97,7 @@ namespace SeqEdit
 			this.mFlowLayoutPanel = new NationalInstruments.TestStand.SeqEdit.Support.TSFlowLayoutPanel();
 			this.mErrorProvider = new NationalInstruments.TestStand.SeqEdit.Support.TSErrorProvider(this.components);
 			this.mPassFailComboBox.BeginInit();
-			this.mOldErrorProvider.BeginInit();
+			((System.ComponentModel.ISupportInitialize)this.mOldErrorProvider).BeginInit();
 			this.mFlowLayoutPanel.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -238,7 +238,7 @@ namespace SeqEdit
 			this.Name = "PassFailCountLoopCtrl";
 			this.Size = new System.Drawing.Size(265, 145);
 			this.mPassFailComboBox.EndInit();
-			this.mOldErrorProvider.EndInit();
+			((System.ComponentModel.ISupportInitialize)this.mOldErrorProvider).EndInit();
 			this.mFlowLayoutPanel.ResumeLayout(false);
 			this.mFlowLayoutPanel.PerformLayout();
 			this.ResumeLayout(false);

@@ -10,7 +10,6 @@ using static NationalInstruments.TestStand.TSDotNetUIControls.StepInsertCtrlNet.
 using static NationalInstruments.TestStand.TSDotNetUIControls.StepInsertCtrlNet.IOConfigurationsViewNet;
 using NationalInstruments.TestStand.TSDotNetUIControls;
 using NationalInstruments.TestStand.Interop.UI.Support;
-using NationalInstruments.TestStand.Interop.UI.AxControls;
 using NationalInstruments.TestStand.TSUtils;
 
 namespace SeqEdit

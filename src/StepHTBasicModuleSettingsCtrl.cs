@@ -6,11 +6,9 @@ using System.Windows.Forms;
 
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.AdapterAPI;
-using NationalInstruments.TestStand.Interop.API.Support;
 using NationalInstruments.TestStand.Interop.Controls.Ax;
 
 using NationalInstruments.TestStand.SeqEdit.Support;
-using NationalInstruments.TestStand.SeqEdit.Support.Data;
 using NationalInstruments.TestStand.SeqEdit.Support.Extensibility;
 using NationalInstruments.TestStand.SeqEdit.Support.UI;
 

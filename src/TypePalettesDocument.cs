@@ -9,7 +9,6 @@ using NationalInstruments.TestStand.Interop.UI;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.TSDotNetUIControls;
 using NationalInstruments.TestStand.SeqEdit.Support;
-using NationalInstruments.TestStand.TSDotNetUIControls.Support;
 using NationalInstruments.TestStand.TSUtils;
 using NationalInstruments.TestStand.Shared.TSDotNetLib;
 using NationalInstruments.TestStand.Shared.TSDotNetLib.ThemeServices;

@@ -1,4 +1,5 @@
 using DragonNet;
+using DragonNet.WndPropertyPanel;
 using NationalInstruments.TestStand.DotNetAdapterSupport;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.SeqEdit.Support;
@@ -13,7 +14,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using Application = NationalInstruments.TestStand.Interop.API.Application;
 
 namespace SeqEdit
 {

@@ -22,6 +22,7 @@ using NationalInstruments.TestStand.TSUtils;
 using Infragistics.Win.UltraWinDock;
 
 using DragonNet;
+using DragonNet.WndPropertyPanel;
 using Utility = NationalInstruments.TestStand.TSUtils.MiscUtil;
 
 namespace SeqEdit

@@ -4,7 +4,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using NationalInstruments.TestStand.SeqEditor.API;
 using Infragistics.Win.UltraWinDock;
 using Infragistics.Win.UltraWinStatusBar;
 

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using NationalInstruments.TestStand.IOConfigurationFramework;
 using NationalInstruments.TestStand.IOConfigurationUI;
 using DragonNet;
+using DragonNet.WndPropertyPanel;
 using SeqEdit;
 
 namespace SeqEditQuickDrop

@@ -9,7 +9,6 @@ using Infragistics.Win.UltraWinToolbars;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.TSUtils;
 using Northwoods.Go;
-using SeqEdit.EditorControls;
 using IGoCollection = Northwoods.Go.IGoCollection;
 
 

@@ -225,6 +225,12 @@ namespace Infragistics.Win.UltraWinDock
             ResumeLayout();
         }
 
+        // Without animation here, both forms close the flyout at once.
+        public void FlyIn(bool animate)
+        {
+            FlyIn();
+        }
+
         public void FlyIn()
         {
             if (mFlyout == null)
@@ -657,7 +663,7 @@ namespace Infragistics.Win.UltraWinDock
                 close.Click += delegate { ClickPaneButton(pane, PaneButton.Close); };
                 caption.Controls.Add(close);
             }
-            caption.DoubleClick += delegate { if (DefaultPaneSettings.DoubleClickAction == PaneDoubleClickAction.TogglePinned) pane.Pinned = !pane.Pinned; };
+            caption.DoubleClick += delegate { if (DefaultPaneSettings.DoubleClickAction == PaneDoubleClickAction.TogglePinned) pane.Pinned = !pane.Pinned; else if (DefaultPaneSettings.DoubleClickAction == PaneDoubleClickAction.AutoHide) pane.Pinned = false; };
             pane.Control.Dock = DockStyle.Fill;
             frame.Controls.Add(pane.Control);
             frame.Controls.Add(caption);

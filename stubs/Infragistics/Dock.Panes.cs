@@ -15,7 +15,7 @@ namespace Infragistics.Win.UltraWinDock
     public enum ChildPaneStyle { HorizontalSplit, TabGroup = 2 }
     public enum DockAreaLayoutStyle { SnapAlign = 1, CascadingTabGroups, ResizeDockedContainers, FillContainer, Fill = FillContainer }
     public enum Location { Top, Bottom, BottomInTab = 4 }
-    public enum PaneDoubleClickAction { Default, None, TogglePinned = 3 }
+    public enum PaneDoubleClickAction { Default, None, AutoHide = 2, TogglePinned = 3 }
     public enum DragWindowStyle { Default }
     public enum PaneButton { Close, Pin }
     public enum PropertyIds { Closed, Pinned, PinnedStateInternal, ActivePane }

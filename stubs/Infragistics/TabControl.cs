@@ -26,6 +26,7 @@ namespace Infragistics.Win.UltraWinTabControl
     public class UltraTabPageControl : Panel
     {
         public UltraTab Tab { get; internal set; }
+        public UltraTabControlBase TabControl { get { return Tab == null ? null : Tab.mOwner; } }
 
         // Fills the area with the color behind the page (its parent's), so the page looks transparent.
         protected void PaintTransparentBackground(Graphics graphics, Rectangle rect)
@@ -47,6 +48,8 @@ namespace Infragistics.Win.UltraWinTabControl
         private UltraTabPageControl mPage;
 
         public UltraTab() { }
+        // The designer's form; the flag asks for the tab's page, which the owner creates when the tab is added.
+        public UltraTab(bool createTabPage) { }
         public UltraTab(string key) : this(key, key) { }
         public UltraTab(string key, string text) { mText = text ?? ""; }
 
@@ -197,6 +200,12 @@ namespace Infragistics.Win.UltraWinTabControl
         void ISupportInitialize.BeginInit() { mUpdate++; }
         void ISupportInitialize.EndInit() { EndUpdate(); }
         public void BeginUpdate() { mUpdate++; }
+        // The flag asks to repaint at once; the header is rebuilt either way.
+        public void EndUpdate(bool invalidate)
+        {
+            EndUpdate();
+        }
+
         public void EndUpdate()
         {
             if (mUpdate > 0)

@@ -121,7 +121,7 @@ namespace Infragistics.Win.UltraWinToolbars
                 ToolStripDropDownItem dd;
                 if (inMenu)
                     dd = new ToolStripMenuItem();
-                else if (popup.DropDownArrowStyle == DropDownArrowStyle.Segmented)
+                else if ((popup.DropDownArrowStyle == DropDownArrowStyle.Segmented || popup.DropDownArrowStyle == DropDownArrowStyle.SegmentedStateButton))
                 {
                     ToolStripSplitButton split = new ToolStripSplitButton();
                     split.ButtonClick += delegate { popup.OnItemClicked(); };

@@ -9,7 +9,7 @@ namespace Infragistics.Win.UltraWinToolbars
 {
     public enum ToolDisplayStyle { Default, ImageAndText = 2, TextOnlyAlways = 3, DefaultForToolType = 5 }
     public enum StateButtonMenuDisplayStyle { DisplayCheckmark, DisplayToolImage }
-    public enum DropDownArrowStyle { Default, None, Standard, Segmented }
+    public enum DropDownArrowStyle { Default, None, Standard, Segmented, SegmentedStateButton }
     public enum MdiWindowListCommandDisplayStyle { Default, Hide }
 
     public class AppearancesSmall

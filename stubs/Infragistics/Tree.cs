@@ -130,7 +130,7 @@ namespace Infragistics.Win.UltraWinTree
             }
         }
 
-        public void BringIntoView() { EnsureVisible(); }
+        public void BringIntoView(bool scrollHorizontally) { EnsureVisible(); }
 
         public bool IsAncestorOf(UltraTreeNode node)
         {

@@ -459,9 +459,13 @@ namespace NationalInstruments.TestStand.Interop.API
         public StepGroups StepGroup { get; private set; } = StepGroups.StepGroup_Main;
         internal string LastError { get; set; } = "";
 
+        private SequenceFile mProcessModelClient;
+
+        // The client file of a process model run; a caller that walks calls without running sets it.
         public SequenceFile ProcessModelClient
         {
-            get { return Execution.GetModelSequenceFile() == null ? null : Execution.GetSequenceFile(); }
+            get { return mProcessModelClient ?? (Execution == null || Execution.GetModelSequenceFile() == null ? null : Execution.GetSequenceFile()); }
+            set { mProcessModelClient = value; }
         }
 
         internal void SetCurrentStep(Step step, int index, StepGroups group)

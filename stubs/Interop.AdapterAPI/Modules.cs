@@ -109,6 +109,9 @@ namespace NationalInstruments.TestStand.Interop.AdapterAPI
     public class ActiveXParameter : ModuleParameter
     {
         public bool UseDefault { get => Bool("UseDefault"); set => Bool("UseDefault", value); }
+        public bool IsOptional { get => Bool("IsOptional"); set => Bool("IsOptional", value); }
+        // 1 in, 2 out, 3 in and out.
+        public int Direction { get => (int)Num("Direction"); set => Num("Direction", value); }
 
         // A parameter whose value is left empty while it has no default cannot be passed.
         public bool IsParameterMappingInvalid(out string description)

@@ -58,7 +58,7 @@ namespace NationalInstruments.TestStand.Interop.UI
         public Executions Executions { get; }
         public MRUFiles MRUFiles { get; }
         public IList SequenceFiles => mFiles.ToArray();
-        public PropertyObjectFile SelectedPropertyObjectFile { get; set; }
+        public IPropertyObjectFile SelectedPropertyObjectFile { get; set; }
         public UndoStack UndoStack { get; set; }
         public bool EditReadOnlyFiles { get; set; }
         public bool MakeStepNamesUnique { get; set; } = true;

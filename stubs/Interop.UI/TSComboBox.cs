@@ -27,6 +27,7 @@ namespace NationalInstruments.TestStand.Interop.Controls
         public object Value { get; set; }
         public int ImageIndex { get; set; }
         public object ItemData { get; set; }
+        public bool HasSeparatorAbove { get; set; }
 
         public override string ToString() => Text;
     }

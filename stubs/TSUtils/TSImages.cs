@@ -56,6 +56,11 @@ namespace NationalInstruments.TestStand.TSUtils
             get { return mImageList.Images.Count; }
         }
 
+        public bool ContainsKey(string key)
+        {
+            return mImageList.Images.ContainsKey(key);
+        }
+
         public StringCollection Keys
         {
             get { return mImageList.Images.Keys; }

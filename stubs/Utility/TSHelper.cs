@@ -76,13 +76,18 @@ namespace NationalInstruments.TestStand.Utility
             args = rest.ToArray();
         }
 
-        // No splash art ships: a blank placeholder image of the splash size.
+        // No splash art ships: a blank placeholder of the splash size (480 x 300), a GIF of two blank frames, as the
+        // animated art is one.
         public static Image GetTestStandAnimatedSplashImage()
         {
-            Bitmap image = new Bitmap(480, 300);
-            using (Graphics g = Graphics.FromImage(image))
-                g.Clear(SystemColors.Window);
-            return image;
+            List<byte> gif = new List<byte> { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 0xE0, 0x01, 0x2C, 0x01, 0x80, 0, 0, 0xFF, 0xFF, 0xFF, 0, 0, 0,
+                0x21, 0xFF, 0x0B };
+            gif.AddRange(System.Text.Encoding.ASCII.GetBytes("NETSCAPE2.0"));
+            gif.AddRange(new byte[] { 3, 1, 0, 0, 0 });
+            for (int frame = 0; frame < 2; frame++)
+                gif.AddRange(new byte[] { 0x21, 0xF9, 4, 0, 10, 0, 0, 0, 0x2C, 0, 0, 0, 0, 1, 0, 1, 0, 0, 2, 2, 0x44, 1, 0 });
+            gif.Add(0x3B);
+            return Image.FromStream(new System.IO.MemoryStream(gif.ToArray()));
         }
     }
 }

@@ -1,0 +1,217 @@
+// Stand-in for the test engine's search: matches names, values, comments and type names of property objects in files
+// (case, whole word, regular expression options) and reports file, property path, element, offset and length.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
+
+namespace NationalInstruments.TestStand.Interop.API
+{
+    public partial class SearchMatch
+    {
+        internal PropertyObject mObject;
+        internal PropertyObject mRoot;
+        internal PropertyObjectFile mFile;
+        internal int mElement;
+        internal int mStart;
+        internal int mLength;
+        internal string mText = "";
+        internal string mSource = "";
+
+        public string FilePath => mFile?.Path ?? "";
+        public string FileDisplayName => mFile?.DisplayName ?? "";
+        public int FileId => mFile?.Id ?? 0;
+        public PropertyObject PropertyObject => mObject;
+        public TypeCategories TypeCategoryOfMatch { get; internal set; }
+        public string MatchedText => mText;
+        public int UserData { get; set; }
+        public PropertyValueTypes PropertyValueType => mObject == null ? PropertyValueTypes.Container : (mObject.mIsArray ? mObject.mElementType : mObject.mValueType);
+
+        public string PropertyValueAsString =>
+            mObject == null || mObject.IsObject || mObject.mIsArray ? "" : mObject.GetFormattedValue("", 0, "", true, "");
+
+        public bool MatchIsValid
+        {
+            get
+            {
+                if (mObject == null) return false;
+                string now = SearchEngine.ElementText(mObject, mElement);
+                return now == mSource;
+            }
+        }
+
+        public string GetPropertyPath(bool useNames)
+        {
+            if (mObject == null) return "";
+            return useNames ? mObject.GetLocationWithNames(mRoot) : mObject.GetLocation(mRoot);
+        }
+
+        public void GetLocation(out int element, out int start, out int length)
+        {
+            element = mElement;
+            start = mStart;
+            length = mLength;
+        }
+
+        public void UpdateForReplace(string replacementText)
+        {
+            replacementText = replacementText ?? "";
+            mSource = SearchEngine.ElementText(mObject, mElement);
+            mText = replacementText;
+            mLength = replacementText.Length;
+        }
+
+        public void UpdateForReplaceValue(string newValue)
+        {
+            mSource = SearchEngine.ElementText(mObject, mElement);
+            mText = newValue ?? "";
+            mStart = 0;
+            mLength = mText.Length;
+        }
+    }
+
+    public partial class SearchResults
+    {
+        internal readonly List<SearchMatch> mMatches = new List<SearchMatch>();
+        internal readonly List<string> mWarnings = new List<string>();
+        bool mCancelled;
+
+        public int NumMatches => mMatches.Count;
+        public int NumWarnings => mWarnings.Count;
+        public string StatusMessage => mCancelled ? "Search cancelled" : "Search complete: " + mMatches.Count + " match(es)";
+        public SearchMatch GetMatch(int index) => mMatches[index];
+        public string GetWarning(int index) => mWarnings[index];
+        public bool IsComplete(bool waitForCompletion, bool processMessages) => true;
+        public void Cancel(bool waitForCompletion, bool processMessages) => mCancelled = true;
+        public void Add(SearchMatch match) => mMatches.Add(match);
+    }
+
+    internal static class SearchEngine
+    {
+        public const int ElemName = 0x1, ElemComment = 0x2, ElemString = 0x4, ElemNumber = 0x8, ElemBoolean = 0x10, ElemTypeName = 0x40, ElemEnum = 0x80;
+        public const int OptWholeWord = 0x1, OptMatchCase = 0x2, OptRegex = 0x4;
+
+        public static string ElementText(PropertyObject p, int element)
+        {
+            switch (element)
+            {
+                case ElemName: return p.Name;
+                case ElemComment: return p.Comment;
+                case ElemTypeName: return p.mTypeName;
+                case ElemEnum: return string.Join(",", p.mEnumerators);
+                default: return p.IsObject || p.mIsArray ? "" : p.GetValString("", 0);
+            }
+        }
+
+        public static Regex MakeRegex(string searchString, int options)
+        {
+            string pattern = (options & OptRegex) != 0 ? searchString : Regex.Escape(searchString ?? "");
+            if ((options & OptWholeWord) != 0) pattern = @"(?<![A-Za-z0-9_])(?:" + pattern + @")(?![A-Za-z0-9_])";
+            try
+            {
+                return new Regex(pattern, (options & OptMatchCase) != 0 ? RegexOptions.None : RegexOptions.IgnoreCase);
+            }
+            catch (ArgumentException e)
+            {
+                throw new COMException("Invalid regular expression: " + e.Message, (int)TSError.TS_Err_InvalidRegularExpression);
+            }
+        }
+
+        public static void Search(SearchResults results, PropertyObject start, PropertyObject root, PropertyObjectFile file, Regex re, int elements,
+            string[] limitToProps, string[] limitToTypes, TypeCategories category)
+        {
+            var all = new List<PropertyObject>();
+            TypeUsageList.Collect(start, all);
+            foreach (var p in all)
+            {
+                if ((p.mFlags & 0x2) != 0 && Engine.Current != null && !Engine.Current.ShowHiddenProperties) continue;
+                if (limitToProps != null && limitToProps.Length > 0 && !limitToProps.Any(n => string.Equals(n, p.Name, StringComparison.OrdinalIgnoreCase))) continue;
+                if (limitToTypes != null && limitToTypes.Length > 0 && !limitToTypes.Any(n => string.Equals(n, p.mTypeName, StringComparison.OrdinalIgnoreCase))) continue;
+                var vt = p.mIsArray ? PropertyValueTypes.Container : p.mValueType;
+                var candidates = new List<int>();
+                if ((elements & ElemName) != 0 && !p.IsArrayElement) candidates.Add(ElemName);
+                if ((elements & ElemComment) != 0) candidates.Add(ElemComment);
+                if ((elements & ElemString) != 0 && (vt == PropertyValueTypes.String || vt == PropertyValueTypes.Enum)) candidates.Add(ElemString);
+                if ((elements & ElemNumber) != 0 && vt == PropertyValueTypes.Number) candidates.Add(ElemNumber);
+                if ((elements & ElemBoolean) != 0 && vt == PropertyValueTypes.Boolean) candidates.Add(ElemBoolean);
+                if ((elements & ElemTypeName) != 0 && p.mTypeName != "") candidates.Add(ElemTypeName);
+                if ((elements & ElemEnum) != 0 && p.mEnumerators.Count > 0) candidates.Add(ElemEnum);
+                foreach (int el in candidates)
+                {
+                    string text = ElementText(p, el);
+                    if (string.IsNullOrEmpty(text)) continue;
+                    foreach (Match m in re.Matches(text))
+                    {
+                        if (m.Length == 0) continue;
+                        results.mMatches.Add(new SearchMatch
+                        {
+                            mObject = p, mRoot = root, mFile = file, mElement = el, mStart = m.Index, mLength = m.Length, mText = m.Value, mSource = text,
+                            TypeCategoryOfMatch = category
+                        });
+                    }
+                }
+            }
+        }
+
+        public static void SearchFile(SearchResults results, PropertyObjectFile file, Regex re, int elements, string[] props, string[] types)
+        {
+            Search(results, file, file, file, re, elements, props, types, TypeCategories.TypeCategory_N_A);
+            for (int i = 0; i < file.TypeUsageList.NumTypes; i++)
+            {
+                var t = file.TypeUsageList.Types[i];
+                var cat = file.TypeUsageList.Categories[i];
+                Search(results, t, t, file, re, elements, props, types, cat == TypeCategories.TypeCategory_N_A ? (t is StepType ? TypeCategories.TypeCategory_Step : TypeCategories.TypeCategory_Custom) : cat);
+            }
+        }
+
+        public static string[] Strings(object o) => (o as Array)?.Cast<object>().Select(x => Convert.ToString(x)).ToArray();
+    }
+
+    public partial class PropertyObject
+    {
+        public SearchResults Search(string startingLocation, string searchString, int searchOptions, int filterOptions, int elementsToSearch,
+            object adapterFilter, object limitToNamedProperties, object limitToNamedTypes, object reserved)
+        {
+            var results = new SearchResults();
+            var start = ResolveOrThrow(startingLocation, 0);
+            var file = FindFile();
+            var re = SearchEngine.MakeRegex(searchString, searchOptions);
+            SearchEngine.Search(results, start, (PropertyObject)file ?? this, file, re, elementsToSearch,
+                SearchEngine.Strings(limitToNamedProperties), SearchEngine.Strings(limitToNamedTypes),
+                mIsTypeDefinition ? TypeCategories.TypeCategory_Custom : TypeCategories.TypeCategory_N_A);
+            return results;
+        }
+    }
+
+    public partial class Engine
+    {
+        public SearchResults SearchFiles(string searchString, int searchOptions, int filterOptions, int elementsToSearch, object adapterFilter,
+            object limitToNamedProperties, object limitToNamedTypes, object propertyObjectFilesToSearch, object filePathsToSearch)
+        {
+            var results = new SearchResults();
+            var re = SearchEngine.MakeRegex(searchString, searchOptions);
+            var props = SearchEngine.Strings(limitToNamedProperties);
+            var types = SearchEngine.Strings(limitToNamedTypes);
+            var files = new List<PropertyObjectFile>();
+            if (propertyObjectFilesToSearch is Array arr) files.AddRange(arr.Cast<object>().OfType<PropertyObjectFile>());
+            foreach (var path in SearchEngine.Strings(filePathsToSearch) ?? new string[0])
+            {
+                if (files.Any(f => string.Equals(f.Path, path, StringComparison.OrdinalIgnoreCase))) continue;
+                try
+                {
+                    if (File.Exists(path)) files.Add(XmlStore.Load(path));
+                    else results.mWarnings.Add("File not found: " + path);
+                }
+                catch (COMException e)
+                {
+                    results.mWarnings.Add(e.Message);
+                }
+            }
+            if (files.Count == 0) files.AddRange(OpenSequenceFiles);
+            foreach (var f in files) SearchEngine.SearchFile(results, f, re, elementsToSearch, props, types);
+            return results;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace SeqEdit.Tests
+{
+    public class StartTests
+    {
+        static string RunTool(string file, string arguments)
+        {
+            var info = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output.Trim();
+            }
+        }
+
+        // Started as users start it, the editor asks the engine for its licence; the engine refuses, the refusal is
+        // shown in a message box and, once that is closed, the program ends with exit code 0.
+        [Fact]
+        public void StartStopsAtTheLicenceRefusalWithExitCodeZero()
+        {
+            string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src/bin/Debug/net48/SeqEdit.exe"));
+            var info = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false };
+            info.EnvironmentVariables["SEQEDIT_ENGINE_DIR"] = Path.Combine(Path.GetTempPath(), "seqedit-start-" + Guid.NewGuid().ToString("N"));
+            using (Process program = Process.Start(info))
+            {
+                string window = "";
+                for (int i = 0; i < 240 && window.Length == 0 && !program.HasExited; i++)
+                {
+                    Thread.Sleep(500);
+                    window = RunTool("xdotool", "search --onlyvisible --name SEQEDIT_DEF_CAPTION");
+                }
+                Assert.NotEqual("", window);
+                Assert.False(program.HasExited);
+
+                string id = window.Split('\n')[0];
+                RunTool("xdotool", "windowfocus --sync " + id);
+                RunTool("xdotool", "key --window " + id + " Return");
+                Assert.True(program.WaitForExit(60000));
+                Assert.Equal(0, program.ExitCode);
+            }
+        }
+    }
+}
