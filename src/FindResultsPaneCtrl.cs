@@ -193,9 +193,9 @@ namespace SeqEdit
 
 				string tsAppPath = MainForm.GetTSEngine().GetTestStandPath(TestStandPaths.TestStandPath_TestStandApp);
 
-				mFindStatusImages.Add("FindCanceled.gif", Image.FromFile(tsAppPath + @"\Bin\FindCanceled.gif"));
-				mFindStatusImages.Add("FindComplete.gif", Image.FromFile(tsAppPath + @"\Bin\FindComplete.gif"));
-				mFindStatusImages.Add("FindSearching.gif", Image.FromFile(tsAppPath + @"\Bin\FindSearching.gif"));
+				mFindStatusImages.Add("FindCanceled.gif", Image.FromFile(System.IO.Path.Combine(tsAppPath, "Bin", "FindCanceled.gif")));
+				mFindStatusImages.Add("FindComplete.gif", Image.FromFile(System.IO.Path.Combine(tsAppPath, "Bin", "FindComplete.gif")));
+				mFindStatusImages.Add("FindSearching.gif", Image.FromFile(System.IO.Path.Combine(tsAppPath, "Bin", "FindSearching.gif")));
 			}
 
 			// Modify the header control on the list view

@@ -430,7 +430,8 @@ namespace SeqEdit
                     finally
                     {
                         MiscUtil.DoSynchronousGCForCOMObjectDestruction();
-                        Marshal.FinalReleaseComObject(restoreEngine);
+                        if (Marshal.IsComObject(restoreEngine))
+                            Marshal.FinalReleaseComObject(restoreEngine);
                     }
                 }
                 else
@@ -488,7 +489,8 @@ namespace SeqEdit
                     // up an engine whose COM reference count has already been forced to zero.
                     NationalInstruments.TestStand.Interop.API.Engine releasedEngine = sEngine;
                     sEngine = null;
-                    Marshal.FinalReleaseComObject(releasedEngine);
+                    if (Marshal.IsComObject(releasedEngine))
+                        Marshal.FinalReleaseComObject(releasedEngine);
                 }
             }
 

@@ -48,7 +48,8 @@ namespace SeqEdit
                     }
                 }
                 // FinalReleaseComObject runs after the old file is no longer in the list.
-                Marshal.FinalReleaseComObject(mFile);
+                if (Marshal.IsComObject(mFile))
+                    Marshal.FinalReleaseComObject(mFile);
             }
             mFile = newFile;
             RecordChangeCount();

@@ -1125,7 +1125,8 @@ namespace SeqEdit
                 // Releases the COM file object of each removed palette holder before the node list
                 // is cleared; the holder is already dropped from mTypePaletteFileHolders, so
                 // nothing in this document refers to it afterwards.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(fileHolder.FileObject);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(fileHolder.FileObject))
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(fileHolder.FileObject);
             }
             mTypeFilesTreeView.Nodes[0].Nodes.Clear();
 

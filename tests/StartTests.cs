@@ -38,10 +38,15 @@ namespace SeqEdit.Tests
                 Assert.NotEqual("", window);
                 Assert.False(program.HasExited);
 
+                // Enter presses the box's OK button; it is pressed again until the box has taken it.
                 string id = window.Split('\n')[0];
-                RunTool("xdotool", "windowfocus --sync " + id);
-                RunTool("xdotool", "key --window " + id + " Return");
-                Assert.True(program.WaitForExit(60000));
+                for (int i = 0; i < 60 && !program.HasExited; i++)
+                {
+                    RunTool("xdotool", "windowfocus --sync " + id);
+                    RunTool("xdotool", "key --window " + id + " Return");
+                    program.WaitForExit(1000);
+                }
+                Assert.True(program.HasExited);
                 Assert.Equal(0, program.ExitCode);
             }
         }

@@ -299,8 +299,12 @@ namespace Infragistics.Win.UltraWinDock
                 mManager.DeactivatePane(this);
         }
 
+        // Focus that moves while the window is still being made (before its form has a window) activates nothing.
         private void Control_Enter(object sender, EventArgs e)
         {
+            Form form = (sender as Control)?.FindForm();
+            if (form != null && !form.IsHandleCreated)
+                return;
             if (mManager != null && mManager.ActivePane != this)
                 mManager.ActivatePane(this, false);
         }

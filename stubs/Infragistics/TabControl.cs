@@ -222,12 +222,8 @@ namespace Infragistics.Win.UltraWinTabControl
                 mSelected = null;
             if (mSelected == null)
             {
-                UltraTab first = Tabs.FirstOrDefault(t => t.Visible);
-                if (first != null)
-                {
-                    SelectedTab = first;
-                    return;
-                }
+                // The first visible tab is shown without a selection event: nobody chose it.
+                mSelected = Tabs.FirstOrDefault(t => t.Visible);
             }
             ShowSelectedPage();
             RefreshHeader();

@@ -124,7 +124,12 @@ namespace Infragistics.Win.UltraWinTree
                 if (TreeView == null)
                     return;
                 if (value)
+                {
+                    // Selecting by code raises the selection event at once, so the tree's window is made first.
+                    if (!TreeView.IsHandleCreated)
+                        TreeView.Handle.ToString();
                     TreeView.SelectedNode = this;
+                }
                 else
                     Control?.SelectedNodes.Remove(this);
             }
@@ -216,10 +221,14 @@ namespace Infragistics.Win.UltraWinTree
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
-    public class UltraTree : TreeView
+    public class UltraTree : TreeView, System.ComponentModel.ISupportInitialize
     {
         private readonly SelectedNodesCollection mSelected;
         private int mUpdate;
+
+        // The designer's initialization holds drawing back as an update does.
+        void System.ComponentModel.ISupportInitialize.BeginInit() { BeginUpdate(); }
+        void System.ComponentModel.ISupportInitialize.EndInit() { EndUpdate(); }
 
         public UltraTree()
         {
@@ -269,9 +278,21 @@ namespace Infragistics.Win.UltraWinTree
             }
         }
 
+        private bool mCreatingHandle;
+
+        // Windows Forms selects the first node when the tree's window is made; nobody chose it, so no selection event follows.
+        protected override void CreateHandle()
+        {
+            mCreatingHandle = true;
+            try { base.CreateHandle(); }
+            finally { mCreatingHandle = false; }
+        }
+
         protected override void OnAfterSelect(TreeViewEventArgs e)
         {
             base.OnAfterSelect(e);
+            if (mCreatingHandle)
+                return;
             UltraTreeNode node = e.Node as UltraTreeNode;
             bool extend = ExtendedSelection && (ModifierKeys & Keys.Control) != 0;
             if (!extend)

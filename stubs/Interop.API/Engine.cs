@@ -90,13 +90,25 @@ namespace NationalInstruments.TestStand.Interop.API
                 dir = Path.Combine(Path.GetTempPath(), "SeqEditEngine");
             }
             mRoot = Path.GetFullPath(dir);
-            foreach (var sub in new[] { "Cfg", "Public", "Work", "Bin", "Components", Path.Combine("Components", "Icons"), Path.Combine("Public", "Components", "Icons") })
+            // The installation's folders, the editor's public folder among them.
+            foreach (var sub in new[] { "Cfg", "Public", "Work", "Bin", "Components", Path.Combine("Components", "Icons"), Path.Combine("Public", "Components", "Icons"), Path.Combine("Public", "SeqEdit") })
             {
                 Directory.CreateDirectory(Path.Combine(mRoot, sub));
             }
+            // The installation's files (default layouts, placeholder art) ship beside the program, in its Install folder.
+            string installFiles = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Install");
+            if (Directory.Exists(installFiles))
+                foreach (string file in Directory.GetFiles(installFiles))
+                {
+                    string installed = Path.Combine(mRoot, "Bin", Path.GetFileName(file));
+                    if (!File.Exists(installed))
+                        File.Copy(file, installed);
+                }
             sCurrent = this;
             StationOptions = new StationOptions();
             CreateStandardTypes();
+            // A station starts with one type palette of its own, as an installation's MyTypes palette.
+            mPaletteFiles.Add(LoadOrNew(Path.Combine(ConfigDirectory, "MyTypes.ini"), () => new PropertyObjectFile(PropertyObjectFileTypes.FileType_TypePaletteFile)));
         }
 
         public int MajorVersion => 1;

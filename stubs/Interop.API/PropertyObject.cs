@@ -655,16 +655,24 @@ namespace NationalInstruments.TestStand.Interop.API
             if (parent == null) throw new COMException("Unknown variable or property name '" + lookupString + "'.");
             string last = parts[parts.Count - 1];
             var existing = parent.FindSub(last);
-            newValue.mName = last;
+            // A name in angle brackets is no property name: the object keeps its own.
+            if (!last.StartsWith("<"))
+                newValue.mName = last;
+            // Not owning (512): the container refers to the object, which stays where it belongs.
+            bool owning = (options & 512) == 0;
             if (existing != null)
             {
                 int i = parent.mSubs.IndexOf(existing);
                 parent.mSubs[i] = newValue;
-                newValue.mParent = parent;
+                if (owning) newValue.mParent = parent;
+            }
+            else if (owning)
+            {
+                parent.AddSub(newValue, -1);
             }
             else
             {
-                parent.AddSub(newValue, -1);
+                parent.mSubs.Add(newValue);
             }
         }
 

@@ -70,7 +70,8 @@ namespace NationalInstruments.TestStand.Interop.API
             AddSub(new PropertyObject(PropertyValueTypes.Container, true, "User") { mName = "UserGroupList" }, -1);
         }
 
-        public PropertyObject UserList => Resolve("UserList", 0, false);
-        public PropertyObject UserGroupList => Resolve("UserGroupList", 0, false);
+        // The file's first and second properties, whatever name a view gives them.
+        public PropertyObject UserList => mSubs.Count > 0 ? mSubs[0] : null;
+        public PropertyObject UserGroupList => mSubs.Count > 1 ? mSubs[1] : null;
     }
 }

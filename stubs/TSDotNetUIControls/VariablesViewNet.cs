@@ -216,9 +216,12 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             get { return mRootObject?.FindFile(); }
         }
 
+        // The view shows the new root's rows at once; Rebuild also restores expansion and sorting.
         public void SetRoot(PropertyObject root)
         {
             mRootObject = root;
+            mRoot = root == null ? null : CreateData(null, root);
+            mWndPropertyPanel.RootObject = mRoot;
         }
 
         public void ClearRoot()

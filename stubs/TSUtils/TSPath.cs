@@ -83,8 +83,11 @@ namespace NationalInstruments.TestStand.TSUtils
             }
         }
 
+        // A file not yet saved (no path) has no time.
         public static DateTime GetFileModificationTime(string path)
         {
+            if (string.IsNullOrEmpty(path))
+                return DateTime.MinValue;
             return File.GetLastWriteTime(path);
         }
 
