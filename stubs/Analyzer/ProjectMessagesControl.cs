@@ -11,6 +11,7 @@ namespace AnalyzerUI
 {
     public class ProjectMessagesControl : UserControl
     {
+        [Serializable]
         public class ProjectMessagesControlLayout
         {
             public int[] ColumnWidths = { 80, 400, 200, 150, 150, 200 };

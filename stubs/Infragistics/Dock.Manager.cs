@@ -373,7 +373,10 @@ namespace Infragistics.Win.UltraWinDock
                 PaneDeactivate?.Invoke(this, new ControlPaneEventArgs(old));
             if (pane != null)
                 PaneActivate?.Invoke(this, new ControlPaneEventArgs(pane));
-            RaisePropertyChanged(pane ?? (object)old, PropertyIds.ActivePane, null);
+            // The host's window not being made yet, the change is not told: nothing is shown to act on.
+            Form hostForm = HostControl as Form ?? HostControl?.FindForm();
+            if (hostForm == null || hostForm.IsHandleCreated)
+                RaisePropertyChanged(pane ?? (object)old, PropertyIds.ActivePane, null);
         }
 
         internal void ClickPaneButton(DockableControlPane pane, PaneButton button)

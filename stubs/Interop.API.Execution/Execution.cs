@@ -449,9 +449,28 @@ namespace NationalInstruments.TestStand.Interop.API
         public int Id { get; }
         public int CallStackDepth { get; }
         public int NumStepsExecuted { get; internal set; }
-        public PropertyObject Locals { get; }
-        public PropertyObject Parameters { get; }
-        public PropertyObject FileGlobals { get; }
+        public PropertyObject Locals { get; private set; }
+        public PropertyObject Parameters { get; private set; }
+        public PropertyObject FileGlobals { get; private set; }
+
+        // An edit context shows the file's own variables, not copies, so that an edit in it changes the file.
+        internal void ShareFileVariables()
+        {
+            PropertyObject locals = Share(ExecModel.SequenceLocals(Sequence), Locals);
+            PropertyObject parameters = Share(ExecModel.SequenceParameters(Sequence), Parameters);
+            PropertyObject fileGlobals = Share(ExecModel.FileGlobals(SequenceFile), FileGlobals);
+            mSubs[mSubs.IndexOf(Locals)] = locals;
+            mSubs[mSubs.IndexOf(Parameters)] = parameters;
+            mSubs[mSubs.IndexOf(FileGlobals)] = fileGlobals;
+            Locals = locals;
+            Parameters = parameters;
+            FileGlobals = fileGlobals;
+        }
+
+        private static PropertyObject Share(PropertyObject fileObject, PropertyObject copy)
+        {
+            return fileObject == null ? copy : ExecModel.Named(fileObject, copy.Name);
+        }
         internal PropertyObject RunState { get; }
         internal PropertyObject StationGlobals { get; }
         public Step Step { get; private set; }

@@ -239,7 +239,9 @@ namespace NationalInstruments.TestStand.Interop.API
                 if (file == null && c is SequenceFile f) file = f;
             }
             if (file == null) file = contextObject?.FindFile() as SequenceFile;
-            return new SequenceContext(null, seq ?? new Sequence(), file, null, null, Globals);
+            SequenceContext context = new SequenceContext(null, seq ?? new Sequence(), file, null, null, Globals);
+            context.ShareFileVariables();
+            return context;
         }
     }
 }

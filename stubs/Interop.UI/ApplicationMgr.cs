@@ -106,6 +106,10 @@ namespace NationalInstruments.TestStand.Interop.UI
             var file = new PropertyObjectFile(PropertyObjectFileTypes.PropertyObjectFileType_Normal);
             file.Path = Path.Combine(GetEngine().ConfigDirectory, "SeqEdit.cfg");
             if (File.Exists(file.Path)) file.ReadFile(TypeConflictHandlerTypes.ConflictHandler_Prompt);
+            // The step list configurations of the file and execution views (the views' column sets), empty until set.
+            foreach (string configurations in new[] { "TSUIConfig.FileStepListConfigurations", "TSUIConfig.ExecutionStepListConfigurations" })
+                if (!file.Data.Exists(configurations, 0))
+                    file.Data.NewSubProperty(configurations, PropertyValueTypes.PropValType_Container, false, "", (int)PropertyOptions.PropOption_InsertIfMissing);
             mConfigFile = file;
         }
 

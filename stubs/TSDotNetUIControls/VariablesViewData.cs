@@ -224,9 +224,10 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             get { return !IsInsertionLine && !IsReferencedObject && (IsObject || IsArray) && GetIsEditable(false, true); }
         }
 
+        // The root's rows are the view's fixed top level: only rows below it end in an insertion line.
         public bool HasInsertionLine
         {
-            get { return VariablesViewControl != null && VariablesViewControl.ShowInsertionLines && AcceptsInsertions; }
+            get { return mParentData != null && VariablesViewControl != null && VariablesViewControl.ShowInsertionLines && AcceptsInsertions; }
         }
 
         public bool CanInsertArrayElement
