@@ -75,6 +75,13 @@ namespace SeqEdit
             //      TabStripZOrderChanged (ultraTabPageControl event) 
             //      DocumentBase_VisibleChanged.
 			this.SuspendLayout();
+
+			// Mono does not raise VisibleChanged for the Hide of a closing MDI child: the parent is told of the close here.
+			if (mVisibleNotified && MdiParent != null)
+			{
+				mVisibleNotified = false;
+				((MainForm)MdiParent).MdiChildWindowClosed(this);
+			}
             
 			// This prevents crash related to IsMdiChild on a de-allocated object.
 			this.MdiParent = null;
@@ -600,12 +607,16 @@ namespace SeqEdit
             this.VisibleChanged += new System.EventHandler(this.DocumentBase_VisibleChanged);
 		}
 
+		private bool mVisibleNotified;
+
 		private void DocumentBase_VisibleChanged(object sender, System.EventArgs e)
 		{
       // Open and close notifications go to the parent only for MDI children, and they follow every
       // change in visibility.
-      if(MdiParent != null)
+      // Mono raises VisibleChanged more than once for one Show, so only a real change is passed on.
+      if(MdiParent != null && this.Visible != mVisibleNotified)
       {
+        mVisibleNotified = this.Visible;
         if(this.Visible == true)
 					((MainForm) MdiParent).MdiChildWindowOpened(this);
         else

@@ -87,8 +87,9 @@ namespace SeqEdit
 		private System.ComponentModel.IContainer components;
 
 		// search-for options stored by the find dialog
-		private const uint mcSearchForOption_WholeWordsOnly = 0x1;
-		private const uint mcSearchForOption_MatchCase = 0x2;
+		// The dialogs and the configuration store match case as 0x1 and whole word as 0x2.
+		private const uint mcSearchForOption_MatchCase = 0x1;
+		private const uint mcSearchForOption_WholeWordsOnly = 0x2;
 		private const uint mcSearchForOption_UseRegularExpressions = 0x4;
 		private const uint mcSearchForOption_SelectedDocument = 0x8;
 		private const uint mcSearchForOption_AllOpenSequences = 0x10;

@@ -1742,6 +1742,12 @@ namespace SeqEdit
                 }
             }
 
+            // A modified file asks whether to save it, unless the editor already asked for all files.
+            if (!cancel && !MainForm.GetMainForm().mCloseWithoutPromptingToSave && !FileHolder.SaveForCloseWindow())
+            {
+                cancel = true;
+            }
+
             // Give the base form a chance to cancel the close.
             if (!cancel)
             {

@@ -72,6 +72,9 @@ namespace SeqEdit
 		private IUndoItem mUndoItemForVariableRename;
 		private bool mIsFileGlobal;
 		private bool mCreatedPreview;
+		// Set once OK or Cancel has settled the edits; mono closes a dialog whose result is set with
+		// CloseReason.UserClosing, which must not revert them (again).
+		private bool mResultSettled;
 		private Dictionary<SearchType, string> mSearchTypeDisplayNames;
 		private Dictionary<SearchType, List<MatchingLocation>> mMatchedLocations;
 		#endregion
@@ -873,6 +876,7 @@ namespace SeqEdit
 				string errcaption = mEngine.GetResourceString(SMARTRENAMESECTION, "ERRORCAPTION", Type.Missing, out format);
 				MessageBox.Show(error + ex.Message, errcaption, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 			}
+			mResultSettled = true;
 			DialogResult = DialogResult.Cancel;
 		}
 
@@ -1485,12 +1489,14 @@ namespace SeqEdit
 						}
 						undoLocations.AddFileLocationByObject(sequenceContext, PropertyObjectElements.PropertyObjectElements_Value, 0, -1);
 						undoLocations.AddFileLocationByObject(mObjRenamed, PropertyObjectElements.PropertyObjectElements_Value, 0, -1);
-						undoStack.AggregateTopUndoItems((int)EditKinds.EditKinds_Modify, mCategoryString, undoLocations, undoLocations);
+						// The two items: the variable rename and the reference edits.
+						undoStack.AggregateTopUndoItems(2, mCategoryString, undoLocations, undoLocations);
 					}
 					// Cleared so that later cleanup does not treat the dialog as having an open
 					// batch edit.
 					mObjectsModified = null;
 					DisplayStatus(status);
+					mResultSettled = true;
 					DialogResult = DialogResult.OK;
 				}
 			}
@@ -1502,6 +1508,7 @@ namespace SeqEdit
 				MessageBox.Show(error + ex.Message, errcaption, MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 				// After an exception, the dialog still closes as OK, leaving the applied edits in
 				// place.
+				mResultSettled = true;
 				DialogResult = DialogResult.OK;
 			}
 		}
@@ -1546,7 +1553,7 @@ namespace SeqEdit
 		private void SmartRenameDialog_FormClosing(object sender, FormClosingEventArgs e)
 		{
 			// Closing with the window's close box reverts everything, just like Cancel.
-			if (e.CloseReason == CloseReason.UserClosing)
+			if (e.CloseReason == CloseReason.UserClosing && !mResultSettled)
 			{
 				CancelChanges();
 			}

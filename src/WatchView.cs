@@ -165,6 +165,9 @@ namespace SeqEdit
 				mTraceHandler = new _ExecutionViewMgrEvents_TraceEventHandler(this.executionViewManager_Trace);
 				mContextChangedHandler = new _ExecutionViewMgrEvents_ContextChangedEventHandler(this.executionViewManager_ContextChanged);
 				mRunStateChangedHandler = new _ExecutionViewMgrEvents_RunStateChangedEventHandler(this.executionViewManager_RunStateChanged);
+				// The view holds the (empty) watch array from the start, so a refresh before the
+				// first rebuild finds a root to read its expanded state from.
+				SetRoot(mWatchArray);
 			}
 			SupportUndo = false;
 		}

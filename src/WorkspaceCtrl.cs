@@ -1515,7 +1515,7 @@ namespace SeqEdit
             }
             else
             {
-                for (int i = 0; i < numDimensions; i++)
+                for (int i = 0; i < selectedItemsArray.GetNumElements(); i++)
                 {
                     PropertyObject arrayForItem = selectedItemsArray.GetPropertyObjectByOffset(i, 0);
                     UltraTreeNode nodeToSelect = GetNodeForArray(arrayForItem);

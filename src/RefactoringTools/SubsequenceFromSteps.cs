@@ -64,9 +64,8 @@ namespace SeqEdit.RefactoringTools
 				int num = 90 - this.mProgressPercentageForParametersInLocals;
 				// The rest of the 90 is split between parameters and locals by how many of each
 				// exist. With 23 left, 3 parameters and 7 locals, parameters get 23*3/10 = 6 and
-				// locals 17. This divides by zero when the sequence has no locals and no
-				// parameters.
-				this.mProgressPercentageForParameters = num * noOfParameters / (noOfLocals + noOfParameters);
+				// locals 17. With no locals and no parameters, both shares are 0.
+				this.mProgressPercentageForParameters = (noOfLocals + noOfParameters) == 0 ? 0 : num * noOfParameters / (noOfLocals + noOfParameters);
 				// Locals take the remainder so that the three shares always add up to exactly 90,
 				// whatever integer division drops. With the fixed 10 for creation, a finished run
 				// reports 100.
@@ -507,7 +506,9 @@ namespace SeqEdit.RefactoringTools
 					SmartRename.SmartRenameStatus sourceNameAndLocationObject;
 					SmartRename smartRename2 = new SmartRename(this.mEngine, this.mSequenceFileViewMgr.SequenceFile, this.mSequenceIndexToInsert);
 					IUndoItem undoItem;
-					smartRename2.FindAndUpdateAllReferences(location, location2, out sourceNameAndLocationObject, out undoItem, null, true, true, SmartRename.SearchType.Variable);
+					// No undo item of its own: the sequence was inserted without undo, and
+					// CompleteCreateSequence posts the one undo item of the whole creation.
+					smartRename2.FindAndUpdateAllReferences(location, location2, out sourceNameAndLocationObject, out undoItem, null, true, false, SmartRename.SearchType.Variable);
 					// References that could not be rewritten automatically are collected by new
 					// variable and reported later as ambiguous.
 					if (sourceNameAndLocationObject.referencesNotUpdated != null && sourceNameAndLocationObject.referencesNotUpdated.Count > 0)

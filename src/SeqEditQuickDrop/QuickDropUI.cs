@@ -140,8 +140,8 @@ namespace SeqEditQuickDrop
 
 			for (int i = 0; i < mTotalNumItems; ++i )
 			{
-				//Add the image to the image list
-				mImageList.Images.Add(items[i].Icon);
+				//Add the image to the image list; an item whose icon file is missing gets a blank image.
+				mImageList.Images.Add(items[i].Icon ?? new System.Drawing.Bitmap(16, 16));
 
 				//Add the row as data to the ListViewItem. We need this later to populate the Text and
 				//ToolTipText fields of the ListViewItem & GroupToDrop ComboBox.

@@ -422,6 +422,9 @@ namespace Infragistics.Win.UltraWinDock
 
         // ---- layout on Windows Forms ----
 
+        // Focus that moves while the panes' controls are re-parented by a relayout changes no active pane.
+        internal bool mRelayingOut;
+
         internal void Relayout()
         {
             if (mSuspend > 0 || mHost == null)
@@ -431,6 +434,7 @@ namespace Infragistics.Win.UltraWinDock
             }
             mPending = false;
             mHost.SuspendLayout();
+            mRelayingOut = true;
             try
             {
                 foreach (DockAreaPane area in DockAreas.mList)
@@ -460,6 +464,7 @@ namespace Infragistics.Win.UltraWinDock
             }
             finally
             {
+                mRelayingOut = false;
                 mHost.ResumeLayout(true);
             }
         }
@@ -494,7 +499,6 @@ namespace Infragistics.Win.UltraWinDock
 
         private void LayoutArea(DockAreaPane area)
         {
-            Control content = BuildContent(area);
             Control target;
             if (area.DockedLocation == DockedLocation.Floating)
             {
@@ -543,7 +547,9 @@ namespace Infragistics.Win.UltraWinDock
                 area.mSplitter.Width = area.mSplitter.Height = Math.Max(2, Math.Min(SplitterBarWidth, 8));
                 target = area.mHost;
             }
+            // The panes' controls leave the old containers before the new content takes them, so none is disposed with those.
             DetachControls(target);
+            Control content = BuildContent(area);
             foreach (Control old in target.Controls.Cast<Control>().ToList())
             {
                 target.Controls.Remove(old);

@@ -295,7 +295,7 @@ namespace Infragistics.Win.UltraWinDock
         // Focus leaving the pane deactivates it (another pane's Enter then activates that one).
         private void Control_Leave(object sender, EventArgs e)
         {
-            if (mManager != null && mManager.ActivePane == this)
+            if (mManager != null && !mManager.mRelayingOut && mManager.ActivePane == this)
                 mManager.DeactivatePane(this);
         }
 
@@ -305,7 +305,7 @@ namespace Infragistics.Win.UltraWinDock
             Form form = (sender as Control)?.FindForm();
             if (form != null && !form.IsHandleCreated)
                 return;
-            if (mManager != null && mManager.ActivePane != this)
+            if (mManager != null && !mManager.mRelayingOut && mManager.ActivePane != this)
                 mManager.ActivatePane(this, false);
         }
     }

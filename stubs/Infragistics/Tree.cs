@@ -211,13 +211,15 @@ namespace Infragistics.Win.UltraWinTree
         private readonly UltraTree mTree;
         internal SelectedNodesCollection(UltraTree tree) { mTree = tree; }
 
-        public int Count { get { return mList.Count; } }
-        public UltraTreeNode this[int index] { get { return mList[index]; } }
+        // Nodes taken out of the tree leave its selection.
+        private List<UltraTreeNode> Live { get { mList.RemoveAll(n => mTree != null && n.TreeView != mTree); return mList; } }
+        public int Count { get { return Live.Count; } }
+        public UltraTreeNode this[int index] { get { return Live[index]; } }
         internal bool Contains(UltraTreeNode node) { return mList.Contains(node); }
         internal void Add(UltraTreeNode node) { if (!mList.Contains(node)) { mList.Add(node); mTree?.PaintSelection(node, true); } }
         internal void Remove(UltraTreeNode node) { if (mList.Remove(node)) mTree?.PaintSelection(node, false); }
         public void Clear() { foreach (UltraTreeNode n in mList.ToList()) Remove(n); }
-        public IEnumerator<UltraTreeNode> GetEnumerator() { return mList.ToList().GetEnumerator(); }
+        public IEnumerator<UltraTreeNode> GetEnumerator() { return Live.ToList().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 

@@ -433,6 +433,8 @@ namespace NationalInstruments.TestStand.Interop.API
             RunState.SetValNumber("LoopNumFailed", OptInsertIfMissing, 0);
             RunState.SetValString("SequenceName", OptInsertIfMissing, ExecModel.SequenceName(sequence));
             RunState.SetValNumber("CallStackDepth", OptInsertIfMissing, CallStackDepth);
+            // A run outside a multi-socket process model is the only socket, index 0.
+            RunState.SetValNumber("TestSockets.MyIndex", OptInsertIfMissing, 0);
             // The context's own sub-properties; the shared station globals and current step are seen, not owned.
             AddSub(Locals, -1);
             AddSub(Parameters, -1);

@@ -53,6 +53,19 @@ namespace NationalInstruments.TestStand.Interop.API
             {
                 mUIMessages.Enqueue(msg);
             }
+            // A synchronous message posted on the thread that reads the queue is handled before the post returns.
+            if (synchronous && mUIMessageReader != null && System.Threading.Thread.CurrentThread.ManagedThreadId == mUIMessageReaderThread)
+                mUIMessageReader();
+        }
+
+        private Action mUIMessageReader;
+        private int mUIMessageReaderThread;
+
+        // The application manager that reads the queue, on the calling thread.
+        internal void SetUIMessageReader(Action reader)
+        {
+            mUIMessageReader = reader;
+            mUIMessageReaderThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
         }
     }
 }

@@ -223,9 +223,11 @@ namespace NationalInstruments.TestStand.Interop.API
         public void UpdateStatus(int options)
         {
             var ws = FindFile() as WorkspaceFile;
-            SourceControlStatus = 0;
-            LastSourceControlMessages = ws == null || !ws.IsConnectedToSCProvider
-                ? new[] { "No source control provider is configured." } : new string[0];
+            // The provider keeps each file's state (in SourceControlStatus); without a provider nothing is under source control.
+            bool connected = ws != null && ws.IsConnectedToSCProvider;
+            if (!connected)
+                SourceControlStatus = 0;
+            LastSourceControlMessages = connected ? new string[0] : new[] { "No source control provider is configured." };
             if (options != 0)
             {
                 for (int i = 0; i < NumContainedObjects; i++) GetContainedObject(i).UpdateStatus(options);

@@ -133,10 +133,44 @@ namespace NationalInstruments.TestStand.Interop.API
         }
 
         // ---- resources and errors ----
+        // A string file (Components/Language/*.ini: [CATEGORY] lines SYMBOL = "text") gives the text; with none, the symbol.
         public string GetResourceString(string category, string symbol, object defaultString, out object found)
         {
             found = true;
+            string text;
+            if (symbol != null && ResourceStrings().TryGetValue((category ?? "") + "\n" + symbol, out text))
+                return text;
             return symbol ?? "";
+        }
+
+        private Dictionary<string, string> mResourceStrings;
+        private string mResourceStringsStamp;
+
+        private Dictionary<string, string> ResourceStrings()
+        {
+            string dir = Path.Combine(mRoot, "Components", "Language");
+            string[] files = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.ini") : new string[0];
+            string stamp = string.Join("|", files.Select(f => f + File.GetLastWriteTimeUtc(f).Ticks));
+            if (mResourceStrings == null || stamp != mResourceStringsStamp)
+            {
+                var strings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                foreach (string file in files)
+                {
+                    string section = "";
+                    foreach (string raw in File.ReadAllLines(file))
+                    {
+                        string line = raw.Trim();
+                        int eq = line.IndexOf('=');
+                        if (line.StartsWith("[") && line.EndsWith("]"))
+                            section = line.Substring(1, line.Length - 2).Trim();
+                        else if (eq > 0)
+                            strings[section + "\n" + line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim().Trim('"');
+                    }
+                }
+                mResourceStrings = strings;
+                mResourceStringsStamp = stamp;
+            }
+            return mResourceStrings;
         }
 
         public string GetErrorString(TSError errorCode, out string errorDescription)
@@ -213,7 +247,8 @@ namespace NationalInstruments.TestStand.Interop.API
         public bool DisplayFileDialog(string dlgTitle, string okBtnText, string initialPath, out string[] selectedPaths, out string[] absolutePaths,
             int options, string defaultExtension, int win32Flags, string fileFilterList, object fileObject, ref object fileFilterIndex, ref object directoryHistoryList)
         {
-            bool save = (options & 0x2) != 0 && (options & 0x1) == 0;
+            // 0x40 asks for a file to write (the new-file and save callers pass it).
+            bool save = (options & 0x40) != 0 || ((options & 0x2) != 0 && (options & 0x1) == 0);
             using (FileDialog dlg = save ? (FileDialog)new SaveFileDialog() : new OpenFileDialog { Multiselect = (options & 0x8) != 0 })
             {
                 dlg.Title = dlgTitle ?? "";

@@ -372,10 +372,10 @@ namespace NationalInstruments.TestStand.Interop.API
 
     public enum LocationKinds
     {
-        File_Location_Kind = 0, LK_Main = 0,
-        Property = 1, LK_Sequence = 1,
+        File_Location_Kind = 0, LK_Sequence = 0,
+        Property = 1,
         TypeLibrary_Location_Kind = 2,
-        ExecutionId_Location_Kind = 3,
+        ExecutionId_Location_Kind = 3, LK_Main = 3,
         IOConfiguration_Location_Kind = 4
     }
 

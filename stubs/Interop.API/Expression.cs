@@ -380,7 +380,14 @@ namespace NationalInstruments.TestStand.Interop.API
                 object a0 = args.Count > 0 ? args[0] : null;
                 switch (name.ToLowerInvariant())
                 {
-                    case "str": return PropertyObject.ToStr(a0);
+                    case "str":
+                        // The "%expr" format describes the string as an expression: one that does not parse is an error.
+                        if (args.Count > 1 && PropertyObject.ToStr(args[1]).Contains("%expr"))
+                        {
+                            string error = Check(PropertyObject.ToStr(a0), mContext);
+                            if (error.Length > 0) throw new COMException(error, (int)TSError.TS_Err_ExpressionError);
+                        }
+                        return PropertyObject.ToStr(a0);
                     case "val": return PropertyObject.ToNumber(a0);
                     case "len": return (double)PropertyObject.ToStr(a0).Length;
                     case "round": return Math.Round(PropertyObject.ToNumber(a0));

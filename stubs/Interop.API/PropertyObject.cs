@@ -297,6 +297,11 @@ namespace NationalInstruments.TestStand.Interop.API
                 else
                 {
                     next = cur.FindSub(part);
+                    // A name in angle brackets (see SetPropertyObject) stands for the sub-property placed last.
+                    if (next == null && part.StartsWith("<") && cur.mSubs.Count > 0)
+                    {
+                        next = cur.mSubs[cur.mSubs.Count - 1];
+                    }
                     if (next == null && cur.mIsArray)
                     {
                         next = cur.mElements.FirstOrDefault(e => string.Equals(e.Name, part, StringComparison.OrdinalIgnoreCase));

@@ -17,7 +17,6 @@ namespace NationalInstruments.TestStand.Interop.API
         internal int mElement;
         internal int mStart;
         internal int mLength;
-        internal string mText = "";
         internal string mSource = "";
 
         public string FilePath => mFile?.Path ?? "";
@@ -25,7 +24,8 @@ namespace NationalInstruments.TestStand.Interop.API
         public int FileId => mFile?.Id ?? 0;
         public PropertyObject PropertyObject => mObject;
         public TypeCategories TypeCategoryOfMatch { get; internal set; }
-        public string MatchedText => mText;
+        // The text that holds the match (the element's text); GetLocation gives the match's offset and length in it.
+        public string MatchedText => mSource;
         public int UserData { get; set; }
         public PropertyValueTypes PropertyValueType => mObject == null ? PropertyValueTypes.Container : (mObject.mIsArray ? mObject.mElementType : mObject.mValueType);
 
@@ -59,16 +59,14 @@ namespace NationalInstruments.TestStand.Interop.API
         {
             replacementText = replacementText ?? "";
             mSource = SearchEngine.ElementText(mObject, mElement);
-            mText = replacementText;
             mLength = replacementText.Length;
         }
 
         public void UpdateForReplaceValue(string newValue)
         {
             mSource = SearchEngine.ElementText(mObject, mElement);
-            mText = newValue ?? "";
             mStart = 0;
-            mLength = mText.Length;
+            mLength = (newValue ?? "").Length;
         }
     }
 
@@ -147,7 +145,7 @@ namespace NationalInstruments.TestStand.Interop.API
                         if (m.Length == 0) continue;
                         results.mMatches.Add(new SearchMatch
                         {
-                            mObject = p, mRoot = root, mFile = file, mElement = el, mStart = m.Index, mLength = m.Length, mText = m.Value, mSource = text,
+                            mObject = p, mRoot = root, mFile = file, mElement = el, mStart = m.Index, mLength = m.Length, mSource = text,
                             TypeCategoryOfMatch = category
                         });
                     }

@@ -31,6 +31,8 @@ namespace NationalInstruments.TestStand.Interop.API
         internal readonly List<(PropertyObject Live, PropertyObject Before, PropertyObject After)> mEdits = new List<(PropertyObject, PropertyObject, PropertyObject)>();
         internal Dictionary<PropertyObject, PropertyObject> mMap = new Dictionary<PropertyObject, PropertyObject>();
         internal readonly List<IUndoItem> mCombined = new List<IUndoItem>();
+        // Objects the edit put into an array (an inserted step): undo takes them out again, redo puts them back.
+        internal readonly List<(PropertyObject Added, PropertyObject Array, int Index)> mAdded = new List<(PropertyObject, PropertyObject, int)>();
         internal string mDescription = "";
         internal EditKinds mKind;
         internal PropertyObjectFile mFile;
@@ -51,6 +53,15 @@ namespace NationalInstruments.TestStand.Interop.API
         public int PreEditChangeCount { get; set; }
         public int PostEditChangeCount { get; set; }
 
+        // Puts element into array at index, or takes it out with index -1.
+        static void SetElement(PropertyObject array, PropertyObject element, int index)
+        {
+            array.mElements.Remove(element);
+            element.mParent = index < 0 ? null : array;
+            if (index >= 0) array.mElements.Insert(Math.Min(index, array.mElements.Count), element);
+            array.mUpper = new[] { array.mElements.Count - 1 };
+        }
+
         void Restore(PropertyObject live, PropertyObject state)
         {
             var parent = live.mParent;
@@ -66,12 +77,14 @@ namespace NationalInstruments.TestStand.Interop.API
         {
             for (int i = mCombined.Count - 1; i >= 0; i--) mCombined[i].Undo();
             for (int i = mEdits.Count - 1; i >= 0; i--) Restore(mEdits[i].Live, mEdits[i].Before);
+            for (int i = mAdded.Count - 1; i >= 0; i--) SetElement(mAdded[i].Array, mAdded[i].Added, -1);
             mUndone = true;
             mFile?.IncChangeCount();
         }
 
         public void Redo()
         {
+            foreach (var a in mAdded) SetElement(a.Array, a.Added, a.Index);
             foreach (var e in mEdits) Restore(e.Live, e.After);
             foreach (var c in mCombined) c.Redo();
             mUndone = false;
@@ -162,6 +175,7 @@ namespace NationalInstruments.TestStand.Interop.API
         readonly string mDescription;
         readonly List<(PropertyObject Live, PropertyObject Before)> mEdits = new List<(PropertyObject, PropertyObject)>();
         readonly Dictionary<PropertyObject, PropertyObject> mMap = new Dictionary<PropertyObject, PropertyObject>();
+        readonly List<PropertyObject> mAdded = new List<PropertyObject>();
         int mPreChangeCount;
         bool mEnded;
 
@@ -180,6 +194,7 @@ namespace NationalInstruments.TestStand.Interop.API
             if (obj == null) return;
             var target = string.IsNullOrEmpty(lookupString) ? obj : obj.GetPropertyObject(lookupString, 0);
             if (mEdits.Any(e => e.Live == target)) return;
+            if (target.mParent == null && (target is Step || target is Sequence)) mAdded.Add(target);
             mEnded = false;
             mEdits.Add((target, PropertyObject.Snapshot(target, mMap)));
         }
@@ -189,13 +204,15 @@ namespace NationalInstruments.TestStand.Interop.API
             mEnded = true;
         }
 
-        public bool HaveEditsBeenMade => mEdits.Any(e => !e.Live.IsEqualTo(e.Before, 0) || e.Live.Comment != e.Before.Comment || e.Live.mFlags != e.Before.mFlags);
+        public bool HaveEditsBeenMade => mAdded.Any(a => a.mParent != null) || mEdits.Any(e => !e.Live.IsEqualTo(e.Before, 0) || e.Live.Comment != e.Before.Comment || e.Live.mFlags != e.Before.mFlags);
 
         public IUndoItem CreateAndPostUndoItem(int undoStackFlags, ApplicationSites site, object locationDetails = null)
         {
             var item = new UndoItem { mDescription = mDescription, mKind = mKind, mFile = mFile, PreEditChangeCount = mPreChangeCount, PostEditLocations = locationDetails as Locations };
             item.mMap = new Dictionary<PropertyObject, PropertyObject>(mMap);
             foreach (var e in mEdits) item.mEdits.Add((e.Live, e.Before, PropertyObject.Snapshot(e.Live, item.mMap)));
+            foreach (var added in mAdded.Where(a => a.mParent != null))
+                item.mAdded.Add((added, added.mParent, added.mParent.mElements.IndexOf(added)));
             mFile?.IncChangeCount();
             item.PostEditChangeCount = mFile?.ChangeCount ?? 0;
             Engine.Current?.PostUIMessage(null, null, UIMessageCodes.UIMsg_UndoItemEnqueued, undoStackFlags, mDescription, item, true);

@@ -88,7 +88,11 @@ namespace NationalInstruments.TestStand.Interop.UI
 
         public Engine GetEngine()
         {
-            if (mEngine == null) mEngine = new Engine();
+            if (mEngine == null)
+            {
+                mEngine = new Engine();
+                mEngine.SetUIMessageReader(ProcessUIMessages);
+            }
             return mEngine;
         }
 
@@ -560,7 +564,7 @@ namespace NationalInstruments.TestStand.Interop.UI
 
         internal Execution Run(SequenceFile file, string sequenceName, SequenceFile model, InteractiveArgs args)
         {
-            Execution exec = GetEngine().NewExecution(file, sequenceName, model, false, 0, null, null, args);
+            Execution exec = GetEngine().NewExecution(file, sequenceName, model, Command.sBreakOnFirstStep, 0, null, null, args);
             if (!Executions.Contains(exec)) Executions.Add(exec);
             return exec;
         }
@@ -600,6 +604,12 @@ namespace NationalInstruments.TestStand.Interop.UI
                     break;
                 case UIMessageCodes.UIMsg_EndExecution:
                     if (exec != null) DisplayReport?.Invoke(this, new _ApplicationMgrEvents_DisplayReportEvent(exec));
+                    break;
+                case UIMessageCodes.UIMsg_UndoItemEnqueued:
+                    // An edit of a sequence file goes on the undo stack of the view manager that shows the file.
+                    IUndoItem item = msg.ActiveXData as IUndoItem;
+                    SequenceFileViewMgr fileMgr = item == null ? null : mSeqFileViewMgrs.Find(m => m.SequenceFile != null && m.SequenceFile == item.EditedFile);
+                    if (fileMgr != null) fileMgr.UndoStack.Push(item);
                     break;
             }
             foreach (ExecutionViewMgr mgr in mExecViewMgrs.ToArray())

@@ -149,7 +149,7 @@ namespace NationalInstruments.TestStand.Interop.UI
         }
 
         private static bool sTracingDisabled;
-        private static bool sBreakOnFirstStep;
+        internal static bool sBreakOnFirstStep;
 
         public bool Visible
         {
@@ -478,9 +478,11 @@ namespace NationalInstruments.TestStand.Interop.UI
                 var steps = new List<Step>();
                 foreach (Step s in mgr.SelectedSteps) steps.Add(s);
                 if (mApp.BeginEdit(file, EditKinds.Delete, steps)) return;
+                UndoItemCreator undo = BeginUndo(file, EditKinds.kEditKindDeleteStep, steps);
                 mgr.SelectedSteps.Clear();
                 steps.Sort((a, b) => b.StepIndex.CompareTo(a.StepIndex));
                 foreach (Step s in steps) s.Sequence?.RemoveStep(s.StepIndex, s.StepGroup);
+                PostUndo(undo);
                 mApp.EndEdit(file, EditKinds.Delete, steps, false);
             }
             else
@@ -488,11 +490,13 @@ namespace NationalInstruments.TestStand.Interop.UI
                 var seqs = new List<Sequence>();
                 foreach (Sequence s in mgr.SelectedSequences) seqs.Add(s);
                 if (seqs.Count == 0 || mApp.BeginEdit(file, EditKinds.kEditKindDeleteSequence, seqs)) return;
+                UndoItemCreator undo = BeginUndo(file, EditKinds.kEditKindDeleteSequence, seqs);
                 foreach (Sequence s in seqs)
                 {
                     int index = file.GetSequenceIndex(s.Name);
                     if (index >= 0) file.RemoveSequence(index);
                 }
+                PostUndo(undo);
                 if (seqs.Contains(mgr.Sequence)) mgr.Sequence = file.NumSequences > 0 ? file.GetSequence(0) : null;
                 mApp.EndEdit(file, EditKinds.kEditKindDeleteSequence, seqs, false);
             }
@@ -505,6 +509,7 @@ namespace NationalInstruments.TestStand.Interop.UI
             PropertyObject[] objects = Engine.UnserializeObjects(mApp.Clipboard, 0, TypeConflictHandlerTypes.ConflictHandler_Prompt);
             if (objects == null || objects.Length == 0) return;
             if (mApp.BeginEdit(file, EditKinds.Add, objects)) return;
+            UndoItemCreator undo = BeginUndo(file, EditKinds.Add, objects);
             if (objects[0] is Step && mgr.Sequence != null)
             {
                 StepGroups group = mgr.StepGroup;
@@ -539,6 +544,7 @@ namespace NationalInstruments.TestStand.Interop.UI
                     file.InsertSequence(seq, index++);
                 }
             }
+            PostUndo(undo);
             mApp.EndEdit(file, EditKinds.Add, objects, false);
         }
 
@@ -549,6 +555,7 @@ namespace NationalInstruments.TestStand.Interop.UI
             Step step = Engine.NewStep("", StepTypeName);
             if (mApp.MakeStepNamesUnique) step.Name = UniqueStepName(mgr.Sequence, step.Name);
             if (mApp.BeginEdit(mgr.SequenceFile, EditKinds.kEditKindAddStep, step)) return;
+            UndoItemCreator undo = BeginUndo(mgr.SequenceFile, EditKinds.kEditKindAddStep, new[] { step });
             StepGroups group = mgr.StepGroup;
             int index = mgr.Sequence.GetNumSteps(group);
             if (mgr.SelectedSteps.Count > 0)
@@ -562,7 +569,23 @@ namespace NationalInstruments.TestStand.Interop.UI
             mgr.SelectedSteps.Clear();
             mgr.SelectedSteps.AddStep(mgr.Sequence.GetStep(index, group));
             mgr.SelectedSteps.EndUpdate();
+            PostUndo(undo);
             mApp.EndEdit(mgr.SequenceFile, EditKinds.kEditKindAddStep, step, false);
+        }
+
+        // Records an edit of the file for undo: the arrays that hold the objects, or the new objects themselves.
+        private UndoItemCreator BeginUndo(PropertyObjectFile file, EditKinds kind, IEnumerable<PropertyObject> objects)
+        {
+            UndoItemCreator undo = Engine.NewUndoItemCreator(kind, file, "");
+            foreach (PropertyObject o in objects) undo.BeginEdit(o.mParent ?? o);
+            return undo;
+        }
+
+        // Puts the edit on the undo stack of the file's view manager.
+        private static void PostUndo(UndoItemCreator undo)
+        {
+            undo.EndEdit();
+            undo.CreateAndPostUndoItem(0, ApplicationSites.ApplicationSite_Unknown);
         }
 
         private void RenameSequence(Sequence seq)

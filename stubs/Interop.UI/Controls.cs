@@ -145,6 +145,7 @@ namespace NationalInstruments.TestStand.Interop.UI
         private ExecutionViewMgr mExecMgr;
         private bool mSyncing;
         private string mCategory = "";
+        private int mCursor = -1;
 
         public SequenceView()
         {
@@ -167,12 +168,14 @@ namespace NationalInstruments.TestStand.Interop.UI
 
         public bool DoubleClickEditsStepProperties { get; set; } = true;
 
+        // The cursor row; kept across refills (the list's focused item is lost when its rows are rebuilt).
         public int CtlCursor
         {
-            get => mList.FocusedItem == null ? -1 : mList.FocusedItem.Index;
+            get => mCursor;
             set
             {
                 if (value < 0 || value >= mList.Items.Count) return;
+                mCursor = value;
                 mList.FocusedItem = mList.Items[value];
                 mList.Items[value].EnsureVisible();
             }
@@ -237,6 +240,7 @@ namespace NationalInstruments.TestStand.Interop.UI
 
         internal void ShowFile(SequenceFileViewMgr mgr)
         {
+            if (mgr != mFileMgr) mCursor = -1;
             mFileMgr = mgr;
             mExecMgr = null;
             Fill();
@@ -286,6 +290,8 @@ namespace NationalInstruments.TestStand.Interop.UI
                 mList.EndUpdate();
                 mSyncing = false;
             }
+            if (mCursor >= mList.Items.Count) mCursor = mList.Items.Count - 1;
+            if (mCursor >= 0) mList.FocusedItem = mList.Items[mCursor];
             ShowSelection();
         }
 
@@ -328,6 +334,7 @@ namespace NationalInstruments.TestStand.Interop.UI
             Sequence seq = CurrentSequence;
             SelectedSteps selection = Selection;
             if (seq == null || selection == null) return;
+            if (mList.FocusedItem != null) mCursor = mList.FocusedItem.Index;
             var steps = new List<Step>();
             int flags = selection.SelectionFlags & ~(64 | 128 | 256);
             foreach (int i in mList.SelectedIndices)

@@ -211,18 +211,25 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             mStepTypesTree.Nodes.Clear();
             if (mEngine != null)
             {
-                PropertyObject menu = mEngine.GetInsertStepMenuStructure(mSelectedFile, 0);
-                foreach (PropertyObject item in menu.GetSubProperties("", 0))
+                foreach (PropertyObject item in StepTypeMenuItems())
                 {
                     if (mHiddenStepTypes.Contains(item.Name))
                         continue;
-                    var node = new UltraTreeNode(item.Name, item.Name);
+                    var node = new UltraTreeNode(item.Name, item.GetValString("Name", 0));
                     node.Tag = item.Name;
                     mStepTypesTree.Nodes.Add(node);
                 }
             }
             mStepTypesTree.EndUpdate();
             mTreeBuiltFor = builtFor;
+        }
+
+        // The step types of the engine's insert menu (its MenuItems array; each element is named after its type).
+        IEnumerable<PropertyObject> StepTypeMenuItems()
+        {
+            PropertyObject items = mEngine.GetInsertStepMenuStructure(mSelectedFile, 0).GetPropertyObject("MenuItems", 0);
+            for (int i = 0; i < items.GetNumElements(); i++)
+                yield return items.GetPropertyObjectByOffset(i, 0);
         }
 
         public void ClearCachedStepTypeTreeNodes()
@@ -287,7 +294,7 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             using (var form = new Form { Text = "Step Types in Palette", Width = 320, Height = 400, StartPosition = FormStartPosition.CenterParent })
             {
                 var list = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
-                foreach (PropertyObject item in mEngine.GetInsertStepMenuStructure(mSelectedFile, 0).GetSubProperties("", 0))
+                foreach (PropertyObject item in StepTypeMenuItems())
                     list.Items.Add(item.Name, !mHiddenStepTypes.Contains(item.Name));
                 var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
                 form.Controls.Add(list);

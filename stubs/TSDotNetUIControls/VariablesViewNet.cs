@@ -684,7 +684,7 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             string typeText = item?.Text?.Replace("&", "") ?? "";
             PropertyValueTypes valueType = isNamedType ? PropertyValueTypes.NamedType : ValueTypeFromText(typeText);
             PropertyObject newObject = mEngine.NewPropertyObject(valueType, isArray, isNamedType ? typeText : "", 0);
-            newObject.Name = isNamedType ? typeText : "New" + (valueType == PropertyValueTypes.Container ? "Container" : valueType.ToString());
+            newObject.Name = isNamedType ? typeText : "New" + typeText.Replace(" ", "");
             InsertObjects(target, new[] { newObject }, InsertionIndexFor(target));
         }
 

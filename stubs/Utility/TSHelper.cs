@@ -76,11 +76,11 @@ namespace NationalInstruments.TestStand.Utility
             args = rest.ToArray();
         }
 
-        // No splash art ships: a blank placeholder of the splash size (480 x 300), a GIF of two blank frames, as the
-        // animated art is one.
+        // No splash art ships: a blank dark placeholder of the splash window's size (770 x 442, which the about box's white
+        // text lines at the bottom need), a GIF of two blank frames, as the animated art is one.
         public static Image GetTestStandAnimatedSplashImage()
         {
-            List<byte> gif = new List<byte> { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 0xE0, 0x01, 0x2C, 0x01, 0x80, 0, 0, 0xFF, 0xFF, 0xFF, 0, 0, 0,
+            List<byte> gif = new List<byte> { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 0x02, 0x03, 0xBA, 0x01, 0x80, 0, 0, 0x20, 0x30, 0x60, 0, 0, 0,
                 0x21, 0xFF, 0x0B };
             gif.AddRange(System.Text.Encoding.ASCII.GetBytes("NETSCAPE2.0"));
             gif.AddRange(new byte[] { 3, 1, 0, 0, 0 });

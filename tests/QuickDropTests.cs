@@ -1,0 +1,200 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinToolbars;
+using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.Interop.UI;
+using Xunit;
+
+namespace SeqEdit.Tests
+{
+    // Issue 22: QuickDrop inserts a step by typing its name; Esc closes it; its place is kept in the user's settings.
+    [Collection("MainForm")]
+    public class QuickDropTests
+    {
+        readonly MainForm mForm;
+
+        public QuickDropTests(MainFormFixture fixture)
+        {
+            mForm = fixture.Form;
+        }
+
+        // A sequence file with steps A, B and C in Main of MainSequence, opened as the program opens files.
+        SequenceFileDocument OpenFileWithThreeSteps(out Sequence sequence)
+        {
+            Engine engine = MainForm.GetTSEngine();
+            SequenceFile file = engine.NewSequenceFile();
+            sequence = file.GetSequence(0);
+            foreach (string name in new[] { "A", "B", "C" })
+            {
+                Step step = engine.NewStep("", "Action");
+                step.Name = name;
+                sequence.InsertStep(step, sequence.GetNumSteps(StepGroups.StepGroup_Main), StepGroups.StepGroup_Main);
+            }
+            string path = Path.Combine(MainFormHarness.EngineFolder, "QuickDrop" + Guid.NewGuid().ToString("N") + ".seq");
+            file.Save(path);
+            SequenceFile opened = mForm.mApplicationManager.OpenSequenceFile(path);
+            Application.DoEvents();
+            var document = (SequenceFileDocument)mForm.ActiveMdiChild;
+            Assert.Same(opened, document.SequenceFile);
+            sequence = document.mSeqFileMgr.Sequence;
+            document.StepsList.CtlCursor = document.StepsList.StepToItemIndex(StepGroups.StepGroup_Main, 1);
+            document.ActiveControl = document.mStepsListContainer;
+            return document;
+        }
+
+        void CloseDiscarding(SequenceFileDocument document)
+        {
+            PerformActionOptions saveOnClose = mForm.mApplicationManager.SaveOnClose;
+            mForm.mApplicationManager.SaveOnClose = PerformActionOptions.PerformAction_No;
+            try
+            {
+                document.Close();
+                Application.DoEvents();
+            }
+            finally
+            {
+                mForm.mApplicationManager.SaveOnClose = saveOnClose;
+            }
+        }
+
+        // Runs LAUNCH_QUICKDROP through the main form's tool handler; the open dialog is handed to the action.
+        void LaunchQuickDrop(Action<Form> withDialog)
+        {
+            Exception failure = null;
+            string message = null;
+            bool handled = false;
+            int ticks = 0;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                if (++ticks > 300)
+                    foreach (Form stuck in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                    {
+                        message = (message ?? "") + " stuck " + stuck.GetType().Name + ": " + stuck.Text;
+                        stuck.Close();
+                    }
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+                if (box != null)
+                {
+                    message = BoxText(box);
+                    box.Close();
+                    return;
+                }
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "QuickDropUI" && f.Visible);
+                if (dialog == null || handled)
+                    return;
+                handled = true;
+                try
+                {
+                    withDialog(dialog);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                if (dialog.Visible)
+                    Key(dialog, (char)27);
+            };
+            timer.Start();
+            try
+            {
+                MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools["LAUNCH_QUICKDROP"], null));
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            Assert.True(message == null, "Message box: " + message);
+            if (failure != null)
+                throw new Exception("In the QuickDrop dialog: " + failure.Message, failure);
+        }
+
+        static void TypeText(Form dialog, string text)
+        {
+            ((TextBox)MainFormHarness.Get(dialog, "mSearchBox")).Text = text;
+        }
+
+        static void Key(Form dialog, char key)
+        {
+            MainFormHarness.Call(dialog, "mSearchBox_KeyPress", dialog, new KeyPressEventArgs(key));
+        }
+
+        static string[] ListedNames(Form dialog)
+        {
+            var list = (ListView)MainFormHarness.Get(dialog, "mListView");
+            return Enumerable.Range(0, list.VirtualListSize).Select(i => list.Items[i].Text).ToArray();
+        }
+
+        static object QuickDropSetting(string name)
+        {
+            Type settings = typeof(MainForm).Assembly.GetType("SeqEdit.Properties.Settings");
+            object defaults = settings.GetProperty("Default").GetValue(null);
+            return settings.GetProperty(name).GetValue(defaults);
+        }
+
+        // Esc closes without inserting; the window's place is stored in the settings and the next opening takes it.
+        [Fact]
+        public void EscClosesWithoutInsertingAndTheNextOpeningKeepsThePlace()
+        {
+            SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
+            try
+            {
+                LaunchQuickDrop(dialog =>
+                {
+                    dialog.Location = new Point(123, 45);
+                    dialog.Size = new Size(420, 360);
+                    TypeText(dialog, "num lim");
+                    Key(dialog, (char)27);
+                });
+                Assert.Equal(3, sequence.GetNumSteps(StepGroups.StepGroup_Main));
+                Assert.Equal(new Point(123, 45), QuickDropSetting("QuickDropLocation"));
+                Assert.Equal(new Size(420, 360), QuickDropSetting("QuickDropSize"));
+
+                Point reopenedAt = Point.Empty;
+                LaunchQuickDrop(dialog => reopenedAt = dialog.Location);
+                Assert.Equal(new Point(123, 45), reopenedAt);
+                Assert.Equal(3, sequence.GetNumSteps(StepGroups.StepGroup_Main));
+            }
+            finally
+            {
+                CloseDiscarding(document);
+            }
+        }
+
+        // Words that match nothing leave an empty list: the group box is disabled and Enter inserts nothing.
+        [Fact]
+        public void EnterWithNoMatchingItemInsertsNothing()
+        {
+            SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
+            try
+            {
+                bool groupEnabled = true, openAfterEnter = false;
+                LaunchQuickDrop(dialog =>
+                {
+                    TypeText(dialog, "num zzqx");
+                    groupEnabled = ((ComboBox)MainFormHarness.Get(dialog, "mGroupToDrop")).Enabled;
+                    Assert.Empty(ListedNames(dialog));
+                    Key(dialog, '\r');
+                    openAfterEnter = dialog.Visible;
+                });
+                Assert.False(groupEnabled);
+                Assert.True(openAfterEnter);
+                Assert.Equal(3, sequence.GetNumSteps(StepGroups.StepGroup_Main));
+            }
+            finally
+            {
+                CloseDiscarding(document);
+            }
+        }
+
+        // The text of a message box (Mono draws it, so it is read from the box's own fields).
+        static string BoxText(Form box)
+        {
+            return string.Join(" ", box.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(box) as string));
+        }
+    }
+}

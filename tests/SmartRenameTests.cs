@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinToolbars;
+using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.TSDotNetUIControls;
+using Xunit;
+
+namespace SeqEdit.Tests
+{
+    // Smart rename of a variable (issue 21): Ctrl+F2 on a local in the file's variables view opens the Smart Rename
+    // dialog; OK renames the variable and the expressions that use it, one Undo takes it all back.
+    [Collection("MainForm")]
+    public class SmartRenameTests
+    {
+        readonly MainForm mForm;
+
+        public SmartRenameTests(MainFormFixture fixture)
+        {
+            mForm = fixture.Form;
+        }
+
+        // Locals.Count and Locals.Other; a step whose precondition uses Locals.Count and whose comment names it.
+        SequenceFileDocument OpenExampleFile(out Step step)
+        {
+            Engine engine = MainForm.GetTSEngine();
+            SequenceFile file = engine.NewSequenceFile();
+            Sequence seq = file.GetSequence(0);
+            seq.Locals.NewSubProperty("Count", PropertyValueTypes.Number, false, "", 0);
+            seq.Locals.NewSubProperty("Other", PropertyValueTypes.Number, false, "", 0);
+            step = engine.NewStep("", "Action");
+            step.Name = "Check";
+            step.Precondition = "Locals.Count > 0";
+            step.Comment = "Locals.Count holds the count";
+            seq.InsertStep(step, 0, StepGroups.StepGroup_Main);
+            string path = Path.Combine(MainFormHarness.EngineFolder, "rename" + Guid.NewGuid().ToString("N") + ".seq");
+            file.Save(path);
+            SequenceFileDocument doc = mForm.OpenSequenceFileDoc(path);
+            Application.DoEvents();
+            return doc;
+        }
+
+        void Tool(string key)
+        {
+            MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools[key], null));
+            Application.DoEvents();
+        }
+
+        // Focuses the variable's row in the variables view and presses Ctrl+F2's tool while the handler drives the
+        // dialog (posted from a timer, because mono's timer does not tick again while its handler waits in a dialog).
+        void SmartRename(SequenceFileDocument doc, string variable, Action<SmartRenameDialog> handler)
+        {
+            SequenceFileDocument.SeqFileVariablesView view = doc.VariablesViewControl;
+            var panel = view.WndPropertyPanel;
+            var names = Enumerable.Range(0, panel.GetNumberOfLines()).Select(r => (panel.GetRowData(r) as VariablesViewData)?.PropertyObject?.Name).ToList();
+            int locals = names.IndexOf("Locals");
+            Assert.True(locals >= 0, string.Join(",", names));
+            if (!panel.GetRowData(locals).IsExpanded())
+                panel.GetRowData(locals).Expand();
+            Application.DoEvents();
+            names = Enumerable.Range(0, panel.GetNumberOfLines()).Select(r => (panel.GetRowData(r) as VariablesViewData)?.PropertyObject?.Name).ToList();
+            int row = names.IndexOf(variable);
+            Assert.True(row >= 0, string.Join(",", names));
+            view.FocusCellRow = row;
+            panel.Focus();
+            Application.DoEvents();
+            Assert.True(panel.Focused);
+
+            bool handled = false;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var dlg = Application.OpenForms.OfType<SmartRenameDialog>().FirstOrDefault(f => f.Visible);
+                if (dlg != null && !handled)
+                {
+                    handled = true;
+                    dlg.BeginInvoke((Action)(() => handler(dlg)));
+                }
+            };
+            timer.Start();
+            try { Tool("EDIT_SMART_RENAME"); }
+            finally { timer.Stop(); timer.Dispose(); }
+            Assert.True(handled);
+        }
+
+        static T Control<T>(SmartRenameDialog dlg, string name) => (T)MainFormHarness.Get(dlg, name);
+
+        static void Close(SequenceFileDocument doc)
+        {
+            doc.SequenceFile.ChangeCount = 0;
+            doc.Close();
+            Application.DoEvents();
+        }
+
+        // Renaming Locals.Count to Total with comments unticked updates the precondition and leaves the comment;
+        // one Undo restores the name and the precondition.
+        [Fact]
+        public void RenameUpdatesThePreconditionNotTheCommentAndOneUndoRestores()
+        {
+            SequenceFileDocument doc = OpenExampleFile(out Step step);
+            try
+            {
+                PropertyObject locals = doc.SequenceFile.GetSequence(0).Locals;
+                SmartRename(doc, "Count", dlg =>
+                {
+                    Control<TextBox>(dlg, "mNewNameTextBox").Text = "Total";
+                    Control<CheckBox>(dlg, "mProcessCommentsCheckBox").Checked = false;
+                    Control<Button>(dlg, "mOKButton").PerformClick();
+                });
+                Assert.True(locals.Exists("Total", 0));
+                Assert.False(locals.Exists("Count", 0));
+                Assert.Equal("Locals.Total > 0", step.Precondition);
+                Assert.Equal("Locals.Count holds the count", step.Comment);
+
+                Tool("CommandKind_Edit_Undo");
+                Assert.True(locals.Exists("Count", 0));
+                Assert.False(locals.Exists("Total", 0));
+                Assert.Equal("Locals.Count > 0", step.Precondition);
+            }
+            finally
+            {
+                Close(doc);
+            }
+        }
+
+        // An empty name and the name of another local are refused: the dialog stays open with an error on the name
+        // box, and after Cancel nothing has changed.
+        [Fact]
+        public void EmptyOrDuplicateNewNameIsRefused()
+        {
+            SequenceFileDocument doc = OpenExampleFile(out Step step);
+            try
+            {
+                var errors = new List<string>();
+                var stayedOpen = new List<bool>();
+                SmartRename(doc, "Count", dlg =>
+                {
+                    foreach (string name in new[] { "", "Other" })
+                    {
+                        Control<TextBox>(dlg, "mNewNameTextBox").Text = name;
+                        dlg.ValidateChildren();
+                        Control<Button>(dlg, "mOKButton").PerformClick();
+                        stayedOpen.Add(dlg.Visible && dlg.DialogResult == DialogResult.None);
+                        errors.Add(Control<ErrorProvider>(dlg, "mErrorProvider").GetError(Control<TextBox>(dlg, "mNewNameTextBox")));
+                    }
+                    Control<Button>(dlg, "mCancelButton").PerformClick();
+                });
+                Assert.Equal(new[] { true, true }, stayedOpen);
+                Assert.All(errors, e => Assert.NotEqual("", e));
+                PropertyObject locals = doc.SequenceFile.GetSequence(0).Locals;
+                Assert.True(locals.Exists("Count", 0));
+                Assert.Equal("Locals.Count > 0", step.Precondition);
+            }
+            finally
+            {
+                Close(doc);
+            }
+        }
+    }
+}
