@@ -506,6 +506,8 @@ namespace SeqEdit
             MainForm.GetMainForm().RefreshAllViews(null, RefreshInfoFlags.None);
         }
 
+        void ITSDocument.GotoLocation(Locations locations) { GotoLocation(locations); }
+
         public bool GotoLocation(Locations locations)
         {
             bool found = false;

@@ -626,6 +626,8 @@ namespace SeqEdit
         }
 
 
+        void ITSDocument.GotoLocation(Locations locations) { GotoLocation(locations); }
+
         /// <summary>
         /// Opens the workspace named by the first location, possibly replacing the current one, and
         /// then selects the tree node the property path points to. Only locations[0] is used.

@@ -48,6 +48,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         void OnPathChangedBySaveAs(string originalPath);
         void UpdateForChangedType(PropertyObject type);
         void UpdateForTypeAddedOrRemoved(bool added, PropertyObject type, PropertyObjectFile file);
+        void GotoLocation(Locations locations);
     }
 
     /// <summary>
