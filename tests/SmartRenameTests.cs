@@ -125,6 +125,72 @@ namespace SeqEdit.Tests
             }
         }
 
+        // With comments ticked the comment follows too, and the output pane reports how many references were updated.
+        [Fact]
+        public void TickedCommentsAreRenamedTooAndTheOutputPaneCountsTheUpdates()
+        {
+            string strings = Path.Combine(MainFormHarness.EngineFolder, "Components", "Language", "SmartRename.ini");
+            Directory.CreateDirectory(Path.GetDirectoryName(strings));
+            File.WriteAllText(strings, "[SMART_RENAME_DIALOG]\nNUMBER_UPDATED_SUCCESSFULLY = \"%1 references to %2 updated\"\n");
+            SequenceFileDocument doc = OpenExampleFile(out Step step);
+            try
+            {
+                SmartRename(doc, "Count", dlg =>
+                {
+                    Control<TextBox>(dlg, "mNewNameTextBox").Text = "Total";
+                    Control<CheckBox>(dlg, "mProcessCommentsCheckBox").Checked = true;
+                    Control<Button>(dlg, "mOKButton").PerformClick();
+                });
+                Assert.Equal("Locals.Total > 0", step.Precondition);
+                Assert.Equal("Locals.Total holds the count", step.Comment);
+                var list = (ListView)MainFormHarness.Get(mForm.OutputPanelControl, "mOutputListView");
+                Assert.Contains(Enumerable.Range(0, list.Items.Count).Select(r => list.Items[r]), i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(c => c.Text.Contains("2 references to Locals.Total updated")));
+            }
+            finally
+            {
+                File.Delete(strings);
+                Close(doc);
+            }
+        }
+
+        // Preview renames at once and lists the comment unticked; ticking it renames the comment; Cancel undoes it all.
+        [Fact]
+        public void PreviewTicksACommentAndCancelUndoesEverything()
+        {
+            SequenceFileDocument doc = OpenExampleFile(out Step step);
+            try
+            {
+                string[] during = null;
+                bool? commentsTicked = null;
+                SmartRename(doc, "Count", dlg =>
+                {
+                    try
+                    {
+                        Control<TextBox>(dlg, "mNewNameTextBox").Text = "Total";
+                        Control<CheckBox>(dlg, "mProcessCommentsCheckBox").Checked = false;
+                        Control<Button>(dlg, "mPreviewButton").PerformClick();
+                        TreeNode comments = Control<TreeView>(dlg, "mReferenceTreeView").Nodes.Cast<TreeNode>().Single(n => n.Tag is NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType t && t == NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType.Comments);
+                        commentsTicked = comments.Checked;
+                        comments.Nodes[0].Checked = true;
+                        during = new[] { step.Precondition, step.Comment };
+                    }
+                    finally
+                    {
+                        Control<Button>(dlg, "mCancelButton").PerformClick();
+                    }
+                });
+                Assert.False(commentsTicked);
+                Assert.Equal(new[] { "Locals.Total > 0", "Locals.Total holds the count" }, during);
+                Assert.True(doc.SequenceFile.GetSequence(0).Locals.Exists("Count", 0));
+                Assert.Equal("Locals.Count > 0", step.Precondition);
+                Assert.Equal("Locals.Count holds the count", step.Comment);
+            }
+            finally
+            {
+                Close(doc);
+            }
+        }
+
         // An empty name and the name of another local are refused: the dialog stays open with an error on the name
         // box, and after Cancel nothing has changed.
         [Fact]
