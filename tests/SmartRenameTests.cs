@@ -191,6 +191,49 @@ namespace SeqEdit.Tests
             }
         }
 
+        // A bare "Count" in an expression is an unresolved reference: OK keeps the dialog open on the preview with it
+        // unticked; ticking it and OK again writes the qualified new name there too, and one Undo restores everything.
+        [Fact]
+        public void UnresolvedReferenceOpensThePreviewAndATickedOneIsRenamed()
+        {
+            SequenceFileDocument doc = OpenExampleFile(out Step step);
+            Step other = MainForm.GetTSEngine().NewStep("", "Action");
+            other.Precondition = "Count * 2 > 0";
+            doc.SequenceFile.GetSequence(0).InsertStep(other, 1, StepGroups.StepGroup_Main);
+            try
+            {
+                bool? stayedOpen = null, unresolvedTicked = null;
+                SmartRename(doc, "Count", dlg =>
+                {
+                    try
+                    {
+                        Control<TextBox>(dlg, "mNewNameTextBox").Text = "Total";
+                        Control<Button>(dlg, "mOKButton").PerformClick();
+                        stayedOpen = dlg.Visible && dlg.DialogResult == DialogResult.None;
+                        TreeNode unresolved = Control<TreeView>(dlg, "mReferenceTreeView").Nodes.Cast<TreeNode>().Single(n => n.Tag is NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType t && t == NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType.UnresolvedReferences);
+                        unresolvedTicked = unresolved.Nodes[0].Checked;
+                        unresolved.Nodes[0].Checked = true;
+                        Control<Button>(dlg, "mOKButton").PerformClick();
+                    }
+                    finally
+                    {
+                        if (dlg.Visible && dlg.DialogResult == DialogResult.None)
+                            Control<Button>(dlg, "mCancelButton").PerformClick();
+                    }
+                });
+                Assert.True(stayedOpen);
+                Assert.False(unresolvedTicked);
+                Assert.Equal(new[] { "Locals.Total > 0", "Locals.Total * 2 > 0" }, new[] { step.Precondition, other.Precondition });
+                Tool("CommandKind_Edit_Undo");
+                Assert.True(doc.SequenceFile.GetSequence(0).Locals.Exists("Count", 0));
+                Assert.Equal(new[] { "Locals.Count > 0", "Count * 2 > 0" }, new[] { step.Precondition, other.Precondition });
+            }
+            finally
+            {
+                Close(doc);
+            }
+        }
+
         // An empty name and the name of another local are refused: the dialog stays open with an error on the name
         // box, and after Cancel nothing has changed.
         [Fact]
