@@ -929,6 +929,50 @@ namespace SeqEdit
             }
         }
 
+        public override void BuildContextMenu(ContextMenu contextMenu, bool addRefactoringTools)
+        {
+            base.BuildContextMenu(contextMenu, false);
+            VariablesViewData data = WndPropertyPanel.GetRowData(FocusCellRow) as VariablesViewData;
+            if (data == null || FileHolder == null || FileHolder.FileObject == null)
+                return;
+            // The insert commands take a group row, or a type row directly in a group.
+            VariablesViewData target = data.IsGroupName ? data : data.GetParentData() as VariablesViewData;
+            bool insertable = target != null && target.IsGroupName && target != Root && target.AcceptsInsertions;
+            ArrayList menuItems = new ArrayList();
+            menuItems.Add(new MenuItem("-"));
+
+            MenuItem stdTypesMenu = new MenuItem(MainForm.RString("VARIABLES_VIEW_CONTROL", "INSERT_STD_TYPE"));
+            foreach (string typeName in Engine.GetTypeNames())
+                stdTypesMenu.MenuItems.Add(new MenuItem(typeName, DoInsertStdType));
+            DisableIfNotBuiltinOrInTypeUsageList(stdTypesMenu, FileHolder.FileObject.TypeUsageList);
+            stdTypesMenu.Enabled = insertable && data.GroupName == MainForm.RString("VARIABLES_VIEW_CONTROL", "STD_TYPES");
+            menuItems.Add(stdTypesMenu);
+            menuItems.Add(new MenuItem(MainForm.RString("VARIABLES_VIEW_CONTROL", "INSERT_STEP_TYPE"), DoInsertStepType)
+                { Enabled = insertable && data.GroupName == MainForm.RString("VARIABLES_VIEW_CONTROL", "STEP_TYPES") });
+            MenuItem combineMenu = MainForm.GetMainForm().mMenuManager.CreateDotNetInsertStepMenuItems(FileHolder.FileObject, DoCombineStep);
+            combineMenu.Text = MainForm.RString("VARIABLES_VIEW_CONTROL", "COMBINE_STEP_TYPE");
+            combineMenu.Enabled = CanCombineStep();
+            menuItems.Add(combineMenu);
+
+            menuItems.Add(new MenuItem("-"));
+            menuItems.Add(new MenuItem(MainForm.RString("VARIABLES_VIEW_CONTROL", "LOCK_TYPES"), LockTypes) { Enabled = CanLockTypes() });
+            menuItems.Add(new MenuItem(MainForm.RString("VARIABLES_VIEW_CONTROL", "UNLOCK_TYPES"), UnlockTypes) { Enabled = CanUnlockTypes() });
+            menuItems.Add(new MenuItem(MainForm.RString("VARIABLES_VIEW_CONTROL", "PASSWORD_PROTECT_TYPES"), PasswordProtectTypes) { Enabled = CanPasswordProtectTypes() });
+            if (data.PropertyObject != null && !data.IsInsertionLine && !data.IsGroupName)
+                AddImportAutoPropsContextMenuItemIfRequired(data, menuItems);
+
+            // The panes of the file's sequence file window, when it has one.
+            if (MainForm.GetMainForm().GetDocByFileId(FileHolder.FileObject.Id, false) is SequenceFileDocument)
+            {
+                MenuItem viewMenu = new MenuItem(MiscUtil.RString(Engine, "SEQEDIT_MENUS", "VIEW"));
+                foreach (string key in new[] { "VIEW_STEPS_PANE", "VIEW_SEQUENCES_PANE", "VIEW_VARIABLES_PANE" })
+                    viewMenu.MenuItems.Add(new MenuItem(MiscUtil.RString(Engine, "SEQEDIT_MENUS", key), SwitchView));
+                menuItems.Add(new MenuItem("-"));
+                menuItems.Add(viewMenu);
+            }
+            contextMenu.MenuItems.AddRange((MenuItem[])menuItems.ToArray(typeof(MenuItem)));
+        }
+
         /// <summary>
         /// Routes a view-menu command by comparing its text with localized strings. The pane
         /// commands assume that the document is a SequenceFileDocument.

@@ -384,6 +384,42 @@ namespace SeqEdit
                 }
             }
 
+            public override void BuildContextMenu(ContextMenu contextMenu, bool addRefactoringTools)
+            {
+                base.BuildContextMenu(contextMenu, false);
+                VariablesViewData data = WndPropertyPanel.GetRowData(FocusCellRow) as VariablesViewData;
+                if (data == null || data == Root)
+                    return;
+                // The insert commands take a group row, or a user or template row directly in a group.
+                VariablesViewData parent = data.GetParentData() as VariablesViewData;
+                VariablesViewData target = data.IsGroupName ? data : parent;
+                bool insertable = target != null && target.IsGroupName && target != Root && target.AcceptsInsertions;
+                contextMenu.MenuItems.Add(new MenuItem("-"));
+                contextMenu.MenuItems.Add(new MenuItem(MainForm.RString("SEQEDIT_USER_DOC", "INSERT_USER"), OnInsertUser)
+                    { Enabled = insertable && data.GroupName == MainForm.RString("SEQEDIT_USER_DOC", "USERS") });
+                contextMenu.MenuItems.Add(new MenuItem(MainForm.RString("SEQEDIT_USER_DOC", "INSERT_USER_TEMPLATE"), OnInsertUserTemplate)
+                    { Enabled = insertable && data.GroupName == MainForm.RString("SEQEDIT_USER_DOC", "USER_TEMPLATES") });
+
+                // On a member list: every other user and group, checked when already a member (clicking toggles).
+                if (data.PropertyObject != null && data.PropertyObject.Name == Members && !data.IsInsertionLine)
+                {
+                    PropertyObject members = data.PropertyObject.GetPropertyObject("", 0);
+                    MenuItem addMenu = new MenuItem(MainForm.RString("SEQEDIT_USER_DOC", "ADD_MEMBER"));
+                    foreach (PropertyObject list in new[] { Engine.UsersFile.UserList, Engine.UsersFile.UserGroupList })
+                        for (int i = 0; i < list.GetNumElements(); i++)
+                        {
+                            User candidate = list.GetPropertyObjectByOffset(i, 0) as User;
+                            if (candidate != null && candidate.Members != members)
+                                addMenu.MenuItems.Add(new MenuItem(candidate.Name, OnAddMember)
+                                    { Checked = Enumerable.Range(0, members.GetNumElements()).Any(j => members.GetValStringByOffset(j, 0) == candidate.Name) });
+                        }
+                    addMenu.Enabled = addMenu.MenuItems.Count > 0;
+                    contextMenu.MenuItems.Add(addMenu);
+                }
+                contextMenu.MenuItems.Add(new MenuItem(MainForm.RString("SEQEDIT_USER_DOC", "REMOVE_MEMBER"), OnRemoveMember)
+                    { Enabled = parent != null && parent.PropertyObject != null && parent.PropertyObject.Name == Members && !data.IsInsertionLine });
+            }
+
             protected void OnInsertUser(object sender, System.EventArgs e)
             {
                 try
@@ -1470,7 +1506,7 @@ namespace SeqEdit
 
                 // if we are deleting a User as opposed to a UserTemplate,
                 // we must remove all references to it in the UserGroups
-                if (data.IsGroupName && array.Name == "Users")
+                if (data.IsGroupName && array.Name == MainForm.RString("SEQEDIT_USER_DOC", "USERS"))
                 {
                     PropertyObject userGroups = VariablesViewControl.Engine.UsersFile.UserGroupList;
                     for (int i = 0; i < userGroups.GetNumElements(); i++)

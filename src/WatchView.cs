@@ -1002,6 +1002,17 @@ namespace SeqEdit
 			}
 		}
 
+		public override void BuildContextMenu(ContextMenu contextMenu, bool addRefactoringTools)
+		{
+			base.BuildContextMenu(contextMenu, false);
+			WatchExpressionData data = WndPropertyPanel.FirstSelectedItem as WatchExpressionData;
+			contextMenu.MenuItems.Add(new MenuItem("-"));
+			contextMenu.MenuItems.Add(new MenuItem(Utility.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_MODIFY_VALUE"), DoModfiyValue)
+				{ Enabled = data != null && !data.IsInsertionLine && data.PropertyObject != null });
+			contextMenu.MenuItems.Add(new MenuItem(Utility.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_DELETE_ALL"), DeleteAll) { Enabled = CanDeleteAll() });
+			contextMenu.MenuItems.Add(new MenuItem(Utility.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_SHOW_ALL_WATCHES"), DoShowAllWatches) { Checked = mShowAllWatches });
+		}
+
 		public void DeleteAll(object sender, EventArgs e)
 		{
 			// Removal only changes the engine's watch set. The tree is rebuilt once afterwards, so

@@ -586,9 +586,18 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             newItem.Name = name;
         }
 
+        // Deletes the child as one edit of the view: asked for, recorded for undo and reported.
         public void DeletePropertyObject(int index)
         {
-            DeletePropertyObject(index, null);
+            VariablesViewNet view = VariablesViewControl;
+            PropertyObject[] objects = { PropertyObject };
+            if (view == null || !view.OnEditingFile(new EditingFileEventArgs(this, EditKinds.Delete, objects)))
+                return;
+            var undo = new VariablesViewNet.VariablesViewUndoItemCreator(EditKinds.Delete, File, "Delete", view.Engine, view.SupportUndo);
+            DeletePropertyObject(index, undo);
+            if (undo.HaveEditsBeenMade)
+                undo.CreateAndPostUndoItem(0, ApplicationSite, LocationDetails);
+            view.OnFileEdited(new FileEditedEventArgs(false, this, EditKinds.Delete, objects));
         }
 
         public virtual void DeletePropertyObject(int index, VariablesViewNet.VariablesViewUndoItemCreator undoItemCreator)
