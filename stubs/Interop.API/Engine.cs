@@ -104,6 +104,8 @@ namespace NationalInstruments.TestStand.Interop.API
                     if (!File.Exists(installed))
                         File.Copy(file, installed);
                 }
+            // The installation's programs: the file differ the editor starts from the Bin folder.
+            NationalInstruments.TestStand.FileDiffer.FileDifferProgram.Install(Path.Combine(mRoot, "Bin"));
             sCurrent = this;
             StationOptions = new StationOptions();
             CreateStandardTypes();
@@ -841,7 +843,7 @@ namespace NationalInstruments.TestStand.Interop.API
             bool ok = Confirm("Protect " + string.Join(", ", defs.Select(d => d.Name)) + "?", "Protect Type Definitions");
             if (ok)
             {
-                foreach (var d in defs) d.mTypeDefinitionLocked = true;
+                foreach (var d in defs) { d.mProtection = TypeDefinitionProtection.ReadOnly; d.mTypeDefinitionLocked = true; }
             }
             return ok;
         }
@@ -857,6 +859,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 var paths = dlg[0].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim());
                 SetTypePaletteFileList(paths.Select(p => mPaletteFiles.FirstOrDefault(f => f.Path == p)
                     ?? LoadOrNew(p, () => new PropertyObjectFile(PropertyObjectFileTypes.FileType_TypePaletteFile))).ToArray());
+                PostUIMessage(null, null, UIMessageCodes.UIMsg_ChildUpdated, 0, "", null, true);
                 return true;
             }
         }

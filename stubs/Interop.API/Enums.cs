@@ -6,11 +6,11 @@ namespace NationalInstruments.TestStand.Interop.API
 {
     public enum PropertyValueTypes
     {
-        Container = 0, PropValType_Container = 0, PropertyValueType_Container = 0,
+        Container = 0, PropValType_Container = 0, PropertyValueType_Container = 0, PropValType_Object = 0,
         Number = 1, Numeric = 1, PropValType_Number = 1, PropertyValueType_Number = 1,
         String = 2, PropValType_String = 2, PropertyValueType_String = 2,
         Boolean = 3, PropValType_Boolean = 3, PropertyValueType_Boolean = 3,
-        ObjectReference = 4, PropValType_Reference = 4, PropValType_Object = 4,
+        ObjectReference = 4, PropValType_Reference = 4,
         Enum = 5, PropValType_Enum = 5, PropertyValueType_Enum = 5,
         NamedType = 6, PropValType_NamedType = 6, PropertyValueType_NamedType = 6,
         PropValType_Array = 7

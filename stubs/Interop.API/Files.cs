@@ -68,7 +68,8 @@ namespace NationalInstruments.TestStand.Interop.API
             {
                 if (mData == null)
                 {
-                    mData = Resolve("Data", 0, true);
+                    // A view may have given the data object another name (saved so); a file holding one object holds its data.
+                    mData = Resolve("Data", 0, false) ?? (mSubs.Count == 1 ? mSubs[0] : Resolve("Data", 0, true));
                 }
                 return mData;
             }
@@ -269,7 +270,7 @@ namespace NationalInstruments.TestStand.Interop.API
             {
                 if (string.IsNullOrEmpty(p.mTypeName) || GetTypeIndex(p.mTypeName) >= 0) continue;
                 var def = Engine.FindGlobalType(p.mTypeName);
-                if (def != null) InsertType(def.Clone("", 0), Types.Count, TypeCategories.TypeCategory_N_A);
+                if (def != null) InsertType(def.Clone("", 0), Types.Count, def.TypeCategory);
             }
         }
 
@@ -285,7 +286,7 @@ namespace NationalInstruments.TestStand.Interop.API
             if (other == null) return;
             foreach (var t in other.Types)
             {
-                if (GetTypeIndex(t.Name) < 0) InsertType(t.Clone("", 0), Types.Count, TypeCategories.TypeCategory_N_A);
+                if (GetTypeIndex(t.Name) < 0) InsertType(t.Clone("", 0), Types.Count, t.TypeCategory);
             }
         }
 
@@ -499,14 +500,15 @@ namespace NationalInstruments.TestStand.Interop.API
                 ts.AddSub(new PropertyObject(PropertyValueTypes.String, false, "") { mName = n }, -1);
             }
             ts.SetValString("Id", 0, NewId());
-            ts.SetValString("PassAction", 0, "Next Step");
-            ts.SetValString("FailAction", 0, "Next Step");
-            ts.SetValString("CustomTrueAction", 0, "Next Step");
-            ts.SetValString("CustomFalseAction", 0, "Next Step");
+            ts.SetValString("PassAction", 0, "Next");
+            ts.SetValString("FailAction", 0, "Next");
+            ts.SetValString("CustomTrueAction", 0, "Next");
+            ts.SetValString("CustomFalseAction", 0, "Next");
             ts.AddSub(new PropertyObject(PropertyValueTypes.Number, false, "") { mName = "ModuleLoadOption", mValue = (double)ModuleLoadOptions.mlFileLoadOption }, -1);
+            ts.SetValBoolean("CanEditModulePrototype", OptInsertIfMissing, true);
             var req = new PropertyObject { mName = "Requirements" };
             req.AddSub(new PropertyObject(PropertyValueTypes.String, true, "") { mName = "Links" }, -1);
-            AddSub(req, -1);
+            ts.AddSub(req, -1);
         }
 
         internal static string NewId() => "ID#:" + Convert.ToBase64String(Guid.NewGuid().ToByteArray()).TrimEnd('=');
@@ -547,7 +549,7 @@ namespace NationalInstruments.TestStand.Interop.API
         public string CustomFalseActionTargetByExpr { get => TS("CustomFalseActionTargetByExpr"); set => TS("CustomFalseActionTargetByExpr", value); }
         public string CustomActionExpression { get => TS("CustomActionExpression"); set => TS("CustomActionExpression", value); }
         public ModuleLoadOptions ModuleLoadOption { get => (ModuleLoadOptions)(int)GetValNumber("TS.ModuleLoadOption", 0); set => SetValNumber("TS.ModuleLoadOption", OptInsertIfMissing, (int)value); }
-        public PropertyObject Requirements => Resolve("Requirements", 0, true);
+        public PropertyObject Requirements => Resolve("TS.Requirements", 0, true);
         public bool IsSequenceCall => string.Equals(StepTypeName, "SequenceCall", StringComparison.OrdinalIgnoreCase);
 
         public string GetStepSettingsString(int options, object reserved)
@@ -555,8 +557,8 @@ namespace NationalInstruments.TestStand.Interop.API
             var parts = new List<string>();
             if (!string.IsNullOrEmpty(Precondition)) parts.Add("Precondition: " + Precondition);
             if (!string.IsNullOrEmpty(LoopWhileExpression)) parts.Add("Loop: " + LoopWhileExpression);
-            if (PassAction != "Next Step") parts.Add("On Pass: " + PassAction);
-            if (FailAction != "Next Step") parts.Add("On Fail: " + FailAction);
+            if (PassAction != "Next") parts.Add("On Pass: " + PassAction);
+            if (FailAction != "Next") parts.Add("On Fail: " + FailAction);
             return string.Join(", ", parts);
         }
 
@@ -579,6 +581,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 item.SetValString("Name", OptInsertIfMissing, type.GetSubstep(i).Name);
                 item.SetValNumber("SubstepIndex", OptInsertIfMissing, i);
                 item.SetValBoolean("SupportsReadOnly", OptInsertIfMissing, true);
+                item.SetValBoolean("HasEditPanel", OptInsertIfMissing, false);
                 items.SetPropertyObjectByOffset(i, OptInsertElement, item);
             }
             return menu;

@@ -51,6 +51,7 @@ namespace NationalInstruments.TestStand.Interop.API
         internal PropertyObject mParent;
         internal bool mIsTypeDefinition;
         internal bool mTypeDefinitionLocked;
+        internal TypeDefinitionProtection mProtection;
         internal string mTypeVersion = "1.0.0.0";
         internal PropertyRepresentations mRepresentation;
         internal string mNumericFormat = "";
@@ -297,6 +298,11 @@ namespace NationalInstruments.TestStand.Interop.API
                 else
                 {
                     next = cur.FindSub(part);
+                    // A sequence file's data is the file object itself, so "Data" names it.
+                    if (next == null && cur is SequenceFile && string.Equals(part, "Data", StringComparison.OrdinalIgnoreCase))
+                    {
+                        next = cur;
+                    }
                     // A name in angle brackets (see SetPropertyObject) stands for the sub-property placed last.
                     if (next == null && part.StartsWith("<") && cur.mSubs.Count > 0)
                     {
@@ -380,6 +386,9 @@ namespace NationalInstruments.TestStand.Interop.API
                     mValue = v;
                     break;
             }
+            // A value changed inside a type definition marks the definition modified.
+            for (var p = this; p != null; p = p.mParent)
+                if (p.mIsTypeDefinition) { p.mTypeFlags |= (int)TypeFlags.TypeFlags_Modified; break; }
             OnValueChanged();
         }
 
@@ -610,14 +619,15 @@ namespace NationalInstruments.TestStand.Interop.API
 
         public PropertyObject GetPropertyObjectByOffset(int arrayOffset, int options) => Element(arrayOffset, options);
         public string GetValStringByOffset(int arrayOffset, int options) => ToStr(Element(arrayOffset, options).mValue);
-        public void SetValStringByOffset(int arrayOffset, int options, string newValue) => Element(arrayOffset, options).SetRaw(newValue);
+        // A setter given InsertIfMissing inserts a new element at the offset (the later ones shift), as its callers expect.
+        public void SetValStringByOffset(int arrayOffset, int options, string newValue) => Element(arrayOffset, (options & OptInsertIfMissing) != 0 ? options | OptInsertElement : options).SetRaw(newValue);
         public double GetValNumberByOffset(int arrayOffset, int options) => ToNumber(Element(arrayOffset, options).mValue);
         public object GetValInterfaceByOffset(int arrayOffset, int options) => Element(arrayOffset, options).mValue;
         public void SetValInterfaceByOffset(int arrayOffset, int options, object newValue) => Element(arrayOffset, options).SetRaw(newValue);
 
         public void SetPropertyObjectByOffset(int arrayOffset, int options, PropertyObject newValue)
         {
-            if ((options & OptInsertElement) != 0 || arrayOffset >= mElements.Count)
+            if ((options & (OptInsertElement | OptInsertIfMissing)) != 0 || arrayOffset >= mElements.Count)
             {
                 newValue.mParent = this;
                 mElements.Insert(Math.Min(arrayOffset, mElements.Count), newValue);
@@ -772,7 +782,7 @@ namespace NationalInstruments.TestStand.Interop.API
             return file?.TypeUsageList.FindType(p.mTypeName) ?? Engine.FindGlobalType(p.mTypeName);
         }
 
-        public TypeDefinitionProtection GetTypeDefinitionProtection() => mTypeDefinitionLocked ? TypeDefinitionProtection.ReadOnly : TypeDefinitionProtection.None;
+        public TypeDefinitionProtection GetTypeDefinitionProtection() => mProtection;
 
         public void LockTypeDefinition() => mTypeDefinitionLocked = true;
 
@@ -854,8 +864,8 @@ namespace NationalInstruments.TestStand.Interop.API
             switch (m.Groups[3].Value)
             {
                 case "d": case "i": body = ((long)d).ToString(CultureInfo.InvariantCulture); break;
-                case "x": body = ((long)d).ToString("x"); break;
-                case "X": body = ((long)d).ToString("X"); break;
+                case "x": body = (m.Value.Contains("#") ? "0x" : "") + ((long)d).ToString("x"); break;
+                case "X": body = (m.Value.Contains("#") ? "0X" : "") + ((long)d).ToString("X"); break;
                 case "f": case "F": body = d.ToString("F" + (prec == "" ? "6" : prec), CultureInfo.InvariantCulture); break;
                 case "e": case "E": body = d.ToString((m.Groups[3].Value) + (prec == "" ? "6" : prec), CultureInfo.InvariantCulture); break;
                 default: body = d.ToString(prec == "" ? "G" : "G" + prec, CultureInfo.InvariantCulture); break;
@@ -901,6 +911,7 @@ namespace NationalInstruments.TestStand.Interop.API
             mComment = src.mComment;
             mIsTypeDefinition = src.mIsTypeDefinition;
             mTypeDefinitionLocked = src.mTypeDefinitionLocked;
+            mProtection = src.mProtection;
             mTypeVersion = src.mTypeVersion;
             mRepresentation = src.mRepresentation;
             mNumericFormat = src.mNumericFormat;

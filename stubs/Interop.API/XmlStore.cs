@@ -96,7 +96,7 @@ namespace NationalInstruments.TestStand.Interop.API
             if (p.mFlags != 0) el.SetAttribute("flags", p.mFlags.ToString(CultureInfo.InvariantCulture));
             if (p.mTypeFlags != 0) el.SetAttribute("typeFlags", p.mTypeFlags.ToString(CultureInfo.InvariantCulture));
             if (p.mIsTypeDefinition) el.SetAttribute("typedef", "1");
-            if (p.mTypeDefinitionLocked) el.SetAttribute("locked", "1");
+            if (p.mProtection != 0) el.SetAttribute("protection", ((int)p.mProtection).ToString(CultureInfo.InvariantCulture));
             if (p.mTypeVersion != "1.0.0.0") el.SetAttribute("version", p.mTypeVersion);
             if (p.mRepresentation != 0) el.SetAttribute("rep", ((int)p.mRepresentation).ToString(CultureInfo.InvariantCulture));
             if (p.mNumericFormat != "") el.SetAttribute("format", p.mNumericFormat);
@@ -155,7 +155,8 @@ namespace NationalInstruments.TestStand.Interop.API
             p.mFlags = ParseInt(el.GetAttribute("flags"));
             p.mTypeFlags = ParseInt(el.GetAttribute("typeFlags"));
             p.mIsTypeDefinition = el.GetAttribute("typedef") == "1";
-            p.mTypeDefinitionLocked = el.GetAttribute("locked") == "1";
+            p.mProtection = (TypeDefinitionProtection)ParseInt(el.GetAttribute("protection"));
+            p.mTypeDefinitionLocked = p.mProtection != 0;
             if (el.HasAttribute("version")) p.mTypeVersion = el.GetAttribute("version");
             p.mRepresentation = (PropertyRepresentations)ParseInt(el.GetAttribute("rep"));
             p.mNumericFormat = el.GetAttribute("format");

@@ -544,9 +544,24 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             }
         }
 
+        // Inserts one object as one undoable edit, tells the view the file was edited and goes to the new row.
         public VariablesViewLocationDetails InsertPropertyObject(PropertyObject data, int insertionIndex)
         {
-            return InsertPropertyObject(data, insertionIndex, null, null);
+            VariablesViewNet view = VariablesViewControl;
+            if (view == null || view.Engine == null)
+                return InsertPropertyObject(data, insertionIndex, null, null);
+            var undo = new VariablesViewNet.VariablesViewUndoItemCreator(EditKinds.EditKinds_Insert, File, "Insert", view.Engine, view.SupportUndo);
+            undo.BeginEdit(PropertyObject);
+            Locations locations = view.Engine.NewLocations();
+            locations.UserData = LocationDetails;
+            VariablesViewLocationDetails details = InsertPropertyObject(data, insertionIndex, undo, locations);
+            undo.EndEdit();
+            view.OnFileEdited(new FileEditedEventArgs(false, this, EditKinds.EditKinds_Insert, new[] { PropertyObject }));
+            if (undo.HaveEditsBeenMade)
+                undo.CreateAndPostUndoItem(0, ApplicationSite, LocationDetails);
+            view.RefreshViews(false);
+            view.GotoLocation(locations);
+            return details;
         }
 
         // Inserts one object as a sub-property (or array element) at the index; -1 appends.
