@@ -562,10 +562,10 @@ namespace SeqEdit
             }
             if (!e.cancel)
             {
-                // When the document exists and has already prompted, the engine is told not to
-                // prompt again. Otherwise, including when closing without prompting is requested,
-                // the engine's default prompt is kept.
-                if (!mCloseWithoutPromptingToSave && doc != null)
+                // When the document exists and has already prompted, or closing without prompting
+                // is requested, the engine is told not to prompt. Otherwise the engine's default
+                // prompt is kept.
+                if (mCloseWithoutPromptingToSave || doc != null)
                 {
                     // The document may be closed so don't prompt. We already prompted.
                     mApplicationManager.SaveOnClose = (PerformActionOptions)2;

@@ -12,10 +12,12 @@ namespace SeqEdit.Tests
     // Sequence files through the editor's own tools: new, open, save as, close with the save prompt; inserting steps
     // from the palette; edit commands and undo.
     [Collection("MainForm")]
-    public class SequenceFileTests
+    public partial class SequenceFileTests
     {
         readonly MainForm mForm;
         readonly List<string> mMessages = new List<string>();
+        // Other modal windows answered, as "caption: rows of its list" (a file dialog is not kept).
+        readonly List<string> mDialogs = new List<string>();
 
         public SequenceFileTests(MainFormFixture fixture)
         {
@@ -28,8 +30,9 @@ namespace SeqEdit.Tests
             Application.DoEvents();
         }
 
-        // Runs the action while a timer answers the modal windows it opens, one answer per window in order: a path for a
-        // file dialog (or Cancel), a button caption for a message box (its text is kept in mMessages).
+        // Runs the action while a timer answers the modal windows it opens, one answer per window in order: a button
+        // caption or dialog result (a message box's text is kept in mMessages, another dialog's in mDialogs), else a
+        // path for a file dialog or the text for a prompt.
         void WithAnswers(Action action, params string[] answers)
         {
             var pending = new Queue<string>(answers);
@@ -37,27 +40,45 @@ namespace SeqEdit.Tests
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
-                Form modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && (f.Modal || f.GetType().Name == "MessageBoxForm"));
-                if (modal == null)
-                    return;
-                List<Control> controls = All(modal).ToList();
-                string text = modal.GetType().Name == "MessageBoxForm" ? MainFormHarness.Get(modal, "msgbox_text") as string : modal.Text;
-                if (pending.Count == 0)
+                try
                 {
-                    unexpected.Add(modal.GetType().Name + ": " + text);
-                    modal.Close();
-                    return;
+                    Form modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && (f.Modal || f.GetType().Name == "MessageBoxForm"));
+                    if (modal == null)
+                        return;
+                    List<Control> controls = All(modal).ToList();
+                    string text = modal.GetType().Name == "MessageBoxForm" ? MainFormHarness.Get(modal, "msgbox_text") as string : modal.Text;
+                    if (pending.Count == 0)
+                    {
+                        unexpected.Add(modal.GetType().Name + ": " + text);
+                        modal.Close();
+                        return;
+                    }
+                    string answer = pending.Dequeue();
+                    if (modal.GetType().Name == "MessageBoxForm")
+                        mMessages.Add(text);
+                    else
+                    {
+                        ComboBox fileBox = controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                        if (fileBox == null)
+                            mDialogs.Add(text + ": " + string.Join("|", controls.OfType<ListView>().SelectMany(l => l.Items.Cast<ListViewItem>()).Select(i => i.Text)));
+                        if (AnswerButton(controls, answer) == null)
+                        {
+                            // A file dialog takes the path in its file name box, then Save or Open; a prompt takes the
+                            // answer in its text box, then OK.
+                            if (fileBox != null)
+                                fileBox.Text = answer;
+                            else
+                                controls.OfType<TextBox>().First().Text = answer;
+                            answer = fileBox == null ? "OK" : controls.OfType<Button>().Any(b => b.Text.Replace("&", "") == "Save") ? "Save" : "Open";
+                        }
+                    }
+                    AnswerButton(controls, answer).PerformClick();
                 }
-                string answer = pending.Dequeue();
-                if (modal.GetType().Name == "MessageBoxForm")
-                    mMessages.Add(text);
-                else if (answer != "Cancel")
+                catch (Exception ex)
                 {
-                    // A file dialog: the path goes into its file name box, then Save or Open.
-                    controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = answer;
-                    answer = controls.OfType<Button>().Any(b => b.Text.Replace("&", "") == "Save") ? "Save" : "Open";
+                    // A failing answer is reported, not left to the message loop.
+                    unexpected.Add(ex.Message);
                 }
-                controls.OfType<Button>().First(b => b.Text.Replace("&", "") == answer).PerformClick();
             };
             timer.Start();
             try
@@ -70,6 +91,13 @@ namespace SeqEdit.Tests
             }
             Assert.Empty(unexpected);
             Assert.Empty(pending);
+        }
+
+        // The button that answers: the one with that caption, else the one giving that dialog result ("Cancel", "No").
+        static Button AnswerButton(List<Control> controls, string answer)
+        {
+            List<Button> buttons = controls.OfType<Button>().ToList();
+            return buttons.FirstOrDefault(b => b.Text.Replace("&", "") == answer) ?? buttons.FirstOrDefault(b => b.DialogResult != DialogResult.None && b.DialogResult.ToString() == answer);
         }
 
         static IEnumerable<Control> All(Control parent)

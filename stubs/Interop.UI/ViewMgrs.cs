@@ -209,11 +209,15 @@ namespace NationalInstruments.TestStand.Interop.UI
             return connection;
         }
 
+        // The context of the view's sequence; with one step selected, that step is the context's Step.
         public SequenceContext NewEditContext()
         {
             if (Engine == null || (mSequence == null && mFile == null)) return null;
             object userData;
-            return Engine.NewEditContext((PropertyObject)mSequence ?? mFile, null, out userData);
+            SequenceContext context = Engine.NewEditContext((PropertyObject)mSequence ?? mFile, null, out userData);
+            if (SelectedSteps.Count == 1)
+                context.SetCurrentStep(SelectedSteps[0], SelectedSteps[0].StepIndex, SelectedSteps[0].StepGroup);
+            return context;
         }
 
         internal override void RegisterWith(ApplicationMgr appMgr)
@@ -282,7 +286,15 @@ namespace NationalInstruments.TestStand.Interop.UI
             {
                 if (mExecution == null || mExecution.ForegroundThread.CallStackSize == 0) return null;
                 int frameId;
-                return mExecution.ForegroundThread.GetSequenceContext(0, out frameId);
+                try
+                {
+                    return mExecution.ForegroundThread.GetSequenceContext(0, out frameId);
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    // The running execution left its last frame since the size was read.
+                    return null;
+                }
             }
         }
 
@@ -350,7 +362,23 @@ namespace NationalInstruments.TestStand.Interop.UI
             {
                 Break?.Invoke(this, new _ExecutionViewMgrEvents_BreakEvent(ctx));
             }
-            ExecutionRunStates runState = RunState;
+            // The run state follows the messages in their order, so that a quick resume and break still report both.
+            ExecutionRunStates runState = mLastRunState;
+            switch (msg.Event)
+            {
+                case UIMessageCodes.UIMsg_StartExecution:
+                case UIMessageCodes.UIMsg_ResumeFromBreak:
+                    runState = ExecutionRunStates.ExecRunState_Running;
+                    break;
+                case UIMessageCodes.UIMsg_BreakOnBreakpoint:
+                case UIMessageCodes.UIMsg_BreakOnUserRequest:
+                case UIMessageCodes.UIMsg_BreakOnRunTimeError:
+                    runState = ExecutionRunStates.ExecRunState_Paused;
+                    break;
+                case UIMessageCodes.UIMsg_EndExecution:
+                    runState = ExecutionRunStates.ExecRunState_Stopped;
+                    break;
+            }
             if (runState != mLastRunState)
             {
                 mLastRunState = runState;
@@ -526,7 +554,7 @@ namespace NationalInstruments.TestStand.Interop.UI.Support
                     var cells = new List<string>();
                     if (mVisible[0]) cells.Add(seq.Name);
                     if (mVisible[1]) cells.Add(seq.Comment);
-                    if (mVisible[2]) cells.Add(seq.Exists("Requirements.Links", 0) ? seq.GetValString("Requirements.Links", 0) : "");
+                    if (mVisible[2]) cells.Add(seq.Exists("Requirements.Links", 0) ? LinksText(seq.GetPropertyObject("Requirements.Links", 0)) : "");
                     rows.Add(cells.ToArray());
                 }
             }
@@ -537,6 +565,14 @@ namespace NationalInstruments.TestStand.Interop.UI.Support
         {
             SequenceFile file = Manager.SequenceFile;
             if (file != null && Manager.Sequence != null) ListBox.SelectRow(file.GetSequenceIndex(Manager.Sequence.Name));
+        }
+
+        // The sequence's requirement links, one after the other.
+        private static string LinksText(PropertyObject links)
+        {
+            var texts = new List<string>();
+            for (int i = 0; i < links.GetNumElements(); i++) texts.Add(links.GetValStringByOffset(i, 0));
+            return string.Join(", ", texts);
         }
     }
 
