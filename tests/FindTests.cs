@@ -50,10 +50,10 @@ namespace SeqEdit.Tests
             timer.Tick += (s, e) =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                    if ((f is FindDlg || f.Modal) && f.Visible && seen.Add(f))
+                    if ((f is FindDlg || f is FindInFilesDlg || f.Modal) && f.Visible && seen.Add(f))
                         f.BeginInvoke((Action)(() =>
                         {
-                            if (f is FindDlg)
+                            if (f is FindDlg || f is FindInFilesDlg)
                                 dialogHandler(f);
                             else if (f.GetType().Name != "MessageBoxForm")
                                 f.Close(); // going to a comment shows it in the object's dialog
@@ -69,7 +69,8 @@ namespace SeqEdit.Tests
             try
             {
                 run();
-                for (int i = 0; i < 20; i++)
+                // The panes take the engine's results from a timer; wait (bounded) until neither is searching.
+                for (int i = 0; i < 40 && (i < 2 || Searching("mFindResultsPaneCtrl_1") || Searching("mFindResultsPaneCtrl_2")); i++)
                 {
                     Application.DoEvents();
                     System.Threading.Thread.Sleep(50);
@@ -78,9 +79,20 @@ namespace SeqEdit.Tests
             finally { timer.Stop(); timer.Dispose(); }
         }
 
+        bool Searching(string pane) => ((Timer)MainFormHarness.Get(MainFormHarness.Get(mForm, pane), "mGetResultsTimer")).Enabled;
+
         void Tool(string key, Action<Form> dialogHandler = null)
         {
             Run(() => MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools[key], null)), dialogHandler);
+        }
+
+        // Mono's ComboBox takes a remembered search string that equals the text ignoring case in its place, so
+        // the remembered strings are cleared from the box first.
+        static void FindText(Form dlg, string text)
+        {
+            var combo = (ComboBox)MainFormHarness.Get(dlg, "mFindStringCombo");
+            combo.Items.Clear();
+            combo.Text = text;
         }
 
         static void Check(Form dlg, string name, bool value)
@@ -92,7 +104,7 @@ namespace SeqEdit.Tests
         {
             Tool("FIND", f =>
             {
-                ((ComboBox)MainFormHarness.Get(f, "mFindStringCombo")).Text = text;
+                FindText(f, text);
                 Check(f, "mValuesCheckbox", true);
                 Check(f, "mStringCheckbox", true);
                 Check(f, "mNamesCheckbox", false);
@@ -176,6 +188,163 @@ namespace SeqEdit.Tests
                 });
                 Assert.Contains("Wor(ld", Assert.Single(mMessages));
                 Assert.True(stayedOpen);
+            }
+            finally
+            {
+                Close(doc, file);
+            }
+        }
+
+        string[] Row(int i) => Results.Items[i].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(t => t.Text).ToArray();
+
+        int[] Selected => Results.SelectedIndices.Cast<int>().ToArray();
+
+        // The variable the sequence file window's variables view has focused.
+        static string FocusedVariable(SequenceFileDocument doc)
+        {
+            return doc.VariablesViewControl.FocusedData?.PropertyObject?.Name;
+        }
+
+        // With no row selected find previous goes to the last result and find next to the first; both wrap at
+        // the ends; each step goes to the result's location (Locals.Msg is focused in the variables view).
+        [Fact]
+        public void FindNextAndPreviousWrapAtBothEndsAndGoToEachLocation()
+        {
+            SequenceFileDocument doc = OpenExampleFile(out SequenceFile file);
+            try
+            {
+                Find("World", true, false);
+                Assert.Equal(2, Results.ItemCount);
+                int msgRow = Row(0).Any(t => t.Contains("Locals.Msg")) ? 0 : 1;
+                Results.SelectedIndices.Clear();
+                Tool("FIND_PREVIOUS");
+                Assert.Equal(new[] { 1 }, Selected);
+                Tool("FIND_PREVIOUS");
+                Assert.Equal(new[] { 0 }, Selected);
+                Tool("FIND_PREVIOUS");
+                Assert.Equal(new[] { 1 }, Selected);
+                Tool("FIND_NEXT");
+                Assert.Equal(new[] { 0 }, Selected);
+                if (msgRow == 1)
+                    Tool("FIND_NEXT");
+                Assert.Equal(new[] { msgRow }, Selected);
+                Assert.Equal("Msg", FocusedVariable(doc));
+                Assert.Empty(mMessages);
+            }
+            finally
+            {
+                Close(doc, file);
+            }
+        }
+
+        static void FindInFilesOptions(Form f, string text, string scopeRadio)
+        {
+            ((Button)MainFormHarness.Get(f, "mResetToDefaultsBtn")).PerformClick();
+            FindText(f, text);
+            ((RadioButton)MainFormHarness.Get(f, scopeRadio)).Checked = true;
+            foreach (string name in new[] { "mMatchCaseCheckbox", "mMatchWholeWordCheckbox", "mRegExprCheckbox", "mNamesCheckbox", "mCommentsCheckbox", "mUsePane2Checkbox" })
+                Check(f, name, false);
+            Check(f, "mValuesCheckbox", true);
+        }
+
+        static SequenceFile WriteFileWithMsg(string path)
+        {
+            SequenceFile file = MainForm.GetTSEngine().NewSequenceFile();
+            Locals(file).NewSubProperty("Msg", PropertyValueTypes.String, false, "", 0);
+            Locals(file).SetValString("Msg", 0, "Hello World");
+            file.Save(path);
+            return file;
+        }
+
+        static PropertyObject Locals(SequenceFile file) => file.GetSequence(0).Locals;
+
+        // Find in files over a folder searches every sequence file under it and names each file; going to a result's
+        // location (Enter in the results list; the FIND_RESULTS_GOTO_LOCATION tool asks for the active form, which
+        // there is not without a window manager) opens its file and focuses the variable. Over all open files, the
+        // open ones are searched and the closed file under the folder is not.
+        [Fact]
+        public void FindInFilesOverAFolderAndOverOpenFilesNamesEachFileAndGoesToTheLocation()
+        {
+            ConfigFile config = MainForm.GetConfigFile();
+            uint searchFor = config.Find_SearchForOptions, filter = config.Find_FilterOptions;
+            string folder = Path.Combine(MainFormHarness.EngineFolder, "fif" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            string first = Path.Combine(folder, "first.seq"), second = Path.Combine(folder, "sub", "second.seq");
+            WriteFileWithMsg(first);
+            WriteFileWithMsg(second);
+            SequenceFileDocument doc = OpenExampleFile(out SequenceFile file);
+            SequenceFileDocument opened = null;
+            try
+            {
+                Tool("FIND_IN_FILES", f =>
+                {
+                    FindInFilesOptions(f, "World", "mAllSeqFileUnderDirRadioBtn");
+                    ((ComboBox)MainFormHarness.Get(f, "mAllSeqFilesUnderDirCombo")).Text = folder;
+                    ((Button)MainFormHarness.Get(f, "mOkBtn")).PerformClick();
+                });
+                Assert.Empty(mMessages);
+                Assert.Equal(2, Results.ItemCount);
+                string[] files = { Row(0)[1], Row(1)[1] };
+                Assert.Contains(files, t => t.Contains("first.seq"));
+                Assert.Contains(files, t => t.Contains("second.seq"));
+                Assert.All(new[] { 0, 1 }, i => Assert.Contains("Locals.Msg", Row(i)[2]));
+
+                int firstRow = files[0].Contains("first.seq") ? 0 : 1;
+                Results.SelectedIndices.Clear();
+                Results.SelectItem(firstRow, true);
+                FindResultsPaneCtrl pane = mForm.GetFindResultsPaneCtrl();
+                Run(() => MainFormHarness.Call(pane, "mResultsListView_KeyDown", Results, new KeyEventArgs(Keys.Return)));
+                opened = mForm.GetDocByFilePath(first, false) as SequenceFileDocument;
+                Assert.NotNull(opened);
+                Assert.Same(opened, mForm.ActiveMdiChild);
+                Assert.Equal("Msg", FocusedVariable(opened));
+
+                Tool("FIND_IN_FILES", f =>
+                {
+                    FindInFilesOptions(f, "World", "mAllOpenSeqFilesRadioBtn");
+                    ((Button)MainFormHarness.Get(f, "mOkBtn")).PerformClick();
+                });
+                string[] openFiles = Enumerable.Range(0, Results.ItemCount).Select(i => Row(i)[1]).ToArray();
+                Assert.Contains(openFiles, t => t.Contains("first.seq"));
+                Assert.Contains(openFiles, t => t.Contains(Path.GetFileName(file.Path)));
+                Assert.DoesNotContain(openFiles, t => t.Contains("second.seq"));
+                Assert.Empty(mMessages);
+            }
+            finally
+            {
+                if (opened != null)
+                    Close(opened, opened.SequenceFile);
+                Close(doc, file);
+                config.Find_SearchForOptions = searchFor;
+                config.Find_FilterOptions = filter;
+            }
+        }
+
+        // A value edited since the search is refused by replace (a warning, the value kept); after a new search the
+        // replace goes through, and one Undo restores the value.
+        [Fact]
+        public void ReplaceRefusesAValueEditedSinceTheSearchAndUndoRestoresAReplace()
+        {
+            SequenceFileDocument doc = OpenExampleFile(out SequenceFile file);
+            FindResultsPaneCtrl pane1 = (FindResultsPaneCtrl)MainFormHarness.Get(mForm, "mFindResultsPaneCtrl_1");
+            try
+            {
+                Find("World", false, false);
+                Assert.Equal(1, Results.ItemCount);
+                Locals(file).SetValString("Msg", 0, "Hello World again");
+                Results.SelectItem(0, true);
+                ((TextBox)MainFormHarness.Get(pane1, "mReplaceTextCtrl")).Text = "Earth";
+                Run(() => MainFormHarness.Call(pane1, "mReplaceTextBtn_Click", null, EventArgs.Empty));
+                Assert.Contains("REPLACE_FAILED", Assert.Single(mMessages));
+                Assert.Equal("Hello World again", Locals(file).GetValString("Msg", 0));
+
+                Find("World", false, false);
+                Results.SelectItem(0, true);
+                Run(() => MainFormHarness.Call(pane1, "mReplaceTextBtn_Click", null, EventArgs.Empty));
+                Assert.Single(mMessages);
+                Assert.Equal("Hello Earth again", Locals(file).GetValString("Msg", 0));
+                Tool("CommandKind_Edit_Undo");
+                Assert.Equal("Hello World again", Locals(file).GetValString("Msg", 0));
             }
             finally
             {

@@ -21,6 +21,8 @@ namespace SeqEdit.Tests
             mForm = fixture.Form;
         }
 
+        int mOpenedChangeCount;
+
         // A sequence file with steps A, B and C in Main of MainSequence, opened as the program opens files.
         SequenceFileDocument OpenFileWithThreeSteps(out Sequence sequence)
         {
@@ -40,24 +42,19 @@ namespace SeqEdit.Tests
             var document = (SequenceFileDocument)mForm.ActiveMdiChild;
             Assert.Same(opened, document.SequenceFile);
             sequence = document.mSeqFileMgr.Sequence;
+            mOpenedChangeCount = opened.ChangeCount;
             document.StepsList.CtlCursor = document.StepsList.StepToItemIndex(StepGroups.StepGroup_Main, 1);
             document.ActiveControl = document.mStepsListContainer;
             return document;
         }
 
+        // The document asks to save a modified file before it closes; the test's changes are discarded by
+        // marking the file unmodified first (its change count back to the one it was opened with).
         void CloseDiscarding(SequenceFileDocument document)
         {
-            PerformActionOptions saveOnClose = mForm.mApplicationManager.SaveOnClose;
-            mForm.mApplicationManager.SaveOnClose = PerformActionOptions.PerformAction_No;
-            try
-            {
-                document.Close();
-                Application.DoEvents();
-            }
-            finally
-            {
-                mForm.mApplicationManager.SaveOnClose = saveOnClose;
-            }
+            document.SequenceFile.ChangeCount = mOpenedChangeCount;
+            document.Close();
+            Application.DoEvents();
         }
 
         // Runs LAUNCH_QUICKDROP through the main form's tool handler; the open dialog is handed to the action.
@@ -133,6 +130,37 @@ namespace SeqEdit.Tests
             Type settings = typeof(MainForm).Assembly.GetType("SeqEdit.Properties.Settings");
             object defaults = settings.GetProperty("Default").GetValue(null);
             return settings.GetProperty(name).GetValue(defaults);
+        }
+
+        // Typing "num lim" leaves only the numeric limit step types; Enter inserts one after the cursor step (the second)
+        // and starts its rename.
+        [Fact]
+        public void TypingNumLimAndEnterInsertsANumericLimitStepAsThirdStepOfMain()
+        {
+            SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
+            try
+            {
+                string[] listed = null;
+                LaunchQuickDrop(dialog =>
+                {
+                    Assert.Contains(ListedNames(dialog), n => n.Contains("Action"));
+                    TypeText(dialog, "num lim");
+                    listed = ListedNames(dialog);
+                    Key(dialog, '\r');
+                });
+                Assert.NotEmpty(listed);
+                Assert.All(listed, n => Assert.Contains("NumericLimitTest", n));
+                Assert.Equal(4, sequence.GetNumSteps(StepGroups.StepGroup_Main));
+                Assert.Equal(new[] { "A", "B", "C" }, new[] { 0, 1, 3 }.Select(i => sequence.GetStep(i, StepGroups.StepGroup_Main).Name));
+                Assert.Equal("NumericLimitTest", sequence.GetStep(2, StepGroups.StepGroup_Main).StepTypeName);
+                // The cursor is on the new step and its rename has started.
+                Assert.Equal(document.StepsList.StepToItemIndex(StepGroups.StepGroup_Main, 2), document.StepsList.CtlCursor);
+                Assert.True(((ListView)MainFormHarness.Get(document.StepsList, "mList")).LabelEdit);
+            }
+            finally
+            {
+                CloseDiscarding(document);
+            }
         }
 
         // Esc closes without inserting; the window's place is stored in the settings and the next opening takes it.

@@ -194,7 +194,10 @@ namespace NationalInstruments.TestStand.Interop.API
             var types = SearchEngine.Strings(limitToNamedTypes);
             var files = new List<PropertyObjectFile>();
             if (propertyObjectFilesToSearch is Array arr) files.AddRange(arr.Cast<object>().OfType<PropertyObjectFile>());
-            foreach (var path in SearchEngine.Strings(filePathsToSearch) ?? new string[0])
+            var paths = SearchEngine.Strings(filePathsToSearch) ?? new string[0];
+            // A folder stands for every sequence file under it.
+            paths = paths.SelectMany(p => Directory.Exists(p) ? Directory.GetFiles(p, "*.seq", SearchOption.AllDirectories).OrderBy(f => f).ToArray() : new[] { p }).ToArray();
+            foreach (var path in paths)
             {
                 if (files.Any(f => string.Equals(f.Path, path, StringComparison.OrdinalIgnoreCase))) continue;
                 try
@@ -207,7 +210,7 @@ namespace NationalInstruments.TestStand.Interop.API
                     results.mWarnings.Add(e.Message);
                 }
             }
-            if (files.Count == 0) files.AddRange(OpenSequenceFiles);
+            if (propertyObjectFilesToSearch == null && paths.Length == 0) files.AddRange(OpenSequenceFiles);
             foreach (var f in files) SearchEngine.SearchFile(results, f, re, elementsToSearch, props, types);
             return results;
         }

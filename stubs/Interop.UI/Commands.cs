@@ -75,6 +75,16 @@ namespace NationalInstruments.TestStand.Interop.UI
                         }
                     }
                     break;
+                case CommandKinds.Tools_SubMenu:
+                    // The engine's tools menu: one item per container under ToolMenu in the engine configuration
+                    // (Item: the text, Command and Arguments: the program it runs).
+                    PropertyObject menu = mApp.GetEngine().GetEngineConfigFile(PropertyObjectFileTypes.PropertyObjectFileType_Engine).Data.Resolve("ToolMenu", 0, false);
+                    if (menu != null)
+                    {
+                        for (int i = 0; i < menu.mSubs.Count; i++)
+                            added.Add(new Command(mApp, CommandKinds.ToolsItem, viewMgr, i) { ToolItem = menu.mSubs[i], ItemText = menu.mSubs[i].Resolve("Item", 0, false)?.GetValString("", 0) ?? menu.mSubs[i].Name });
+                    }
+                    break;
                 default:
                     added.Add(new Command(mApp, kind, viewMgr, 0));
                     break;
@@ -105,6 +115,7 @@ namespace NationalInstruments.TestStand.Interop.UI
         public EntryPoint EntryPoint { get; internal set; }
         internal string StepTypeName { get; set; }
         internal string ItemText { get; set; }
+        internal PropertyObject ToolItem { get; set; }
         public ExecutionViewMgr ExecutionViewMgr => mViewMgr as ExecutionViewMgr;
         public Commands SubsidiaryCommands => null;
 
@@ -313,7 +324,9 @@ namespace NationalInstruments.TestStand.Interop.UI
                 mApp.ReportErrorText(ex is System.Runtime.InteropServices.COMException ce ? ce.ErrorCode : -1, ex.Message);
             }
             mApp.RaisePostCommand(this);
-            mApp.RefreshAllViewMgrs();
+            // A rename has only opened the name's edit box, which a refill of the views would close; its end refreshes.
+            if (Kind != CommandKinds.eRenameCmd)
+                mApp.RefreshAllViewMgrs();
         }
 
         private void DoWork(bool defaultUI)
@@ -447,6 +460,9 @@ namespace NationalInstruments.TestStand.Interop.UI
                 case CommandKinds.InsertStepItem:
                     InsertStep();
                     break;
+                case CommandKinds.ToolsItem:
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ToolItem.GetValString("Command", 0), ToolItem.Exists("Arguments", 0) ? ToolItem.GetValString("Arguments", 0) : "") { UseShellExecute = false });
+                    break;
             }
         }
 
@@ -477,13 +493,13 @@ namespace NationalInstruments.TestStand.Interop.UI
             {
                 var steps = new List<Step>();
                 foreach (Step s in mgr.SelectedSteps) steps.Add(s);
-                if (mApp.BeginEdit(file, EditKinds.Delete, steps)) return;
+                if (mApp.BeginEdit(file, EditKinds.kEditKindDeleteStep, steps)) return;
                 UndoItemCreator undo = BeginUndo(file, EditKinds.kEditKindDeleteStep, steps);
                 mgr.SelectedSteps.Clear();
                 steps.Sort((a, b) => b.StepIndex.CompareTo(a.StepIndex));
                 foreach (Step s in steps) s.Sequence?.RemoveStep(s.StepIndex, s.StepGroup);
                 PostUndo(undo);
-                mApp.EndEdit(file, EditKinds.Delete, steps, false);
+                mApp.EndEdit(file, EditKinds.kEditKindDeleteStep, steps, false);
             }
             else
             {

@@ -594,6 +594,13 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             }
             for (PropertyObject po = target; po != null && po != mRootObject; po = po.Parent)
             {
+                // A variable group the root shares with the file (an edit context's Locals, Parameters, FileGlobals) ends the walk.
+                int shared = po.Parent == mRootObject || po.mSubs.Count == 0 ? -1 : mRootObject.mSubs.FindIndex(r => r.mSubs == po.mSubs);
+                if (shared >= 0)
+                {
+                    indices.Insert(0, shared);
+                    return indices;
+                }
                 PropertyObject parent = po.Parent;
                 if (parent == null)
                 {
