@@ -378,13 +378,18 @@ namespace NationalInstruments.TestStand.Interop.UI
             }
             Step step = mFileMgr.Sequence.GetStep(index, group);
             ApplicationMgr app = mFileMgr.AppMgr;
-            if (app == null || app.BeginEdit(mFileMgr.SequenceFile, EditKinds.EditKinds_Rename, step))
+            if (e.Label == step.Name) return;
+            if (app == null || app.BeginEdit(mFileMgr.SequenceFile, EditKinds.kEditKindRenameSequence, step))
             {
                 e.CancelEdit = true;
                 return;
             }
+            UndoItemCreator undo = mFileMgr.Engine.NewUndoItemCreator(EditKinds.kEditKindRenameSequence, mFileMgr.SequenceFile, "");
+            undo.BeginEdit(step);
             step.Name = e.Label;
-            app.EndEdit(mFileMgr.SequenceFile, EditKinds.EditKinds_Rename, step, false);
+            undo.EndEdit();
+            undo.CreateAndPostUndoItem();
+            app.EndEdit(mFileMgr.SequenceFile, EditKinds.kEditKindRenameSequence, step, false);
         }
     }
 
