@@ -284,5 +284,424 @@ namespace SeqEdit.Tests
                 Application.DoEvents();
             }
         }
+
+        static string MessageText(Form box)
+        {
+            FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+            return text == null ? box.Text : (string)text.GetValue(box);
+        }
+
+        static bool IsMessageBox(Form f)
+        {
+            return f.GetType().Name == "MessageBoxForm";
+        }
+
+        DockableControlPane OutputPane()
+        {
+            return mForm.dockManager.PaneFromControl((Control)MainFormHarness.Get(mForm, "outputPaneCtrl"));
+        }
+
+        SequenceFileDocument NewDocument()
+        {
+            SequenceFile file = mForm.mApplicationManager.NewSequenceFile();
+            Application.DoEvents();
+            return mForm.MdiChildren.OfType<SequenceFileDocument>().First(d => d.SequenceFile == file);
+        }
+
+        static void CloseDocuments(params Form[] docs)
+        {
+            foreach (Form doc in docs)
+                if (doc != null && !doc.IsDisposed)
+                    doc.Close();
+            Application.DoEvents();
+        }
+
+        // RESET_UI_CONFIG asks first: No keeps the current layout, Yes reloads the default one (which shows the output pane).
+        [Fact]
+        public void ResetUiConfigAsksFirstThenReloadsTheDefaultLayout()
+        {
+            OutputPane().Closed = true;
+            try
+            {
+                string asked = null;
+                WhenOpen(IsMessageBox, f => { asked = MessageText(f); f.DialogResult = DialogResult.No; });
+                Click("RESET_UI_CONFIG");
+                Assert.Equal("RESET_UI_CONFIG_PROMPT", asked);
+                Assert.True(OutputPane().Closed);
+
+                WhenOpen(IsMessageBox, f => f.DialogResult = DialogResult.Yes);
+                Click("RESET_UI_CONFIG");
+                Application.DoEvents();
+                Assert.False(OutputPane().Closed);
+            }
+            finally
+            {
+                if (OutputPane().Closed)
+                    Click("VIEW_OUTPUT_PANE");
+            }
+        }
+
+        // LOCK_UI_CONFIG (a click toggles the state button): panes can no longer be dragged or floated, and with the
+        // toolbar lock set CUSTOMIZE_TOOLBAR_AND_MENUS is disabled; a second click unlocks.
+        [Fact]
+        public void LockUiConfigLocksPanesAndToolbarCustomization()
+        {
+            var lockTool = (StateButtonTool)mForm.toolbarsMgr.Tools["LOCK_UI_CONFIG"];
+            LayoutManager.AdditionalPersistedSettings settings = ((LayoutManager)MainFormHarness.Get(mForm, "mLayoutManager")).mPersistedSettings;
+            bool toolbarLock = settings.mLockUIConfig_Toolbar_Customization;
+            try
+            {
+                settings.mLockUIConfig_Toolbar_Customization = true;
+                lockTool.Checked = true;
+                Assert.True(settings.mLockUIConfig);
+                Assert.Equal(Infragistics.Win.DefaultableBoolean.False, mForm.dockManager.DefaultPaneSettings.AllowDragging);
+                Assert.Equal(Infragistics.Win.DefaultableBoolean.False, mForm.dockManager.DefaultPaneSettings.AllowFloating);
+                Assert.False((bool)MainFormHarness.Call(mForm, "NonCommandToolShouldBeEnabled", "CUSTOMIZE_TOOLBAR_AND_MENUS"));
+
+                lockTool.Checked = false;
+                Assert.False(settings.mLockUIConfig);
+                Assert.Equal(Infragistics.Win.DefaultableBoolean.Default, mForm.dockManager.DefaultPaneSettings.AllowDragging);
+                Assert.True((bool)MainFormHarness.Call(mForm, "NonCommandToolShouldBeEnabled", "CUSTOMIZE_TOOLBAR_AND_MENUS"));
+            }
+            finally
+            {
+                settings.mLockUIConfig_Toolbar_Customization = toolbarLock;
+                if (lockTool.Checked)
+                    lockTool.Checked = false;
+            }
+        }
+
+        // The layout that exit's cleanup saves (SaveCurrentLayout) is the one the next start's InitializeLayout restores.
+        [Fact]
+        public void CurrentLayoutSavedAtExitIsRestoredAtTheNextStart()
+        {
+            string file = Path.Combine(mForm.Engine.GetTestStandPath(TestStandPaths.TS_TestStandWorkDir), "layout_current.bin");
+            Assert.Equal("", ((ConfigFile)MainFormHarness.Get(mForm, "mConfigFile")).LayoutToLoadAtStartup);
+            try
+            {
+                OutputPane().Closed = true;
+                ((LayoutManager)MainFormHarness.Get(mForm, "mLayoutManager")).SaveCurrentLayout();
+                Assert.True(LayoutManager.IsCompatibleFileVersion(file));
+                OutputPane().Closed = false;
+
+                mForm.InitializeLayout();
+                Application.DoEvents();
+                Assert.True(OutputPane().Closed);
+            }
+            finally
+            {
+                File.Delete(file);
+                Click("VIEW_OUTPUT_PANE");
+            }
+        }
+
+        // CUSTOMIZE_TOOLBAR_AND_MENUS opens the customize dialog; unchecking a toolbar there hides it.
+        [Fact]
+        public void CustomizeDialogHidesAToolbar()
+        {
+            UltraToolbar bar = mForm.toolbarsMgr.Toolbars.Cast<UltraToolbar>().First(t => !t.IsMainMenuBar && t.Visible);
+            bool shownWithIcon = false;
+            WhenOpen(f => f.Text == "Customize", f =>
+            {
+                shownWithIcon = f.Icon == mForm.Icon;
+                var list = f.Controls.OfType<CheckedListBox>().First();
+                list.SetItemChecked(list.Items.IndexOf(bar.Text), false);
+                f.Controls.OfType<Button>().First().PerformClick();
+            });
+            try
+            {
+                Click("CUSTOMIZE_TOOLBAR_AND_MENUS");
+                Assert.True(shownWithIcon);
+                Assert.False(bar.Visible);
+                Assert.False(mForm.toolbarsMgr.Tools["ExeEntryPointLoc"].SharedProps.Visible);
+            }
+            finally
+            {
+                bar.Visible = true;
+            }
+        }
+
+        // With tabbed MDI off, TILE_WINDOWS lays the open documents side by side in the client area and
+        // CASCADE_WINDOWS staggers them, the active one last.
+        [Fact]
+        public void TileAndCascadeArrangeTheOpenDocuments()
+        {
+            bool tabbed = mForm.UseTabbedMDIMode;
+            Form[] maximized = mForm.MdiChildren.Where(f => f.Visible && f.WindowState == FormWindowState.Maximized).ToArray();
+            SequenceFileDocument first = NewDocument(), second = NewDocument();
+            try
+            {
+                mForm.UseTabbedMDIMode = false;
+                first.WindowState = FormWindowState.Normal;
+                second.WindowState = FormWindowState.Normal;
+                Application.DoEvents();
+                Click("TILE_WINDOWS");
+                var client = ((MdiClient)MainFormHarness.Get(mForm, "mMdiClient")).ClientRectangle;
+                Assert.False(first.Bounds.IntersectsWith(second.Bounds));
+                Assert.True(client.Contains(first.Bounds) && client.Contains(second.Bounds));
+
+                Click("CASCADE_WINDOWS");
+                int dx = second.Left - first.Left, dy = second.Top - first.Top;
+                Assert.True(dx > 0 && dx % 33 == 0 && dy == dx, first.Bounds + " " + second.Bounds);
+            }
+            finally
+            {
+                mForm.UseTabbedMDIMode = tabbed;
+                CloseDocuments(first, second);
+                // Restoring one MDI child restores them all: the windows that were maximized are maximized again.
+                foreach (Form f in maximized.Where(f => !f.IsDisposed && f.Visible))
+                    f.WindowState = FormWindowState.Maximized;
+            }
+        }
+
+        // A click on a window list item activates its window.
+        [Fact]
+        public void WindowListClickActivatesTheWindow()
+        {
+            SequenceFileDocument first = NewDocument(), second = NewDocument();
+            try
+            {
+                Assert.Same(second, mForm.ActiveMdiChild);
+                object pane = MainFormHarness.Get(mForm, "windowListPaneCtrl");
+                var bar = (Infragistics.Win.UltraWinExplorerBar.UltraExplorerBar)MainFormHarness.Get(pane, "mExplorerBar");
+                var item = bar.Groups["SEQUENCE FILES"].Items.Cast<Infragistics.Win.UltraWinExplorerBar.UltraExplorerBarItem>().First(i => i.Tag == first);
+                MainFormHarness.Call(pane, "mExplorerBar_ItemClick", bar, new Infragistics.Win.UltraWinExplorerBar.ItemEventArgs(item));
+                Application.DoEvents();
+                Assert.Same(first, mForm.ActiveMdiChild);
+            }
+            finally
+            {
+                CloseDocuments(first, second);
+            }
+        }
+
+        // A custom tool plug-in in the configured folder (Public\CustomSeqEditToolModules) is loaded by the start
+        // (menu manager, then layout): its item shows once in the Tools menu, even after a second start; a click runs
+        // the tool; a tool that fails shows its error.
+        [Fact]
+        public void CustomToolPluginItemsShowOnceRunAndReportTheirErrors()
+        {
+            string folder = Path.Combine(mForm.Engine.GetTestStandPath(TestStandPaths.TestStandPath_TestStandPublic), "CustomSeqEditToolModules");
+            Directory.CreateDirectory(folder);
+            string plugin = Path.Combine(folder, "MainWindowToolPlugin.Tools.dll");
+            File.Copy(typeof(MainWindowTests).Assembly.Location, plugin, true);
+            object oldMenus = MainFormHarness.Get(mForm, "mMenuManager");
+            var toolsMenu = (Func<PopupMenuTool>)(() => (PopupMenuTool)mForm.toolbarsMgr.Tools["TOOLS"]);
+            try
+            {
+                MainFormHarness.Set(mForm, "mMenuManager", new MenuManager());
+                mForm.InitializeLayout();
+                mForm.InitializeLayout();
+                Assert.Equal(1, toolsMenu().Tools.Cast<ToolBase>().Count(t => t.Key == "MainWindowToolPlugin_Run"));
+
+                AppDomain.CurrentDomain.SetData("MainWindowToolPlugin.Clicked", null);
+                Click("MainWindowToolPlugin_Run");
+                Assert.Equal(true, AppDomain.CurrentDomain.GetData("MainWindowToolPlugin.Clicked"));
+
+                string shown = null;
+                WhenOpen(IsMessageBox, f => { shown = MessageText(f); f.Close(); });
+                Click("MainWindowToolPlugin_Fail");
+                Assert.Contains("plug-in tool failed", shown);
+            }
+            finally
+            {
+                File.Delete(plugin);
+                MainFormHarness.Set(mForm, "mMenuManager", oldMenus);
+                mForm.InitializeLayout();
+            }
+            Assert.False(mForm.toolbarsMgr.Tools.Exists("MainWindowToolPlugin_Run"));
+        }
+
+        // The help keys hand their help file and topic to the system's help viewer (here MONO_HELP_VIEWER names a
+        // script the test writes, which records its arguments); a topic without a file of its own is in the main help
+        // file. Without a viewer the program reports it.
+        [Fact]
+        public void HelpKeysHandTheirFileAndTopicToTheHelpViewer()
+        {
+            string record = Path.Combine(MainFormHarness.EngineFolder, "help-viewer.txt");
+            string viewer = Path.Combine(MainFormHarness.EngineFolder, "help-viewer.sh");
+            File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" >> '" + record + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
+            string helpFile = Path.Combine(mForm.Engine.TestStandDirectory, "Doc", "Help", "TSHelp.chm");
+            Directory.CreateDirectory(Path.GetDirectoryName(helpFile));
+            File.WriteAllText(helpFile, "help");
+            string oldViewer = Environment.GetEnvironmentVariable("MONO_HELP_VIEWER");
+            try
+            {
+                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
+                // The viewer runs on its own: each click waits for its line.
+                Action<string, int> clickAndWait = (key, lines) =>
+                {
+                    Click(key);
+                    for (DateTime end = DateTime.Now.AddSeconds(5); DateTime.Now < end && (!File.Exists(record) || File.ReadAllLines(record).Length < lines);)
+                        Application.DoEvents();
+                };
+                clickAndWait("GUIDE_TO_DOCUMENTATION", 1);
+                MainFormHarness.Call(mForm, "OnViewDockablePane", mForm.stepInsertPaneCtrl);
+                mForm.stepInsertPaneCtrl.Focus();
+                Application.DoEvents();
+                clickAndWait("HELP_TOPIC", 2);
+                clickAndWait("TESTSTAND_HELP", 3);
+                Assert.Equal(new[] { helpFile + "::/9420", helpFile + "::/9405", helpFile }, File.ReadAllLines(record));
+
+                string shown = null;
+                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", Path.Combine(MainFormHarness.EngineFolder, "no-help-viewer"));
+                WhenOpen(IsMessageBox, f => { shown = MessageText(f); f.Close(); });
+                Click("GUIDE_TO_DOCUMENTATION");
+                Assert.Contains("help viewer could not load", shown);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", oldViewer);
+            }
+        }
+
+        // The patents file, the web resources and the discussion forum are opened by the system's viewer for their
+        // file or address; this machine has none, and the program reports it (the patents file by name).
+        [Fact]
+        public void FileAndWebKeysReportThatTheSystemHasNoViewer()
+        {
+            Directory.CreateDirectory(Path.Combine(mForm.Engine.TestStandDirectory, "Doc"));
+            File.WriteAllText(Path.Combine(mForm.Engine.TestStandDirectory, "Doc", "patents.txt"), "patents");
+            foreach (var key in new[] { Tuple.Create("PATENTS", "patents.txt"),
+                Tuple.Create("TESTSTAND_WEB_RESOURCES", ""), Tuple.Create("TESTSTAND_DISCUSSION_FORUM", "") })
+            {
+                string shown = null;
+                WhenOpen(IsMessageBox, f => { shown = MessageText(f); f.Close(); });
+                Click(key.Item1);
+                Assert.True(shown != null, key.Item1);
+                Assert.Contains(key.Item2, shown);
+            }
+        }
+
+        // A double click on the process model pane opens the active document's model file; elsewhere on the bar it opens nothing.
+        [Fact]
+        public void DoubleClickOnTheProcessModelPaneOpensTheModelFile()
+        {
+            Engine engine = mForm.Engine;
+            string stationModel = engine.StationModelSequenceFilePath;
+            string modelPath = Path.Combine(MainFormHarness.EngineFolder, "StatusBarModel.seq");
+            engine.NewSequenceFile().Save(modelPath);
+            engine.StationModelSequenceFilePath = modelPath;
+            SequenceFileDocument doc = NewDocument();
+            SequenceFileDocument model = null;
+            var ctrl = (MainFormStatusBarCtrl)MainFormHarness.Get(mForm, "statusBarCtrl");
+            Func<string, System.Drawing.Point> paneCenter = name =>
+            {
+                var label = (ToolStripItem)ctrl.statusBar.Panes[name].GetType().GetProperty("Label", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ctrl.statusBar.Panes[name]);
+                return label.Owner.PointToScreen(new System.Drawing.Point(label.Bounds.X + label.Bounds.Width / 2, label.Bounds.Y + label.Bounds.Height / 2));
+            };
+            try
+            {
+                int open = mForm.MdiChildren.Length;
+                Cursor.Position = paneCenter("User");
+                MainFormHarness.Call(ctrl, "statusBar_DblClick", ctrl.statusBar, EventArgs.Empty);
+                Application.DoEvents();
+                Assert.Equal(open, mForm.MdiChildren.Length);
+
+                Cursor.Position = paneCenter("ProcessModel");
+                MainFormHarness.Call(ctrl, "statusBar_DblClick", ctrl.statusBar, EventArgs.Empty);
+                Application.DoEvents();
+                model = mForm.MdiChildren.OfType<SequenceFileDocument>().FirstOrDefault(d => d.SequenceFile.Path == modelPath);
+                Assert.NotNull(model);
+            }
+            finally
+            {
+                engine.StationModelSequenceFilePath = stationModel;
+                CloseDocuments(doc, model);
+            }
+        }
+
+        // Opening the Tools menu lists the engine's tool menu items (from its configuration), once each time it opens;
+        // a click runs the item's program; an item whose program cannot start reports the error.
+        [Fact]
+        public void ToolsMenuItemsRunTheirProgramAndReportAFailure()
+        {
+            PropertyObject config = mForm.Engine.GetEngineConfigFile(PropertyObjectFileTypes.PropertyObjectFileType_Engine).Data;
+            string record = Path.Combine(MainFormHarness.EngineFolder, "tools-menu.txt");
+            config.SetValString("ToolMenu.Record.Item", 1, "Record");
+            config.SetValString("ToolMenu.Record.Command", 1, "/bin/sh");
+            config.SetValString("ToolMenu.Record.Arguments", 1, "-c \"echo ran > '" + record + "'\"");
+            config.SetValString("ToolMenu.Missing.Item", 1, "Missing");
+            config.SetValString("ToolMenu.Missing.Command", 1, Path.Combine(MainFormHarness.EngineFolder, "no-such-tool"));
+            var menu = (PopupMenuTool)mForm.toolbarsMgr.Tools["TOOLS"];
+            Func<ToolBase[]> items = () => menu.Tools.Cast<ToolBase>().Where(t => t.Key.StartsWith("DYNAMIC_MENU_ITEM_ToolsItem")).ToArray();
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    MainFormHarness.Call(mForm, "toolbarsMgr_BeforeToolDropdown", mForm.toolbarsMgr, new BeforeToolDropdownEventArgs(menu));
+                    MainFormHarness.Call(mForm, "toolbarsMgr_AfterToolCloseup", mForm.toolbarsMgr, new ToolDropdownEventArgs(menu));
+                }
+                Assert.Equal(new[] { "Record", "Missing" }, items().Select(t => t.SharedProps.Caption));
+
+                Click(items()[0].Key);
+                for (DateTime end = DateTime.Now.AddSeconds(5); DateTime.Now < end && !File.Exists(record);)
+                    Application.DoEvents();
+                Assert.True(File.Exists(record));
+
+                string shown = null;
+                WhenOpen(IsMessageBox, f => { shown = MessageText(f); f.Close(); });
+                Click(items()[1].Key);
+                Assert.Contains("no-such-tool", shown);
+            }
+            finally
+            {
+                config.DeleteSubProperty("ToolMenu", 0);
+            }
+        }
+    }
+}
+
+namespace MainWindowToolPlugin
+{
+    // Test input: a custom tool plug-in that the test copies into the editor's plug-in folder (the provider type is
+    // named after the module file). "Run" records its click; "Fail" throws.
+    public class CustomToolInformationProvider : SeqEdit.ICustomToolInformationProvider
+    {
+        public CustomToolInformationProvider(NationalInstruments.TestStand.Interop.API.Engine engine) { }
+
+        public string KeyPrefix { get { return "MainWindowToolPlugin_"; } }
+        public int Version { get { return 1; } }
+
+        public System.Collections.Generic.List<SeqEdit.MenuManager.TSMenuCategoryInfo> GetTools()
+        {
+            return new System.Collections.Generic.List<SeqEdit.MenuManager.TSMenuCategoryInfo> { new SeqEdit.MenuManager.TSMenuCategoryInfo("Plug-in", new System.Collections.Generic.List<SeqEdit.MenuManager.TSMenuItemInfo> {
+                new SeqEdit.MenuManager.TSMenuItemInfo("MainWindowToolPlugin_Run", SeqEdit.ToolType.ButtonTool, null, null, new Tool(false)),
+                new SeqEdit.MenuManager.TSMenuItemInfo("MainWindowToolPlugin_Fail", SeqEdit.ToolType.ButtonTool, null, null, new Tool(true)) }) };
+        }
+
+        public System.Collections.Generic.List<SeqEdit.ICustomToolItemInfo> GetMenuItems()
+        {
+            return new System.Collections.Generic.List<SeqEdit.ICustomToolItemInfo> { new Item("MainWindowToolPlugin_Run"), new Item("MainWindowToolPlugin_Fail") };
+        }
+
+        public System.Collections.Generic.List<SeqEdit.ICustomToolbarInfo> GetToolbars() { return new System.Collections.Generic.List<SeqEdit.ICustomToolbarInfo>(); }
+        public System.Collections.Generic.List<SeqEdit.ICustomToolItemInfo> GetToolbarItems() { return new System.Collections.Generic.List<SeqEdit.ICustomToolItemInfo>(); }
+
+        class Item : SeqEdit.ICustomToolItemInfo
+        {
+            public Item(string key) { Key = key; }
+            public string Key { get; }
+            public bool IsFirstInGroup { get { return false; } }
+            public string OwnerKey { get { return "TOOLS"; } }
+            public string RelativeItemKey { get { return "CommandKind_CustomizeTools"; } }
+            public SeqEdit.ToolPosition Position { get { return SeqEdit.ToolPosition.Below; } }
+        }
+
+        class Tool : SeqEdit.ICustomButtonTool
+        {
+            readonly bool mFails;
+            public Tool(bool fails) { mFails = fails; }
+            public string GetCaption(SeqEdit.DocumentBase activeDocument) { return mFails ? "Failing tool" : "Plug-in tool"; }
+            public bool GetIsEnabled(SeqEdit.DocumentBase activeDocument) { return true; }
+            public bool GetToggleState(SeqEdit.DocumentBase activeDocument) { return false; }
+            public void OnClicked(SeqEdit.DocumentBase activeDocument)
+            {
+                if (mFails)
+                    throw new System.InvalidOperationException("The plug-in tool failed.");
+                System.AppDomain.CurrentDomain.SetData("MainWindowToolPlugin.Clicked", true);
+            }
+        }
     }
 }

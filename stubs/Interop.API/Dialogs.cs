@@ -259,7 +259,7 @@ namespace NationalInstruments.TestStand.Interop.API
         string TestStandDirectory { get; }
         string GetTestStandPath(TestStandPaths which);
         void LaunchExternalViewer(string path);
-        void DisplayHelpFile(string helpFile, string a, string b, string c, string d, string e);
+        void DisplayHelpFile(string a, string helpFile, string b, string c, string d, string e);
         string GetLicenseDescription(LicenseTypes licenseType);
         bool GetProductRegistrationInfo(out string name, out string company, out string serialNumber);
         bool DisplayFileDialog(string dlgTitle, string okBtnText, string initialPath, out string[] selectedPaths, out string[] absolutePaths,
@@ -275,13 +275,14 @@ namespace NationalInstruments.TestStand.Interop.API
         internal string RegisteredCompany = "";
         internal string SerialNumber = "";
 
-        public void DisplayHelpFile(string helpFile, string a, string b, string c, string d, string e)
+        // The help file (second argument) is opened by the system's help viewer.
+        public void DisplayHelpFile(string a, string helpFile, string b, string c, string d, string e)
         {
             if (!File.Exists(helpFile))
             {
                 throw new COMException("The help file '" + helpFile + "' was not found.");
             }
-            LaunchExternalViewer(helpFile);
+            System.Windows.Forms.Help.ShowHelp(null, helpFile);
         }
 
         public string GetLicenseDescription(LicenseTypes licenseType) => "Unlicensed (" + licenseType + ")";

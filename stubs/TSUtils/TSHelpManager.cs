@@ -28,10 +28,15 @@ namespace NationalInstruments.TestStand.TSUtils
 
         public static void DisplayHelpTopic(Engine engine, Control parent, string helpFile, int helpTopic)
         {
+            // Without a file of its own a topic is in the engine's main help file; the system's help viewer opens
+            // the file (and reports a file or viewer it cannot find).
+            if (string.IsNullOrEmpty(helpFile) && engine != null)
+                helpFile = Path.Combine(engine.TestStandDirectory, "Doc", "Help", "TSHelp.chm");
             LastHelpFile = helpFile ?? string.Empty;
             LastHelpTopic = helpTopic;
-            if (!string.IsNullOrEmpty(helpFile) && File.Exists(helpFile))
-                Help.ShowHelp(parent, helpFile, HelpNavigator.TopicId, helpTopic.ToString());
+            // The overload with a topic string is the one that reaches the viewer on every platform ("file::/topic").
+            if (!string.IsNullOrEmpty(helpFile))
+                Help.ShowHelp(parent, helpFile, helpTopic.ToString());
         }
     }
 }
