@@ -56,5 +56,21 @@ namespace SeqEdit.Tests
             MainFormHarness.Set(form, "mCloseWithoutPromptingToSave", false);
             Application.DoEvents();
         }
+
+        // Acts on the first open form that matches once it shows (a modal dialog); dispose to stop waiting.
+        public static Timer WhenShown(Func<Form, bool> match, Action<Form> act)
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form form = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Cast<Form>(Application.OpenForms), match);
+                if (form == null)
+                    return;
+                timer.Stop();
+                act(form);
+            };
+            timer.Start();
+            return timer;
+        }
     }
 }

@@ -31,7 +31,10 @@ namespace SeqEdit.Tests
         // The Properties tab's category list: choosing a category shows its panel.
         object ShowCategory(string category, string field)
         {
+            StepDocuments.ClickTool(mForm, "VIEW_STEP_SETTINGS_PANE");
             object tabPage = MainFormHarness.Get(mForm.StepSettingsControl, "mPropertiesTabPageControl");
+            object tabs = MainFormHarness.Get(mForm.StepSettingsControl, "mSettingsTabControl");
+            tabs.GetType().GetProperty("SelectedTab").SetValue(tabs, tabPage.GetType().GetProperty("Tab").GetValue(tabPage));
             object settings = MainFormHarness.Get(tabPage, "mPropertySettingsCtrl");
             var tree = (TreeView)MainFormHarness.Get(settings, "mTreeView");
             tree.SelectedNode = tree.Nodes.Cast<TreeNode>().First(n => n.Tag.ToString() == category);
@@ -108,6 +111,287 @@ namespace SeqEdit.Tests
                 Assert.Equal("RunState.LoopIndex < 3", preview.Text);
                 expression.SetControlValue("RunState.LoopIndex < (3");
                 Assert.Equal("Expected ')' in expression.", preview.Text);
+            }
+            finally
+            {
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
+        // The Run Options panel: a load option that differs from the file's shows the error icon beside the box, the
+        // file's own option clears it; the choice lands on both steps and one Undo takes it back.
+        [Fact]
+        public void RunOptionsShowTheErrorIconWhenTheStepsLoadOptionDiffersFromTheFiles()
+        {
+            SequenceFileDocument doc = StepDocuments.Open(mForm, "RunOptions.seq", (engine, file) =>
+            {
+                file.ModuleLoadOption = ModuleLoadOptions.mlPreloadWhenOpened;
+                file.ModuleUnloadOption = ModuleUnloadOptions.muUnloadWhenClosed;
+                StepDocuments.AddStep(engine, file.GetSequence(0), "", "Action", "First");
+                StepDocuments.AddStep(engine, file.GetSequence(0), "", "Action", "Second");
+            });
+            try
+            {
+                StepDocuments.Select(doc, 0, 1);
+                object panel = ShowCategory("RunOptions", "mRunSettingsPanel");
+                var load = (TSComboBox)MainFormHarness.Get(panel, "mLoadOptionComboBox");
+                var unload = (TSComboBox)MainFormHarness.Get(panel, "mUnloadOptionComboBox");
+                var errors = (ErrorProvider)MainFormHarness.Get(panel, "mErrorProvider");
+                Assert.NotEqual("", errors.GetError(load));
+                Assert.NotEqual("", errors.GetError(unload));
+
+                Assert.True(load.SetControlValue(ModuleLoadOptions.mlPreloadWhenOpened));
+                Assert.All(new[] { 0, 1 }, i => Assert.Equal(ModuleLoadOptions.mlPreloadWhenOpened, StepDocuments.MainStep(doc, i).ModuleLoadOption));
+                Assert.Equal("", errors.GetError(load));
+                Assert.True(unload.SetControlValue(ModuleUnloadOptions.muUnloadWhenClosed));
+                Assert.Equal("", errors.GetError(unload));
+
+                Assert.True(load.SetControlValue(ModuleLoadOptions.mlLoadDynamic));
+                Assert.NotEqual("", errors.GetError(load));
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.All(new[] { 0, 1 }, i => Assert.Equal(ModuleLoadOptions.mlPreloadWhenOpened, StepDocuments.MainStep(doc, i).ModuleLoadOption));
+                Assert.Equal("", errors.GetError(load));
+            }
+            finally
+            {
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
+        // The Looping panel: a fixed count and a pass/fail count write their four expressions on both steps; a pass/fail
+        // count above the maximum number of loops shows its error, a larger maximum clears it.
+        [Fact]
+        public void LoopTypesWriteTheirExpressionsAndACountAboveTheMaximumShowsItsError()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("Loop.seq", "First", "Second");
+            try
+            {
+                StepDocuments.Select(doc, 0, 1);
+                object panel = ShowCategory("LoopOptions", "mLoopSettingsPanel");
+                var loopType = (TSComboBox)MainFormHarness.Get(panel, "mLoopTypeComboBox");
+                Assert.True(loopType.SetControlValue("FixedNumLoops"));
+                object fixedLoops = MainFormHarness.Get(panel, "mFixedNumLoopsCtrl");
+                Assert.True(((TSTextBox)MainFormHarness.Get(fixedLoops, "mNumLoopsTextBox")).SetControlValue(5));
+                Assert.All(new[] { 0, 1 }, i =>
+                {
+                    Step step = StepDocuments.MainStep(doc, i);
+                    Assert.Equal("RunState.LoopIndex = 0", step.LoopInitExpression);
+                    Assert.Equal("RunState.LoopIndex += 1", step.LoopIncExpression);
+                    Assert.Equal("RunState.LoopIndex < 5", step.LoopWhileExpression);
+                    Assert.Equal("RunState.LoopNumPassed / RunState.LoopNumIterations < 1 ? \"Failed\" : \"Passed\"", step.LoopStatusExpression);
+                });
+
+                Assert.True(loopType.SetControlValue("PassFailCount"));
+                object passFail = MainFormHarness.Get(panel, "mPassFailCountLoopCtrl");
+                var count = (TSTextBox)MainFormHarness.Get(passFail, "mNumberOfLoopsTextBox");
+                Assert.True(count.SetControlValue(3));
+                Assert.All(new[] { 0, 1 }, i =>
+                {
+                    Step step = StepDocuments.MainStep(doc, i);
+                    Assert.Equal("RunState.LoopIndex = 0", step.LoopInitExpression);
+                    Assert.Equal("RunState.LoopIndex < 100 && RunState.LoopNumPassed < 3", step.LoopWhileExpression);
+                    Assert.Equal("RunState.LoopNumPassed >= 3 ? \"Passed\" : \"Failed\"", step.LoopStatusExpression);
+                });
+
+                var maximum = (TSTextBox)MainFormHarness.Get(passFail, "mMaxNumLoopsTextBox");
+                var errors = (ErrorProvider)MainFormHarness.Get(passFail, "mOldErrorProvider");
+                Assert.True(maximum.SetControlValue(2));
+                Assert.Equal("RunState.LoopIndex < 2 && RunState.LoopNumPassed < 3", StepDocuments.MainStep(doc, 1).LoopWhileExpression);
+                Assert.NotEqual("", errors.GetError(count));
+                Assert.True(maximum.SetControlValue(50));
+                Assert.Equal("", errors.GetError(count));
+            }
+            finally
+            {
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
+        // The Post Actions panel: a custom condition moves the pass and fail actions to the true and false actions;
+        // "Goto" a step and "Callback" a sequence store their targets on both steps and show their target boxes.
+        [Fact]
+        public void PostActionsCustomConditionGotoAStepAndCallbackASequence()
+        {
+            SequenceFileDocument doc = StepDocuments.Open(mForm, "PostActions.seq", (engine, file) =>
+            {
+                file.InsertSequence(new Sequence { Name = "Cleanup Handler" }, 1);
+                foreach (string name in new[] { "First", "Second", "Target" })
+                    StepDocuments.AddStep(engine, file.GetSequence(0), "", "Action", name);
+            });
+            try
+            {
+                StepDocuments.Select(doc, 0, 1);
+                object panel = ShowCategory("PostActions", "mPostActionSettingsPanel");
+                Assert.True(((TSCheckBox)MainFormHarness.Get(panel, "mCustomConditionCheckBox")).SetControlValue(true));
+                Assert.True(((TSExprTextBox)MainFormHarness.Get(panel, "mCustomExpressionTextBox")).SetControlValue("RunState.LoopIndex > 1"));
+                Assert.True(((TSComboBox)MainFormHarness.Get(panel, "mCustomTrueActionComboBox")).SetControlValue("Goto"));
+                var gotoTarget = (TSComboBox)MainFormHarness.Get(panel, "mCustomTrueGotoTargetComboBox");
+                Assert.True(gotoTarget.Visible);
+                Assert.True(gotoTarget.SetControlValue("Target"));
+                Assert.True(((TSComboBox)MainFormHarness.Get(panel, "mCustomFalseActionComboBox")).SetControlValue("Cback"));
+                var callback = (TSExprTextBox)MainFormHarness.Get(panel, "mCustomFalseGotoSequenceExprTextBox");
+                Assert.True(callback.Visible);
+                Assert.True(callback.SetControlValue("\"Cleanup Handler\""));
+                Assert.True(((Control)MainFormHarness.Get(panel, "mCustomTrueGroupBox")).Visible);
+                Assert.False(((Control)MainFormHarness.Get(panel, "mPassGroupBox")).Visible);
+                Assert.All(new[] { 0, 1 }, i =>
+                {
+                    Step step = StepDocuments.MainStep(doc, i);
+                    Assert.Equal("RunState.LoopIndex > 1", step.CustomActionExpression);
+                    Assert.Equal("Goto", step.CustomTrueAction);
+                    Assert.Equal("Target", step.CustomTrueActionTargetByExpr);
+                    Assert.Equal("Cback", step.CustomFalseAction);
+                    Assert.Equal("\"Cleanup Handler\"", step.CustomFalseActionTargetByExpr);
+                    Assert.Equal("Next", step.PassAction);
+                });
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.All(new[] { 0, 1 }, i => Assert.Equal("", StepDocuments.MainStep(doc, i).CustomFalseActionTargetByExpr));
+            }
+            finally
+            {
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
+        // The Requirements panel: text pasted in (plain and "(cf. ...)" references, comma separated) becomes requirement
+        // links on both steps; one Undo takes them back.
+        [Fact]
+        public void RequirementsPastedLandOnBothStepsAndOneUndoTakesThemBack()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("Requirements.seq", "First", "Second");
+            try
+            {
+                StepDocuments.Select(doc, 0, 1);
+                var requirements = (RequirementsPropertyControl)MainFormHarness.Get(ShowCategory("Requirements", "mRequirementsSettingsPanel"), "mPropertyControl");
+                requirements.InsertData(new DataObject(DataFormats.Text, "REQ-7, (cf. SPEC-2)"), 0, "Insert");
+                Assert.All(new[] { 0, 1 }, i =>
+                {
+                    PropertyObject links = StepDocuments.MainStep(doc, i).Requirements.GetPropertyObject("Links", 0);
+                    Assert.Equal(2, links.GetNumElements());
+                    Assert.Equal("REQ-7", links.GetValStringByOffset(0, 0));
+                    Assert.Equal("SPEC-2", links.GetValStringByOffset(1, 0));
+                });
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.All(new[] { 0, 1 }, i => Assert.Equal(0, StepDocuments.MainStep(doc, i).Requirements.GetPropertyObject("Links", 0).GetNumElements()));
+            }
+            finally
+            {
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
+        // The Additional Results panel: the add button gives both steps a custom result, the remove button takes the
+        // selected one away again.
+        [Fact]
+        public void AdditionalResultsAddAndRemoveOnBothSteps()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("Results.seq", "First", "Second");
+            try
+            {
+                StepDocuments.Select(doc, 0, 1);
+                object editor = MainFormHarness.Get(ShowCategory("AdditionalResults", "mAdditionalResultsSettingsPanel"), "mAdditionalResultsUserControl");
+                ((Button)MainFormHarness.Get(editor, "mAddButton")).PerformClick();
+                Application.DoEvents();
+                Assert.All(new[] { 0, 1 }, i =>
+                {
+                    PropertyObject results = StepDocuments.MainStep(doc, i).AsPropertyObject().GetPropertyObject(AdditionalResultsUserControl.CustomResultsLookupString, 0);
+                    Assert.Equal(1, results.GetNumElements());
+                    Assert.Equal("\"Result\"", results.GetPropertyObjectByOffset(0, 0).GetValString("Name", 0));
+                });
+                var remove = (Button)MainFormHarness.Get(editor, "mRemoveButton");
+                Assert.True(remove.Enabled);
+                remove.PerformClick();
+                Application.DoEvents();
+                Assert.All(new[] { 0, 1 }, i => Assert.Equal(0, StepDocuments.MainStep(doc, i).AsPropertyObject().GetPropertyObject(AdditionalResultsUserControl.CustomResultsLookupString, 0).GetNumElements()));
+            }
+            finally
+            {
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
+        static T Find<T>(Control root, Func<T, bool> match) where T : Control
+        {
+            foreach (Control child in root.Controls)
+            {
+                if (child is T found && match(found))
+                    return found;
+                T inner = Find(child, match);
+                if (inner != null)
+                    return inner;
+            }
+            return null;
+        }
+
+        // The step-type tab of a step type with an edit substep shows the substep's button; the button runs the substep
+        // (its dialog edits the step) and one Undo takes the edit back. The Edit menu's first panel-or-substep entry
+        // runs the same substep; cancelling its dialog changes nothing.
+        [Fact]
+        public void StepTypeTabButtonRunsItsSubstep()
+        {
+            SequenceFileDocument doc = StepDocuments.Open(mForm, "Substep.seq", (engine, file) =>
+                StepDocuments.AddStep(engine, file.GetSequence(0), "", "Wait", "Pause"));
+            try
+            {
+                StepDocuments.ClickTool(mForm, "VIEW_STEP_SETTINGS_PANE");
+                StepDocuments.Select(doc, 0);
+                Assert.Empty(mForm.StepSettingsControl.GetStepTypeTabs());
+                Assert.Equal(new[] { "Edit Wait Settings" }, mForm.StepSettingsControl.GetEditSubsteps().Select(s => s.Text).ToArray());
+                // The step type's tab, chosen as the user chooses it.
+                var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)MainFormHarness.Get(mForm.StepSettingsControl, "mSettingsTabControl");
+                tabs.SelectedTab = tabs.Tabs.Cast<Infragistics.Win.UltraWinTabControl.UltraTab>()
+                    .First(t => t.Visible && t.TabPage != null && t.TabPage.GetType().Name == "StepTypeTabPageCtrl");
+                Application.DoEvents();
+                var button = Find<Button>(mForm.StepSettingsControl, b => b.Text == "Edit Wait Settings");
+                Assert.NotNull(button);
+                Control panel = button.Parent;
+                while (panel.GetType().Name != "DefaultStepTypeSettingsCtrl")
+                    panel = panel.Parent;
+                using (StepDocuments.WhenShown(f => f.Text == "Edit Wait Settings", f =>
+                {
+                    f.Controls.OfType<TextBox>().ElementAt(1).Text = "waits for the fixture";
+                    f.DialogResult = DialogResult.OK;
+                }))
+                    MainFormHarness.Call(panel, "EditStepButton_Click", button, EventArgs.Empty);
+                Assert.Equal("waits for the fixture", StepDocuments.MainStep(doc, 0).Comment);
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.Equal("", StepDocuments.MainStep(doc, 0).Comment);
+
+                bool shown = false;
+                using (StepDocuments.WhenShown(f => f.Text == "Edit Wait Settings", f => { shown = true; f.DialogResult = DialogResult.Cancel; }))
+                    StepDocuments.ClickTool(mForm, "FIRST_EDIT_PANEL_OR_SUBSTEP");
+                Assert.True(shown);
+                Assert.Equal("", StepDocuments.MainStep(doc, 0).Comment);
+            }
+            finally
+            {
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
+        // The custom properties view shows the selected step's own properties; a value edited there lands on the step
+        // and one Undo takes it back.
+        [Fact]
+        public void CustomPropertiesViewEditsTheStepsPropertyWithOneUndo()
+        {
+            SequenceFileDocument doc = StepDocuments.Open(mForm, "Custom.seq", (engine, file) =>
+            {
+                Step step = StepDocuments.AddStep(engine, file.GetSequence(0), "", "Action", "Probe");
+                step.NewSubProperty("Channel", PropertyValueTypes.String, false, "", 0);
+                step.SetValString("Channel", 0, "A");
+            });
+            try
+            {
+                StepDocuments.Select(doc, 0);
+                var view = (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewNet)MainFormHarness.Get(ShowCategory("Custom", "mCustomSettingsPanel"), "VariablesViewControl");
+                var channel = (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)Enumerable.Range(0, view.Root.GetNumChildren())
+                    .Select(i => view.Root.GetChild(i)).First(d => ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)d).PropertyObject.Name == "Channel");
+                var value = (NationalInstruments.TestStand.TSDotNetUIControls.ValueColumn)view.GetColumn(1);
+                Assert.Equal("A", value.GetStringValue(channel, null));
+                Assert.True(value.SetStringValue(channel, "B", null));
+                Assert.Equal("B", StepDocuments.MainStep(doc, 0).GetValString("Channel", 0));
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.Equal("A", StepDocuments.MainStep(doc, 0).GetValString("Channel", 0));
             }
             finally
             {

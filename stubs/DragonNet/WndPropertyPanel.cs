@@ -28,9 +28,10 @@ namespace DragonNet
         public bool Contains(int row) { return mRows.Contains(row); }
         public IList<int> CreateOrderedIndexList() { return new List<int>(mRows); }
 
+        // A row the panel does not show is not selected.
         public void Add(int row)
         {
-            if (row >= 0 && mRows.Add(row))
+            if (row >= 0 && (mPanel == null || row < mPanel.GetNumberOfLines()) && mRows.Add(row))
                 Changed();
         }
 
@@ -219,8 +220,11 @@ namespace DragonNet.WndPropertyPanel
                         RestorePaths(mRoot, "", new HashSet<string>(expanded));
                 }
                 RowsChanged();
-                SelectedRows.TrimExcessIndices(GetNumberOfLines());
-                if (mFocusRow >= GetNumberOfLines())
+                // The rows are counted only when there is a selection or focus to keep in range: a new root
+                // need not answer before its owner has filled it.
+                if (SelectedRows.Count > 0)
+                    SelectedRows.TrimExcessIndices(GetNumberOfLines());
+                if (mFocusRow >= 0 && mFocusRow >= GetNumberOfLines())
                     mFocusRow = GetNumberOfLines() - 1;
             }
         }

@@ -59,7 +59,7 @@ namespace Infragistics.Win.UltraWinTabControl
         public int Index { get { return mOwner == null ? -1 : mOwner.Tabs.IndexOf(this); } }
         public bool Selected { get { return mOwner != null && mOwner.SelectedTab == this; } set { if (value && mOwner != null) mOwner.SelectedTab = this; } }
 
-        // Setting it moves the tab so that it is that one among the visible tabs.
+        // The tab's place in the display order (hidden tabs keep their places); setting it moves the tab there.
         public int VisibleIndex
         {
             get { return mOwner == null || !mVisible ? -1 : mOwner.VisibleTabs.IndexOf(this); }
@@ -122,9 +122,7 @@ namespace Infragistics.Win.UltraWinTabControl
         {
             if (!mList.Remove(tab))
                 return;
-            List<UltraTab> visible = mList.Where(t => t.Visible).ToList();
-            int at = visibleIndex < 0 ? 0 : visibleIndex < visible.Count ? mList.IndexOf(visible[visibleIndex]) : mList.Count;
-            mList.Insert(at, tab);
+            mList.Insert(Math.Max(0, Math.Min(visibleIndex, mList.Count)), tab);
             mOwner.TabsChanged();
         }
 
@@ -154,7 +152,8 @@ namespace Infragistics.Win.UltraWinTabControl
         public Size TabPadding { get; set; }
         public UltraTabSharedControlsPage SharedControlsPage { get; set; }
         public UltraTab ActiveTab { get { return mSelected; } set { SelectedTab = value; } }
-        public List<UltraTab> VisibleTabs { get { return Tabs.Where(t => t.Visible).ToList(); } }
+        // The tabs in display order, hidden ones in their places.
+        public List<UltraTab> VisibleTabs { get { return Tabs.ToList(); } }
         public bool IsUpdating { get { return mUpdate > 0; } }
         public AlphaBlendMode AlphaBlendMode { get; set; }
         public ControlUIElementBase ControlUIElement { get { return new ControlUIElementBase(this); } }
@@ -265,7 +264,7 @@ namespace Infragistics.Win.UltraWinTabControl
             mSyncing = true;
             try
             {
-                List<UltraTab> visible = VisibleTabs;
+                List<UltraTab> visible = Tabs.Where(t => t.Visible).ToList();
                 mHeader.TabPages.Clear();
                 foreach (UltraTab t in visible)
                     mHeader.TabPages.Add(new TabPage(t.Text) { Tag = t });

@@ -1,8 +1,9 @@
 // Stand-in for the ActiveX adapter's server list: type libraries registered by path, with their classes,
-// interfaces and members (no COM here, so a library holds what was added to it).
+// interfaces and members (no COM here: a library file in the stand-in's own XML lists them).
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace NationalInstruments.TestStand.Interop.AdapterAPI
 {
@@ -62,12 +63,62 @@ namespace NationalInstruments.TestStand.Interop.AdapterAPI
         public ActiveXCoClasses CoClasses { get; } = new ActiveXCoClasses();
         public ActiveXInterfaces Interfaces { get; } = new ActiveXInterfaces();
 
-        // Checks that the library's file is still there.
+        private bool mLoaded;
+
+        // Checks that the library's file is still there and reads its contents once.
         public void LoadTypeLibrary()
         {
             if (!System.IO.File.Exists(Path))
             {
                 throw new System.Runtime.InteropServices.COMException("Type library not found: " + Path);
+            }
+            if (!mLoaded)
+            {
+                mLoaded = true;
+                Read();
+            }
+        }
+
+        // A library in the stand-in's own XML: <typelib><interface name="I"><method|propget|propput|propputref name="M"/>
+        // </interface><coclass name="C" interfaces="I,J"/></typelib>. Other files (binary libraries) hold nothing.
+        private void Read()
+        {
+            var doc = new System.Xml.XmlDocument();
+            try
+            {
+                doc.Load(Path);
+            }
+            catch (Exception e) when (e is System.Xml.XmlException || e is System.IO.IOException)
+            {
+                return;
+            }
+            string[] kinds = { "", "method", "propget", "propput", "propputref" };
+            foreach (System.Xml.XmlElement i in doc.DocumentElement.SelectNodes("interface"))
+            {
+                var itf = new ActiveXInterface("{" + Guid.NewGuid().ToString().ToUpperInvariant() + "}", i.GetAttribute("name"), 0x1000);
+                foreach (System.Xml.XmlElement m in i.ChildNodes.OfType<System.Xml.XmlElement>())
+                {
+                    int kind = Array.IndexOf(kinds, m.Name);
+                    if (kind > 0)
+                    {
+                        itf.DispatchMembers.Items.Add(new ActiveXMember(m.GetAttribute("name"), (ActiveXModuleMemberTypes)kind, itf.DispatchMembers.Count + 1, 0));
+                    }
+                }
+                Interfaces.Items.Add(itf);
+            }
+            foreach (System.Xml.XmlElement c in doc.DocumentElement.SelectNodes("coclass"))
+            {
+                var coClass = new ActiveXCoClass("{" + Guid.NewGuid().ToString().ToUpperInvariant() + "}", c.GetAttribute("name"), 0x2);
+                foreach (string name in c.GetAttribute("interfaces").Split(','))
+                {
+                    ActiveXInterface itf = Interfaces.Items.Find(x => x.Name == name.Trim());
+                    if (itf != null)
+                    {
+                        coClass.Interfaces.Items.Add(itf);
+                        coClass.mImplFlags.Add(0);
+                    }
+                }
+                CoClasses.Items.Add(coClass);
             }
         }
     }

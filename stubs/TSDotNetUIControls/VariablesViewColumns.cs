@@ -147,16 +147,23 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             VariablesViewNet view = data.VariablesViewControl;
             if (view != null && !view.OnEditingFile(new EditingFileEventArgs(data, kind, objects)))
                 return false;
+            // The edit is one undo item of the file.
+            var undo = new VariablesViewNet.VariablesViewUndoItemCreator(kind, data.File, ColumnName, view?.Engine, view != null && view.SupportUndo);
+            undo.BeginEdit(data.PropertyObject);
             try
             {
                 edit();
             }
             catch (Exception e)
             {
+                undo.EndEdit();
                 view?.ShowError(e);
                 return false;
             }
+            undo.EndEdit();
             view?.OnFileEdited(new FileEditedEventArgs(valuesOnly, data, kind, objects));
+            if (undo.HaveEditsBeenMade)
+                undo.CreateAndPostUndoItem(0, data.ApplicationSite, data.LocationDetails);
             data.RefreshParentIfSortingThisColumn(this);
             return true;
         }

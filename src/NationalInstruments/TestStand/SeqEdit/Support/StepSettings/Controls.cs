@@ -527,6 +527,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
     {
         private readonly PropertyBinding mBinding;
         private bool mRefreshing;
+        private bool mSettingText;
         private bool mModified;
         private bool mHasMultipleValues;
         private bool mReadOnly;
@@ -751,6 +752,24 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             return done;
         }
 
+        // Text the program sets is not a user change.
+        public override string Text
+        {
+            get { return base.Text; }
+            set
+            {
+                mSettingText = true;
+                try
+                {
+                    base.Text = value;
+                }
+                finally
+                {
+                    mSettingText = false;
+                }
+            }
+        }
+
         private void OnChange(object sender, EventArgs e)
         {
             if (mRefreshing)
@@ -758,7 +777,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
                 return;
             }
             mModified = true;
-            if (UserChange != null)
+            if (UserChange != null && !mSettingText)
             {
                 UserChange(this, EventArgs.Empty);
             }
