@@ -118,7 +118,7 @@ namespace SeqEdit
         {
             // Ensure that the ListBox has a selected item.
             return (mCurrAssociatedDoc != null &&
-                    mCurrAssociatedDoc.mExecutionViewManager.RunState == ExecutionRunStates.ExecRunState_Stopped &&
+                    mCurrAssociatedDoc.mExecutionViewManager.RunState == ExecutionRunStates.ExecRunState_Paused &&
                     mCallStackListBox.ItemIndex >= 0);            
         }
         

@@ -449,6 +449,9 @@ namespace SeqEdit
             // rejects them as already in use.
             this.mDockManager.ControlPanes.Clear();    // Calls the dock manager to remove all control panes. Otherwise it complains some controls are still in use.
 
+            // Back under the main form before moving and resizing: a form detached from its MDI parent on Mono
+            // still answers size changes through the MDI window manager it had, which needs the parent.
+            this.MdiParent = MainForm.GetMainForm();
             Location = Point.Empty;
 
             this.SetSizeToDefault();

@@ -59,6 +59,10 @@ namespace SeqEdit
         /// </summary>
         public void AssociateWithDocument(ExecutionDocument exeDoc)
         {
+            // Activating the document that is already active (Mono raises MdiChildActivate again for it) keeps the
+            // connection, so that the watches keep the values they compare the next ones with.
+            if (exeDoc == mCurrentAssociatedDoc)
+                return;
             // A document that is disposing or already disposed is skipped, so no clearing is
             // attempted against its torn-down view manager.
             if (mCurrentAssociatedDoc != null && !mCurrentAssociatedDoc.Disposing && !mCurrentAssociatedDoc.IsDisposed)

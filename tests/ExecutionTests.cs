@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
 using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.Interop.AdapterAPI;
 using Xunit;
 
 namespace SeqEdit.Tests
@@ -76,9 +77,12 @@ namespace SeqEdit.Tests
             string path = Path.Combine(MainFormHarness.EngineFolder, fileName);
             file.Save(path);
             MainFormHarness.Call(mForm, "OpenFiles", new List<string> { path });
-            Pump(() => mForm.ActiveMdiChild is SequenceFileDocument);
-            var doc = (SequenceFileDocument)mForm.ActiveMdiChild;
-            Assert.Equal(path, doc.SequenceFile.Path);
+            Pump(() => mForm.ActiveMdiChild is SequenceFileDocument active && active.SequenceFile.Path == path);
+            SequenceFileDocument doc = mForm.MdiChildren.OfType<SequenceFileDocument>().FirstOrDefault(d => d.Visible && d.SequenceFile.Path == path);
+            Assert.NotNull(doc);
+            // The window the user works in is in front (an activation left over from closing other windows may follow).
+            doc.Activate();
+            Pump(() => mForm.ActiveMdiChild == doc, 5);
             return doc;
         }
 
@@ -103,7 +107,12 @@ namespace SeqEdit.Tests
             foreach (Form doc in docs)
                 if (doc != null && !doc.IsDisposed)
                     doc.Close();
-            Application.DoEvents();
+            // Lets the activations that closing brings about happen before the next test.
+            for (int i = 0; i < 10; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
         }
 
         // Run current sequence: an execution window opens for the run, and once it ends its report lists each step run.
@@ -115,7 +124,7 @@ namespace SeqEdit.Tests
             ExecutionDocument exe = null;
             Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && exe.mExecutionViewManager.Execution.RunState == ExecutionRunStates.ExecRunState_Stopped && ReportText(exe).Contains("Result:"));
             Assert.Empty(sBoxes);
-                Assert.NotNull(exe);
+            Assert.NotNull(exe);
             string report = ReportText(exe);
             Assert.Contains("MainSequence / Main / First: Done", report);
             Assert.Contains("MainSequence / Main / Second: Done", report);
@@ -160,7 +169,9 @@ namespace SeqEdit.Tests
             }
             finally
             {
-                exe?.mExecutionViewManager.Execution.Terminate();
+                Execution execution = exe?.mExecutionViewManager.Execution;
+                execution?.Terminate();
+                Pump(() => execution == null || execution.RunState == ExecutionRunStates.ExecRunState_Stopped, 5);
                 doc.Activate();
                 Pump(() => mForm.ActiveMdiChild == doc, 5);
                 doc.SelectNewActiveStep(b);
@@ -281,6 +292,487 @@ namespace SeqEdit.Tests
             {
                 sBoxAnswer = DialogResult.None;
                 config.SaveBeforeRunning = option;
+                CloseAll(exe, doc);
+            }
+        }
+
+        // A tool of the execution window's own DEBUG toolbar, clicked through the window's toolbar handler.
+        static void DebugClick(ExecutionDocument exe, string key)
+        {
+            var mgr = (UltraToolbarsManager)MainFormHarness.Get(exe, "mExecutionDocumentToolbarsManager");
+            MainFormHarness.Call(MainFormHarness.Get(exe, "mToolbarUpdater"), "OnToolbarsManagerToolClick", mgr, new ToolClickEventArgs(mgr.Tools[key], null));
+        }
+
+        static SharedProps DebugTool(ExecutionDocument exe, string key)
+        {
+            return ((UltraToolbarsManager)MainFormHarness.Get(exe, "mExecutionDocumentToolbarsManager")).Tools[key].SharedProps;
+        }
+
+        // The DEBUG toolbar: Break pauses a running execution, RESTART_EXECUTION resumes a paused one and restarts a
+        // finished one, Terminate ends it before its remaining steps, and the Debug menu's Abort stops it.
+        [Fact]
+        public void DebugToolbarBreaksResumesRestartsTerminatesAndAborts()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("Debug.seq", "After");
+            Step wait = MainForm.GetTSEngine().NewStep("", "Wait");
+            wait.Name = "Hold";
+            wait.SetValString("TimeExpr", PropertyObject.OptInsertIfMissing, "1");
+            doc.SequenceFile.GetSequence(0).InsertStep(wait, 0, StepGroups.StepGroup_Main);
+            doc.SequenceFile.Save("");
+            Click("CommandKind_RunCurrentSequence");
+            ExecutionDocument exe = null;
+            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null);
+            Execution execution = exe?.mExecutionViewManager.Execution;
+            try
+            {
+                Assert.Empty(sBoxes);
+                Assert.NotNull(exe);
+                DebugClick(exe, "CommandKind_Break");
+                Pump(() => DebugTool(exe, "RESTART_EXECUTION").Caption == "Resume" && ReportText(exe).Contains("Hold: Done"));
+                Assert.Equal(ExecutionRunStates.ExecRunState_Paused, execution.RunState);
+                Assert.Equal("Resume", DebugTool(exe, "RESTART_EXECUTION").Caption);
+                Assert.DoesNotContain("After: Done", ReportText(exe));
+                Assert.False(DebugTool(exe, "CommandKind_Break").Enabled);
+
+                DebugClick(exe, "RESTART_EXECUTION");
+                Pump(() => DebugTool(exe, "RESTART_EXECUTION").Caption == "Restart" && ReportText(exe).Contains("Result:"));
+                Assert.Equal("Restart", DebugTool(exe, "RESTART_EXECUTION").Caption);
+                Assert.Contains("After: Done", ReportText(exe));
+                Assert.Contains("Result: Passed", ReportText(exe));
+
+                DebugClick(exe, "RESTART_EXECUTION");
+                Assert.Equal(1, execution.StartCount);
+                DebugClick(exe, "CommandKind_Terminate");
+                Pump(() => DebugTool(exe, "RESTART_EXECUTION").Caption == "Restart" && ReportText(exe).Contains("Result: Terminated"));
+                Assert.Contains("Result: Terminated", ReportText(exe));
+                Assert.DoesNotContain("After: Done", ReportText(exe));
+
+                DebugClick(exe, "RESTART_EXECUTION");
+                Pump(() => mForm.ActiveMdiChild == exe, 5);
+                Click("CommandKind_Abort");
+                Pump(() => execution.RunState == ExecutionRunStates.ExecRunState_Stopped && ReportText(exe).Contains("Result: Aborted"));
+                Assert.Equal(2, execution.StartCount);
+                Assert.Contains("Result: Aborted", ReportText(exe));
+                Assert.Empty(sBoxes);
+            }
+            finally
+            {
+                execution?.Abort();
+                Pump(() => execution == null || execution.RunState == ExecutionRunStates.ExecRunState_Stopped, 5);
+                CloseAll(exe, doc);
+            }
+        }
+
+        // Run Selected Steps runs only the selected step; its window, once closed, is kept hidden in the cache and
+        // reused for the next run, here the process model's first entry point (RUN_FIRST_EXE_ENTRYPT), which calls
+        // the file's MainSequence; RUN_SECOND_EXE_ENTRYPT runs the second entry point.
+        [Fact]
+        public void RunSelectedStepsAndEntryPointsReuseTheClosedExecutionWindow()
+        {
+            Engine engine = MainForm.GetTSEngine();
+            string stationModel = engine.StationModelSequenceFilePath;
+            SequenceFile model = engine.NewSequenceFile();
+            foreach (string entryName in new[] { "Test UUTs", "Single Pass" })
+            {
+                Sequence entry = engine.NewSequence();
+                entry.Name = entryName;
+                entry.Type = SequenceTypes.SeqType_ExeEntryPoint;
+                model.InsertSequence(entry, model.NumSequences);
+                Step call = engine.NewStep("Sequence Adapter", "SequenceCall");
+                call.Name = "Call MainSequence";
+                ((SequenceCallModule)call.Module).SequenceName = "MainSequence";
+                model.GetSequenceByName(entryName).InsertStep(call, 0, StepGroups.StepGroup_Main);
+            }
+            string modelPath = Path.Combine(MainFormHarness.EngineFolder, "EntryModel.seq");
+            model.Save(modelPath);
+            SequenceFileDocument doc = null;
+            ExecutionDocument exe = null, reused = null;
+            try
+            {
+                engine.StationModelSequenceFilePath = modelPath;
+                doc = OpenFileWithSteps("Pick.seq", "A", "B", "C");
+                doc.SelectNewActiveStep(doc.SequenceFile.GetSequence(0).GetStep(1, StepGroups.StepGroup_Main));
+                Click("CommandKind_RunSelectedSteps");
+                Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && ReportText(exe).Contains("Result:") && DebugTool(exe, "RESTART_EXECUTION").Caption == "Restart");
+                Assert.Empty(sBoxes);
+                Assert.NotNull(exe);
+                Assert.Contains("B: Done", ReportText(exe));
+                Assert.DoesNotContain("A: Done", ReportText(exe));
+                Assert.DoesNotContain("C: Done", ReportText(exe));
+
+                exe.Close();
+                Application.DoEvents();
+                Assert.False(exe.IsDisposed || exe.Visible);
+                Assert.True(ExecutionDocument.NumDocumentsCached > 0);
+
+                doc.Activate();
+                Pump(() => mForm.ActiveMdiChild == doc, 5);
+                Click("RUN_FIRST_EXE_ENTRYPT");
+                Pump(() => (reused = ExecutionWindow(doc.SequenceFile)) != null && ReportText(reused).Contains("Result:"));
+                Assert.Empty(sBoxes);
+                Assert.Same(exe, reused);
+                string report = ReportText(reused);
+                Assert.Contains("Test UUTs / Main / Call MainSequence: Passed", report);
+                Assert.Contains("MainSequence / Main / A: Done", report);
+                Assert.Contains("MainSequence / Main / C: Done", report);
+
+                Pump(() => DebugTool(reused, "RESTART_EXECUTION").Caption == "Restart", 5);
+                doc.Activate();
+                Pump(() => mForm.ActiveMdiChild == doc, 5);
+                Click("RUN_SECOND_EXE_ENTRYPT");
+                ExecutionDocument second = null;
+                Pump(() => (second = mForm.MdiChildren.OfType<ExecutionDocument>().FirstOrDefault(d => d.Visible && d.mExecutionViewManager.Execution?.GetSequenceFile() == doc.SequenceFile
+                    && ReportText(d).Contains("Single Pass / Main"))) != null && ReportText(second).Contains("Result:"));
+                Assert.NotNull(second);
+                Assert.Contains("Single Pass / Main / Call MainSequence: Passed", ReportText(second));
+                Assert.Empty(sBoxes);
+            }
+            finally
+            {
+                engine.StationModelSequenceFilePath = stationModel;
+                CloseAll(mForm.MdiChildren.OfType<ExecutionDocument>().Where(d => d.Visible && d.mExecutionViewManager.Execution?.GetSequenceFile() == doc?.SequenceFile).ToArray());
+                CloseAll(doc);
+            }
+        }
+
+        // Paused inside a sequence of another file (Step Into from the caller's first step): the call stack lists
+        // both frames, and CALL_STACK_GOTO_SEQUENCE_FILE opens the file of the frame selected in it.
+        [Fact]
+        public void CallStackListsTheFramesAndGotoOpensTheSelectedFramesFile()
+        {
+            Engine engine = MainForm.GetTSEngine();
+            SequenceFile callee = engine.NewSequenceFile();
+            Sequence sub = engine.NewSequence();
+            sub.Name = "Sub";
+            callee.InsertSequence(sub, callee.NumSequences);
+            Step inner = engine.NewStep("", "Statement");
+            inner.Name = "Inner";
+            callee.GetSequenceByName("Sub").InsertStep(inner, 0, StepGroups.StepGroup_Main);
+            string calleePath = Path.Combine(MainFormHarness.EngineFolder, "Callee.seq");
+            callee.Save(calleePath);
+
+            SequenceFileDocument doc = OpenFileWithSteps("Caller.seq");
+            Step call = engine.NewStep("Sequence Adapter", "SequenceCall");
+            call.Name = "Call Sub";
+            var module = (SequenceCallModule)call.Module;
+            module.UseCurrentFile = false;
+            module.SequenceFilePath = calleePath;
+            module.SequenceName = "Sub";
+            doc.SequenceFile.GetSequence(0).InsertStep(call, 0, StepGroups.StepGroup_Main);
+            doc.SequenceFile.Save("");
+            Click("CommandKind_BreakOnFirstStep");
+            Click("CommandKind_RunCurrentSequence");
+            ExecutionDocument exe = null;
+            SequenceFileDocument opened = null;
+            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && DebugTool(exe, "RESTART_EXECUTION").Caption == "Resume");
+            Execution execution = exe?.mExecutionViewManager.Execution;
+            try
+            {
+                Assert.Empty(sBoxes);
+                Assert.NotNull(exe);
+                DebugClick(exe, "CommandKind_StepInto");
+                Pump(() => ListItems(mForm.mCallStackCtrl, "mCallStackListBox").Length == 2 && execution.RunState == ExecutionRunStates.ExecRunState_Paused);
+                Assert.Equal(new[] { "Sub - Inner", "MainSequence - Call Sub" }, ListItems(mForm.mCallStackCtrl, "mCallStackListBox"));
+                Assert.Contains(ListItems(mForm.mThreadListCtrl, "mThreadListBox"), item => item.Contains("Thread 0"));
+                Assert.DoesNotContain(mForm.MdiChildren.OfType<SequenceFileDocument>(), d => d.Visible && d.SequenceFile.Path == calleePath);
+
+                var list = (ListView)((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Controls[0];
+                Click("VIEW_CALLSTACK_PANE");
+                Pump(() => list.IsHandleCreated, 5);
+                list.Items[0].Selected = true;
+                Click("CALL_STACK_GOTO_SEQUENCE_FILE");
+                Pump(() => (opened = mForm.ActiveMdiChild as SequenceFileDocument) != null && opened.SequenceFile.Path == calleePath, 5);
+                Assert.NotNull(opened);
+                Assert.Equal(calleePath, opened.SequenceFile.Path);
+            }
+            finally
+            {
+                Click("CommandKind_BreakOnFirstStep");
+                execution?.Terminate();
+                Pump(() => execution == null || execution.RunState == ExecutionRunStates.ExecRunState_Stopped, 5);
+                CloseAll(opened, exe, doc);
+            }
+        }
+
+        // The text and colour a watch pane cell is painted with, found by the watch's expression.
+        static string WatchCell(WatchView view, string expression, int column, out System.Drawing.Color color)
+        {
+            var panel = view.WndPropertyPanel;
+            color = System.Drawing.Color.Empty;
+            for (int row = 0; row < panel.GetNumberOfLines(); row++)
+            {
+                DragonNet.Data data = panel.GetRowData(row);
+                if (data.GetStringValue(CellArgs(panel, row, 0)) != expression)
+                    continue;
+                var attributes = new DragonNet.TIWTextAttributes { Panel = panel, Row = row, ColumnID = column, ControlID = DragonNet.ElementId.MainControl };
+                data.GetTextAttributes(attributes);
+                color = attributes.color;
+                return data.GetStringValue(CellArgs(panel, row, column));
+            }
+            return null;
+        }
+
+        static DragonNet.TIWValueArgs CellArgs(DragonNet.WndPropertyPanel.WndPropertyPanel panel, int row, int column)
+        {
+            return new DragonNet.TIWValueArgs(row, column, DragonNet.ValueContext.Display) { Panel = panel, ControlID = DragonNet.ElementId.MainControl };
+        }
+
+        // Watch pane: a watch on Locals.x shows its value in the paused context (as the variables pane does), a value
+        // a step changed is drawn in the error colour, and a watch whose break condition becomes true pauses the run.
+        [Fact]
+        public void WatchShowsTheValueMarksAChangeAndItsBreakConditionPausesTheRun()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("Watched.seq", "One", "Two", "Three");
+            Click("CommandKind_BreakOnFirstStep");
+            Click("CommandKind_RunCurrentSequence");
+            ExecutionDocument exe = null;
+            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && DebugTool(exe, "RESTART_EXECUTION").Caption == "Resume");
+            Execution execution = exe?.mExecutionViewManager.Execution;
+            var view = (WatchView)MainFormHarness.Get(mForm.mWatchViewCtrl, "mWatchView");
+            System.Drawing.Color color;
+            try
+            {
+                Assert.Empty(sBoxes);
+                Assert.NotNull(exe);
+                view.InsertNewWatch(null, "Locals.x", WatchView.InsertOptions.Nothing);
+                Assert.Equal("0", WatchCell(view, "Locals.x", 1, out color));
+                Assert.NotEqual(NationalInstruments.TestStand.Shared.TSDotNetLib.ThemeServices.UITheme.ErrorTextForegroundColor, color);
+
+                DebugClick(exe, "CommandKind_StepOver");
+                Pump(() => WatchCell(view, "Locals.x", 1, out color) == "1");
+                Assert.Equal("1", WatchCell(view, "Locals.x", 1, out color));
+                Assert.Equal(NationalInstruments.TestStand.Shared.TSDotNetLib.ThemeServices.UITheme.ErrorTextForegroundColor, color);
+
+                // The execution window's variables pane shows the same paused context.
+                var variables = ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewNet)MainFormHarness.Get(exe, "mExecutionViewControl")).WndPropertyPanel;
+                Func<string, DragonNet.Data> variable = name => Enumerable.Range(0, variables.GetNumberOfLines()).Select(r => variables.GetRowData(r))
+                    .FirstOrDefault(d => (d as NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)?.PropertyObject?.Name == name);
+                Pump(() => variable("Locals") != null, 5);
+                Assert.NotNull(variable("Locals"));
+                variable("Locals").Expand();
+                Assert.Equal("1", variable("x").GetStringValue(CellArgs(variables, variables.GetRowOfData(variable("x")), 1)));
+
+                view.InsertNewWatch(null, "Locals.x >= 3", WatchView.InsertOptions.Nothing);
+                var panel = view.WndPropertyPanel;
+                int row = Enumerable.Range(0, panel.GetNumberOfLines()).First(r => panel.GetRowData(r).GetStringValue(CellArgs(panel, r, 0)) == "Locals.x >= 3");
+                panel.GetRowData(row).SetObjectValue(CellArgs(panel, row, 3), WatchExpressionBreakType.WEBreakType_WhenTrue);
+                DebugClick(exe, "RESTART_EXECUTION");
+                Pump(() => execution.RunState == ExecutionRunStates.ExecRunState_Paused && ReportText(exe).Contains("Two: Done"));
+                Assert.Equal(ExecutionRunStates.ExecRunState_Paused, execution.RunState);
+                Assert.DoesNotContain("Three: Done", ReportText(exe));
+                Assert.Equal("3", WatchCell(view, "Locals.x", 1, out color));
+            }
+            finally
+            {
+                Click("CommandKind_BreakOnFirstStep");
+                view.DeleteAll(null, EventArgs.Empty);
+                execution?.Terminate();
+                Pump(() => execution == null || execution.RunState == ExecutionRunStates.ExecRunState_Stopped, 5);
+                CloseAll(exe, doc);
+            }
+        }
+
+        static MenuItem MenuItemNamed(Menu menu, string name)
+        {
+            foreach (MenuItem item in menu.MenuItems)
+            {
+                if (item.Text == name)
+                    return item;
+                MenuItem inner = MenuItemNamed(item, name);
+                if (inner != null)
+                    return inner;
+            }
+            return null;
+        }
+
+        // Output pane: the severity and category filters hide and show messages, Go To Location > Edit Location
+        // selects the step that posted a message, a new run clears the messages of the finished one, and Clear
+        // empties the pane.
+        [Fact]
+        public void OutputPaneFiltersGoesToTheLocationAndClears()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("Filtered.seq", "Before");
+            Engine engine = MainForm.GetTSEngine();
+            Step say = engine.NewStep("", "MessagePopup");
+            say.Name = "Say";
+            say.SetValString("MessageExpr", 0, "\"Plain note\"");
+            say.SetValString("TitleExpr", 0, "\"Cat A\"");
+            doc.SequenceFile.GetSequence(0).InsertStep(say, 1, StepGroups.StepGroup_Main);
+            doc.SequenceFile.Save("");
+            var pane = (Control)MainFormHarness.Get(mForm, "outputPaneCtrl");
+            var list = (ListView)MainFormHarness.Get(pane, "mOutputListView");
+            var menu = (ContextMenu)MainFormHarness.Get(pane, "mOutputContextMenu");
+            Func<string[]> rows = () => Enumerable.Range(0, list.Items.Count).Select(r => list.Items[r].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text).FirstOrDefault(t => t == "Plain note" || t == "Careful" || t == "Broken")).Where(t => t != null).ToArray();
+            MenuItemNamed(menu, MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_CLEAR")).PerformClick();
+            ExecutionDocument exe = null;
+            try
+            {
+                Click("CommandKind_RunCurrentSequence");
+                Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && rows().Contains("Plain note"));
+                engine.NewOutputMessage("Careful", "Cat B", OutputMessageSeverityTypes.OutputMsgSev_Warning).Post();
+                engine.NewOutputMessage("Broken", "Cat B", OutputMessageSeverityTypes.OutputMsgSev_Error).Post();
+                Pump(() => rows().Length == 3);
+                Assert.Empty(sBoxes);
+                Assert.Equal(new[] { "Broken", "Careful", "Plain note" }, rows().OrderBy(t => t));
+
+                MenuItem warnings = MenuItemNamed(menu, MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_WARNING"));
+                warnings.PerformClick();
+                Assert.Equal(new[] { "Broken", "Plain note" }, rows().OrderBy(t => t));
+                warnings.PerformClick();
+                MenuItem categoryB = MenuItemNamed(menu, "Cat B");
+                Assert.NotNull(categoryB);
+                categoryB.PerformClick();
+                Assert.Equal(new[] { "Plain note" }, rows());
+                categoryB.PerformClick();
+                Assert.Equal(3, rows().Length);
+
+                Click("VIEW_OUTPUT_PANE");
+                Pump(() => list.IsHandleCreated, 5);
+                Assert.NotSame(doc, mForm.ActiveMdiChild);
+                list.SelectedIndices.Clear();
+                list.Items[Enumerable.Range(0, list.Items.Count).First(r => list.Items[r].SubItems.Cast<ListViewItem.ListViewSubItem>().Any(c => c.Text == "Plain note"))].Selected = true;
+                MenuItemNamed(menu, MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_EDIT_LOCATION")).PerformClick();
+                Pump(() => doc.mSeqFileMgr.SelectedSteps.Count == 1 && doc.mSeqFileMgr.SelectedSteps[0].Name == "Say", 5);
+                Assert.Empty(sBoxes);
+                Assert.Equal(1, doc.mSeqFileMgr.SelectedSteps.Count);
+                Assert.Equal("Say", doc.mSeqFileMgr.SelectedSteps[0].Name);
+
+                Click("CommandKind_RunCurrentSequence");
+                Pump(() => rows().Contains("Plain note"));
+                Assert.Equal(new[] { "Broken", "Careful", "Plain note" }, rows().OrderBy(t => t));
+
+                MenuItemNamed(menu, MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_CLEAR")).PerformClick();
+                Assert.Empty(rows());
+                Assert.Equal(0, list.Items.Count);
+            }
+            finally
+            {
+                Func<ExecutionDocument[]> runs = () => mForm.MdiChildren.OfType<ExecutionDocument>().Where(d => d.Visible && d.mExecutionViewManager.Execution?.GetSequenceFile() == doc.SequenceFile).ToArray();
+                Pump(() => runs().All(d => d.mExecutionViewManager.Execution.RunState == ExecutionRunStates.ExecRunState_Stopped), 5);
+                CloseAll(runs());
+                CloseAll(doc);
+            }
+        }
+
+        // Exit while an execution runs: Terminate All in the incomplete-executions dialog ends it, and the exit goes
+        // on to the prompt to save modified files (cancelled here, so that the editor stays open).
+        [Fact]
+        public void ExitWithARunningExecutionTerminateAllEndsItAndTheExitGoesOn()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("LongRun.seq", "After");
+            Step wait = MainForm.GetTSEngine().NewStep("", "Wait");
+            wait.Name = "Hold";
+            wait.SetValString("TimeExpr", PropertyObject.OptInsertIfMissing, "30");
+            doc.SequenceFile.GetSequence(0).InsertStep(wait, 0, StepGroups.StepGroup_Main);
+            doc.SequenceFile.Save("");
+            Click("CommandKind_RunCurrentSequence");
+            ExecutionDocument exe = null;
+            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null);
+            Execution execution = exe?.mExecutionViewManager.Execution;
+            string[] listed = null;
+            bool savePrompted = false;
+            var closer = new Timer { Interval = 300 };
+            closer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is PromptForIncompleteExesDlg && f.Visible);
+                if (dialog != null && listed == null)
+                {
+                    listed = ((ListView)MainFormHarness.Get(dialog, "mExeList")).Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+                    ((Button)MainFormHarness.Get(dialog, "mTermAllBtn")).PerformClick();
+                }
+                dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is PromptToSaveModifiedFilesDlg && f.Visible);
+                if (dialog != null)
+                {
+                    savePrompted = true;
+                    ((Button)MainFormHarness.Get(dialog, "cancelBtn")).PerformClick();
+                }
+            };
+            try
+            {
+                Assert.Empty(sBoxes);
+                Assert.NotNull(exe);
+                Assert.Equal(ExecutionRunStates.ExecRunState_Running, execution.RunState);
+                doc.SequenceFile.GetSequence(0).GetStep(1, StepGroups.StepGroup_Main).Name = "Changed";
+                doc.SequenceFile.IncChangeCount();
+                Assert.True(doc.SequenceFile.IsModified);
+                closer.Start();
+                Click("EXIT_APP");
+                Application.DoEvents();
+                Assert.Equal(new[] { execution.DisplayName }, listed);
+                Assert.Equal(ExecutionRunStates.ExecRunState_Stopped, execution.RunState);
+                Assert.True(savePrompted);
+                Assert.True(mForm.Visible && !mForm.IsDisposed);
+                Pump(() => ReportText(exe).Contains("Result:"), 5);
+                Assert.Contains("Result: Terminated", ReportText(exe));
+                Assert.DoesNotContain("Changed: Done", ReportText(exe));
+            }
+            finally
+            {
+                closer.Stop();
+                execution?.Abort();
+                Pump(() => execution == null || execution.RunState == ExecutionRunStates.ExecRunState_Stopped, 5);
+                doc.SequenceFile.Save("");
+                CloseAll(exe, doc);
+            }
+        }
+
+        // An item of the watch pane's context menu, as built for the selected row, clicked.
+        static void ContextMenuClick(WatchView view, string text)
+        {
+            var menu = new ContextMenu();
+            view.BuildContextMenu(menu, false);
+            MenuItem item = MenuItemNamed(menu, text);
+            Assert.True(item != null && item.Enabled && item.Parent is Menu parent && (!(parent is MenuItem owner) || owner.Enabled), text);
+            item.PerformClick();
+        }
+
+        static int WatchRow(WatchView view, string expression)
+        {
+            var panel = view.WndPropertyPanel;
+            return Enumerable.Range(0, panel.GetNumberOfLines()).First(r => panel.GetRowData(r).GetStringValue(CellArgs(panel, r, 0)) == expression);
+        }
+
+        // Watch pane editing: the hexadecimal numeric format shows the value in hex, Copy and Paste duplicate a
+        // watch, and Delete removes the selected one.
+        [Fact]
+        public void WatchFormatCopyPasteAndDelete()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("WatchEdit.seq", "One");
+            Click("CommandKind_BreakOnFirstStep");
+            Click("CommandKind_RunCurrentSequence");
+            ExecutionDocument exe = null;
+            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && DebugTool(exe, "RESTART_EXECUTION").Caption == "Resume");
+            Execution execution = exe?.mExecutionViewManager.Execution;
+            var view = (WatchView)MainFormHarness.Get(mForm.mWatchViewCtrl, "mWatchView");
+            const string expression = "Locals.x + 10";
+            Func<int> count = () => Enumerable.Range(0, view.WndPropertyPanel.GetNumberOfLines()).Count(r => view.WndPropertyPanel.GetRowData(r).GetStringValue(CellArgs(view.WndPropertyPanel, r, 0)) == expression);
+            System.Drawing.Color color;
+            try
+            {
+                Assert.Empty(sBoxes);
+                Assert.NotNull(exe);
+                view.InsertNewWatch(null, expression, WatchView.InsertOptions.Nothing);
+                Assert.Equal("10", WatchCell(view, expression, 1, out color));
+
+                view.WndPropertyPanel.SelectSingleRow(WatchRow(view, expression));
+                ContextMenuClick(view, MainForm.RString("NUMERIC_FORMAT_DLG", "TYPE_HEX"));
+                Assert.Equal("0xa", WatchCell(view, expression, 1, out color));
+
+                ContextMenuClick(view, "Copy");
+                ContextMenuClick(view, "Paste");
+                Assert.Equal(2, count());
+                Assert.Empty(sBoxes);
+
+                view.WndPropertyPanel.SelectSingleRow(WatchRow(view, expression));
+                ContextMenuClick(view, "Delete");
+                Assert.Equal(1, count());
+            }
+            finally
+            {
+                Click("CommandKind_BreakOnFirstStep");
+                view.DeleteAll(null, EventArgs.Empty);
+                execution?.Terminate();
+                Pump(() => execution == null || execution.RunState == ExecutionRunStates.ExecRunState_Stopped, 5);
                 CloseAll(exe, doc);
             }
         }

@@ -85,6 +85,11 @@ namespace NationalInstruments.TestStand.Interop.API
                     object text = Eval(ctx, step, "MessageExpr");
                     object title = Eval(ctx, step, "TitleExpr");
                     OutputMessage msg = execution.Engine.NewOutputMessage(PropertyObject.ToStr(text), title == null ? "Message Popup" : PropertyObject.ToStr(title), OutputMessageSeverityTypes.OutputMsgSev_Information);
+                    // The message tells where it came from: the step in its file, and the execution that ran it.
+                    Step editStep = ctx.StepIndex >= 0 && ctx.StepIndex < NumSteps(ctx.Sequence, ctx.StepGroup) ? GetStep(ctx.Sequence, ctx.StepIndex, ctx.StepGroup) : step;
+                    msg.FileLocations = new Locations().AddFileLocationByObject(editStep, PropertyObjectElements.PropertyObjectElement_None, 0, 0);
+                    msg.ExecutionLocations = new Locations();
+                    msg.ExecutionLocations.AddExecutionLocation(ctx, "", PropertyObjectElements.PropertyObjectElement_None, 0, 0);
                     msg.Post();
                     break;
                 case "Wait":

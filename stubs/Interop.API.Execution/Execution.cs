@@ -206,7 +206,7 @@ namespace NationalInstruments.TestStand.Interop.API
 
         private void Run()
         {
-            Engine.PostUIMessage(this, ForegroundThread, UIMessageCodes.UIMsg_StartExecution, 0, "", null, false);
+            Engine.PostUIMessageAndWait(this, ForegroundThread, UIMessageCodes.UIMsg_StartExecution);
             if (Interactive != null)
             {
                 Engine.PostUIMessage(this, ForegroundThread, UIMessageCodes.UIMsg_StartInteractiveExecution, 0, "", Interactive, false);
@@ -218,13 +218,15 @@ namespace NationalInstruments.TestStand.Interop.API
             string status = "Passed";
             try
             {
-                Sequence seq = mFile == null ? null : ExecModel.FindSequence(mFile, mSequenceName);
+                // An entry point is a sequence of the process model, run with the file as its client.
+                SequenceFile runFile = mModelFile != null && ExecModel.FindSequence(mModelFile, mSequenceName) != null ? mModelFile : mFile;
+                Sequence seq = runFile == null ? null : ExecModel.FindSequence(runFile, mSequenceName);
                 if (seq == null)
                 {
                     throw new COMException("Sequence '" + mSequenceName + "' not found.", (int)TSError.TS_Err_UnknownVariableOrProperty);
                 }
                 Report.Begin(DisplayName);
-                status = ForegroundThread.RunSequence(seq, mFile, null, ExecModel.Globals(Engine), null, Interactive);
+                status = ForegroundThread.RunSequence(seq, runFile, null, ExecModel.Globals(Engine), null, runFile == mFile ? Interactive : null);
             }
             catch (Exception e)
             {
@@ -384,6 +386,10 @@ namespace NationalInstruments.TestStand.Interop.API
                 if (call != null)
                 {
                     SequenceFile file = call.UseCurrentFile ? ctx.SequenceFile : call.LoadSequenceFile(ctx.SequenceFile);
+                    // A model sequence's call to a callback the client file overrides runs the client's sequence.
+                    SequenceFile client = Execution.GetSequenceFile();
+                    bool toClient = file != null && file == Execution.GetModelSequenceFile() && client != null && client != file && ExecModel.FindSequence(client, call.SequenceName) != null;
+                    if (toClient) file = client;
                     Sequence sub = file == null ? null : ExecModel.FindSequence(file, call.SequenceName);
                     if (sub == null)
                     {
@@ -397,7 +403,7 @@ namespace NationalInstruments.TestStand.Interop.API
                         return started.ResultStatus;
                     }
                     PropertyObject args = call.EvaluateArguments(ctx, sub);
-                    return RunSequence(sub, file, args, ctx.StationGlobals, ctx);
+                    return RunSequence(sub, file, args, ctx.StationGlobals, ctx, toClient ? Execution.Interactive : null);
                 }
                 return ExecModel.RunStepExpressions(ctx, step, Execution);
             }

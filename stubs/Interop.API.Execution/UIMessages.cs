@@ -58,6 +58,25 @@ namespace NationalInstruments.TestStand.Interop.API
                 mUIMessageReader();
         }
 
+        // Posts a message from an execution's thread and waits (at most a few seconds) until the application manager
+        // has handled it, so that the UI knows of the execution before its steps run.
+        internal void PostUIMessageAndWait(Execution execution, Thread thread, UIMessageCodes eventCode)
+        {
+            var msg = new UIMessage(eventCode, execution, thread, 0, "", null, true);
+            lock (mUIMessages)
+            {
+                mUIMessages.Enqueue(msg);
+            }
+            if (mUIMessageReader == null) return;
+            if (System.Threading.Thread.CurrentThread.ManagedThreadId == mUIMessageReaderThread)
+            {
+                mUIMessageReader();
+                return;
+            }
+            DateTime end = DateTime.Now.AddSeconds(5);
+            while (!msg.IsAcknowledged && DateTime.Now < end) System.Threading.Thread.Sleep(5);
+        }
+
         private Action mUIMessageReader;
         private int mUIMessageReaderThread;
 

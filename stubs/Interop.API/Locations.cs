@@ -148,7 +148,8 @@ namespace NationalInstruments.TestStand.Interop.API
                 Element = element,
                 SelStart = selStart,
                 SelLength = Math.Max(0, selEnd - selStart),
-                ContextId = sequenceContext?.GetHashCode() ?? 0
+                ContextId = (sequenceContext as SequenceContext)?.Id ?? sequenceContext?.GetHashCode() ?? 0,
+                ExecutionId = (sequenceContext as SequenceContext)?.Execution?.Id ?? 0
             });
         }
     }

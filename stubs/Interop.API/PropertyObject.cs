@@ -303,6 +303,11 @@ namespace NationalInstruments.TestStand.Interop.API
                     {
                         next = cur;
                     }
+                    // The file globals are also named "FileGlobalDefaults" in lookups.
+                    if (next == null && cur is SequenceFile && string.Equals(part, "FileGlobalDefaults", StringComparison.OrdinalIgnoreCase))
+                    {
+                        next = cur.FindSub("FileGlobalsDefaultValues");
+                    }
                     // A name in angle brackets (see SetPropertyObject) stands for the sub-property placed last.
                     if (next == null && part.StartsWith("<") && cur.mSubs.Count > 0)
                     {

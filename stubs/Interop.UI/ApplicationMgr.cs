@@ -359,7 +359,7 @@ namespace NationalInstruments.TestStand.Interop.UI
             Executions.Remove(exec);
             foreach (ExecutionViewMgr mgr in mExecViewMgrs.ToArray())
             {
-                if (mgr.Execution == exec && mgr.ReplaceExecutionOnClose) mgr.Execution = Executions.Count > 0 ? Executions[Executions.Count - 1] : null;
+                if (mgr.Execution == exec) mgr.Execution = mgr.ReplaceExecutionOnClose && Executions.Count > 0 ? Executions[Executions.Count - 1] : null;
             }
             ExecutionClosed?.Invoke(this, new _ApplicationMgrEvents_ExecutionClosedEvent(exec));
             return true;
@@ -604,6 +604,24 @@ namespace NationalInstruments.TestStand.Interop.UI
                     break;
                 case UIMessageCodes.UIMsg_EndExecution:
                     if (exec != null) DisplayReport?.Invoke(this, new _ApplicationMgrEvents_DisplayReportEvent(exec));
+                    break;
+                case UIMessageCodes.UIMsg_GotoLocation:
+                    // A file location shows its sequence, step group and step in the view managers of that file.
+                    Locations locations = msg.ActiveXData as Locations;
+                    Location loc = locations != null && locations.Count > 0 ? locations[0] : null;
+                    if (loc == null || loc.Kind != LocationKinds.File_Location_Kind) break;
+                    foreach (SequenceFileViewMgr m in mSeqFileViewMgrs.ToArray())
+                    {
+                        SequenceFile f = m.SequenceFile;
+                        if (f == null || f.Id != loc.FileId || !f.SequenceNameExists(loc.SequenceName)) continue;
+                        Sequence seq = f.GetSequenceByName(loc.SequenceName);
+                        m.SetSequenceAndGroup(seq, loc.StepGroup);
+                        if (loc.StepIndex >= 0 && loc.StepIndex < seq.GetNumSteps(loc.StepGroup))
+                        {
+                            m.SelectedSteps.SetItems(new[] { seq.GetStep(loc.StepIndex, loc.StepGroup) });
+                            m.Connections.ShowSelection();
+                        }
+                    }
                     break;
                 case UIMessageCodes.UIMsg_UndoItemEnqueued:
                     // An edit of a sequence file goes on the undo stack of the view manager that shows the file.

@@ -661,7 +661,8 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
                 VariablesViewData data = FocusedData ?? mRoot;
                 if (data == null)
                     return null;
-                if (data.AcceptsInsertions && (data == mRoot || data.IsExpanded() || data.IsInsertionLine))
+                // A top-level row (Locals, FileGlobals ...) is a group: it takes the insertion itself.
+                if (data.AcceptsInsertions && (data == mRoot || data.GetParentData() == mRoot || data.IsExpanded() || data.IsInsertionLine))
                     return data;
                 var parent = data.GetParentData() as VariablesViewData;
                 return parent != null && parent.AcceptsInsertions ? parent : (data.AcceptsInsertions ? data : null);
@@ -695,8 +696,15 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             InsertObjects(target, new[] { newObject }, InsertionIndexFor(target));
         }
 
-        static PropertyValueTypes ValueTypeFromText(string text)
+        PropertyValueTypes ValueTypeFromText(string text)
         {
+            // The standard types' menu texts are the engine's "OBJECT TYPES" strings.
+            string[] symbols = { "Num", "Str", "Bool", "Ref" };
+            PropertyValueTypes[] types = { PropertyValueTypes.Number, PropertyValueTypes.String, PropertyValueTypes.Boolean, PropertyValueTypes.ObjectReference };
+            object found;
+            for (int i = 0; i < symbols.Length; i++)
+                if (text == mEngine.GetResourceString("OBJECT TYPES", symbols[i], symbols[i], out found))
+                    return types[i];
             foreach (PropertyValueTypes type in new[] { PropertyValueTypes.Number, PropertyValueTypes.String, PropertyValueTypes.Boolean,
                 PropertyValueTypes.ObjectReference, PropertyValueTypes.Enum })
                 if (text.IndexOf(type.ToString(), StringComparison.OrdinalIgnoreCase) >= 0)
@@ -899,13 +907,31 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             }
         }
 
-        // Asks for a numeric format (a .NET format string) for the focused number.
+        // The numeric formats offered in the context menu, by the engine's names for them (a custom one is asked for).
+        static readonly string[,] sNumericFormats = { { "TYPE_DEFAULT", "" }, { "TYPE_REAL", "%f" }, { "TYPE_INTEGER", "%i" }, { "TYPE_UNSIGNED_INTEGER", "%u" },
+            { "TYPE_HEX", "%#x" }, { "TYPE_OCTAL", "%#o" }, { "TYPE_BINARY", "%#b" } };
+
+        MenuItem NumericFormatMenu(bool enabled)
+        {
+            var menu = new MenuItem("Numeric Format") { Enabled = enabled };
+            for (int i = 0; i < sNumericFormats.GetLength(0); i++)
+                menu.MenuItems.Add(new MenuItem(NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "NUMERIC_FORMAT_DLG", sNumericFormats[i, 0]), EditNumericFormat));
+            menu.MenuItems.Add(new MenuItem(NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "WATCH_VIEW_CONTROL", "MENU_ITEM_FORMAT_CUSTOM"), EditNumericFormat));
+            return menu;
+        }
+
+        // Sets the numeric format of the focused number: the one the menu item names, or one asked for.
         protected virtual void EditNumericFormat(object sender, EventArgs e)
         {
             VariablesViewData data = FocusedData;
             if (data == null || !data.CanEditNumericFormat)
                 return;
-            string format = PromptForText("Numeric Format", data.PropertyObject.NumericFormat);
+            string format = null;
+            for (int i = 0; i < sNumericFormats.GetLength(0); i++)
+                if ((sender as MenuItem)?.Text == NationalInstruments.TestStand.TSUtils.MiscUtil.RString(mEngine, "NUMERIC_FORMAT_DLG", sNumericFormats[i, 0]))
+                    format = sNumericFormats[i, 1];
+            if (format == null)
+                format = PromptForText("Numeric Format", data.PropertyObject.NumericFormat);
             if (format == null)
                 return;
             PropertyObject[] objects = { data.PropertyObject };
@@ -972,7 +998,7 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             contextMenu.MenuItems.Add(new MenuItem("Paste", (s, e) => DoPaste()) { Enabled = CanPaste() });
             contextMenu.MenuItems.Add(new MenuItem("Delete", (s, e) => DoDelete(false)) { Enabled = data != null && data.IsDeletable });
             contextMenu.MenuItems.Add(new MenuItem("Rename", DoSmartRename) { Enabled = data != null && data.IsRenameable });
-            contextMenu.MenuItems.Add(new MenuItem("Numeric Format...", EditNumericFormat) { Enabled = data != null && data.CanEditNumericFormat });
+            contextMenu.MenuItems.Add(NumericFormatMenu(data != null && data.CanEditNumericFormat));
             contextMenu.MenuItems.Add(new MenuItem("Properties...", EditProperties) { Enabled = data?.PropertyObject != null && !data.IsInsertionLine });
         }
 
