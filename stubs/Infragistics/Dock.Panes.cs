@@ -256,14 +256,23 @@ namespace Infragistics.Win.UltraWinDock
                 {
                     mControl.Enter -= Control_Enter;
                     mControl.Leave -= Control_Leave;
+                    mControl.Disposed -= Control_Disposed;
                 }
                 mControl = value;
                 if (mControl != null)
                 {
                     mControl.Enter += Control_Enter;
                     mControl.Leave += Control_Leave;
+                    mControl.Disposed += Control_Disposed;
                 }
             }
+        }
+
+        // A pane whose control is disposed leaves its manager.
+        private void Control_Disposed(object sender, EventArgs e)
+        {
+            if (mManager != null)
+                mManager.RemovePane(this);
         }
 
         public override string Text { get { string t = base.Text; return t.Length == 0 && mControl != null ? mControl.Text : t; } set { base.Text = value; } }

@@ -202,7 +202,7 @@ namespace NationalInstruments.TestStand.Interop.UI
             return row.IsStep;
         }
 
-        // The row of a step; index -1 gives the end row of the group.
+        // The row of a step; index -1 or the group's step count gives the end row of the group.
         public int StepToItemIndex(StepGroups stepGroup, int stepIndex)
         {
             int end = -1;
@@ -210,7 +210,7 @@ namespace NationalInstruments.TestStand.Interop.UI
             {
                 Row row = mRows[i];
                 if (row.Group != stepGroup) continue;
-                if (row.IsStep && row.Index == stepIndex) return i;
+                if (row.Index == stepIndex && (row.IsStep || stepIndex >= 0)) return i;
                 if (!row.IsStep && row.Index >= 0) end = i;
             }
             return stepIndex < 0 ? (end >= 0 ? end : mRows.Count) : -1;

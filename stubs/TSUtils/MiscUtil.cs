@@ -39,10 +39,11 @@ namespace NationalInstruments.TestStand.TSUtils
             return (args == null || args.Length == 0) ? format : string.Format(format, args);
         }
 
+        // Captions are translated; the text of an edit box is the user's data and stays as it is.
         public static void Translate(Engine engine, string category, Control control)
         {
             string text = control.Text;
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(text) && !(control is TextBoxBase))
             {
                 string symbol = RemoveMnemonics(text).Trim().ToUpperInvariant().Replace(' ', '_');
                 object found;

@@ -132,8 +132,12 @@ namespace NationalInstruments.TestStand.TSUtils
             UpdateTip(e.Location);
         }
 
+        // The tip lies over the cell it completes and lets the mouse through: the control losing the mouse to its own tip
+        // window, with the pointer still inside the control, is no leave.
         private void OnControlMouseLeave(object sender, EventArgs e)
         {
+            if (CurrentText != null && mControl.ClientRectangle.Contains(mControl.PointToClient(Control.MousePosition)))
+                return;
             Hide();
         }
 
