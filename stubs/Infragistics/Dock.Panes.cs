@@ -268,10 +268,11 @@ namespace Infragistics.Win.UltraWinDock
             }
         }
 
-        // A pane whose control is disposed leaves its manager.
+        // A pane whose control is disposed leaves its manager, unless the manager's window is being disposed with it.
         private void Control_Disposed(object sender, EventArgs e)
         {
-            if (mManager != null)
+            Control host = mManager?.HostControl;
+            if (mManager != null && !(host != null && (host.Disposing || host.IsDisposed)))
                 mManager.RemovePane(this);
         }
 
