@@ -4326,10 +4326,12 @@ namespace SeqEdit
 
             UltraTreeNode node = mWorkspaceTreeCtrl.ActiveNode;
 
-            // The paste target is the active node, which must accept additions.
+            // The paste target is the active node, which must accept additions. An empty clipboard
+            // can give no data object at all (Mono).
+            IDataObject clipData = Clipboard.GetDataObject();
             return node != null &&
                 CanAddTo(node) &&
-                Clipboard.GetDataObject().GetDataPresent(typeof(WorkspaceClipboardData));
+                clipData != null && clipData.GetDataPresent(typeof(WorkspaceClipboardData));
         }
 
         public bool CanDelete()

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinDock;
 using Infragistics.Win.UltraWinToolbars;
@@ -37,6 +40,38 @@ namespace SeqEdit.Tests
             ToolBase tool = mForm.toolbarsMgr.Tools.Exists(key) ? mForm.toolbarsMgr.Tools[key] : new ButtonTool(key);
             MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(tool, null));
             Application.DoEvents();
+        }
+
+        // Runs the action while a timer gives file dialogs the path and answers message boxes; returns the boxes' texts.
+        static List<string> Answer(Action action, string path = null, string answer = "OK")
+        {
+            const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+            var texts = new List<string>();
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (form.GetType().Name == "MessageBoxForm")
+                        {
+                            texts.Add(form.Text + " " + form.GetType().GetField("msgbox_text", Private)?.GetValue(form));
+                            Button button = form.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
+                            if (button != null) button.PerformClick(); else form.Close();
+                        }
+                        else if (form.GetType().Name == "DialogForm" && path != null)
+                        {
+                            var dialog = (FileDialog)form.GetType().GetField("owner", Private).GetValue(form);
+                            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = path;
+                            ((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
+                        }
+                    }
+                };
+                timer.Start();
+                action();
+                Application.DoEvents();
+            }
+            return texts;
         }
 
         // Opens the file, runs ANALYZER_START_ANALYSIS on it and waits for the analysis to end; returns the rows of the
@@ -100,6 +135,141 @@ namespace SeqEdit.Tests
             ListViewItem error = Assert.Single(errors);
             Assert.Equal("Call Absent", error.SubItems[4].Text);
             Assert.Contains("'Absent'", error.SubItems[1].Text);
+        }
+
+        // A new project takes a file through its Files pane's Add button; Save As writes it under the chosen name, which
+        // the configuration keeps as the current project; changed on disk by someone else, it is reloaded once the
+        // user agrees, and the Files pane shows the file added there.
+        [Fact]
+        public void AnalyzerProjectIsSavedAsAndReloadedWhenChangedOnDisk()
+        {
+            Engine engine = MainForm.GetTSEngine();
+            string first = Path("analyzer-p1.seq"), second = Path("analyzer-p2.seq"), project = Path("saved.tsaproj");
+            engine.NewSequenceFile().Save(first);
+            engine.NewSequenceFile().Save(second);
+            string current = MainForm.GetConfigFile().CurrentAnalyzerProject;
+            Tool("NEW_ANALYZER_PROJECT");
+            AnalyzerDocument doc = Assert.IsType<AnalyzerDocument>(mForm.ActiveMdiChild);
+            try
+            {
+                Tool("VIEW_ANALYZER_DOCUMENT_FILES_PANE");
+                Func<string[]> files = () => doc.AnalyzerManager.FilesControl.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
+                Assert.Empty(Answer(() => ((Button)MainFormHarness.Get(doc.AnalyzerManager.FilesControl, "mAddButton")).PerformClick(), first));
+                Assert.Equal(new[] { first }, files());
+                Assert.True(doc.FileHolder.IsModified);
+
+                Assert.Empty(Answer(() => Tool("SAVE_AS_CURRENT"), project));
+                Assert.True(File.Exists(project));
+                Assert.False(doc.FileHolder.IsModified);
+                Assert.Equal("saved", doc.FileHolder.DisplayName);
+                Assert.Equal(project, MainForm.GetConfigFile().CurrentAnalyzerProject);
+
+                var changed = AnalyzerUI.Utilities.Analyzer.ReadProject(project);
+                Assert.Equal(new[] { first }, changed.Files);
+                changed.Files.Add(second);
+                System.Threading.Thread.Sleep(20);
+                AnalyzerUI.Utilities.Analyzer.WriteProject(changed, project);
+                string prompt = Assert.Single(Answer(() => mForm.CheckToLoadModifiedDiskFiles(), null, "Yes"));
+                Assert.Contains(MainForm.RString("SEQEDIT_DIALOGS", "PROMPT_LOAD_MODIFIED_DISK_FILE"), prompt);
+                Assert.Equal(new[] { first, second }, files());
+                // Asked once: unchanged since, the file is not offered again.
+                Assert.Empty(Answer(() => mForm.CheckToLoadModifiedDiskFiles(), null, "Yes"));
+            }
+            finally
+            {
+                doc.Close();
+                Application.DoEvents();
+                MainForm.GetConfigFile().CurrentAnalyzerProject = current;
+            }
+        }
+
+        // Runs the action while a timer hands the first open dialog of type T to drive (which closes it).
+        static void WithDialog<T>(Action action, Action<T> drive) where T : Form
+        {
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                    if (dialog != null)
+                    {
+                        timer.Stop();
+                        drive(dialog);
+                    }
+                };
+                timer.Start();
+                action();
+                Application.DoEvents();
+            }
+        }
+
+        static void Click(Form dialog, string button)
+        {
+            ((Button)MainFormHarness.Get(dialog, button)).PerformClick();
+        }
+
+        // ANALYZER_SETTINGS: Cancel keeps the settings, OK with Analyze Before Running checked turns the check on and the
+        // tool shows it. Then running a file whose analysis finds an error brings up the errors dialog: View Errors
+        // stops the run and selects the error in the analyzer pane, Continue runs the file.
+        [Fact]
+        public void AnalyzeBeforeRunningFromTheSettingsDialogStopsOrContinuesTheRun()
+        {
+            bool analyzeBefore = MainForm.GetConfigFile().AnalyzeSequenceFileBeforeExecuting;
+            Engine engine = MainForm.GetTSEngine();
+            SequenceFile file = engine.NewSequenceFile();
+            Sequence sub = engine.NewSequence();
+            sub.Name = "NeverCalled";
+            file.InsertSequence(sub, 1);
+            Call(file.GetSequenceByName("NeverCalled"), "Call Nowhere", Path("analyzer-gone.seq"), "MainSequence");
+            file.Save(Path("analyzer-run.seq"));
+            SequenceFileDocument doc = null;
+            ExecutionDocument exe = null;
+            try
+            {
+                MainForm.GetConfigFile().AnalyzeSequenceFileBeforeExecuting = false;
+                WithDialog<AnalyzerPaneSettingsDialog>(() => Tool("ANALYZER_SETTINGS"), d =>
+                {
+                    ((CheckBox)MainFormHarness.Get(d, "mAnalyzeBeforeRunningCheckBox")).Checked = true;
+                    Click(d, "mCancelButton");
+                });
+                Assert.False(MainForm.GetConfigFile().AnalyzeSequenceFileBeforeExecuting);
+                WithDialog<AnalyzerPaneSettingsDialog>(() => Tool("ANALYZER_SETTINGS"), d =>
+                {
+                    ((CheckBox)MainFormHarness.Get(d, "mAnalyzeBeforeRunningCheckBox")).Checked = true;
+                    Click(d, "mOKButton");
+                });
+                Assert.True(MainForm.GetConfigFile().AnalyzeSequenceFileBeforeExecuting);
+                Assert.True(((StateButtonTool)mForm.toolbarsMgr.Tools["ANALYZER_ANALYZE_BEFORE_RUNNING"]).Checked);
+
+                doc = mForm.OpenSequenceFileDoc(Path("analyzer-run.seq"));
+                doc.Activate();
+                Application.DoEvents();
+                Func<ExecutionDocument> execution = () => mForm.MdiChildren.OfType<ExecutionDocument>().FirstOrDefault(d => d.Visible && d.mExecutionViewManager.Execution != null && d.mExecutionViewManager.Execution.GetSequenceFile() == doc.SequenceFile);
+                WithDialog<AnalysisErrorsBeforeRunningDialog>(() => Tool("CommandKind_RunCurrentSequence"), d => Click(d, "mViewErrorsButton"));
+                for (DateTime end = DateTime.Now.AddSeconds(1); DateTime.Now < end;)
+                    Application.DoEvents();
+                Assert.Null(execution());
+                var manager = (AnalyzerUI.AnalyzerUIManager)MainFormHarness.Call(mForm.AnalyzerPane, "GetAnalyzerManagerForDocument", doc);
+                ListViewItem selected = Assert.Single(manager.MessagesControl.Controls.OfType<ListView>().Single().SelectedItems.Cast<ListViewItem>());
+                Assert.Equal("Call Nowhere", selected.SubItems[4].Text);
+
+                doc.Activate();
+                WithDialog<AnalysisErrorsBeforeRunningDialog>(() => Tool("CommandKind_RunCurrentSequence"), d => Click(d, "mContinueExecutingButton"));
+                for (DateTime end = DateTime.Now.AddSeconds(10); (exe = execution()) == null || exe.mExecutionViewManager.Execution.RunState != ExecutionRunStates.ExecRunState_Stopped;)
+                {
+                    Assert.True(DateTime.Now < end, "the run did not end");
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+            }
+            finally
+            {
+                MainForm.GetConfigFile().AnalyzeSequenceFileBeforeExecuting = analyzeBefore;
+                mForm.RefreshAnalyzeBeforeRunningToolButton();
+                exe?.Close();
+                doc?.Close();
+                Application.DoEvents();
+            }
         }
 
         // NEW_ANALYZER_PROJECT makes the analyzer document and shows it with its Rules, Options and Files panes.

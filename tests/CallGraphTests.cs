@@ -66,6 +66,9 @@ namespace SeqEdit.Tests
         {
             fileDoc.Activate();
             System.Windows.Forms.Application.DoEvents();
+            // The tool acts on the active window; when another one is active, the windows are named front to back.
+            Assert.True(mForm.ActiveMdiChild == fileDoc, "active: " + mForm.ActiveMdiChild + "; windows: " + string.Join(" | ",
+                mForm.Controls.OfType<System.Windows.Forms.MdiClient>().Single().Controls.Cast<System.Windows.Forms.Control>().Select(c => c.GetType().Name + " " + c.Text + (c.Visible ? "" : " (hidden)"))));
             var before = mForm.MdiChildren.OfType<SequenceCallGraphDocument>().ToList();
             ToolBase tool = mForm.toolbarsMgr.Tools.Exists("DISPLAY_HIERARCHY_VIEW") ? mForm.toolbarsMgr.Tools["DISPLAY_HIERARCHY_VIEW"] : new ButtonTool("DISPLAY_HIERARCHY_VIEW");
             MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(tool, null));
@@ -81,8 +84,8 @@ namespace SeqEdit.Tests
 
         void Close(SequenceCallGraphDocument graphDoc, SequenceFileDocument fileDoc)
         {
-            graphDoc.Close();
-            fileDoc.Close();
+            graphDoc?.Close();
+            fileDoc?.Close();
             System.Windows.Forms.Application.DoEvents();
         }
 
@@ -115,6 +118,115 @@ namespace SeqEdit.Tests
             finally
             {
                 Close(graphDoc, fileDoc);
+            }
+        }
+
+        // A call to a file that doesn't exist still gives a node, the file-not-found node, linked from its caller.
+        [Fact]
+        public void CallToAMissingFileGivesAFileNotFoundNode()
+        {
+            SequenceFileDocument fileDoc = mForm.OpenSequenceFileDoc(WriteFiles("graph2-", true));
+            SequenceCallGraphDocument graphDoc = ShowHierarchy(fileDoc);
+            try
+            {
+                GoDocument graph = ViewDocument(graphDoc, "mGraphGoView");
+                FileNotFoundNode missing = Assert.Single(graph.OfType<FileNotFoundNode>());
+                Assert.Contains(graph.OfType<TSLabeledNormalLink>(), l => l.ToNode == missing && ((NormalNode)l.FromNode).SequenceName == "MainSequence");
+                Assert.Equal(4, graph.OfType<NormalNode>().Count());
+            }
+            finally
+            {
+                Close(graphDoc, fileDoc);
+            }
+        }
+
+        // Clicks the graph window's own tool (a list tool picks the item given).
+        static void DocTool(SequenceCallGraphDocument graphDoc, string key, int item = -1)
+        {
+            var manager = (UltraToolbarsManager)MainFormHarness.Get(graphDoc, "mSequenceCallGraphDocumentToolbarsManager");
+            ToolBase tool = manager.Tools[key];
+            if (tool is ListTool list)
+                list.SelectedItemIndex = item;
+            MainFormHarness.Call(graphDoc, "OnToolbarItemClick", tool);
+            System.Windows.Forms.Application.DoEvents();
+        }
+
+        // Collapse All leaves only the root shown and Expand All brings the callees back; the layout and direction
+        // picked in the window are kept in the configuration, so the next hierarchy window starts with them and lays
+        // the callees out the other way; Save writes the graph with its legend as a PNG image.
+        [Fact]
+        public void CollapseExpandLayoutAndDirectionKeptInTheConfigurationAndSaveAsPng()
+        {
+            ConfigFile config = MainForm.GetConfigFile();
+            GraphLayoutOptions layout = config.SequenceCallGraphLayout;
+            GraphDirectionOptions direction = config.SequenceCallGraphDirection;
+            SequenceFileDocument fileDoc = mForm.OpenSequenceFileDoc(WriteFiles("graph4-", false));
+            SequenceCallGraphDocument graphDoc = ShowHierarchy(fileDoc), second = null;
+            try
+            {
+                System.Func<SequenceCallGraphDocument, string[]> shown = d => ViewDocument(d, "mGraphGoView").OfType<NormalNode>().Where(n => n.Visible).Select(n => n.SequenceName).OrderBy(n => n).ToArray();
+                DocTool(graphDoc, "SEQCALLGRAPH_COLLAPSE_ALL");
+                Assert.Equal(new[] { "MainSequence" }, shown(graphDoc));
+                DocTool(graphDoc, "SEQCALLGRAPH_EXPAND_ALL");
+                Assert.Equal(new[] { "MainSequence", "Sub1", "Sub2" }, shown(graphDoc));
+
+                GraphDirectionOptions other = direction == GraphDirectionOptions.Vertical ? GraphDirectionOptions.Horizontal : GraphDirectionOptions.Vertical;
+                DocTool(graphDoc, "GRAPH_LAYOUT_LIST", (int)GraphLayoutOptions.TreeLayout);
+                DocTool(graphDoc, "GRAPH_DIRECTION_LIST", (int)other);
+                Assert.Equal(GraphLayoutOptions.TreeLayout, config.SequenceCallGraphLayout);
+                Assert.Equal(other, config.SequenceCallGraphDirection);
+
+                Close(graphDoc, null);
+                graphDoc = null;
+                second = ShowHierarchy(fileDoc);
+                Assert.Equal(GraphLayoutOptions.TreeLayout, second.GraphLayoutOptions);
+                Assert.Equal(other, second.GraphDirection);
+                List<NormalNode> nodes = ViewDocument(second, "mGraphGoView").OfType<NormalNode>().ToList();
+                System.Drawing.PointF root = nodes.Single(n => n.SequenceName == "MainSequence").Center, callee = nodes.Single(n => n.SequenceName == "Sub1").Center;
+                if (other == GraphDirectionOptions.Vertical)
+                    Assert.True(callee.Y > root.Y, root + " " + callee);
+                else
+                    Assert.True(callee.X > root.X, root + " " + callee);
+
+                string png = Path("graph4.png");
+                second.Activate();
+                SaveAs(() => MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools["SAVE_CURRENT"], null)), png);
+                using (var image = System.Drawing.Image.FromFile(png))
+                {
+                    Assert.Equal(System.Drawing.Imaging.ImageFormat.Png.Guid, image.RawFormat.Guid);
+                    Assert.True(image.Width > 50 && image.Height > 50, image.Size.ToString());
+                }
+            }
+            finally
+            {
+                config.SequenceCallGraphLayout = layout;
+                config.SequenceCallGraphDirection = direction;
+                Close(graphDoc ?? second, fileDoc);
+                if (graphDoc != null && second != null)
+                    second.Close();
+            }
+        }
+
+        // Runs the action while a timer gives the save dialog that comes up the path.
+        static void SaveAs(System.Action action, string path)
+        {
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+                    {
+                        if (form.GetType().Name != "DialogForm")
+                            continue;
+                        var dialog = (System.Windows.Forms.FileDialog)form.GetType().GetField("owner", Private).GetValue(form);
+                        ((System.Windows.Forms.ComboBox)typeof(System.Windows.Forms.FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = path;
+                        ((System.Windows.Forms.Button)typeof(System.Windows.Forms.FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
+                    }
+                };
+                timer.Start();
+                action();
+                System.Windows.Forms.Application.DoEvents();
             }
         }
 

@@ -27,6 +27,12 @@ namespace SeqEdit.Tests
         // confirmed; message boxes are answered with the given button (one of a comma list) and their texts returned.
         List<string> Click(string key, string path = null, string answer = "OK")
         {
+            return Answer(() => MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools[key], null)), path, answer);
+        }
+
+        // Runs the action the same way: file dialogs get the path, message boxes the answer.
+        List<string> Answer(Action action, string path = null, string answer = "OK")
+        {
             var texts = new List<string>();
             using (var timer = new Timer { Interval = 100 })
             {
@@ -50,10 +56,16 @@ namespace SeqEdit.Tests
                             ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = path;
                             ((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
                         }
+                        else if (form.Modal && form.GetType().Name != "DialogForm")
+                        {
+                            // Any other dialog is unexpected: it is named in the texts and closed.
+                            texts.Add(form.GetType().Name + " " + form.Text);
+                            form.Close();
+                        }
                     }
                 };
                 timer.Start();
-                MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools[key], null));
+                action();
                 Application.DoEvents();
             }
             return texts;
@@ -120,6 +132,196 @@ namespace SeqEdit.Tests
             Assert.Null(Pane.WorkspaceFile);
             Assert.DoesNotContain(mForm.MdiChildren, f => f is SequenceFileDocument);
             Assert.Equal(wsPath, MainForm.GetConfigFile().GetWorkspaceFileMRUList()[0]);
+        }
+
+        UltraTree Tree
+        {
+            get { return (UltraTree)MainFormHarness.Get(Pane, "mWorkspaceTreeCtrl"); }
+        }
+
+        // The node reached from the root through the display names given.
+        UltraTreeNode Node(params string[] names)
+        {
+            UltraTreeNode node = Tree.Nodes[0];
+            foreach (string name in names)
+                node = node.Nodes.Cast<UltraTreeNode>().Single(n => ((WorkspaceObject)n.DataKey).DisplayName == name);
+            return node;
+        }
+
+        void Select(UltraTreeNode node)
+        {
+            Tree.ActiveNode = node;
+            node.Selected = true;
+        }
+
+        // The pane's New Folder on the active node, named through the tree's label edit.
+        void NewFolder(string name)
+        {
+            MainFormHarness.Call(Pane, "OnNewFolder", null, EventArgs.Empty);
+            UltraTreeNode node = Tree.ActiveNode;
+            ((TextBox)typeof(TreeView).GetField("edit_text_box", Private).GetValue(Tree)).Text = name;
+            node.EndEdit(false);
+        }
+
+        // A new project in a new workspace takes folders and files: renamed folders come first, then the files, each
+        // group sorted; a file already there is refused with a message; a removed file leaves the tree; Save writes
+        // the workspace and the modified project.
+        [Fact]
+        public void ProjectTakesFoldersAndFilesSortedFoldersFirstAndSaveWritesWorkspaceAndProject()
+        {
+            string mPath = NewSequenceFileOnDisk("m.seq"), bPath = NewSequenceFileOnDisk("b.seq"), zPath = NewSequenceFileOnDisk("z.seq");
+            string wsPath = Path.Combine(MainFormHarness.EngineFolder, "Tree.tsw"), projPath = Path.Combine(MainFormHarness.EngineFolder, "Proj.tpj");
+            Assert.Empty(Click("NEW_WORKSPACE_FILE", wsPath));
+            try
+            {
+                Select(Node());
+                Assert.Empty(Answer(() => MainFormHarness.Call(Pane, "OnInsertNewProject", null, EventArgs.Empty), projPath));
+                Assert.True(File.Exists(projPath));
+                Select(Node("Proj.tpj"));
+                NewFolder("Zeta");
+                Select(Node("Proj.tpj"));
+                NewFolder("Alpha");
+                foreach (string file in new[] { mPath, zPath, bPath })
+                {
+                    Select(Node("Proj.tpj"));
+                    Assert.Empty(Answer(() => MainFormHarness.Call(Pane, "OnAddFilesToContainer", null, EventArgs.Empty), file));
+                }
+                Assert.Equal(new[] { "Alpha", "Zeta", "b.seq", "m.seq", "z.seq" }, Node("Proj.tpj").Nodes.Cast<UltraTreeNode>().Select(n => n.Text));
+
+                // The same file twice is refused with a message and the project keeps one.
+                Select(Node("Proj.tpj"));
+                string box = Assert.Single(Answer(() => MainFormHarness.Call(Pane, "OnAddFilesToContainer", null, EventArgs.Empty), bPath));
+                Assert.Contains(MainForm.RString("SEQEDIT_DIALOGS", "WORKSPACE_OBJ_ALREADY_EXISTS"), box);
+
+                Select(Node("Proj.tpj", "m.seq"));
+                Tree.Focus();
+                Pane.DoDelete();
+                Assert.Equal(new[] { "Alpha", "Zeta", "b.seq", "z.seq" }, Node("Proj.tpj").Nodes.Cast<UltraTreeNode>().Select(n => n.Text));
+
+                DateTime old = File.GetLastWriteTimeUtc(projPath);
+                System.Threading.Thread.Sleep(20);
+                Assert.Empty(Answer(() => Assert.True(Pane.FileHolder.Save())));
+                string workspace = File.ReadAllText(wsPath);
+                Assert.Contains("Proj.tpj", workspace);
+                Assert.Contains("Alpha", workspace);
+                Assert.DoesNotContain("m.seq", workspace);
+                Assert.True(File.GetLastWriteTimeUtc(projPath) > old);
+            }
+            finally
+            {
+                Click("CLOSE_WORKSPACE_FILE", null, "No");
+                // The keyboard goes back to the documents, as the tests after this one expect.
+                mForm.ActiveControl = mForm.ActiveMdiChild;
+            }
+        }
+
+        // Save As with the workspace pane active writes the workspace under the new name, which the pane and its root
+        // node then show; closing keeps the tree's state in the options file and reopening restores it.
+        [Fact]
+        public void SaveAsRenamesTheWorkspaceAndReopeningRestoresTheTreeState()
+        {
+            string wsPath = Path.Combine(MainFormHarness.EngineFolder, "State.tsw"), newPath = Path.Combine(MainFormHarness.EngineFolder, "Renamed.tsw");
+            Assert.Empty(Click("NEW_WORKSPACE_FILE", wsPath));
+            try
+            {
+                Select(Node());
+                Assert.Empty(Answer(() => MainFormHarness.Call(Pane, "OnInsertNewProject", null, EventArgs.Empty), Path.Combine(MainFormHarness.EngineFolder, "P2.tpj")));
+                Select(Node("P2.tpj"));
+                NewFolder("Inner");
+                Assert.Empty(Answer(() => Assert.True(Pane.FileHolder.Save())));
+
+                Tree.Select();
+                Assert.Empty(Click("SAVE_AS_CURRENT", newPath));
+                Assert.True(File.Exists(newPath));
+                Assert.Contains("P2.tpj", File.ReadAllText(newPath));
+                Assert.StartsWith(MainForm.RString("SEQEDIT_PANES", "WORKSPACE_CAPTION") + ": Renamed", mForm.dockManager.PaneFromControl(Pane).Text);
+                Assert.StartsWith("Renamed", Node().Text);
+
+                Select(Node("P2.tpj", "Inner"));
+                Click("CLOSE_WORKSPACE_FILE", null, "No");
+                Assert.Null(Pane.WorkspaceFile);
+
+                Assert.Empty(Click("OPEN_WORKSPACE_FILE", newPath));
+                Assert.True(Node("P2.tpj").Expanded);
+                Assert.Equal("Inner", ((WorkspaceObject)Tree.ActiveNode.DataKey).DisplayName);
+            }
+            finally
+            {
+                Click("CLOSE_WORKSPACE_FILE", null, "No");
+                // The keyboard goes back to the documents, as the tests after this one expect.
+                mForm.ActiveControl = mForm.ActiveMdiChild;
+            }
+        }
+
+        // Inserts the palette's Action step into the active sequence file, answering the message boxes that come up.
+        List<string> InsertAction(string answer)
+        {
+            var tree = mForm.stepInsertPaneCtrl.mStepInsertCtrl.StepTypesTree;
+            tree.ActiveNode = tree.Nodes.Cast<UltraTreeNode>().First(n => (string)n.Tag == "Action");
+            return Answer(() => MainFormHarness.Call(tree, "OnKeyDown", new KeyEventArgs(Keys.Enter)), null, answer);
+        }
+
+        // The source control tools act on the active document's file: Add to Source Control checks it in (read-only);
+        // editing it then offers to check it out first, and Yes checks it out and lets the edit through; Undo Check
+        // Out and Check In lock it again. No to the offer refuses the edit.
+        [Fact]
+        public void SourceControlToolsAndEditingACheckedInFileOfferToCheckItOut()
+        {
+            string seqPath = NewSequenceFileOnDisk("c.seq");
+            Assert.Empty(Click("NEW_WORKSPACE_FILE", Path.Combine(MainFormHarness.EngineFolder, "Scc2.tsw")));
+            Pane.WorkspaceFile.IsConnectedToSCProvider = true;
+            mForm.mApplicationManager.OpenSequenceFile(seqPath);
+            Application.DoEvents();
+            var doc = (SequenceFileDocument)mForm.MdiChildren.First(f => f is SequenceFileDocument && ((SequenceFileDocument)f).SequenceFile.Path == seqPath);
+            bool allowReadOnly = MainForm.GetConfigFile().AllowEditingReadOnlyFiles;
+            MainForm.GetConfigFile().AllowEditingReadOnlyFiles = false;
+            try
+            {
+                doc.Activate();
+                // Added to the workspace, but not yet to source control.
+                Assert.Equal(2, Click("ADD_FILE_TO_WORKSPACE", null, "OK,No").Count);
+                WorkspaceObject wsObj = Pane.WorkspaceFile.FindWorkspaceObject(seqPath);
+                Assert.False(NationalInstruments.TestStand.SeqEdit.Support.SourceControl.IsObjectInSC(wsObj));
+                Func<int> steps = () => doc.SequenceFile.GetSequence(0).GetNumSteps(StepGroups.StepGroup_Main);
+                Func<bool> readOnly = () => (File.GetAttributes(seqPath) & FileAttributes.ReadOnly) != 0;
+                int before = steps();
+
+                Assert.Empty(Click("ADD_TO_SOURCE_CONTROL"));
+                Assert.True(NationalInstruments.TestStand.SeqEdit.Support.SourceControl.IsObjectCheckedIn(wsObj));
+                Assert.True(readOnly());
+
+                string offer = Assert.Single(InsertAction("Yes"));
+                Assert.Contains(MainForm.RString("SEQEDIT_DIALOGS", "CHECKOUT_FILE_BEFORE_EDITING"), offer);
+                Assert.True(NationalInstruments.TestStand.SeqEdit.Support.SourceControl.IsObjectCheckedOut(wsObj));
+                Assert.False(readOnly());
+                Assert.Equal(before + 1, steps());
+                Assert.Empty(Answer(() => Assert.True(doc.FileHolder.Save())));
+                Assert.Contains("Action", File.ReadAllText(seqPath));
+
+                // Undo Check Out puts the checked-in version back.
+                Assert.Empty(Click("UNDO_CHECK_OUT"));
+                Assert.True(NationalInstruments.TestStand.SeqEdit.Support.SourceControl.IsObjectCheckedIn(wsObj));
+                Assert.True(readOnly());
+                Assert.DoesNotContain("Action", File.ReadAllText(seqPath));
+
+                // No to the offer (editing read-only files not allowed): the file stays checked in, the step is not inserted.
+                Assert.Single(InsertAction("No"));
+                Assert.True(NationalInstruments.TestStand.SeqEdit.Support.SourceControl.IsObjectCheckedIn(wsObj));
+                Assert.Equal(before + 1, steps());
+
+                Assert.Empty(Click("CHECK_OUT"));
+                Assert.False(readOnly());
+                Assert.Empty(Click("CHECK_IN"));
+                Assert.True(NationalInstruments.TestStand.SeqEdit.Support.SourceControl.IsObjectCheckedIn(wsObj));
+                Assert.True(readOnly());
+            }
+            finally
+            {
+                MainForm.GetConfigFile().AllowEditingReadOnlyFiles = allowReadOnly;
+                File.SetAttributes(seqPath, FileAttributes.Normal);
+                Answer(() => doc.Close(), null, "No");
+                Click("CLOSE_WORKSPACE_FILE", null, "No");
+            }
         }
 
         // In a workspace connected to the source control provider, an added file is put under source control (checked

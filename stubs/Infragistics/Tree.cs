@@ -197,7 +197,14 @@ namespace Infragistics.Win.UltraWinTree
         public UltraTreeNode Add(UltraTreeNode node) { mNodes.Add(node); node.UpdateImage(); return node; }
         public UltraTreeNode Add(string key, string text) { return Add(new UltraTreeNode(key, text)); }
         public UltraTreeNode Insert(int index, UltraTreeNode node) { mNodes.Insert(index, node); node.UpdateImage(); return node; }
-        public void Clear() { mNodes.Clear(); }
+        // Emptied, the tree has no selected node left (Mono's tree would keep the removed one).
+        public void Clear()
+        {
+            TreeView tree = mNodes.Count > 0 ? mNodes[0].TreeView : null;
+            mNodes.Clear();
+            if (tree != null && tree.SelectedNode != null && tree.SelectedNode.TreeView != tree)
+                tree.SelectedNode = null;
+        }
 
         public NodeEnumerator GetEnumerator() { return new NodeEnumerator(mNodes.Cast<UltraTreeNode>()); }
         IEnumerator<UltraTreeNode> IEnumerable<UltraTreeNode>.GetEnumerator() { return GetEnumerator(); }
@@ -249,7 +256,8 @@ namespace Infragistics.Win.UltraWinTree
 
         public UltraTreeNode ActiveNode
         {
-            get { return SelectedNode as UltraTreeNode; }
+            // A node taken out of the tree is no longer its active node (Mono's tree keeps pointing at it).
+            get { UltraTreeNode node = SelectedNode as UltraTreeNode; return node != null && node.TreeView == this ? node : null; }
             set { SelectedNode = value; }
         }
 
@@ -331,12 +339,10 @@ namespace Infragistics.Win.UltraWinTree
                     AfterLabelEdit?.Invoke(this, new NodeEventArgs(node));
                     return;
                 }
-                if (v.LabelEditText != e.Label)
-                {
-                    e.CancelEdit = true;
-                    if (node != null)
-                        node.Text = v.LabelEditText;
-                }
+                // The node holds the new text before the handlers read it (Windows Forms would set it only afterwards).
+                e.CancelEdit = true;
+                if (node != null)
+                    node.Text = v.LabelEditText;
             }
             AfterLabelEdit?.Invoke(this, new NodeEventArgs(node));
         }

@@ -34,11 +34,20 @@ namespace NationalInstruments.TestStand.Interop.API
 
         public string Path { get => GetValString("Path", 0); set => SetValString("Path", 0, value); }
 
+        // The root keeps its property name (the workspace file finds it by that name); it is shown by the name given
+        // to it, else by its workspace file's name.
+        private string mRootDisplayName;
+
         public override string DisplayName
         {
-            set => mName = value ?? "";
+            set { if (ObjectType == WorkspaceObjectTypes.wsWorkspace) mRootDisplayName = value ?? ""; else mName = value ?? ""; }
             get
             {
+                if (ObjectType == WorkspaceObjectTypes.wsWorkspace)
+                {
+                    string file = FindFile()?.Path;
+                    return mRootDisplayName ?? (string.IsNullOrEmpty(file) ? mName : System.IO.Path.GetFileNameWithoutExtension(file));
+                }
                 if (ObjectType == WorkspaceObjectTypes.wsFolder) return mName;
                 string p = Path;
                 return string.IsNullOrEmpty(p) ? mName : System.IO.Path.GetFileName(p);
@@ -146,7 +155,8 @@ namespace NationalInstruments.TestStand.Interop.API
                     mOptionsFile = new PropertyObjectFile(PropertyObjectFileTypes.PropertyObjectFileType_Normal);
                     if (!string.IsNullOrEmpty(mPath))
                     {
-                        mOptionsFile.Path = System.IO.Path.ChangeExtension(mPath, ".tsw.options");
+                        // The options file sits beside the workspace file, with the .tso extension the editor gives it.
+                        mOptionsFile.Path = System.IO.Path.ChangeExtension(mPath, ".tso");
                         try { mOptionsFile.ReadFile(TypeConflictHandlerTypes.TypeConflictHandler_UseExisting); } catch (COMException) { }
                     }
                 }

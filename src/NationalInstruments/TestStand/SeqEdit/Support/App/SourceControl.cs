@@ -304,6 +304,8 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
                     break;
                 default:
                     succeeded = ApplyToTree(command, obj, messages);
+                    // Undoing a check out puts the checked-in version back on disk.
+                    reloaded = succeeded && command == SourceControlCommands.SCCUndoCheckOut;
                     break;
             }
             DisplaySCCMessagesInOutputWindow(app, messages);
@@ -344,6 +346,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
                     }
                     SetReadOnly(path, true);
                     obj.SourceControlStatus = ControlledFlag;
+                    sCheckedInContents[path] = File.ReadAllBytes(path);
                     break;
                 case SourceControlCommands.SCCRemoveFromSC:
                     if (status == 0)
@@ -367,6 +370,11 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
                     {
                         return false;
                     }
+                    byte[] checkedIn;
+                    if (command == SourceControlCommands.SCCUndoCheckOut && sCheckedInContents.TryGetValue(path, out checkedIn))
+                        File.WriteAllBytes(path, checkedIn);
+                    else if (File.Exists(path))
+                        sCheckedInContents[path] = File.ReadAllBytes(path);
                     SetReadOnly(path, true);
                     obj.SourceControlStatus = (status & ~(CheckedOutFlag | LocalCopyCheckedOutFlag)) | ControlledFlag;
                     break;
@@ -382,6 +390,9 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             messages.Add(command.ToString() + ": " + path);
             return true;
         }
+
+        // The version of each file last put under source control or checked in, by path.
+        private static readonly Dictionary<string, byte[]> sCheckedInContents = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
 
         private static void SetReadOnly(string path, bool readOnly)
         {
