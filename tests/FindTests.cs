@@ -12,7 +12,7 @@ namespace SeqEdit.Tests
 {
     // Find (issue 20): the Find dialog on the active sequence file, the results in Find Results 1, find next, replace.
     [Collection("MainForm")]
-    public class FindTests
+    public partial class FindTests
     {
         readonly MainForm mForm;
 

@@ -12,7 +12,7 @@ namespace SeqEdit.Tests
 {
     // Issue 22: QuickDrop inserts a step by typing its name; Esc closes it; its place is kept in the user's settings.
     [Collection("MainForm")]
-    public class QuickDropTests
+    public partial class QuickDropTests
     {
         readonly MainForm mForm;
 

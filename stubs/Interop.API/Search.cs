@@ -126,7 +126,8 @@ namespace NationalInstruments.TestStand.Interop.API
             {
                 if ((p.mFlags & 0x2) != 0 && Engine.Current != null && !Engine.Current.ShowHiddenProperties) continue;
                 if (limitToProps != null && limitToProps.Length > 0 && !limitToProps.Any(n => string.Equals(n, p.Name, StringComparison.OrdinalIgnoreCase))) continue;
-                if (limitToTypes != null && limitToTypes.Length > 0 && !limitToTypes.Any(n => string.Equals(n, p.mTypeName, StringComparison.OrdinalIgnoreCase))) continue;
+                // Limiting to named types keeps the instances of those types and what they hold.
+                if (limitToTypes != null && limitToTypes.Length > 0 && !InstanceOf(p, limitToTypes)) continue;
                 var vt = p.mIsArray ? PropertyValueTypes.Container : p.mValueType;
                 var candidates = new List<int>();
                 if ((elements & ElemName) != 0 && !p.IsArrayElement) candidates.Add(ElemName);
@@ -162,6 +163,13 @@ namespace NationalInstruments.TestStand.Interop.API
                 var cat = file.TypeUsageList.Categories[i];
                 Search(results, t, t, file, re, elements, props, types, cat == TypeCategories.TypeCategory_N_A ? (t is StepType ? TypeCategories.TypeCategory_Step : TypeCategories.TypeCategory_Custom) : cat);
             }
+        }
+
+        static bool InstanceOf(PropertyObject p, string[] types)
+        {
+            for (; p != null; p = p.mParent)
+                if (types.Any(n => string.Equals(n.Trim(), p.mTypeName, StringComparison.OrdinalIgnoreCase))) return true;
+            return false;
         }
 
         public static string[] Strings(object o) => (o as Array)?.Cast<object>().Select(x => Convert.ToString(x)).ToArray();

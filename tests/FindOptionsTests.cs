@@ -1,0 +1,231 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.Interop.Controls.Ax;
+using Xunit;
+
+namespace SeqEdit.Tests
+{
+    // Find (issue 20): the Find dialog's scope list and element filters, Find Results 2, the options kept in the configuration.
+    public partial class FindTests
+    {
+        // MainSequence holds Locals.Msg = "Hello World", a second sequence "Other" holds Locals.Msg2 = "Big World",
+        // and the file globals hold G = "World wide".
+        SequenceFileDocument OpenFileWithScopes(out SequenceFile file)
+        {
+            Engine engine = MainForm.GetTSEngine();
+            file = engine.NewSequenceFile();
+            Locals(file).NewSubProperty("Msg", PropertyValueTypes.String, false, "", 0);
+            Locals(file).SetValString("Msg", 0, "Hello World");
+            Sequence other = engine.NewSequence();
+            other.Name = "Other";
+            other.Locals.NewSubProperty("Msg2", PropertyValueTypes.String, false, "", 0);
+            other.Locals.SetValString("Msg2", 0, "Big World");
+            file.InsertSequence(other, 1);
+            file.FileGlobalsDefaultValues.NewSubProperty("G", PropertyValueTypes.String, false, "", 0);
+            file.FileGlobalsDefaultValues.SetValString("G", 0, "World wide");
+            string path = Path.Combine(MainFormHarness.EngineFolder, "find2-" + Guid.NewGuid().ToString("N") + ".seq");
+            file.Save(path);
+            SequenceFileDocument doc = mForm.OpenSequenceFileDoc(path);
+            Application.DoEvents();
+            return doc;
+        }
+
+        // Finds "World" in string values, limited to the scope list's entry at scopeIndex (or not limited when -1).
+        void FindInScope(int scopeIndex, bool strings = true, bool pane2 = false, Action<Form, AxTSComboBox> seen = null)
+        {
+            Tool("FIND", f =>
+            {
+                var scopes = (AxTSComboBox)MainFormHarness.Get(f, "mLimitSearchToCombobox");
+                seen?.Invoke(f, scopes);
+                FindText(f, "World");
+                foreach (string name in new[] { "mNamesCheckbox", "mTypeNamesCheckbox", "mAttributesCheckbox", "mCommentsCheckbox", "mMatchCaseCheckbox", "mMatchWholeWordCheckbox", "mRegExprCheckbox" })
+                    Check(f, name, false);
+                Check(f, "mValuesCheckbox", true);
+                Check(f, "mStringCheckbox", strings);
+                Check(f, "mUsePane2Checkbox", pane2);
+                Check(f, "mLimitSearchToCheckbox", scopeIndex >= 0);
+                if (scopeIndex >= 0)
+                    scopes.SelectedIndex = scopeIndex;
+                ((Button)MainFormHarness.Get(f, "mOkBtn")).PerformClick();
+            });
+        }
+
+        string AllRows => string.Join("|", Enumerable.Range(0, Results.ItemCount).Select(i => string.Join(" ", Row(i))));
+
+        // The scope list offers each sequence, all sequences, the file globals and the types; each entry narrows
+        // the matches to its part of the file; clearing the string values filter finds no string. With "Find
+        // Results 2" chosen the matches go to the second pane; the options are saved to the configuration and
+        // the next Find dialog opens with them.
+        [Fact]
+        public void FindScopeListAndFiltersNarrowTheMatchesAndTheOptionsAreKept()
+        {
+            ConfigFile config = MainForm.GetConfigFile();
+            uint searchFor = config.Find_SearchForOptions, filter = config.Find_FilterOptions;
+            bool usePane2 = config.Find_UseFindResults2Pane;
+            SequenceFileDocument doc = OpenFileWithScopes(out SequenceFile file);
+            try
+            {
+                string[] scopeNames = null;
+                object[] scopeValues = null;
+                FindInScope(1, seen: (f, scopes) =>
+                {
+                    scopeNames = Enumerable.Range(0, scopes.Items.Count).Select(i => scopes.Items[i].Text).ToArray();
+                    scopeValues = Enumerable.Range(0, scopes.Items.Count).Select(i => scopes.Items[i].Value).ToArray();
+                });
+                Assert.Equal(new[] { "MainSequence", "Other" }, scopeNames.Take(2));
+                Assert.Equal(new object[] { 0, 1, -1, -2, -3 }, scopeValues);
+                Assert.Equal(1, Results.ItemCount);
+                Assert.Contains("Msg2", AllRows);
+
+                FindInScope(3);
+                Assert.Equal(1, Results.ItemCount);
+                Assert.Contains("G", AllRows);
+                Assert.DoesNotContain("Msg", AllRows);
+
+                FindInScope(2);
+                Assert.Equal(2, Results.ItemCount);
+                Assert.Contains("Msg2", AllRows);
+                Assert.DoesNotContain("World wide", AllRows);
+
+                FindInScope(-1, strings: false);
+                Assert.Equal(0, Results.ItemCount);
+                Assert.Empty(mMessages);
+
+                var pane2 = (FindResultsPaneCtrl)MainFormHarness.Get(mForm, "mFindResultsPaneCtrl_2");
+                FindInScope(-1, pane2: true);
+                Assert.Same(pane2, mForm.GetFindResultsPaneCtrl());
+                Assert.Equal(3, Results.ItemCount);
+                Assert.True(config.Find_UseFindResults2Pane);
+                Assert.Equal("World", config.Find_SearchString);
+
+                bool pane2Checked = false, stringsChecked = false;
+                Tool("FIND", f =>
+                {
+                    pane2Checked = ((CheckBox)MainFormHarness.Get(f, "mUsePane2Checkbox")).Checked;
+                    stringsChecked = ((CheckBox)MainFormHarness.Get(f, "mStringCheckbox")).Checked;
+                    ((Button)MainFormHarness.Get(f, "mCancelBtn")).PerformClick();
+                });
+                Assert.True(pane2Checked);
+                Assert.True(stringsChecked);
+                Assert.Empty(mMessages);
+            }
+            finally
+            {
+                Close(doc, file);
+                config.Find_SearchForOptions = searchFor;
+                config.Find_FilterOptions = filter;
+                config.Find_UseFindResults2Pane = usePane2;
+            }
+        }
+
+        // Two values hold "World": skip moves from the first match to the next; replace value puts the whole
+        // replacement text in the selected match's value only. Clicking the location column sorts the rows
+        // ascending, then descending; copy puts the selected rows on the clipboard, one line each.
+        [Fact]
+        public void ResultsPaneSkipsReplacesAWholeValueSortsAndCopiesRows()
+        {
+            SequenceFileDocument doc = OpenExampleFile(out SequenceFile file);
+            FindResultsPaneCtrl pane1 = (FindResultsPaneCtrl)MainFormHarness.Get(mForm, "mFindResultsPaneCtrl_1");
+            try
+            {
+                Locals(file).NewSubProperty("Alt", PropertyValueTypes.String, false, "", 0);
+                Locals(file).SetValString("Alt", 0, "Other World");
+                Find("World", false, false);
+                Assert.Equal(2, Results.ItemCount);
+
+                Run(() => MainFormHarness.Call(pane1, "mResultsListView_ColumnClick", Results, new ColumnClickEventArgs(2)));
+                Assert.Contains("Locals.Alt", Row(0)[2]);
+                Run(() => MainFormHarness.Call(pane1, "mResultsListView_ColumnClick", Results, new ColumnClickEventArgs(2)));
+                Assert.Contains("Locals.Msg", Row(0)[2]);
+
+                Results.SelectedIndices.Clear();
+                Results.SelectItem(0, true);
+                Run(() => MainFormHarness.Call(pane1, "mSkipToNextBtn_Click", null, EventArgs.Empty));
+                Assert.Equal(new[] { 1 }, Selected);
+                ((TextBox)MainFormHarness.Get(pane1, "mReplaceTextCtrl")).Text = "Mars";
+                Run(() => MainFormHarness.Call(pane1, "mReplaceValueBtn_Click", null, EventArgs.Empty));
+                Assert.Empty(mMessages);
+                Assert.Equal("Mars", Locals(file).GetValString("Alt", 0));
+                Assert.Equal("Hello World", Locals(file).GetValString("Msg", 0));
+
+                Results.SelectItem(0, true);
+                Results.SelectItem(1, true);
+                pane1.DoCopy();
+                string[] lines = Clipboard.GetText().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(2, lines.Length);
+                Assert.Contains("Locals.Msg", lines[0].Split('\t')[0]);
+                Assert.Contains("Hello World", lines[0].Split('\t')[1]);
+                Assert.Contains("Locals.Alt", lines[1].Split('\t')[0]);
+            }
+            finally
+            {
+                Close(doc, file);
+            }
+        }
+
+        // Find in files on the open file, limited to instances of the type chosen in the Select Types dialog,
+        // finds "World" inside Locals.Err (an Error) and not in Locals.Msg; the next dialog shows the type;
+        // reset to defaults turns the type filter off and string values back on.
+        [Fact]
+        public void FindInFilesLimitsToInstancesOfTheSelectedTypeAndResetsToDefaults()
+        {
+            ConfigFile config = MainForm.GetConfigFile();
+            uint searchFor = config.Find_SearchForOptions, filter = config.Find_FilterOptions;
+            string types = config.Find_LimitToNamedTypes;
+            SequenceFileDocument doc = OpenExampleFile(out SequenceFile file);
+            try
+            {
+                Locals(file).NewSubProperty("Err", PropertyValueTypes.NamedType, false, "Error", 0);
+                Locals(file).SetValString("Err.Msg", 0, "World error");
+                string[] listedTypes = null;
+                Tool("FIND_IN_FILES", f =>
+                {
+                    FindInFilesOptions(f, "World", "mOpenedFileRadioBtn");
+                    // The Select Types dialog as its button opens it, driven through its own list and OK handler.
+                    using (var select = new SelectTypesDlg(""))
+                    {
+                        select.Show();
+                        var list = (ListView)MainFormHarness.Get(select, "mTypesListView");
+                        listedTypes = list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                        list.Items.Cast<ListViewItem>().First(i => i.Text == "Error").Selected = true;
+                        MainFormHarness.Call(select, "mOkBtn_Click", null, EventArgs.Empty);
+                        ((TextBox)MainFormHarness.Get(f, "mFilterByTypeEdit")).Text = select.mSelectedTypes;
+                        select.Close();
+                    }
+                    Check(f, "mFilterByTypeCheckbox", true);
+                    ((Button)MainFormHarness.Get(f, "mOkBtn")).PerformClick();
+                });
+                Assert.Contains("Error", listedTypes);
+                Assert.Equal(1, Results.ItemCount);
+                Assert.Contains("Err.Msg", Row(0)[2]);
+                Assert.Contains(Path.GetFileName(file.Path), Row(0)[1]);
+
+                string shownTypes = null;
+                bool typeFilterAfterReset = true, stringsAfterReset = false;
+                Tool("FIND_IN_FILES", f =>
+                {
+                    shownTypes = ((TextBox)MainFormHarness.Get(f, "mFilterByTypeEdit")).Text;
+                    Check(f, "mStringCheckbox", false);
+                    MainFormHarness.Call(f, "mResetToDefaultsBtn_Click", null, EventArgs.Empty);
+                    typeFilterAfterReset = ((CheckBox)MainFormHarness.Get(f, "mFilterByTypeCheckbox")).Checked;
+                    stringsAfterReset = ((CheckBox)MainFormHarness.Get(f, "mStringCheckbox")).Checked;
+                    ((Button)MainFormHarness.Get(f, "mCancelBtn")).PerformClick();
+                });
+                Assert.Equal("Error", shownTypes);
+                Assert.False(typeFilterAfterReset);
+                Assert.True(stringsAfterReset);
+                Assert.Empty(mMessages);
+            }
+            finally
+            {
+                Close(doc, file);
+                config.Find_SearchForOptions = searchFor;
+                config.Find_FilterOptions = filter;
+                config.Find_LimitToNamedTypes = types;
+            }
+        }
+    }
+}

@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.TSUtils;
+using NationalInstruments.TestStand.TSDotNetUIControls;
+using Xunit;
+
+namespace SeqEdit.Tests
+{
+    // Issue 22: what the QuickDrop list offers, how typed words filter it, the group box, inserting a variable.
+    public partial class QuickDropTests
+    {
+        static string QuickDropString(string symbol) => MiscUtil.RString(MainForm.GetTSEngine(), "QUICK_DROP", symbol);
+
+        static string TypeString(string symbol) => MiscUtil.RString(MainForm.GetTSEngine(), "OBJECT TYPES", symbol);
+
+        // The list offers a new sequence and the callbacks the file does not override yet, a variable and an array
+        // of each data type, and the templates; the words typed keep the items holding all of them in any case.
+        [Fact]
+        public void ListOffersSequencesCallbacksVariablesAndTemplatesAndWordsFilterInAnyCase()
+        {
+            SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
+            Sequence load = MainForm.GetTSEngine().NewSequence();
+            load.Name = "SequenceFileLoad";
+            document.SequenceFile.InsertSequence(load, 1);
+            PropertyObject templates = MainForm.GetTSEngine().GetTemplatesFile(0).Data.GetPropertyObject("Root", 0);
+            PropertyObject template = MainForm.GetTSEngine().NewPropertyObject(PropertyValueTypes.PropValType_Number, false, "", 0);
+            template.Name = "find2Template";
+            int templateIndex = templates.GetNumElements();
+            templates.SetPropertyObjectByOffset(templateIndex, 0, template);
+            try
+            {
+                string[] listed = null, upper = null, reversed = null;
+                LaunchQuickDrop(dialog =>
+                {
+                    listed = ListedNames(dialog);
+                    TypeText(dialog, "NUM LIM");
+                    upper = ListedNames(dialog);
+                    TypeText(dialog, "limit numeric");
+                    reversed = ListedNames(dialog);
+                });
+                Assert.Contains(QuickDropString("NEW_SEQUENCE"), listed);
+                Assert.Contains("SequenceFileUnload", listed);
+                Assert.DoesNotContain("SequenceFileLoad", listed);
+                string arrayOf = QuickDropString("ARRAY_PREFIX");
+                foreach (string type in new[] { "Num", "Str", "Bool", "Ref", "Obj" })
+                {
+                    Assert.Contains(TypeString(type), listed);
+                    Assert.Contains(arrayOf + TypeString(type), listed);
+                }
+                Assert.Contains("Error", listed);
+                Assert.Contains(arrayOf + "Error", listed);
+                Assert.Contains(QuickDropString("TEMPLATE_PREFIX") + "find2Template", listed);
+                Assert.NotEmpty(upper);
+                Assert.All(upper, n => Assert.Contains("NumericLimitTest", n));
+                Assert.Equal(upper, reversed);
+            }
+            finally
+            {
+                templates.DeleteElements(templateIndex, 1, 0);
+                CloseDiscarding(document);
+            }
+        }
+
+        // The group box chooses the step group (Setup here, with the cursor in Main); a number variable inserted
+        // from the list goes into Locals.
+        [Fact]
+        public void GroupBoxChoosesSetupAndAVariableFromTheListGoesIntoLocals()
+        {
+            SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
+            try
+            {
+                LaunchQuickDrop(dialog =>
+                {
+                    TypeText(dialog, "num lim");
+                    ((ComboBox)MainFormHarness.Get(dialog, "mGroupToDrop")).SelectedIndex = 0;
+                    Key(dialog, '\r');
+                });
+                Assert.Equal(1, sequence.GetNumSteps(StepGroups.StepGroup_Setup));
+                Assert.Equal("NumericLimitTest", sequence.GetStep(0, StepGroups.StepGroup_Setup).StepTypeName);
+                Assert.Equal(3, sequence.GetNumSteps(StepGroups.StepGroup_Main));
+
+                // The variables view's focus is on the Locals group, as after a click on it.
+                var panel = document.VariablesViewControl.WndPropertyPanel;
+                panel.FocusCellRow = Enumerable.Range(0, panel.GetNumberOfLines()).First(i => (panel.GetRowData(i) as VariablesViewData)?.Identifier == "Locals");
+                int locals = sequence.Locals.GetNumSubProperties("");
+                string groupShown = null;
+                LaunchQuickDrop(dialog =>
+                {
+                    TypeText(dialog, TypeString("Num"));
+                    groupShown = ((ComboBox)MainFormHarness.Get(dialog, "mGroupToDrop")).Text;
+                    Key(dialog, '\r');
+                });
+                Assert.Equal("Locals", groupShown);
+                Assert.Equal(locals + 1, sequence.Locals.GetNumSubProperties(""));
+                PropertyObject added = sequence.Locals.GetNthSubProperty("", locals, 0);
+                Assert.Equal(PropertyValueTypes.PropValType_Number, added.Type.ValueType);
+            }
+            finally
+            {
+                CloseDiscarding(document);
+            }
+        }
+    }
+}
