@@ -64,6 +64,13 @@ namespace SeqEdit.Tests
 
         SequenceCallGraphDocument ShowHierarchy(SequenceFileDocument fileDoc)
         {
+            // An execution window's delayed activation (at its end) is let through first.
+            var timer = (System.Windows.Forms.Timer)MainFormHarness.Get(mForm, "mMdiChildActivateTimer");
+            for (int i = 0; i < 250 && timer.Enabled; i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
             fileDoc.Activate();
             System.Windows.Forms.Application.DoEvents();
             // The tool acts on the active window; when another one is active, the windows are named front to back.
@@ -196,6 +203,8 @@ namespace SeqEdit.Tests
                     Assert.Equal(System.Drawing.Imaging.ImageFormat.Png.Guid, image.RawFormat.Guid);
                     Assert.True(image.Width > 50 && image.Height > 50, image.Size.ToString());
                 }
+                // Mono's file dialog deadlocks making thumbnails of images in its folder: no image stays behind.
+                System.IO.File.Delete(png);
             }
             finally
             {

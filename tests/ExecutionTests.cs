@@ -81,9 +81,17 @@ namespace SeqEdit.Tests
             SequenceFileDocument doc = mForm.MdiChildren.OfType<SequenceFileDocument>().FirstOrDefault(d => d.Visible && d.SequenceFile.Path == path);
             Assert.NotNull(doc);
             // The window the user works in is in front (an activation left over from closing other windows may follow).
+            BringToFront(doc);
+            return doc;
+        }
+
+        // Waits out the execution window's own delayed activation (at its start, break or end), then activates the form.
+        void BringToFront(Form doc)
+        {
+            var timer = (Timer)MainFormHarness.Get(mForm, "mMdiChildActivateTimer");
+            Pump(() => !timer.Enabled, 5);
             doc.Activate();
             Pump(() => mForm.ActiveMdiChild == doc, 5);
-            return doc;
         }
 
         void Click(string key)
@@ -172,8 +180,7 @@ namespace SeqEdit.Tests
                 Execution execution = exe?.mExecutionViewManager.Execution;
                 execution?.Terminate();
                 Pump(() => execution == null || execution.RunState == ExecutionRunStates.ExecRunState_Stopped, 5);
-                doc.Activate();
-                Pump(() => mForm.ActiveMdiChild == doc, 5);
+                BringToFront(doc);
                 doc.SelectNewActiveStep(b);
                 Click("CommandKind_ToggleBreakpoint");
                 CloseAll(exe, doc);
@@ -405,8 +412,7 @@ namespace SeqEdit.Tests
                 Assert.False(exe.IsDisposed || exe.Visible);
                 Assert.True(ExecutionDocument.NumDocumentsCached > 0);
 
-                doc.Activate();
-                Pump(() => mForm.ActiveMdiChild == doc, 5);
+                BringToFront(doc);
                 Click("RUN_FIRST_EXE_ENTRYPT");
                 Pump(() => (reused = ExecutionWindow(doc.SequenceFile)) != null && ReportText(reused).Contains("Result:"));
                 Assert.Empty(sBoxes);
@@ -417,8 +423,7 @@ namespace SeqEdit.Tests
                 Assert.Contains("MainSequence / Main / C: Done", report);
 
                 Pump(() => DebugTool(reused, "RESTART_EXECUTION").Caption == "Restart", 5);
-                doc.Activate();
-                Pump(() => mForm.ActiveMdiChild == doc, 5);
+                BringToFront(doc);
                 Click("RUN_SECOND_EXE_ENTRYPT");
                 ExecutionDocument second = null;
                 Pump(() => (second = mForm.MdiChildren.OfType<ExecutionDocument>().FirstOrDefault(d => d.Visible && d.mExecutionViewManager.Execution?.GetSequenceFile() == doc.SequenceFile

@@ -440,6 +440,8 @@ namespace SeqEdit.Tests
                 Assert.False(first.Bounds.IntersectsWith(second.Bounds));
                 Assert.True(client.Contains(first.Bounds) && client.Contains(second.Bounds));
 
+                // Small enough that the staggered second one still fits a client area the docked panes have narrowed.
+                first.Size = second.Size = new System.Drawing.Size(300, 100);
                 Click("CASCADE_WINDOWS");
                 int dx = second.Left - first.Left, dy = second.Top - first.Top;
                 Assert.True(dx > 0 && dx % 33 == 0 && dy == dx, first.Bounds + " " + second.Bounds);

@@ -141,6 +141,9 @@ namespace SeqEdit.Tests
             try
             {
                 string[] listed = null;
+                var list = (ListView)MainFormHarness.Get(document.StepsList, "mList");
+                var renamed = new System.Collections.Generic.List<int>();
+                list.BeforeLabelEdit += (s, e) => renamed.Add(e.Item);
                 LaunchQuickDrop(dialog =>
                 {
                     Assert.Contains(ListedNames(dialog), n => n.Contains("Action"));
@@ -155,7 +158,8 @@ namespace SeqEdit.Tests
                 Assert.Equal("NumericLimitTest", sequence.GetStep(2, StepGroups.StepGroup_Main).StepTypeName);
                 // The cursor is on the new step and its rename has started.
                 Assert.Equal(document.StepsList.StepToItemIndex(StepGroups.StepGroup_Main, 2), document.StepsList.CtlCursor);
-                Assert.True(((ListView)MainFormHarness.Get(document.StepsList, "mList")).LabelEdit);
+                // (The edit box itself may have closed already: Xvfb gives focus elsewhere.)
+                Assert.Equal(new[] { document.StepsList.CtlCursor }, renamed);
             }
             finally
             {

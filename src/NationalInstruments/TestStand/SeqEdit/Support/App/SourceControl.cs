@@ -1,8 +1,7 @@
-// The editor's source control layer: reads the engine's source control status of workspace objects and performs the source control commands on their files.
+// The editor's source control layer: reads the engine's source control status of workspace objects and hands the source control commands to the provider.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.TSUtils;
@@ -66,29 +65,6 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         private static int CheckedOutFlag
         {
             get { return (int)OutOfSCStatusFlags.scOutUserHasCheckedOutFile; }
-        }
-
-        private static int LocalCopyCheckedOutFlag
-        {
-            get { return (int)OutOfSCStatusFlags.scOutLocalCopyCheckedOut; }
-        }
-
-        /// <summary>
-        /// The status bit that marks an object as under source control: the lowest bit that the
-        /// checkout flags do not use.
-        /// </summary>
-        private static int ControlledFlag
-        {
-            get
-            {
-                int used = CheckedOutFlag | LocalCopyCheckedOutFlag;
-                int bit = 1;
-                while ((used & bit) != 0)
-                {
-                    bit <<= 1;
-                }
-                return bit;
-            }
         }
 
         #region Status
@@ -333,76 +309,36 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             return succeeded;
         }
 
+        // The provider performs the command on the object's file.
         private static bool Apply(SourceControlCommands command, WorkspaceObject obj, List<string> messages)
         {
-            string path = obj.GetAbsolutePath();
-            int status = obj.SourceControlStatus;
+            bool done;
             switch (command)
             {
                 case SourceControlCommands.SCCAddFile:
-                    if (status != 0 || !File.Exists(path))
-                    {
-                        return false;
-                    }
-                    SetReadOnly(path, true);
-                    obj.SourceControlStatus = ControlledFlag;
-                    sCheckedInContents[path] = File.ReadAllBytes(path);
+                    done = SourceControlProvider.Add(obj);
                     break;
                 case SourceControlCommands.SCCRemoveFromSC:
-                    if (status == 0)
-                    {
-                        return false;
-                    }
-                    SetReadOnly(path, false);
-                    obj.SourceControlStatus = 0;
+                    done = SourceControlProvider.Remove(obj);
                     break;
                 case SourceControlCommands.SCCCheckOut:
-                    if (status == 0 || (status & CheckedOutFlag) != 0)
-                    {
-                        return false;
-                    }
-                    SetReadOnly(path, false);
-                    obj.SourceControlStatus = status | CheckedOutFlag | LocalCopyCheckedOutFlag;
+                    done = SourceControlProvider.CheckOut(obj);
                     break;
                 case SourceControlCommands.SCCCheckIn:
                 case SourceControlCommands.SCCUndoCheckOut:
-                    if ((status & CheckedOutFlag) == 0)
-                    {
-                        return false;
-                    }
-                    byte[] checkedIn;
-                    if (command == SourceControlCommands.SCCUndoCheckOut && sCheckedInContents.TryGetValue(path, out checkedIn))
-                        File.WriteAllBytes(path, checkedIn);
-                    else if (File.Exists(path))
-                        sCheckedInContents[path] = File.ReadAllBytes(path);
-                    SetReadOnly(path, true);
-                    obj.SourceControlStatus = (status & ~(CheckedOutFlag | LocalCopyCheckedOutFlag)) | ControlledFlag;
+                    done = SourceControlProvider.CheckIn(obj, command == SourceControlCommands.SCCUndoCheckOut);
                     break;
                 case SourceControlCommands.SCCGetLatestVersion:
-                    if (status == 0)
-                    {
-                        return false;
-                    }
+                    done = obj.SourceControlStatus != 0;
                     break;
                 default:
                     return false;
             }
-            messages.Add(command.ToString() + ": " + path);
-            return true;
-        }
-
-        // The version of each file last put under source control or checked in, by path.
-        private static readonly Dictionary<string, byte[]> sCheckedInContents = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
-
-        private static void SetReadOnly(string path, bool readOnly)
-        {
-            if (!File.Exists(path))
+            if (done)
             {
-                return;
+                messages.Add(command.ToString() + ": " + obj.GetAbsolutePath());
             }
-            FileAttributes attributes = File.GetAttributes(path);
-            attributes = readOnly ? (attributes | FileAttributes.ReadOnly) : (attributes & ~FileAttributes.ReadOnly);
-            File.SetAttributes(path, attributes);
+            return done;
         }
 
         private static void ShowStatus(ITSApplication app, SourceControlCommands command, WorkspaceObject obj)
