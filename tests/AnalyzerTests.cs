@@ -272,10 +272,80 @@ namespace SeqEdit.Tests
             }
         }
 
+        // ANALYZER_STOP_ANALYSIS right after ANALYZER_START_ANALYSIS ends the running analysis of the active file, and the
+        // file's tab in the analyzer pane says it was stopped.
+        [Fact]
+        public void StopAnalysisEndsTheRunningAnalysis()
+        {
+            SequenceFile file = MainForm.GetTSEngine().NewSequenceFile();
+            Call(file.GetSequenceByName("MainSequence"), "Call Nowhere", Path("analyzer-stop-missing.seq"), "MainSequence");
+            file.Save(Path("analyzer-stop.seq"));
+            SequenceFileDocument doc = mForm.OpenSequenceFileDoc(Path("analyzer-stop.seq"));
+            try
+            {
+                doc.Activate();
+                Application.DoEvents();
+                Tool("ANALYZER_START_ANALYSIS");
+                var manager = (AnalyzerUI.AnalyzerUIManager)MainFormHarness.Call(mForm.AnalyzerPane, "GetAnalyzerManagerForDocument", doc);
+                Assert.True(manager.IsAnalyzing);
+                Tool("ANALYZER_STOP_ANALYSIS");
+                for (DateTime end = DateTime.Now.AddSeconds(5); manager.IsAnalyzing && DateTime.Now < end;)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.False(manager.IsAnalyzing);
+                Assert.StartsWith("Analysis stopped", manager.StatusText);
+            }
+            finally
+            {
+                doc.Close();
+                Application.DoEvents();
+            }
+        }
+
+        // ANALYZER_RULE_EDITOR opens the rule editor listing the system rules (Cancel closes it); SHOW_ANALYZER shows the
+        // analyzer document of the current project.
+        [Fact]
+        public void RuleEditorAndShowAnalyzerOpenFromTheirTools()
+        {
+            int rules = -1;
+            WithDialog<AnalyzerUI.RuleEditor.EditSystemRulesDialog>(() => Tool("ANALYZER_RULE_EDITOR"), d =>
+            {
+                rules = ((ListView)MainFormHarness.Get(d, "mList")).Items.Count;
+                d.DialogResult = DialogResult.Cancel;
+            });
+            Assert.Equal(AnalyzerUI.Utilities.Analyzer.SystemRules.Rules.Count(), rules);
+            Assert.True(rules > 0);
+            Assert.Empty(Application.OpenForms.OfType<AnalyzerUI.RuleEditor.EditSystemRulesDialog>());
+
+            string current = MainForm.GetConfigFile().CurrentAnalyzerProject;
+            AnalyzerDocument doc = null;
+            try
+            {
+                Assert.Empty(Answer(() => Tool("SHOW_ANALYZER")));
+                doc = Assert.IsType<AnalyzerDocument>(mForm.ActiveMdiChild);
+                Assert.True(doc.Visible);
+            }
+            finally
+            {
+                doc?.Close();
+                Application.DoEvents();
+                MainForm.GetConfigFile().CurrentAnalyzerProject = current;
+            }
+        }
+
         // NEW_ANALYZER_PROJECT makes the analyzer document and shows it with its Rules, Options and Files panes.
         [Fact]
         public void NewAnalyzerProjectShowsTheAnalyzerDocument()
         {
+            // An execution window's delayed activation (at its end) is let through first.
+            var timer = (Timer)MainFormHarness.Get(mForm, "mMdiChildActivateTimer");
+            for (int i = 0; i < 250 && timer.Enabled; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
             Tool("NEW_ANALYZER_PROJECT");
             AnalyzerDocument doc = Assert.IsType<AnalyzerDocument>(mForm.ActiveMdiChild);
             try

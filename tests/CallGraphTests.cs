@@ -10,7 +10,7 @@ using Xunit;
 namespace SeqEdit.Tests
 {
     [Collection("MainForm")]
-    public class CallGraphTests
+    public partial class CallGraphTests
     {
         readonly MainForm mForm;
 
@@ -62,7 +62,7 @@ namespace SeqEdit.Tests
             return Path(prefix + "a.seq");
         }
 
-        SequenceCallGraphDocument ShowHierarchy(SequenceFileDocument fileDoc)
+        SequenceCallGraphDocument ShowHierarchy(SequenceFileDocument fileDoc, string key = "DISPLAY_HIERARCHY_VIEW")
         {
             // An execution window's delayed activation (at its end) is let through first.
             var timer = (System.Windows.Forms.Timer)MainFormHarness.Get(mForm, "mMdiChildActivateTimer");
@@ -77,7 +77,7 @@ namespace SeqEdit.Tests
             Assert.True(mForm.ActiveMdiChild == fileDoc, "active: " + mForm.ActiveMdiChild + "; windows: " + string.Join(" | ",
                 mForm.Controls.OfType<System.Windows.Forms.MdiClient>().Single().Controls.Cast<System.Windows.Forms.Control>().Select(c => c.GetType().Name + " " + c.Text + (c.Visible ? "" : " (hidden)"))));
             var before = mForm.MdiChildren.OfType<SequenceCallGraphDocument>().ToList();
-            ToolBase tool = mForm.toolbarsMgr.Tools.Exists("DISPLAY_HIERARCHY_VIEW") ? mForm.toolbarsMgr.Tools["DISPLAY_HIERARCHY_VIEW"] : new ButtonTool("DISPLAY_HIERARCHY_VIEW");
+            ToolBase tool = mForm.toolbarsMgr.Tools.Exists(key) ? mForm.toolbarsMgr.Tools[key] : new ButtonTool(key);
             MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(tool, null));
             System.Windows.Forms.Application.DoEvents();
             // The graph opens in a window of its own (another window may be brought to the front after it).

@@ -11,7 +11,7 @@ namespace SeqEdit.Tests
 {
     // The Module tab of the step settings pane shows the panel of the selected step's adapter.
     [Collection("MainForm")]
-    public class StepModuleTests
+    public partial class StepModuleTests
     {
         readonly MainForm mForm;
 

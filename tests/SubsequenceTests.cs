@@ -228,6 +228,77 @@ namespace SeqEdit.Tests
             }
         }
 
+        // With preview and the delete-locals option unticked, x used only by A and B moves into the new sequence's Locals
+        // and also stays in the calling sequence.
+        [Fact]
+        public void PreviewWithDeleteLocalsUntickedKeepsTheLocalInTheCallingSequence()
+        {
+            SequenceFileDocument doc = Open(true, "Locals.x > 0", "Locals.x < 10", null);
+            bool shownTicked = false;
+            try
+            {
+                CreateFromAAndB(doc, "CREATE_SEQUENCE_PREVIEW", dialog =>
+                {
+                    var delete = (CheckBox)MainFormHarness.Get(dialog, "mDeleteVariablesCheckbox");
+                    shownTicked = delete.Checked;
+                    delete.Checked = false;
+                    ((Button)MainFormHarness.Get(dialog, "mOKButton")).PerformClick();
+                });
+                Assert.True(shownTicked);
+                Sequence created = doc.SequenceFile.GetSequence(1);
+                Assert.True(created.Locals.Exists("x", 0));
+                Assert.True(doc.SequenceFile.GetSequence(0).Locals.Exists("x", 0));
+                Assert.Equal(0, CallModule(doc.SequenceFile.GetSequence(0)).Parameters.Count);
+            }
+            finally
+            {
+                Close(doc);
+            }
+        }
+
+        // With preview, unticking "use current file" and giving another .seq path puts the new sequence in that file (made
+        // when missing), and the call step names it; a path that is not a .seq is refused first.
+        [Fact]
+        public void PreviewCreatesTheSequenceInAnotherFileNamedByPath()
+        {
+            SequenceFileDocument doc = Open(true, "Locals.x > 0", "Locals.x < 10", "Locals.x == 5");
+            string other = Path.Combine(MainFormHarness.EngineFolder, "SubsequenceTarget" + Guid.NewGuid().ToString("N") + ".seq");
+            string refused = null;
+            try
+            {
+                CreateFromAAndB(doc, "CREATE_SEQUENCE_PREVIEW", dialog =>
+                {
+                    ((CheckBox)MainFormHarness.Get(dialog, "mUseCurrentFileCheckbox")).Checked = false;
+                    var path = (TextBox)MainFormHarness.Get(dialog, "mSequenceFilePathTextbox");
+                    var errors = (ErrorProvider)MainFormHarness.Get(dialog, "mErrorProviderForPath");
+                    path.Text = Path.ChangeExtension(other, ".txt");
+                    MainFormHarness.Call(dialog, "mSequenceFilePathTextbox_Validating", path, new System.ComponentModel.CancelEventArgs());
+                    refused = errors.GetError(path);
+                    path.Text = other;
+                    MainFormHarness.Call(dialog, "mSequenceFilePathTextbox_Validating", path, new System.ComponentModel.CancelEventArgs());
+                    ((Button)MainFormHarness.Get(dialog, "mOKButton")).PerformClick();
+                });
+                Assert.Contains("PATH_INVALID", refused);
+                Assert.Equal(1, doc.SequenceFile.NumSequences);
+                Assert.True(File.Exists(other));
+                Sequence sequence = doc.SequenceFile.GetSequence(0);
+                SequenceCallModule call = CallModule(sequence);
+                SequenceFileDocument target = mForm.MdiChildren.OfType<SequenceFileDocument>().Single(d => d.SequenceFile.Path == other);
+                Sequence created = target.SequenceFile.GetSequenceByName(call.SequenceName);
+                StepDocuments.Close(mForm, target);
+                Assert.Equal(new[] { "A", "B" }, MainStepNames(created));
+                Assert.True(created.Parameters.Exists("x", 0));
+                Assert.Equal(other, call.SequenceFilePath);
+                Assert.Equal(new[] { "Locals.x" }, call.Parameters.Cast<SequenceCallParameter>().Select(p => p.ValueExpr));
+                Assert.Equal("C", MainStepNames(sequence)[1]);
+            }
+            finally
+            {
+                Close(doc);
+                File.Delete(other);
+            }
+        }
+
         // A sequence with no locals and no parameters still gives a new sequence and a call step; a second creation, whose
         // default name is taken, gets a numbered name of its own.
         [Fact]

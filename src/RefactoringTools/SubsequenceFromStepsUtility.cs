@@ -170,9 +170,9 @@ namespace SeqEdit.RefactoringTools
 			}
 
 			string invalidChars = new string(System.IO.Path.GetInvalidPathChars());
-			// Colon and slash are banned after the root. This means the path must use backslashes
-			// and have only one drive colon.
-			invalidChars += @":/?*" + "\"";
+			// Colon, and slash where it is not the separator, are banned after the root. This means
+			// the path must use the system's separator and have only one drive colon.
+			invalidChars += @":?*" + "\"" + (System.IO.Path.DirectorySeparatorChar == '/' ? "" : "/");
 			System.Text.RegularExpressions.Regex containsABadCharacter = new System.Text.RegularExpressions.Regex("[" + System.Text.RegularExpressions.Regex.Escape(invalidChars) + "]");
 			if (containsABadCharacter.IsMatch(path.Substring(3, path.Length - 3)))
 			{

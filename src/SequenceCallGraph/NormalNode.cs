@@ -624,6 +624,8 @@ namespace SeqEdit.SequenceCallGraph
                     // DontDisplay falls through to the file-based graph.
                     case SequenceCallDisplayType.DontDisplay: //keep the graph up to date - mainly for text graph reports
                     case SequenceCallDisplayType.DisplayUsingSequenceFile:
+                    case SequenceCallDisplayType.SelectedSequences:
+                    case SequenceCallDisplayType.AllSequencesInSequenceFile:
                         sequenceFileDoc.DisplaySeqCallGraphForCurrentSelection(false);
                         break;
 
