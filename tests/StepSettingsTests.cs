@@ -10,7 +10,7 @@ namespace SeqEdit.Tests
 {
     // The step settings pane: the selected steps fill it, and an edit in a panel lands on every selected step.
     [Collection("MainForm")]
-    public class StepSettingsTests
+    public partial class StepSettingsTests
     {
         readonly MainForm mForm;
 
