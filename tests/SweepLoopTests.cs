@@ -245,5 +245,34 @@ namespace SeqEdit.Tests
                 CloseFile(doc);
             }
         }
+
+        // Renaming the step in the step list (the label edit the document's rename event follows) renames its pane;
+        // an edit that leaves the name as it was changes nothing.
+        [Fact]
+        public void RenamingTheStepRenamesItsPane()
+        {
+            SequenceFileDocument doc = OpenSweepFile(out Step sweep);
+            try
+            {
+                mForm.ShowSweepLoopTestVectorsTable(sweep, null, null, null, null);
+                Application.DoEvents();
+                DockableControlPane pane = Pane(doc, sweep);
+                string file = System.IO.Path.GetFileName(doc.SequenceFile.Path);
+                Assert.Equal("Sweep: " + file, pane.Text);
+
+                int item = doc.StepsList.StepToItemIndex(StepGroups.StepGroup_Main, 0);
+                var list = (ListView)MainFormHarness.Get(doc.StepsList, "mList");
+                MainFormHarness.Call(doc.StepsList, "OnAfterLabelEdit", list, new LabelEditEventArgs(item, "Sweep"));
+                Assert.Equal(mOpenedChangeCount, doc.SequenceFile.ChangeCount);
+                MainFormHarness.Call(doc.StepsList, "OnAfterLabelEdit", list, new LabelEditEventArgs(item, "Swept"));
+                Application.DoEvents();
+                Assert.Equal("Swept", StepDocuments.MainStep(doc, 0).Name);
+                Assert.Equal("Swept: " + file, pane.Text);
+            }
+            finally
+            {
+                CloseFile(doc);
+            }
+        }
     }
 }
