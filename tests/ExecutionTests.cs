@@ -13,7 +13,7 @@ namespace SeqEdit.Tests
     // Running and debugging: the run commands, the execution window and its report, breakpoints and the panes that
     // show a paused execution, the output pane, and exit with an execution still incomplete.
     [Collection("MainForm")]
-    public class ExecutionTests
+    public partial class ExecutionTests
     {
         readonly MainForm mForm;
 

@@ -1,0 +1,58 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using NationalInstruments.TestStand.Interop.API;
+using Microsoft.Samples.VirtualListView;
+using Xunit;
+
+namespace SeqEdit.Tests
+{
+    public partial class ExecutionTests
+    {
+        // Output pane: a click on the Message column header sorts the messages ascending, a second click descending,
+        // and Copy puts the selected messages on the clipboard as tab separated lines in the order shown.
+        [Fact]
+        public void OutputPaneSortsByAColumnAndCopiesTheSelectedMessages()
+        {
+            var pane = (OutputPaneCtrl)MainFormHarness.Get(mForm, "outputPaneCtrl");
+            var list = (VirtualListView)MainFormHarness.Get(pane, "mOutputListView");
+            var menu = (ContextMenu)MainFormHarness.Get(pane, "mOutputContextMenu");
+            MenuItem clear = MenuItemNamed(menu, MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_CLEAR"));
+            clear.PerformClick();
+            int column = list.Columns.Cast<ColumnHeader>().ToList().FindIndex(c => c.Tag is int tag && tag == (int)OutputPaneCtrl.ColumnInfoIndex.Message);
+            Func<string[]> rows = () => Enumerable.Range(0, list.Items.Count).Select(r => list.Items[r].SubItems[column].Text).ToArray();
+            Action clickHeader = () => MainFormHarness.Call(pane, "mOutputListView_ColumnClick", list, new ColumnClickEventArgs(column));
+            Engine engine = MainForm.GetTSEngine();
+            try
+            {
+                foreach (string text in new[] { "Mid note", "Zeta note", "Alpha note" })
+                    engine.NewOutputMessage(text, "Sorting", OutputMessageSeverityTypes.OutputMsgSev_Information).Post();
+                Pump(() => rows().Length == 3, 5);
+                Assert.Equal(new[] { "Mid note", "Zeta note", "Alpha note" }, rows());
+
+                clickHeader();
+                Assert.Equal(new[] { "Alpha note", "Mid note", "Zeta note" }, rows());
+                clickHeader();
+                Assert.Equal(new[] { "Zeta note", "Mid note", "Alpha note" }, rows());
+
+                Click("VIEW_OUTPUT_PANE");
+                Pump(() => list.IsHandleCreated, 5);
+                list.SelectItem(-1, false);
+                list.SelectItem(0, true);
+                list.SelectItem(1, true);
+                Clipboard.SetText("before");
+                pane.DoCopy();
+                string[] lines = Clipboard.GetText().Split(new[] { "\r\n" }, StringSplitOptions.None);
+                Assert.Equal(new[] { "Zeta note", "Mid note" }, lines.Select(l => l.Split('\t')[0]));
+                Assert.All(lines, l => Assert.Contains("\tSorting\t", l));
+
+                clickHeader();
+                Assert.Equal(new[] { "Mid note", "Zeta note", "Alpha note" }, rows());
+            }
+            finally
+            {
+                clear.PerformClick();
+            }
+        }
+    }
+}
