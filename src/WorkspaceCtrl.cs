@@ -4400,7 +4400,8 @@ namespace SeqEdit
             }
             if (objList.Count > 0)
             {
-                Clipboard.SetDataObject(new WorkspaceClipboardData(objList));
+                // Wrapped in a DataObject as Windows does itself: Mono keeps no format for a bare object.
+                Clipboard.SetDataObject(new DataObject(new WorkspaceClipboardData(objList)));
             }
         }
 

@@ -215,6 +215,42 @@ namespace SeqEdit.Tests
             }
         }
 
+        // The pane's Cut on a file in one folder and Paste (target folder active) on another folder moves the file.
+        [Fact]
+        public void CutAndPasteMovesAFileBetweenFolders()
+        {
+            string xPath = NewSequenceFileOnDisk("x.seq");
+            string wsPath = Path.Combine(MainFormHarness.EngineFolder, "Move.tsw");
+            Assert.Empty(Click("NEW_WORKSPACE_FILE", wsPath));
+            try
+            {
+                Select(Node());
+                Assert.Empty(Answer(() => MainFormHarness.Call(Pane, "OnInsertNewProject", null, EventArgs.Empty), Path.Combine(MainFormHarness.EngineFolder, "Mv.tpj")));
+                Select(Node("Mv.tpj"));
+                NewFolder("From");
+                Select(Node("Mv.tpj"));
+                NewFolder("To");
+                Select(Node("Mv.tpj", "From"));
+                Assert.Empty(Answer(() => MainFormHarness.Call(Pane, "OnAddFilesToContainer", null, EventArgs.Empty), xPath));
+
+                Select(Node("Mv.tpj", "From", "x.seq"));
+                Tree.Focus();
+                Assert.Empty(Answer(() => Pane.DoCut()));
+                Assert.Empty(Node("Mv.tpj", "From").Nodes.Cast<UltraTreeNode>());
+                Select(Node("Mv.tpj", "To"));
+                Tree.Focus();
+                Assert.Empty(Answer(() => Pane.DoPaste()));
+                Assert.Equal(new[] { "x.seq" }, Node("Mv.tpj", "To").Nodes.Cast<UltraTreeNode>().Select(n => n.Text));
+                Assert.Empty(Node("Mv.tpj", "From").Nodes.Cast<UltraTreeNode>());
+                Assert.Empty(Answer(() => Assert.True(Pane.FileHolder.Save())));
+            }
+            finally
+            {
+                Click("CLOSE_WORKSPACE_FILE", null, "No");
+                mForm.ActiveControl = mForm.ActiveMdiChild;
+            }
+        }
+
         // Save As with the workspace pane active writes the workspace under the new name, which the pane and its root
         // node then show; closing keeps the tree's state in the options file and reopening restores it.
         [Fact]
