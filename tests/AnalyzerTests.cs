@@ -167,8 +167,9 @@ namespace SeqEdit.Tests
                 var changed = AnalyzerUI.Utilities.Analyzer.ReadProject(project);
                 Assert.Equal(new[] { first }, changed.Files);
                 changed.Files.Add(second);
-                System.Threading.Thread.Sleep(20);
                 AnalyzerUI.Utilities.Analyzer.WriteProject(changed, project);
+                // Written later than the save (file times may be too coarse to tell two writes this close apart).
+                File.SetLastWriteTimeUtc(project, DateTime.UtcNow.AddMinutes(1));
                 string prompt = Assert.Single(Answer(() => mForm.CheckToLoadModifiedDiskFiles(), null, "Yes"));
                 Assert.Contains(MainForm.RString("SEQEDIT_DIALOGS", "PROMPT_LOAD_MODIFIED_DISK_FILE"), prompt);
                 Assert.Equal(new[] { first, second }, files());
