@@ -215,9 +215,10 @@ namespace SeqEdit.Tests
             }
         }
 
-        // The pane's Cut on a file in one folder and Paste (target folder active) on another folder moves the file.
+        // The pane's Cut on a file in one folder and Paste on another folder moves the file; the workspace file changed
+        // on disk then prompts once when the editor checks for changed files, and not again until it changes again.
         [Fact]
-        public void CutAndPasteMovesAFileBetweenFolders()
+        public void CutAndPasteMovesAFileBetweenFoldersAndAChangedWorkspaceFilePromptsOnce()
         {
             string xPath = NewSequenceFileOnDisk("x.seq");
             string wsPath = Path.Combine(MainFormHarness.EngineFolder, "Move.tsw");
@@ -243,6 +244,10 @@ namespace SeqEdit.Tests
                 Assert.Equal(new[] { "x.seq" }, Node("Mv.tpj", "To").Nodes.Cast<UltraTreeNode>().Select(n => n.Text));
                 Assert.Empty(Node("Mv.tpj", "From").Nodes.Cast<UltraTreeNode>());
                 Assert.Empty(Answer(() => Assert.True(Pane.FileHolder.Save())));
+
+                File.SetLastWriteTimeUtc(wsPath, DateTime.UtcNow.AddMinutes(1));
+                Assert.Single(Answer(() => mForm.CheckToLoadModifiedDiskFiles(), null, "No"), t => t.Contains(MainForm.RString("WORKSPACE_BROWSER", "NOTE_RELOADING_WORKSPACE_FILE")));
+                Assert.DoesNotContain(Answer(() => mForm.CheckToLoadModifiedDiskFiles(), null, "No"), t => t.Contains(MainForm.RString("WORKSPACE_BROWSER", "NOTE_RELOADING_WORKSPACE_FILE")));
             }
             finally
             {
