@@ -340,13 +340,7 @@ namespace SeqEdit.Tests
         [Fact]
         public void NewAnalyzerProjectShowsTheAnalyzerDocument()
         {
-            // An execution window's delayed activation (at its end) is let through first.
-            var timer = (Timer)MainFormHarness.Get(mForm, "mMdiChildActivateTimer");
-            for (int i = 0; i < 250 && timer.Enabled; i++)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
+            MainFormHarness.WaitForDelayedActivation(mForm);
             Tool("NEW_ANALYZER_PROJECT");
             AnalyzerDocument doc = Assert.IsType<AnalyzerDocument>(mForm.ActiveMdiChild);
             try

@@ -64,13 +64,7 @@ namespace SeqEdit.Tests
 
         SequenceCallGraphDocument ShowHierarchy(SequenceFileDocument fileDoc, string key = "DISPLAY_HIERARCHY_VIEW")
         {
-            // An execution window's delayed activation (at its end) is let through first.
-            var timer = (System.Windows.Forms.Timer)MainFormHarness.Get(mForm, "mMdiChildActivateTimer");
-            for (int i = 0; i < 250 && timer.Enabled; i++)
-            {
-                System.Windows.Forms.Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
+            MainFormHarness.WaitForDelayedActivation(mForm);
             fileDoc.Activate();
             System.Windows.Forms.Application.DoEvents();
             // The tool acts on the active window; when another one is active, the windows are named front to back.

@@ -88,8 +88,7 @@ namespace SeqEdit.Tests
         // Waits out the execution window's own delayed activation (at its start, break or end), then activates the form.
         void BringToFront(Form doc)
         {
-            var timer = (Timer)MainFormHarness.Get(mForm, "mMdiChildActivateTimer");
-            Pump(() => !timer.Enabled, 5);
+            MainFormHarness.WaitForDelayedActivation(mForm);
             doc.Activate();
             Pump(() => mForm.ActiveMdiChild == doc, 5);
         }

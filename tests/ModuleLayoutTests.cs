@@ -14,17 +14,10 @@ namespace SeqEdit.Tests
         [Fact]
         public void CommonCLayoutKeepsItsWidthsAcrossSaveAndLoad()
         {
-            var layout = new CommonCModuleLayout(11, 22, 33, 44, 55, 66, 77);
-            var formatter = new BinaryFormatter();
-            using (var stream = new MemoryStream())
-            {
-                formatter.Serialize(stream, layout);
-                stream.Position = 0;
-                var loaded = (CommonCModuleLayout)formatter.Deserialize(stream);
-                Assert.Equal(new[] { 11, 22, 33, 44, 55, 66, 77 },
-                    new[] { loaded.NameColumnWidth, loaded.DescriptionColumnWidth, loaded.LogColumnWidth, loaded.ValueExpressionColumnWidth,
-                            loaded.PropertyNameColumnWidth, loaded.PropertyValueColumnWidth, loaded.DetailsPanelWidth });
-            }
+            var loaded = SaveAndLoad(new CommonCModuleLayout(11, 22, 33, 44, 55, 66, 77));
+            Assert.Equal(new[] { 11, 22, 33, 44, 55, 66, 77 },
+                new[] { loaded.NameColumnWidth, loaded.DescriptionColumnWidth, loaded.LogColumnWidth, loaded.ValueExpressionColumnWidth,
+                        loaded.PropertyNameColumnWidth, loaded.PropertyValueColumnWidth, loaded.DetailsPanelWidth });
         }
 
         static T SaveAndLoad<T>(T layout)
