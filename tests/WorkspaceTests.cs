@@ -402,5 +402,111 @@ namespace SeqEdit.Tests
             Assert.True(Pane.FileHolder.Save());
             Click("CLOSE_WORKSPACE_FILE", null, "Yes");
         }
+
+        // A new sequence file, open and active, in a new workspace connected to the provider, added to both.
+        SequenceFileDocument OpenUnderSourceControl(string name, string workspace)
+        {
+            string seqPath = NewSequenceFileOnDisk(name);
+            Assert.Empty(Click("NEW_WORKSPACE_FILE", Path.Combine(MainFormHarness.EngineFolder, workspace)));
+            Pane.WorkspaceFile.IsConnectedToSCProvider = true;
+            mForm.mApplicationManager.OpenSequenceFile(seqPath);
+            Application.DoEvents();
+            var doc = (SequenceFileDocument)mForm.MdiChildren.First(f => f is SequenceFileDocument && ((SequenceFileDocument)f).SequenceFile.Path == seqPath);
+            doc.Activate();
+            Assert.Equal(2, Click("ADD_FILE_TO_WORKSPACE", null, "OK,Yes").Count);
+            return doc;
+        }
+
+        void CloseUnderSourceControl(SequenceFileDocument doc)
+        {
+            File.SetAttributes(doc.SequenceFile.Path, FileAttributes.Normal);
+            Answer(() => doc.Close(), null, "No");
+            Click("CLOSE_WORKSPACE_FILE", null, "No");
+        }
+
+        // Show History lists the versions the file got here (added, then checked in once); Show Differences hands the
+        // checked-in version and the edited working file to the file differ, which finds them different.
+        [Fact]
+        public void SourceControlHistoryListsTheCheckInsAndDifferencesGoToTheFileDiffer()
+        {
+            SequenceFileDocument doc = OpenUnderSourceControl("hist.seq", "Scc3.tsw");
+            string seqPath = doc.SequenceFile.Path;
+            string log = Path.Combine(MainForm.GetTSEngine().GetTestStandPath(TestStandPaths.Application), "FileDiffer.log");
+            try
+            {
+                Assert.Empty(Click("CHECK_OUT"));
+                Assert.Empty(InsertAction("OK"));
+                Assert.Empty(Answer(() => Assert.True(doc.FileHolder.Save())));
+                Assert.Empty(Click("CHECK_IN"));
+                string history = Assert.Single(Click("SC_SHOW_HISTORY"));
+                Assert.Contains(seqPath, history);
+                Assert.Contains("Version 1: added", history);
+                Assert.Contains("Version 2: checked in", history);
+                Assert.DoesNotContain("Version 3", history);
+
+                Assert.Empty(Click("CHECK_OUT"));
+                Assert.Empty(InsertAction("OK"));
+                Assert.Empty(Answer(() => Assert.True(doc.FileHolder.Save())));
+                int reports = File.Exists(log) ? File.ReadAllLines(log).Length : 0;
+                Assert.Empty(Click("SC_SHOW_DIFFERENCES"));
+                for (int i = 0; i < 200 && (!File.Exists(log) || File.ReadAllLines(log).Length <= reports); i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.EndsWith("\" \"" + seqPath + "\": differ", File.ReadAllLines(log).Last());
+            }
+            finally
+            {
+                CloseUnderSourceControl(doc);
+            }
+        }
+
+        // A check out made behind the editor's back (by another client of the provider) shows after Refresh All in the
+        // file's state, its icon and its properties; the provider's options name the workspace, and Run shows the
+        // provider's window with the files it keeps.
+        [Fact]
+        public void RefreshAllPicksUpAStateChangedBehindTheEditorsBackAndTheProviderShowsItsWindows()
+        {
+            SequenceFileDocument doc = OpenUnderSourceControl("refr.seq", "Scc4.tsw");
+            string seqPath = doc.SequenceFile.Path;
+            try
+            {
+                WorkspaceObject wsObj = Pane.WorkspaceFile.FindWorkspaceObject(seqPath);
+                var images = (ImageList)MainFormHarness.Get(Pane, "mWorkspaceImageList");
+                int locked = images.Images.IndexOfKey("NI_SequenceEditor\\Workspace\\ni_SCC_Locked.ico");
+                Assert.Empty(Click("SC_REFRESH_ALL"));
+                Assert.Equal(locked, NodeFor(seqPath).ImageIndex);
+                Assert.Contains(MainForm.RString("SEQEDIT_MISC", "SCC_CHECKED_IN"), Assert.Single(Click("SCC_PROPERTIES")));
+
+                Assert.True(SourceControlProvider.CheckOut(seqPath));
+                Assert.Equal(locked, NodeFor(seqPath).ImageIndex);
+                Assert.Empty(Click("SC_REFRESH_ALL"));
+                Assert.True(NationalInstruments.TestStand.SeqEdit.Support.SourceControl.IsObjectCheckedOut(wsObj));
+                Assert.Equal(images.Images.IndexOfKey("NI_SequenceEditor\\Workspace\\ni_SCC_Dual_Checked_Out.ico"), NodeFor(seqPath).ImageIndex);
+                Assert.Contains(MainForm.RString("SEQEDIT_MISC", "SCC_CHECKED_OUT"), Assert.Single(Click("SCC_PROPERTIES")));
+
+                Assert.Contains(Pane.WorkspaceFile.Path, Assert.Single(Click("SCC_PROVIDER_OPTIONS")));
+
+                Assert.Empty(Click("RUN_SCC"));
+                Form provider = Application.OpenForms.Cast<Form>().Single(f => f.Name == "SourceControlProvider");
+                try
+                {
+                    Assert.Contains(seqPath + ": checked out, 1 versions", provider.Controls.OfType<ListBox>().Single().Items.Cast<string>());
+                }
+                finally
+                {
+                    provider.Close();
+                }
+
+                // Without a connected provider, Run is refused with a message.
+                Pane.WorkspaceFile.IsConnectedToSCProvider = false;
+                Assert.Contains("No source control provider", Assert.Single(Click("RUN_SCC")));
+            }
+            finally
+            {
+                CloseUnderSourceControl(doc);
+            }
+        }
     }
 }

@@ -223,15 +223,12 @@ namespace NationalInstruments.TestStand.Interop.API
         public void UpdateStatus(int options)
         {
             var ws = FindFile() as WorkspaceFile;
-            // The provider keeps each file's state (in SourceControlStatus); without a provider nothing is under source control.
+            // The provider keeps each file's state; without a provider nothing is under source control. What the
+            // object holds is updated with it.
             bool connected = ws != null && ws.IsConnectedToSCProvider;
-            if (!connected)
-                SourceControlStatus = 0;
+            SourceControlStatus = connected ? SourceControlProvider.GetStatus(GetAbsolutePath()) : 0;
             LastSourceControlMessages = connected ? new string[0] : new[] { "No source control provider is configured." };
-            if (options != 0)
-            {
-                for (int i = 0; i < NumContainedObjects; i++) GetContainedObject(i).UpdateStatus(options);
-            }
+            for (int i = 0; i < NumContainedObjects; i++) GetContainedObject(i).UpdateStatus(options);
         }
     }
 
@@ -241,7 +238,9 @@ namespace NationalInstruments.TestStand.Interop.API
 
         public void RunSourceControlProvider()
         {
-            throw new COMException("No source control provider is configured for this workspace.");
+            if (!IsConnectedToSCProvider)
+                throw new COMException("No source control provider is configured for this workspace.");
+            SourceControlProvider.Run();
         }
 
         public bool DisplayAddFileToWorkspaceDialog(WorkspaceObject container, string filePath)

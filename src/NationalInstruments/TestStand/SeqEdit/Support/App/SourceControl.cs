@@ -271,10 +271,15 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             bool succeeded;
             switch (command)
             {
-                case SourceControlCommands.SCCDisplayHistory:
                 case SourceControlCommands.SCCShowDifferences:
-                case SourceControlCommands.SC_PROPERTIES:
+                    succeeded = SourceControlProvider.ShowDifferences(obj.GetAbsolutePath());
+                    break;
                 case SourceControlCommands.SC_PROVIDER_OPTIONS:
+                    SourceControlProvider.ShowOptions(GetWorkspaceFile(app).Path);
+                    succeeded = true;
+                    break;
+                case SourceControlCommands.SCCDisplayHistory:
+                case SourceControlCommands.SC_PROPERTIES:
                     ShowStatus(app, command, obj);
                     succeeded = true;
                     break;
@@ -357,6 +362,10 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
                 state = MiscUtil.RString(app.Engine, "SEQEDIT_MISC", "SCC_CHECKED_IN");
             }
             string text = obj.GetAbsolutePath() + "\n" + state;
+            if (command == SourceControlCommands.SCCDisplayHistory)
+            {
+                text += "\n" + string.Join("\n", SourceControlProvider.GetHistory(obj.GetAbsolutePath()));
+            }
             MessageBox.Show(app.TopLevelForm, text, app.MessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
