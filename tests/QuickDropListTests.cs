@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.IOConfigurationFramework;
 using NationalInstruments.TestStand.TSUtils;
 using NationalInstruments.TestStand.TSDotNetUIControls;
 using Xunit;
@@ -99,6 +101,84 @@ namespace SeqEdit.Tests
             }
             finally
             {
+                CloseDiscarding(document);
+            }
+        }
+
+        // Enter on the new sequence inserts a blank sequence after the current one and makes it current; a second one
+        // gets a numbered name. Enter on a callback inserts its override, which the list then no longer offers.
+        [Fact]
+        public void NewSequenceAndCallbackFromTheListGoIntoTheFileAndTheCallbackIsOfferedNoMore()
+        {
+            SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
+            try
+            {
+                SequenceFile file = document.SequenceFile;
+                string newName = QuickDropString("NEW_SEQUENCE_NAME");
+                LaunchQuickDrop(dialog =>
+                {
+                    TypeText(dialog, QuickDropString("NEW_SEQUENCE"));
+                    Key(dialog, '\r');
+                });
+                Assert.Equal(new[] { "MainSequence", newName }, Enumerable.Range(0, file.NumSequences).Select(i => file.GetSequence(i).Name));
+                Assert.Same(file.GetSequence(1), document.mSeqFileMgr.Sequence);
+
+                LaunchQuickDrop(dialog =>
+                {
+                    TypeText(dialog, "sequencefileunload");
+                    Key(dialog, '\r');
+                });
+                Assert.True(file.SequenceNameExists("SequenceFileUnload"));
+                Assert.Equal(SequenceTypes.SeqType_Callback, file.GetSequenceByName("SequenceFileUnload").Type);
+
+                string[] listed = null;
+                LaunchQuickDrop(dialog =>
+                {
+                    listed = ListedNames(dialog);
+                    TypeText(dialog, QuickDropString("NEW_SEQUENCE"));
+                    Key(dialog, '\r');
+                });
+                Assert.DoesNotContain("SequenceFileUnload", listed);
+                Assert.Contains("SequenceFileLoad", listed);
+                Assert.True(file.SequenceNameExists(newName + "_2"));
+                Assert.Equal(4, file.NumSequences);
+            }
+            finally
+            {
+                CloseDiscarding(document);
+            }
+        }
+
+        // On a 64-bit engine the configurations of the I/O depot are offered; Enter inserts the configuration's step
+        // after the cursor step.
+        [Fact]
+        public void IOConfigurationsAreOfferedOnA64BitEngineAndEnterInsertsTheirStep()
+        {
+            string oldDepot = IOConfigsConstants.ImportDepotPath;
+            string depot = Path.Combine(MainFormHarness.EngineFolder, "IODepot" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(depot);
+            File.WriteAllText(Path.Combine(depot, "ScopeBench.iocfg"), "<IOConfiguration IconPath=\"scope.ico\"/>");
+            IOConfigsConstants.ImportDepotPath = depot;
+            SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
+            try
+            {
+                string[] listed = null;
+                LaunchQuickDrop(dialog =>
+                {
+                    listed = ListedNames(dialog);
+                    TypeText(dialog, "scopebench");
+                    Key(dialog, '\r');
+                });
+                Assert.True(Environment.Is64BitProcess);
+                Assert.Contains("ScopeBench", listed);
+                Assert.Equal(4, sequence.GetNumSteps(StepGroups.StepGroup_Main));
+                Step inserted = sequence.GetStep(2, StepGroups.StepGroup_Main);
+                Assert.Equal("ScopeBench", inserted.Name);
+                Assert.Equal(Path.Combine(depot, "ScopeBench.iocfg"), inserted.GetValString("IOConfiguration", 0));
+            }
+            finally
+            {
+                IOConfigsConstants.ImportDepotPath = oldDepot;
                 CloseDiscarding(document);
             }
         }
