@@ -281,7 +281,7 @@ namespace SeqEdit.Tests
         }
 
         // The Additional Results panel: the add button gives both steps a custom result, the remove button takes the
-        // selected one away again.
+        // selected one away again, and one Undo puts it back on both.
         [Fact]
         public void AdditionalResultsAddAndRemoveOnBothSteps()
         {
@@ -303,6 +303,8 @@ namespace SeqEdit.Tests
                 remove.PerformClick();
                 Application.DoEvents();
                 Assert.All(new[] { 0, 1 }, i => Assert.Equal(0, StepDocuments.MainStep(doc, i).AsPropertyObject().GetPropertyObject(AdditionalResultsUserControl.CustomResultsLookupString, 0).GetNumElements()));
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.All(new[] { 0, 1 }, i => Assert.Equal(1, StepDocuments.MainStep(doc, i).AsPropertyObject().GetPropertyObject(AdditionalResultsUserControl.CustomResultsLookupString, 0).GetNumElements()));
             }
             finally
             {
@@ -392,6 +394,39 @@ namespace SeqEdit.Tests
                 Assert.Equal("B", StepDocuments.MainStep(doc, 0).GetValString("Channel", 0));
                 StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
                 Assert.Equal("A", StepDocuments.MainStep(doc, 0).GetValString("Channel", 0));
+            }
+            finally
+            {
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
+        // With three steps selected the view shows the property they share; a value edited there lands on all three and
+        // one Undo takes it back from all of them.
+        [Fact]
+        public void CustomPropertiesViewEditsEverySelectedStepWithOneUndo()
+        {
+            SequenceFileDocument doc = StepDocuments.Open(mForm, "CustomMany.seq", (engine, file) =>
+            {
+                foreach (string name in new[] { "P1", "P2", "P3" })
+                {
+                    Step step = StepDocuments.AddStep(engine, file.GetSequence(0), "", "Action", name);
+                    step.NewSubProperty("Channel", PropertyValueTypes.String, false, "", 0);
+                    step.SetValString("Channel", 0, "A");
+                }
+            });
+            try
+            {
+                StepDocuments.Select(doc, 0, 1, 2);
+                var view = (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewNet)MainFormHarness.Get(ShowCategory("Custom", "mCustomSettingsPanel"), "VariablesViewControl");
+                var channel = (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)Enumerable.Range(0, view.Root.GetNumChildren())
+                    .Select(i => view.Root.GetChild(i)).First(d => ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)d).PropertyObject.Name == "Channel");
+                var value = (NationalInstruments.TestStand.TSDotNetUIControls.ValueColumn)view.GetColumn(1);
+                Assert.Equal("A", value.GetStringValue(channel, null));
+                Assert.True(value.SetStringValue(channel, "B", null));
+                Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal("B", StepDocuments.MainStep(doc, i).GetValString("Channel", 0)));
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal("A", StepDocuments.MainStep(doc, i).GetValString("Channel", 0)));
             }
             finally
             {

@@ -3,6 +3,7 @@
 // terminates and aborts, and posts the engine's UI messages (start, trace, break, resume, end).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using SysThread = System.Threading.Thread;
 
@@ -505,6 +506,32 @@ namespace NationalInstruments.TestStand.Interop.API
             if (stepObject != null) mSubs.Add(ExecModel.Named(stepObject, "Step"));
             RunState.SetValNumber("StepIndex", OptInsertIfMissing, index);
             RunState.SetValString("StepName", OptInsertIfMissing, ExecModel.StepName(step));
+        }
+    }
+
+    // The "Step" of an edit context with several selected steps: copies of the properties they all hold; a value set in
+    // it is set at the same place in each step, and an undo item creator records those places.
+    internal class SelectedStepsObject : PropertyObject
+    {
+        private readonly List<Step> mSteps;
+
+        internal SelectedStepsObject(IEnumerable<Step> steps)
+        {
+            mName = "Step";
+            mSteps = steps.ToList();
+            foreach (PropertyObject sub in mSteps[0].mSubs)
+                if (mSteps.All(s => s.mSubs.Any(o => o.mName == sub.mName && o.mValueType == sub.mValueType)))
+                    AddSub(sub.Clone("", 0), -1);
+        }
+
+        // The objects at obj's place in each selected step, when obj lies in such an object.
+        internal static IEnumerable<PropertyObject> InSteps(PropertyObject obj)
+        {
+            PropertyObject root = obj;
+            while (root.mParent != null) root = root.mParent;
+            if (!(root is SelectedStepsObject selection)) return Enumerable.Empty<PropertyObject>();
+            string path = obj.GetLocation(selection);
+            return selection.mSteps.Where(s => s.Exists(path, 0)).Select(s => s.GetPropertyObject(path, 0));
         }
     }
 

@@ -395,6 +395,7 @@ namespace NationalInstruments.TestStand.Interop.API
             for (var p = this; p != null; p = p.mParent)
                 if (p.mIsTypeDefinition) { p.mTypeFlags |= (int)TypeFlags.TypeFlags_Modified; break; }
             OnValueChanged();
+            foreach (PropertyObject o in SelectedStepsObject.InSteps(this)) o.SetRaw(mValue);
         }
 
         protected virtual void OnValueChanged()

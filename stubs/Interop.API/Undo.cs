@@ -197,6 +197,7 @@ namespace NationalInstruments.TestStand.Interop.API
             if (target.mParent == null && (target is Step || target is Sequence)) mAdded.Add(target);
             mEnded = false;
             mEdits.Add((target, PropertyObject.Snapshot(target, mMap)));
+            foreach (PropertyObject o in SelectedStepsObject.InSteps(target)) BeginEditEx(o, "");
         }
 
         public void EndEdit()

@@ -209,7 +209,7 @@ namespace NationalInstruments.TestStand.Interop.UI
             return connection;
         }
 
-        // The context of the view's sequence; with one step selected, that step is the context's Step.
+        // The context of the view's sequence; with one step selected, that step is the context's Step, with several an object for all.
         public SequenceContext NewEditContext()
         {
             if (Engine == null || (mSequence == null && mFile == null)) return null;
@@ -217,6 +217,8 @@ namespace NationalInstruments.TestStand.Interop.UI
             SequenceContext context = Engine.NewEditContext((PropertyObject)mSequence ?? mFile, null, out userData);
             if (SelectedSteps.Count == 1)
                 context.SetCurrentStep(SelectedSteps[0], SelectedSteps[0].StepIndex, SelectedSteps[0].StepGroup);
+            else if (SelectedSteps.Count > 1)
+                context.mSubs.Add(new SelectedStepsObject(SelectedSteps.mItems));
             return context;
         }
 
