@@ -299,6 +299,101 @@ namespace SeqEdit.Tests
             }
         }
 
+        // With preview, unticking parameter rows in the tree (Space on the row) turns them back into locals of the new
+        // sequence whose references keep "Locals." and which the call does not pass; ticking a row again restores it as a
+        // parameter passed by the call. The unticked y stays in the calling sequence, where C uses it. A row for a parameter
+        // of the calling sequence refuses to be unticked.
+        [Fact]
+        public void PreviewTreeUntickedParameterStaysALocalAndTickingAgainRestoresIt()
+        {
+            SequenceFileDocument doc = Open(true, "Locals.x > Locals.y", "Locals.x < Parameters.p", "Locals.x == Locals.y");
+            doc.SequenceFile.GetSequence(0).Locals.NewSubProperty("y", PropertyValueTypes.PropValType_Number, false, "", 0);
+            doc.SequenceFile.GetSequence(0).Parameters.NewSubProperty("p", PropertyValueTypes.PropValType_Number, false, "", 0);
+            var shown = new System.Collections.Generic.List<string>();
+            try
+            {
+                CreateFromAAndB(doc, "CREATE_SEQUENCE_PREVIEW", dialog =>
+                {
+                    var tree = (DevExpress.XtraTreeList.TreeList)MainFormHarness.Get(dialog, "mTreeList");
+                    Action rows = () => shown.Add(string.Join(", ", tree.Nodes.Select(n => (n.Checked ? "[x] " : "[ ] ") + n.GetDisplayText(0))));
+                    Action<int> toggle = i =>
+                    {
+                        tree.FocusedNode = tree.Nodes[i];
+                        MainFormHarness.Call(tree, "OnKeyDown", new KeyEventArgs(Keys.Space));
+                    };
+                    rows();
+                    toggle(2);
+                    toggle(1);
+                    toggle(0);
+                    rows();
+                    toggle(1);
+                    rows();
+                    ((Button)MainFormHarness.Get(dialog, "mOKButton")).PerformClick();
+                });
+                Assert.Equal(new[] { "[x] Parameters.p, [x] Parameters.x, [x] Parameters.y", "[x] Parameters.p, [ ] Locals.x, [ ] Locals.y",
+                    "[x] Parameters.p, [x] Parameters.x, [ ] Locals.y" }, shown);
+                Sequence sequence = doc.SequenceFile.GetSequence(0);
+                Sequence created = doc.SequenceFile.GetSequence(1);
+                Assert.True(created.Parameters.Exists("x", 0));
+                Assert.False(created.Parameters.Exists("y", 0));
+                Assert.True(created.Locals.Exists("y", 0));
+                Assert.False(created.Locals.Exists("x", 0));
+                Assert.Equal("Parameters.x > Locals.y", created.GetStep(0, StepGroups.StepGroup_Main).Precondition);
+                Assert.Equal("Parameters.x < Parameters.p", created.GetStep(1, StepGroups.StepGroup_Main).Precondition);
+                Assert.True(sequence.Locals.Exists("y", 0));
+                Assert.Equal(new[] { "Parameters.p", "Locals.x" }, CallModule(sequence).Parameters.Cast<SequenceCallParameter>().Select(p => p.ValueExpr));
+            }
+            finally
+            {
+                Close(doc);
+            }
+        }
+
+        // With preview, B's bare "x" is a possible reference: selected in the tree it shows in the expression box, editable
+        // (an auto-resolved one is read-only); an edit marks its row "(*)", Ctrl+R in the tree reverts to the original and
+        // Ctrl+S restores the edit, which the new sequence then keeps.
+        [Fact]
+        public void PreviewTreeEditsRevertsAndRestoresAPossibleReference()
+        {
+            SequenceFileDocument doc = Open(true, "Locals.x > 0", "x < 10", "Locals.x == 5");
+            var shown = new System.Collections.Generic.List<string>();
+            try
+            {
+                CreateFromAAndB(doc, "CREATE_SEQUENCE_PREVIEW", dialog =>
+                {
+                    var tree = (DevExpress.XtraTreeList.TreeList)MainFormHarness.Get(dialog, "mTreeList");
+                    var expression = (NationalInstruments.TestStand.Interop.UI.Ax.AxExpressionEdit)MainFormHarness.Get(dialog, "tsExprTextBox1");
+                    var groups = tree.Nodes[0].Nodes;
+                    var auto = groups.Single(g => g.Tag.ToString() == "ReferenceType_AutoResovedReferences").Nodes.Single();
+                    var possible = groups.Single(g => g.Tag.ToString() == "ReferenceType_PossibleReferences").Nodes.Single();
+                    Action<DevExpress.XtraTreeList.Nodes.TreeListNode> state = n => shown.Add(expression.Text + (expression.ReadOnly ? " read-only" : "")
+                        + (n.GetDisplayText(0).StartsWith("(*)") ? " (*)" : ""));
+                    tree.FocusedNode = auto;
+                    state(auto);
+                    tree.FocusedNode = possible;
+                    state(possible);
+                    MainFormHarness.Call(dialog, "tsExprTextBox1_Enter", expression, EventArgs.Empty);
+                    expression.Text = "Parameters.x < 10";
+                    MainFormHarness.Call(dialog, "tsExprTextBox1_Validating", expression, new System.ComponentModel.CancelEventArgs());
+                    state(possible);
+                    MainFormHarness.Call(tree, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.R));
+                    state(possible);
+                    MainFormHarness.Call(tree, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.S));
+                    state(possible);
+                    ((Button)MainFormHarness.Get(dialog, "mOKButton")).PerformClick();
+                });
+                Assert.Equal(new[] { "Parameters.x > 0 read-only", "x < 10", "Parameters.x < 10 (*)", "x < 10", "Parameters.x < 10 (*)" }, shown);
+                Sequence created = doc.SequenceFile.GetSequence(1);
+                Assert.Equal("Parameters.x > 0", created.GetStep(0, StepGroups.StepGroup_Main).Precondition);
+                Assert.Equal("Parameters.x < 10", created.GetStep(1, StepGroups.StepGroup_Main).Precondition);
+                Assert.Equal(new[] { "Locals.x" }, CallModule(doc.SequenceFile.GetSequence(0)).Parameters.Cast<SequenceCallParameter>().Select(p => p.ValueExpr));
+            }
+            finally
+            {
+                Close(doc);
+            }
+        }
+
         // A sequence with no locals and no parameters still gives a new sequence and a call step; a second creation, whose
         // default name is taken, gets a numbered name of its own.
         [Fact]
