@@ -227,5 +227,105 @@ namespace SeqEdit.Tests
                 config.Find_LimitToNamedTypes = types;
             }
         }
+
+        // A custom type's definition holds Text = "Hello World" and Locals.G is an instance of it. Replacing "World"
+        // in the definition without "apply to type instances" leaves the instance as it was; with it, the instance
+        // takes the definition's new value.
+        [Fact]
+        public void ReplaceInATypeDefinitionAppliesTheNewValueToTheTypesInstances()
+        {
+            Engine engine = MainForm.GetTSEngine();
+            SequenceFile file = engine.NewSequenceFile();
+            string typeName = "Greeting" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            PropertyObject type = engine.NewPropertyObject(PropertyValueTypes.Container, false, "", 0);
+            type.Name = typeName;
+            type.NewSubProperty("Text", PropertyValueTypes.String, false, "", 0);
+            type.SetValString("Text", 0, "Hello World");
+            file.TypeUsageList.InsertType(type, 0, TypeCategories.TypeCategory_Custom);
+            Locals(file).NewSubProperty("G", PropertyValueTypes.NamedType, false, typeName, 0);
+            string path = Path.Combine(MainFormHarness.EngineFolder, "findtype-" + Guid.NewGuid().ToString("N") + ".seq");
+            file.Save(path);
+            SequenceFileDocument doc = mForm.OpenSequenceFileDoc(path);
+            Application.DoEvents();
+            file = doc.SequenceFile;
+            var pane1 = (FindResultsPaneCtrl)MainFormHarness.Get(mForm, "mFindResultsPaneCtrl_1");
+            var applyToInstances = (CheckBox)MainFormHarness.Get(pane1, "mApplyToTypeInstCheckbox");
+            PropertyObject definition = file.TypeUsageList.GetTypeDefinition(file.TypeUsageList.GetTypeIndex(typeName));
+            void ReplaceInDefinition(string find, string with, bool apply)
+            {
+                Find(find, false, false);
+                int row = Enumerable.Range(0, Results.ItemCount).Single(i => !string.Concat(Row(i)).Contains("Locals"));
+                Results.SelectedIndices.Clear();
+                Results.SelectItem(row, true);
+                applyToInstances.Checked = apply;
+                ((TextBox)MainFormHarness.Get(pane1, "mReplaceTextCtrl")).Text = with;
+                Run(() => MainFormHarness.Call(pane1, "mReplaceTextBtn_Click", null, EventArgs.Empty));
+            }
+            try
+            {
+                Assert.Equal("Hello World", Locals(file).GetValString("G.Text", 0));
+                ReplaceInDefinition("World", "Mars", false);
+                Assert.Empty(mMessages);
+                Assert.Equal("Hello Mars", definition.GetValString("Text", 0));
+                Assert.Equal("Hello World", Locals(file).GetValString("G.Text", 0));
+
+                ReplaceInDefinition("Mars", "Earth", true);
+                Assert.Empty(mMessages);
+                Assert.Equal("Hello Earth", definition.GetValString("Text", 0));
+                Assert.Equal("Hello Earth", Locals(file).GetValString("G.Text", 0));
+            }
+            finally
+            {
+                applyToInstances.Checked = false;
+                Close(doc, file);
+            }
+        }
+
+        // Find in files over a folder of 25 files takes the matches in as the search goes; stop, while it runs,
+        // ends it early: fewer rows than files, the status says cancelled and stop is dimmed again.
+        [Fact]
+        public void StopEndsAFindInFilesSearchEarly()
+        {
+            ConfigFile config = MainForm.GetConfigFile();
+            uint searchFor = config.Find_SearchForOptions, filter = config.Find_FilterOptions;
+            string folder = Path.Combine(MainFormHarness.EngineFolder, "fifstop" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            for (int i = 0; i < 25; i++)
+                WriteFileWithMsg(Path.Combine(folder, "f" + i + ".seq"));
+            var pane1 = (FindResultsPaneCtrl)MainFormHarness.Get(mForm, "mFindResultsPaneCtrl_1");
+            var stop = (Button)MainFormHarness.Get(pane1, "mStopButton");
+            var rows = (Microsoft.Samples.VirtualListView.VirtualListView)MainFormHarness.Get(pane1, "mResultsListView");
+            bool stopShown = false;
+            try
+            {
+                Run(() =>
+                {
+                    MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new Infragistics.Win.UltraWinToolbars.ToolClickEventArgs(mForm.toolbarsMgr.Tools["FIND_IN_FILES"], null));
+                    for (int i = 0; i < 100 && rows.ItemCount == 0; i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(20);
+                    }
+                    stopShown = stop.Enabled;
+                    MainFormHarness.Call(pane1, "mStopButton_Click", stop, EventArgs.Empty);
+                }, f =>
+                {
+                    FindInFilesOptions(f, "World", "mAllSeqFileUnderDirRadioBtn");
+                    ((ComboBox)MainFormHarness.Get(f, "mAllSeqFilesUnderDirCombo")).Text = folder;
+                    ((Button)MainFormHarness.Get(f, "mOkBtn")).PerformClick();
+                });
+                Assert.Empty(mMessages);
+                Assert.True(stopShown);
+                Assert.InRange(rows.ItemCount, 1, 24);
+                Assert.False(stop.Enabled);
+                var status = (Infragistics.Win.UltraWinStatusBar.UltraStatusBar)MainFormHarness.Get(pane1, "mStatusBar");
+                Assert.Equal(MainForm.RString("FIND_DIALOG", "SEARCH_CANCELLED_LBL"), status.Panels["status"].Text);
+            }
+            finally
+            {
+                config.Find_SearchForOptions = searchFor;
+                config.Find_FilterOptions = filter;
+            }
+        }
     }
 }

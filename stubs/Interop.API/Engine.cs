@@ -715,19 +715,32 @@ namespace NationalInstruments.TestStand.Interop.API
             mPaletteFiles.AddRange((files ?? new PropertyObjectFile[0]).Where(f => f != null));
         }
 
+        // obj is a type definition or a property in one: each instance of that type in the definition's file and in
+        // the loaded files takes the definition's value at obj's place (keeping its own name and flags).
         public void ResetTypeInstances(PropertyObject obj, int flags)
         {
-            if (obj == null || string.IsNullOrEmpty(obj.mTypeName)) return;
-            var def = obj.GetTypeDefinition("", 0);
-            if (def == null || def == obj) return;
-            var name = obj.mName;
-            var parent = obj.mParent;
-            var flagsKeep = obj.mFlags;
-            obj.CopyFrom(def);
-            ClearTypeDef(obj);
-            obj.mName = name;
-            obj.mParent = parent;
-            obj.mFlags = flagsKeep;
+            var def = obj;
+            while (def != null && !def.mIsTypeDefinition) def = def.mParent;
+            if (def == null) return;
+            string rel = obj.GetLocation(def);
+            var all = new List<PropertyObject>();
+            foreach (var f in new[] { def.FindFile(), mTypesFile }.Concat(mPaletteFiles).Concat(OpenSequenceFiles).Where(x => x != null).Distinct())
+                TypeUsageList.Collect(f, all);
+            foreach (var inst in all.Where(p => !p.mIsTypeDefinition && string.Equals(p.mTypeName, def.Name, StringComparison.OrdinalIgnoreCase)))
+            {
+                var target = inst.Resolve(rel, 0, false);
+                if (target == null) continue;
+                var name = target.mName;
+                var parent = target.mParent;
+                var flagsKeep = target.mFlags;
+                var valueType = target.mValueType;
+                target.CopyFrom(obj);
+                ClearTypeDef(target);
+                target.mName = name;
+                target.mParent = parent;
+                target.mFlags = flagsKeep;
+                if (target == inst) target.mValueType = valueType;
+            }
         }
 
         // Menu structures: a MenuItems array whose entries are named after a type and hold Name (menu text) and

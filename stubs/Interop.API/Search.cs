@@ -45,7 +45,11 @@ namespace NationalInstruments.TestStand.Interop.API
         public string GetPropertyPath(bool useNames)
         {
             if (mObject == null) return "";
-            return useNames ? mObject.GetLocationWithNames(mRoot) : mObject.GetLocation(mRoot);
+            string path = useNames ? mObject.GetLocationWithNames(mRoot) : mObject.GetLocation(mRoot);
+            // A match in a type definition is located from the type's name.
+            if (mRoot != null && mRoot.mIsTypeDefinition && TypeCategoryOfMatch != TypeCategories.TypeCategory_N_A)
+                path = mRoot.Name + (path == "" || path.StartsWith("[") ? "" : ".") + path;
+            return path;
         }
 
         public void GetLocation(out int element, out int start, out int length)
@@ -74,14 +78,22 @@ namespace NationalInstruments.TestStand.Interop.API
     {
         internal readonly List<SearchMatch> mMatches = new List<SearchMatch>();
         internal readonly List<string> mWarnings = new List<string>();
+        // The files still to search; each poll of IsComplete searches a few of them, so a cancel ends the search early.
+        internal readonly Queue<Action> mPending = new Queue<Action>();
         bool mCancelled;
 
         public int NumMatches => mMatches.Count;
         public int NumWarnings => mWarnings.Count;
-        public string StatusMessage => mCancelled ? "Search cancelled" : "Search complete: " + mMatches.Count + " match(es)";
+        public string StatusMessage => mCancelled ? "Search cancelled" : mPending.Count > 0 ? "Searching: " + mMatches.Count + " match(es)" : "Search complete: " + mMatches.Count + " match(es)";
         public SearchMatch GetMatch(int index) => mMatches[index];
         public string GetWarning(int index) => mWarnings[index];
-        public bool IsComplete(bool waitForCompletion, bool processMessages) => true;
+
+        public bool IsComplete(bool waitForCompletion, bool processMessages)
+        {
+            for (int n = 0; mPending.Count > 0 && !mCancelled && (waitForCompletion || n < 10); n++) mPending.Dequeue()();
+            return mCancelled || mPending.Count == 0;
+        }
+
         public void Cancel(bool waitForCompletion, bool processMessages) => mCancelled = true;
         public void Add(SearchMatch match) => mMatches.Add(match);
     }
@@ -205,21 +217,23 @@ namespace NationalInstruments.TestStand.Interop.API
             var paths = SearchEngine.Strings(filePathsToSearch) ?? new string[0];
             // A folder stands for every sequence file under it.
             paths = paths.SelectMany(p => Directory.Exists(p) ? Directory.GetFiles(p, "*.seq", SearchOption.AllDirectories).OrderBy(f => f).ToArray() : new[] { p }).ToArray();
-            foreach (var path in paths)
-            {
-                if (files.Any(f => string.Equals(f.Path, path, StringComparison.OrdinalIgnoreCase))) continue;
-                try
-                {
-                    if (File.Exists(path)) files.Add(XmlStore.Load(path));
-                    else results.mWarnings.Add("File not found: " + path);
-                }
-                catch (COMException e)
-                {
-                    results.mWarnings.Add(e.Message);
-                }
-            }
             if (propertyObjectFilesToSearch == null && paths.Length == 0) files.AddRange(OpenSequenceFiles);
-            foreach (var f in files) SearchEngine.SearchFile(results, f, re, elementsToSearch, props, types);
+            foreach (var f in files) results.mPending.Enqueue(() => SearchEngine.SearchFile(results, f, re, elementsToSearch, props, types));
+            foreach (var path in paths.Distinct(StringComparer.OrdinalIgnoreCase).Where(p => !files.Any(f => string.Equals(f.Path, p, StringComparison.OrdinalIgnoreCase))))
+            {
+                results.mPending.Enqueue(() =>
+                {
+                    try
+                    {
+                        if (File.Exists(path)) SearchEngine.SearchFile(results, XmlStore.Load(path), re, elementsToSearch, props, types);
+                        else results.mWarnings.Add("File not found: " + path);
+                    }
+                    catch (COMException e)
+                    {
+                        results.mWarnings.Add(e.Message);
+                    }
+                });
+            }
             return results;
         }
     }
