@@ -205,6 +205,7 @@ namespace SeqEdit
             this.mHTBWorkingDirectoryPathContainer.Name = "mHTBWorkingDirectoryPathContainer";
             this.mHTBWorkingDirectoryPathContainer.Size = new System.Drawing.Size(499, 20);
             this.mHTBWorkingDirectoryPathContainer.TabIndex = 10;
+            this.mHTBWorkingDirectoryPathContainer.ChildControl = this.mHTBWorkingDirectoryPath;
             // 
             // mDirectoryButton
             // 

@@ -195,6 +195,10 @@ namespace NationalInstruments.TestStand.Interop.AdapterAPI
                 param.Type = CPrototypes.TypeOf(c);
                 param.Pass = c.IsPointer && !CPrototypes.IsString(c) ? CommonCParameterPassOptions.CommonCParameterPass_Reference : CommonCParameterPassOptions.CommonCParameterPass_Value;
                 SetCategory(param, c);
+                // A pointer to a number (not the return value) may point to one value or to an array: left unknown.
+                if (c.IsPointer && !c.IsArray && param != arr.mElements[0] && param.Type != CommonCParameterTypes.kCommonCParameterType_CString
+                    && param.Type != CommonCParameterTypes.kCommonCParameterType_Struct)
+                    param.Flags = CommonCParameterUnknownInfoFlags.PointerToUnknownSizedArry;
                 if (old.TryGetValue(c.Name, out string expr)) param.ValueExpr = expr;
             }
             arr.mUpper[0] = arr.mElements.Count - 1;
