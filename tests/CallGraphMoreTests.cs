@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinToolbars;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.AdapterAPI;
 using Northwoods.Go;
@@ -52,6 +56,195 @@ namespace SeqEdit.Tests
             finally
             {
                 Close(fromNode, bDoc);
+                Close(graphDoc, fileDoc);
+            }
+        }
+    
+
+        static void Pump(System.Func<bool> done)
+        {
+            System.DateTime end = System.DateTime.Now.AddSeconds(5);
+            while (!done() && System.DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        // Closes the message boxes up, noting their texts.
+        static void CloseMessageBoxes(List<string> messages)
+        {
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList())
+            {
+                messages?.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                box.Close();
+            }
+        }
+
+        // Runs the action while a timer hands each modal form to answer and closes message boxes, noting their texts.
+        static void WithDialogs(System.Action action, System.Action<Form> answer, List<string> messages = null)
+        {
+            System.DateTime end = System.DateTime.Now.AddSeconds(10);
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    CloseMessageBoxes(messages);
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && f.GetType().Name != "MessageBoxForm").ToList())
+                    {
+                        if (System.DateTime.Now > end)
+                            form.Close();
+                        else
+                            answer(form);
+                    }
+                };
+                timer.Start();
+                action();
+                Application.DoEvents();
+            }
+        }
+
+        // Answers the pick-a-call dialog: notes its rows, then picks the row given (-1: Escape cancels).
+        static System.Action<Form> PickCall(List<string> rows, int row)
+        {
+            return form =>
+            {
+                var dlg = form as SelectSequenceCallStepDlg;
+                if (dlg == null || dlg.DialogResult != DialogResult.None)
+                    return;
+                var combo = (NationalInstruments.TestStand.SeqEdit.Support.TSComboBox)MainFormHarness.Get(dlg, "mSequenceCallStepNamesCombo");
+                rows.AddRange(Enumerable.Range(0, combo.Items.Count).Select(i => combo.Items[i].Text));
+                if (row < 0)
+                    MainFormHarness.Call(dlg, "mSequenceCallStepNamesCombo_PreviewKeyDown", combo, new PreviewKeyDownEventArgs(Keys.Escape));
+                else
+                    combo.Controls.OfType<ComboBox>().Single().SelectedIndex = row; // as the user picks it
+            };
+        }
+
+        // GOTO_SEQUENCE_CALL on Sub1 (called twice over one link) lists both calls in the pick-a-call dialog and selects the
+        // step picked; a double click on the link offers its calls (Escape cancels and leaves the selection); a call added to
+        // the open file after the graph was drawn shows after SEQCALLGRAPH_REFRESH, and going to it, the only call, needs no dialog.
+        [Fact]
+        public void GoToSequenceCallFromNodeAndLinkAndRefreshShowsANewCall()
+        {
+            SequenceFileDocument fileDoc = mForm.OpenSequenceFileDoc(WriteFiles("graph6-", false));
+            int changeCount = fileDoc.SequenceFile.ChangeCount;
+            SequenceCallGraphDocument graphDoc = ShowHierarchy(fileDoc);
+            try
+            {
+                var view = (GoView)MainFormHarness.Get(graphDoc, "mGraphGoView");
+                System.Func<string, NormalNode[]> named = name => view.Document.OfType<NormalNode>().Where(n => n.SequenceName == name).ToArray();
+                Sequence main = fileDoc.SequenceFile.GetSequenceByName("MainSequence");
+                System.Func<string> selected = () => fileDoc.mSeqFileMgr.SelectedSteps.Count == 1 ? fileDoc.mSeqFileMgr.SelectedSteps[0].UniqueStepId : null;
+                string first = main.GetStep(0, StepGroups.StepGroup_Main).UniqueStepId, second = main.GetStep(1, StepGroups.StepGroup_Main).UniqueStepId;
+
+                view.Selection.Add(named("Sub1").Single());
+                var rows = new List<string>();
+                WithDialogs(() => DocTool(graphDoc, "GOTO_SEQUENCE_CALL"), PickCall(rows, 2));
+                Pump(() => selected() == second);
+                string prompt = MainForm.RString("SEQEDIT_CALL_GRAPH_DOC", "SELECT_A_SEQUENCE_CALL");
+                Assert.Equal(new[] { prompt, "Call Sub1 (MainSequence)", "Call Sub1 (MainSequence)" }, rows);
+                Assert.Equal(second, selected());
+
+                TSLabeledNormalLink link = view.Document.OfType<TSLabeledNormalLink>().Single(l => ((NormalNode)l.ToNode).SequenceName == "Sub1");
+                rows.Clear();
+                WithDialogs(() => link.OnDoubleClick(new GoInputEventArgs(), view), PickCall(rows, -1));
+                Application.DoEvents();
+                Assert.Equal(new[] { prompt, "Call Sub1", "Call Sub1" }, rows);
+                Assert.Equal(second, selected());
+                WithDialogs(() => link.OnDoubleClick(new GoInputEventArgs(), view), PickCall(rows, 1));
+                Pump(() => selected() == first);
+                Assert.Equal(first, selected());
+
+                AddSequence(fileDoc.SequenceFile, "Sub3");
+                Call(main, null, "Sub3");
+                string third = main.GetStep(main.GetNumSteps(StepGroups.StepGroup_Main) - 1, StepGroups.StepGroup_Main).UniqueStepId;
+                Assert.Empty(named("Sub3"));
+                DocTool(graphDoc, "SEQCALLGRAPH_REFRESH");
+                NormalNode sub3 = Assert.Single(named("Sub3"));
+                Assert.Contains(view.Document.OfType<TSLabeledNormalLink>(), l => l.ToNode == sub3 && ((NormalNode)l.FromNode).SequenceName == "MainSequence");
+                view.Selection.Clear();
+                view.Selection.Add(sub3);
+                rows.Clear();
+                WithDialogs(() => DocTool(graphDoc, "GOTO_SEQUENCE_CALL"), PickCall(rows, 1));
+                Pump(() => selected() == third);
+                Assert.Empty(rows);
+                Assert.Equal(third, selected());
+            }
+            finally
+            {
+                fileDoc.SequenceFile.ChangeCount = changeCount;
+                Close(graphDoc, fileDoc);
+            }
+        }
+
+        // SPECIFY_SEQUENCE_CALL_EXPRESSIONS on a call by expression naming a sequence the file lacks: the dialog shows that
+        // name and refuses it with a message; picking MainSequence replaces the expression node with a link from Sub1 to
+        // MainSequence. Saved with the BMP type picked in the save dialog, the graph is a BMP image.
+        [Fact]
+        public void SequenceCallExpressionDialogReplacesTheNodeAndGraphSavesAsBmp()
+        {
+            SequenceFile a = MainForm.GetTSEngine().NewSequenceFile();
+            ((SequenceCallModule)Call(AddSequence(a, "Sub1"), null, "\"NoSuch\"").Module).SpecifyByExpression = true;
+            a.Save(Path("graph7-a.seq"));
+            SequenceFileDocument fileDoc = mForm.OpenSequenceFileDoc(Path("graph7-a.seq"));
+            int changeCount = fileDoc.SequenceFile.ChangeCount;
+            SequenceCallGraphDocument graphDoc = ShowHierarchy(fileDoc);
+            string bmp = Path("graph7.bmp");
+            try
+            {
+                var view = (GoView)MainFormHarness.Get(graphDoc, "mGraphGoView");
+                view.Selection.Add(Assert.Single(view.Document.OfType<ByExp_NormalNode>()));
+                var messages = new List<string>();
+                string shownName = null;
+                int step = 0;
+                bool refused = false;
+                WithDialogs(() => DocTool(graphDoc, "SPECIFY_SEQUENCE_CALL_EXPRESSIONS"), form =>
+                {
+                    var dlg = form as SelectSequenceCallDlg;
+                    if (dlg == null || (step == 1 && !refused) || step > 1)
+                        return;
+                    var combo = (ComboBox)MainFormHarness.Get(dlg, "mSequenceComboBox");
+                    if (step++ == 0)
+                        shownName = combo.Text;
+                    else
+                        combo.SelectedIndex = combo.Items.IndexOf("MainSequence");
+                    dlg.BeginInvoke(new MethodInvoker(((Button)MainFormHarness.Get(dlg, "mOKButton")).PerformClick));
+                    // Queued after the click, this runs inside the refusal's message box (before another class's box closer can).
+                    if (step == 1)
+                        dlg.BeginInvoke(new MethodInvoker(() => { CloseMessageBoxes(messages); refused = !dlg.OK; }));
+                }, messages);
+                Pump(() => !view.Document.OfType<ByExp_NormalNode>().Any());
+                Assert.Equal("NoSuch", shownName);
+                string refusal = MainForm.RString("SEQEDIT_CALL_GRAPH_DOC", "SEQUENCE_DOES_NOT_EXISTS").Replace("%1", fileDoc.SequenceFile.AsPropertyObjectFile().DisplayName).Replace("%2", "NoSuch");
+                Assert.Equal(new[] { refusal }, messages);
+                Assert.Empty(view.Document.OfType<ByExp_NormalNode>());
+                Assert.Contains(view.Document.OfType<TSLabeledNormalLink>(), l => ((NormalNode)l.FromNode).SequenceName == "Sub1" && ((NormalNode)l.ToNode).SequenceName == "MainSequence");
+
+                const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+                bool answered = false;
+                graphDoc.Activate();
+                WithDialogs(() => MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools["SAVE_CURRENT"], null)), form =>
+                {
+                    if (answered || form.GetType().Name != "DialogForm")
+                        return;
+                    answered = true;
+                    var dialog = (FileDialog)form.GetType().GetField("owner", Private).GetValue(form);
+                    ((ComboBox)typeof(FileDialog).GetField("fileTypeComboBox", Private).GetValue(dialog)).SelectedIndex = 1;
+                    ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = bmp;
+                    ((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
+                });
+                using (var image = System.Drawing.Image.FromFile(bmp))
+                {
+                    Assert.Equal(System.Drawing.Imaging.ImageFormat.Bmp.Guid, image.RawFormat.Guid);
+                    Assert.True(image.Width > 50 && image.Height > 50, image.Size.ToString());
+                }
+            }
+            finally
+            {
+                // Mono's file dialog deadlocks making thumbnails of images in its folder: no image stays behind.
+                System.IO.File.Delete(bmp);
+                fileDoc.SequenceFile.ChangeCount = changeCount;
                 Close(graphDoc, fileDoc);
             }
         }

@@ -43,6 +43,8 @@ namespace SeqEdit.SequenceCallGraph
 		public SelectSequenceCallDlg()
 		{
 			InitializeComponent();
+			// Mono closes a modal form as soon as the OK button sets its result; it stays open until OK is accepted.
+			FormClosing += (s, e) => e.Cancel |= DialogResult == DialogResult.OK && !mOK;
 		}
 
 		public void Initialize(  NationalInstruments.TestStand.Interop.API.Engine engine

@@ -94,6 +94,19 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             }
         }
 
+        // An index set by code is shown, not committed; only the user's pick commits.
+        public new int SelectedIndex
+        {
+            get { return base.SelectedIndex; }
+            set
+            {
+                bool refreshing = mRefreshing;
+                mRefreshing = true;
+                base.SelectedIndex = value;
+                mRefreshing = refreshing;
+            }
+        }
+
         // Raised when the list opens.
         public event EventHandler DropDown;
 
