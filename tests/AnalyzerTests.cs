@@ -35,11 +35,11 @@ namespace SeqEdit.Tests
             sequence.InsertStep(step, sequence.GetNumSteps(StepGroups.StepGroup_Main), StepGroups.StepGroup_Main);
         }
 
-        void Tool(string key)
+        void Tool(string key, bool pump = true)
         {
             ToolBase tool = mForm.toolbarsMgr.Tools.Exists(key) ? mForm.toolbarsMgr.Tools[key] : new ButtonTool(key);
             MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(tool, null));
-            Application.DoEvents();
+            if (pump) Application.DoEvents();
         }
 
         // Runs the action while a timer gives file dialogs the path and answers message boxes; returns the boxes' texts.
@@ -286,7 +286,8 @@ namespace SeqEdit.Tests
             {
                 doc.Activate();
                 Application.DoEvents();
-                Tool("ANALYZER_START_ANALYSIS");
+                // No events between start and stop: on a busy machine the timer's ticks could finish the analysis.
+                Tool("ANALYZER_START_ANALYSIS", false);
                 var manager = (AnalyzerUI.AnalyzerUIManager)MainFormHarness.Call(mForm.AnalyzerPane, "GetAnalyzerManagerForDocument", doc);
                 Assert.True(manager.IsAnalyzing);
                 Tool("ANALYZER_STOP_ANALYSIS");
