@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.AdapterAPI;
@@ -297,8 +298,8 @@ namespace SeqEdit.Tests
             }
         }
 
-        // The HTBasic working directory: "specified" enables the directory box, whose path lands on the step; back to
-        // the current directory, the box is disabled again.
+        // The HTBasic working directory: "specified" enables the directory box and its browse button, whose path lands on
+        // the step; back to the current directory, the box is disabled again.
         [Fact]
         public void HTBasicWorkingDirectoryIsStoredOnTheStep()
         {
@@ -318,6 +319,24 @@ namespace SeqEdit.Tests
                 Assert.True(((Control)MainFormHarness.Get(panel, "mDirectoryButton")).Enabled);
                 Assert.True(path.SetControlValue(MainFormHarness.EngineFolder));
                 Assert.Equal(MainFormHarness.EngineFolder, module.WorkingDirectory);
+                // Browse opens a folder dialog at the current directory; the folder chosen there lands on the step.
+                string bin = Path.Combine(MainFormHarness.EngineFolder, "Bin"), started = null;
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm");
+                    var owner = dialog?.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog) as FolderBrowserDialog;
+                    if (owner == null) return;
+                    timer.Stop();
+                    started = owner.SelectedPath;
+                    owner.SelectedPath = bin;
+                    ((Button)dialog.AcceptButton).PerformClick();
+                };
+                timer.Start();
+                MainFormHarness.Call(panel, "mDirectoryButton_Click", null, EventArgs.Empty);
+                timer.Dispose();
+                Assert.Equal(MainFormHarness.EngineFolder, started);
+                Assert.Equal(bin, module.WorkingDirectory);
                 Assert.True(kind.SetControlValue(HTBasicWorkingDirTypes.WorkingDirCurrent));
                 Assert.False(path.Enabled);
             }

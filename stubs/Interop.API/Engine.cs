@@ -249,6 +249,16 @@ namespace NationalInstruments.TestStand.Interop.API
         public bool DisplayFileDialog(string dlgTitle, string okBtnText, string initialPath, out string[] selectedPaths, out string[] absolutePaths,
             int options, string defaultExtension, int win32Flags, string fileFilterList, object fileObject, ref object fileFilterIndex, ref object directoryHistoryList)
         {
+            // 0x200 asks for a folder (the working directory's browse button passes it).
+            if ((options & 0x200) != 0)
+            {
+                using (var folder = new FolderBrowserDialog { Description = dlgTitle ?? "", SelectedPath = initialPath ?? "" })
+                {
+                    bool chosen = folder.ShowDialog() == DialogResult.OK;
+                    selectedPaths = absolutePaths = chosen ? new[] { folder.SelectedPath } : new string[0];
+                    return chosen;
+                }
+            }
             // 0x40 asks for a file to write (the new-file and save callers pass it).
             bool save = (options & 0x40) != 0 || ((options & 0x2) != 0 && (options & 0x1) == 0);
             using (FileDialog dlg = save ? (FileDialog)new SaveFileDialog() : new OpenFileDialog { Multiselect = (options & 0x8) != 0 })
