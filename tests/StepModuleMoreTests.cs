@@ -55,6 +55,17 @@ namespace SeqEdit.Tests
             Application.DoEvents();
         }
 
+        // Selects the file's DLL step and gives its module the header <function>.h and that function; returns the panel.
+        object SelectDllFunction(SequenceFileDocument doc, string function, out DllModule module)
+        {
+            StepDocuments.Select(doc, 0);
+            object panel = ModulePanel("mDllPanel");
+            module = (DllModule)StepDocuments.MainStep(doc, 0).Module;
+            Assert.True(((PathControl)MainFormHarness.Get(panel, "mModulePathControl")).ComboBox.SetControlText(function + ".h"));
+            Assert.True(((TSComboBox)MainFormHarness.Get(panel, "mFunctionNameComboBox")).SetControlValue(function));
+            return panel;
+        }
+
         // The DLL grid's details: the pass mode and the numeric type of a parameter, picked there, land on the step's
         // module parameter; the function-call text still shows the call.
         [Fact]
@@ -66,11 +77,7 @@ namespace SeqEdit.Tests
                 StepDocuments.AddStep(engine, file.GetSequence(0), "DLL Flexible Prototype Adapter", "Action", "Gauge"));
             try
             {
-                StepDocuments.Select(doc, 0);
-                object panel = ModulePanel("mDllPanel");
-                var module = (DllModule)StepDocuments.MainStep(doc, 0).Module;
-                Assert.True(((PathControl)MainFormHarness.Get(panel, "mModulePathControl")).ComboBox.SetControlText("Gauge.h"));
-                Assert.True(((TSComboBox)MainFormHarness.Get(panel, "mFunctionNameComboBox")).SetControlValue("Gauge"));
+                object panel = SelectDllFunction(doc, "Gauge", out DllModule module);
                 object grid = MainFormHarness.Get(panel, "mParametersControl");
                 MainFormHarness.Call(grid, "SelectParameterRow", 1);
                 Application.DoEvents();
@@ -230,11 +237,7 @@ namespace SeqEdit.Tests
                 StepDocuments.AddStep(engine, file.GetSequence(0), "DLL Flexible Prototype Adapter", "Action", "Fill"));
             try
             {
-                StepDocuments.Select(doc, 0);
-                object panel = ModulePanel("mDllPanel");
-                var module = (DllModule)StepDocuments.MainStep(doc, 0).Module;
-                Assert.True(((PathControl)MainFormHarness.Get(panel, "mModulePathControl")).ComboBox.SetControlText("Fill.h"));
-                Assert.True(((TSComboBox)MainFormHarness.Get(panel, "mFunctionNameComboBox")).SetControlValue("Fill"));
+                object panel = SelectDllFunction(doc, "Fill", out DllModule module);
                 DllParameter values = module.Parameters[1];
                 Assert.Equal(CommonCParameterUnknownInfoFlags.PointerToUnknownSizedArry, values.Flags);
                 Assert.Equal(CommonCParameterUnknownInfoFlags.kCommonCParameterUnknownInfoFlag_Valid, module.Parameters[2].Flags);

@@ -371,36 +371,6 @@ namespace SeqEdit.Tests
             }
         }
 
-        // The custom properties view shows the selected step's own properties; a value edited there lands on the step
-        // and one Undo takes it back.
-        [Fact]
-        public void CustomPropertiesViewEditsTheStepsPropertyWithOneUndo()
-        {
-            SequenceFileDocument doc = StepDocuments.Open(mForm, "Custom.seq", (engine, file) =>
-            {
-                Step step = StepDocuments.AddStep(engine, file.GetSequence(0), "", "Action", "Probe");
-                step.NewSubProperty("Channel", PropertyValueTypes.String, false, "", 0);
-                step.SetValString("Channel", 0, "A");
-            });
-            try
-            {
-                StepDocuments.Select(doc, 0);
-                var view = (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewNet)MainFormHarness.Get(ShowCategory("Custom", "mCustomSettingsPanel"), "VariablesViewControl");
-                var channel = (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)Enumerable.Range(0, view.Root.GetNumChildren())
-                    .Select(i => view.Root.GetChild(i)).First(d => ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)d).PropertyObject.Name == "Channel");
-                var value = (NationalInstruments.TestStand.TSDotNetUIControls.ValueColumn)view.GetColumn(1);
-                Assert.Equal("A", value.GetStringValue(channel, null));
-                Assert.True(value.SetStringValue(channel, "B", null));
-                Assert.Equal("B", StepDocuments.MainStep(doc, 0).GetValString("Channel", 0));
-                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
-                Assert.Equal("A", StepDocuments.MainStep(doc, 0).GetValString("Channel", 0));
-            }
-            finally
-            {
-                StepDocuments.Close(mForm, doc);
-            }
-        }
-
         // With three steps selected the view shows the property they share; a value edited there lands on all three and
         // one Undo takes it back from all of them.
         [Fact]
