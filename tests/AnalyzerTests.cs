@@ -43,36 +43,7 @@ namespace SeqEdit.Tests
         }
 
         // Runs the action while a timer gives file dialogs the path and answers message boxes; returns the boxes' texts.
-        static List<string> Answer(Action action, string path = null, string answer = "OK")
-        {
-            const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-            var texts = new List<string>();
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        if (form.GetType().Name == "MessageBoxForm")
-                        {
-                            texts.Add(form.Text + " " + form.GetType().GetField("msgbox_text", Private)?.GetValue(form));
-                            Button button = form.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
-                            if (button != null) button.PerformClick(); else form.Close();
-                        }
-                        else if (form.GetType().Name == "DialogForm" && path != null)
-                        {
-                            var dialog = (FileDialog)form.GetType().GetField("owner", Private).GetValue(form);
-                            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = path;
-                            ((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
-                        }
-                    }
-                };
-                timer.Start();
-                action();
-                Application.DoEvents();
-            }
-            return texts;
-        }
+        static List<string> Answer(Action action, string path = null, string answer = "OK") => MainFormHarness.AnswerDialogs(action, answer, path);
 
         // Opens the file, runs ANALYZER_START_ANALYSIS on it and waits for the analysis to end; returns the rows of the
         // analyzer pane's tab for the file (severity, message, file, sequence, step, rule).

@@ -13,23 +13,21 @@ namespace SeqEdit.Tests
     // Running and debugging: the run commands, the execution window and its report, breakpoints and the panes that
     // show a paused execution, the output pane, and exit with an execution still incomplete.
     [Collection("MainForm")]
-    public partial class ExecutionTests
+    public partial class ExecutionTests : IDisposable
     {
         readonly MainForm mForm;
+        // Closes message boxes during this class's tests only: other classes answer their own.
+        readonly Timer mBoxTimer = new Timer { Interval = 200 };
 
         public ExecutionTests(MainFormFixture fixture)
         {
             mForm = fixture.Form;
             sBoxes.Clear();
-            if (sBoxTimer == null)
-            {
-                sBoxTimer = new Timer { Interval = 200 };
-                sBoxTimer.Tick += (s, e) => CloseMessageBoxes();
-                sBoxTimer.Start();
-            }
+            mBoxTimer.Tick += (s, e) => CloseMessageBoxes();
+            mBoxTimer.Start();
         }
 
-        static Timer sBoxTimer;
+        public void Dispose() => mBoxTimer.Dispose();
 
         // Texts of the message boxes closed while pumping (a box would block the run).
         static readonly List<string> sBoxes = new List<string>();
@@ -57,6 +55,23 @@ namespace SeqEdit.Tests
                 System.Threading.Thread.Sleep(20);
             }
             Application.DoEvents();
+        }
+
+        // Runs a file whose MainSequence first waits the seconds given (step "Hold"), then runs step "After"; returns its
+        // execution window once shown.
+        ExecutionDocument RunWithWaitFirst(string fileName, string seconds, out SequenceFileDocument doc)
+        {
+            doc = OpenFileWithSteps(fileName, "After");
+            Step wait = MainForm.GetTSEngine().NewStep("", "Wait");
+            wait.Name = "Hold";
+            wait.SetValString("TimeExpr", PropertyObject.OptInsertIfMissing, seconds);
+            doc.SequenceFile.GetSequence(0).InsertStep(wait, 0, StepGroups.StepGroup_Main);
+            doc.SequenceFile.Save("");
+            Click("CommandKind_RunCurrentSequence");
+            ExecutionDocument exe = null;
+            SequenceFile file = doc.SequenceFile;
+            Pump(() => (exe = ExecutionWindow(file)) != null);
+            return exe;
         }
 
         // A sequence file with MainSequence holding the statement steps named, saved in the engine folder and opened
@@ -319,15 +334,7 @@ namespace SeqEdit.Tests
         [Fact]
         public void DebugToolbarBreaksResumesRestartsTerminatesAndAborts()
         {
-            SequenceFileDocument doc = OpenFileWithSteps("Debug.seq", "After");
-            Step wait = MainForm.GetTSEngine().NewStep("", "Wait");
-            wait.Name = "Hold";
-            wait.SetValString("TimeExpr", PropertyObject.OptInsertIfMissing, "1");
-            doc.SequenceFile.GetSequence(0).InsertStep(wait, 0, StepGroups.StepGroup_Main);
-            doc.SequenceFile.Save("");
-            Click("CommandKind_RunCurrentSequence");
-            ExecutionDocument exe = null;
-            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null);
+            ExecutionDocument exe = RunWithWaitFirst("Debug.seq", "1", out SequenceFileDocument doc);
             Execution execution = exe?.mExecutionViewManager.Execution;
             try
             {
@@ -663,15 +670,7 @@ namespace SeqEdit.Tests
         [Fact]
         public void ExitWithARunningExecutionTerminateAllEndsItAndTheExitGoesOn()
         {
-            SequenceFileDocument doc = OpenFileWithSteps("LongRun.seq", "After");
-            Step wait = MainForm.GetTSEngine().NewStep("", "Wait");
-            wait.Name = "Hold";
-            wait.SetValString("TimeExpr", PropertyObject.OptInsertIfMissing, "30");
-            doc.SequenceFile.GetSequence(0).InsertStep(wait, 0, StepGroups.StepGroup_Main);
-            doc.SequenceFile.Save("");
-            Click("CommandKind_RunCurrentSequence");
-            ExecutionDocument exe = null;
-            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null);
+            ExecutionDocument exe = RunWithWaitFirst("LongRun.seq", "30", out SequenceFileDocument doc);
             Execution execution = exe?.mExecutionViewManager.Execution;
             string[] listed = null;
             bool savePrompted = false;

@@ -24,33 +24,8 @@ namespace SeqEdit.Tests
         // given button and their texts returned.
         List<string> Click(string key, string answer = "OK")
         {
-            return CloseBoxes(() => MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr,
+            return MainFormHarness.AnswerDialogs(() => MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr,
                 new ToolClickEventArgs(mForm.toolbarsMgr.Tools[key], null)), answer);
-        }
-
-        static List<string> CloseBoxes(Action action, string answer = "OK")
-        {
-            var texts = new List<string>();
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                    {
-                        var text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                        texts.Add(box.Text + " " + (text != null ? text.GetValue(box) : ""));
-                        Button button = box.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
-                        if (button != null)
-                            button.PerformClick();
-                        else
-                            box.Close();
-                    }
-                };
-                timer.Start();
-                action();
-                Application.DoEvents();
-            }
-            return texts;
         }
 
         // Adding a global from the window's Insert menu adds it to the engine's globals and marks the caption
@@ -65,7 +40,7 @@ namespace SeqEdit.Tests
             var menu = new ContextMenu();
             doc.VariablesViewControl.BuildContextMenu(menu, false);
             MenuItem insert = menu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Insert");
-            Assert.Empty(CloseBoxes(() => insert.MenuItems.Cast<MenuItem>().First(m => m.Text == "Number").PerformClick()));
+            Assert.Empty(MainFormHarness.AnswerDialogs(() => insert.MenuItems.Cast<MenuItem>().First(m => m.Text == "Number").PerformClick()));
 
             Assert.True(engine.Globals.Exists("NewNumber", 0));
             Assert.EndsWith(MainForm.RString("SEQEDIT_MISC", "MODIFIED_INDICATOR"), doc.Text);
@@ -189,7 +164,7 @@ namespace SeqEdit.Tests
 
                 var nameColumn = view.VariablesViewColumns.First(c => c.GetType().Name == "TypesNameColumn");
                 bool renamed = true;
-                List<string> boxes = CloseBoxes(() => renamed = nameColumn.SetStringValue(typeA, "TypeB", new DragonNet.TIWValueArgs()));
+                List<string> boxes = MainFormHarness.AnswerDialogs(() => renamed = nameColumn.SetStringValue(typeA, "TypeB", new DragonNet.TIWValueArgs()));
                 Assert.False(renamed);
                 Assert.Contains(boxes, b => b.Contains(MainForm.RString("VARIABLES_VIEW_CONTROL", "TYPE_NAME_EXISTS")));
                 Assert.Equal("TypeA", typeA.PropertyObject.Name);
@@ -244,7 +219,7 @@ namespace SeqEdit.Tests
 
                 view.RefreshViews(false);
                 Focus(view, Child(view.Root, "Renamed"));
-                CloseBoxes(() => MenuEntry(view, "Delete").PerformClick(), "Yes");
+                MainFormHarness.AnswerDialogs(() => MenuEntry(view, "Delete").PerformClick(), "Yes");
                 Assert.False(engine.Globals.Exists("Renamed", 0));
 
                 // The disk file holds 5; the memory holds 1 and the file is newer than what was read.
@@ -255,17 +230,17 @@ namespace SeqEdit.Tests
                 engine.Globals.SetValNumber("ReloadMe", 0, 1);
                 File.SetLastWriteTimeUtc(engine.GlobalsFile.Path, DateTime.UtcNow.AddSeconds(10));
                 string reload = MainForm.RString("VARIABLES_VIEW_CONTROL", "RELOAD_STATION_GLOBALS");
-                Assert.Single(CloseBoxes(() => MenuEntry(view, reload).PerformClick(), "Yes"));
+                Assert.Single(MainFormHarness.AnswerDialogs(() => MenuEntry(view, reload).PerformClick(), "Yes"));
                 Assert.Equal(5, engine.Globals.GetValNumber("ReloadMe", 0));
                 var valueColumn = view.VariablesViewColumns.OfType<NationalInstruments.TestStand.TSDotNetUIControls.ValueColumn>().First();
                 Assert.Equal("5", valueColumn.GetStringValue(Child(view.Root, "ReloadMe"), new DragonNet.TIWValueArgs()));
-                Assert.Empty(CloseBoxes(() => MenuEntry(view, reload).PerformClick(), "Yes"));
+                Assert.Empty(MainFormHarness.AnswerDialogs(() => MenuEntry(view, reload).PerformClick(), "Yes"));
             }
             finally
             {
                 foreach (string name in new[] { "Renamable", "Renamed", "ReloadMe" })
                     engine.Globals.DeleteSubProperty(name, 0);
-                CloseBoxes(() => doc.Close(), "No");
+                MainFormHarness.AnswerDialogs(() => doc.Close(), "No");
             }
         }
 
@@ -296,7 +271,7 @@ namespace SeqEdit.Tests
                 var view = doc.mUsersViewControl;
                 view.RefreshViews(false);
                 Focus(view, Child(view.Root, MainForm.RString("SEQEDIT_USER_DOC", "USERS")));
-                CloseBoxes(() => MenuEntry(view, MainForm.RString("SEQEDIT_USER_DOC", "INSERT_USER")).PerformClick());
+                MainFormHarness.AnswerDialogs(() => MenuEntry(view, MainForm.RString("SEQEDIT_USER_DOC", "INSERT_USER")).PerformClick());
                 view.WndPropertyPanel.EndEditing(false);
                 Assert.True(userIndex(newName) >= 0);
 
@@ -320,7 +295,7 @@ namespace SeqEdit.Tests
 
                 view.RefreshViews(false);
                 Focus(view, Child(Child(view.Root, MainForm.RString("SEQEDIT_USER_DOC", "USERS")), newName));
-                CloseBoxes(() => MenuEntry(view, "Delete").PerformClick(), "Yes");
+                MainFormHarness.AnswerDialogs(() => MenuEntry(view, "Delete").PerformClick(), "Yes");
                 Assert.Equal(-1, userIndex(newName));
                 Assert.Empty(members());
             }
@@ -333,7 +308,7 @@ namespace SeqEdit.Tests
                 users.UserList.DeleteElements(userIndex("bob"), 1, 0);
                 users.UserGroupList.DeleteElements(users.UserGroupList.GetNumElements() - 1, 1, 0);
                 if (doc != null)
-                    CloseBoxes(() => doc.Close(), "No");
+                    MainFormHarness.AnswerDialogs(() => doc.Close(), "No");
             }
         }
 
@@ -381,7 +356,7 @@ namespace SeqEdit.Tests
 
                 view.RefreshViews(false);
                 Focus(view, FindRow(view.Root, "UsedTypeA", 1));
-                List<string> boxes = CloseBoxes(() => MenuEntry(view, "Delete").PerformClick(), "Yes");
+                List<string> boxes = MainFormHarness.AnswerDialogs(() => MenuEntry(view, "Delete").PerformClick(), "Yes");
                 Assert.Contains(boxes, b => b.Contains(MainForm.RString("VARIABLES_VIEW_CONTROL", "TYPE_CANNOT_BE_DELETED_DUE_TO_DEPENDENCY_IN_OTHER_TYPES")));
                 Assert.True(palette.TypeUsageList.GetTypeIndex("UsedTypeA") >= 0);
             }
@@ -389,7 +364,7 @@ namespace SeqEdit.Tests
             {
                 engine.SetTypePaletteFileList(before);
                 doc.UpdateForTypePaletteFilesChanged();
-                CloseBoxes(() => doc.Close(), "No");
+                MainFormHarness.AnswerDialogs(() => doc.Close(), "No");
             }
         }
 
@@ -414,7 +389,7 @@ namespace SeqEdit.Tests
                 var menu = new ContextMenu();
                 doc.VariablesViewControl.BuildContextMenu(menu, false);
                 MenuItem insert = menu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Insert");
-                CloseBoxes(() => insert.MenuItems.Cast<MenuItem>().First(m => m.Text == "String").PerformClick());
+                MainFormHarness.AnswerDialogs(() => insert.MenuItems.Cast<MenuItem>().First(m => m.Text == "String").PerformClick());
                 Assert.Equal(before, engine.Globals.GetNumSubProperties(""));
                 Assert.False(engine.Globals.Exists("NewString", 0));
                 doc.Close();

@@ -26,39 +26,9 @@ namespace SeqEdit.Tests
 
         static string R(string symbol) => MainForm.RString("VARIABLES_VIEW_CONTROL", symbol);
 
-        // Runs the action; dialogs that come up (message boxes, the engine's dialogs) get the edit, if any, and
-        // the given button; their captions and texts are returned.
-        static List<string> CloseDialogs(Action action, string answer = "OK", Func<string, string> edit = null)
-        {
-            var texts = new List<string>();
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                    {
-                        var text = box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                        texts.Add(box.Text + " " + (text != null ? text.GetValue(box) : ""));
-                        TextBox field = box.Controls.OfType<TextBox>().FirstOrDefault(t => !t.ReadOnly);
-                        if (edit != null && field != null)
-                            field.Text = edit(field.Text);
-                        Button button = box.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == answer);
-                        if (button != null)
-                            button.PerformClick();
-                        else
-                            box.Close();
-                    }
-                };
-                timer.Start();
-                action();
-                Application.DoEvents();
-            }
-            return texts;
-        }
-
         void ShowTypes()
         {
-            Assert.Empty(CloseDialogs(() => MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr,
+            Assert.Empty(MainFormHarness.AnswerDialogs(() => MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr,
                 new ToolClickEventArgs(mForm.toolbarsMgr.Tools["SHOW_TYPES"], null))));
             Assert.True(mForm.TypePalettes.Visible);
         }
@@ -126,7 +96,7 @@ namespace SeqEdit.Tests
         {
             MainForm.GetTSEngine().SetTypePaletteFileList(before);
             mForm.TypePalettes.UpdateForTypePaletteFilesChanged();
-            CloseDialogs(() => mForm.TypePalettes.Close(), "No");
+            MainFormHarness.AnswerDialogs(() => mForm.TypePalettes.Close(), "No");
         }
 
         // The tree's "Customize" entry: adding a palette file in the engine's dialog shows it under the palettes
@@ -148,10 +118,10 @@ namespace SeqEdit.Tests
                 ShowTypes();
                 MainFormHarness.Call(doc, "mTypeFilesTreeViewContextMenu_Popup", null, EventArgs.Empty);
                 Assert.True(item.Enabled);
-                CloseDialogs(() => item.PerformClick(), "Cancel", text => text + ";" + path);
+                MainFormHarness.AnswerDialogs(() => item.PerformClick(), "Cancel", edit: text => text + ";" + path);
                 Assert.Equal(before, engine.GetTypePaletteFileList());
 
-                CloseDialogs(() => item.PerformClick(), "OK", text => text + ";" + path);
+                MainFormHarness.AnswerDialogs(() => item.PerformClick(), "OK", edit: text => text + ";" + path);
                 PropertyObjectFile added = engine.GetTypePaletteFileList().Single(f => f.Path == path);
                 Assert.Equal(before.Length + 1, engine.GetTypePaletteFileList().Length);
                 UltraTreeNode node = PaletteNode(added);
@@ -241,7 +211,7 @@ namespace SeqEdit.Tests
 
                 Focus(view, Child(view.Root, R("STEP_TYPES")));
                 Assert.True(MenuEntry(view, R("INSERT_STEP_TYPE")).Enabled);
-                Assert.Empty(CloseDialogs(() => MenuEntry(view, R("INSERT_STEP_TYPE")).PerformClick()));
+                Assert.Empty(MainFormHarness.AnswerDialogs(() => MenuEntry(view, R("INSERT_STEP_TYPE")).PerformClick()));
                 view.WndPropertyPanel.EndEditing(false);
                 string newName = R("TYPE_DEFAULT_NAME") + "1";
                 int index = palette.TypeUsageList.GetTypeIndex(newName);
@@ -253,7 +223,7 @@ namespace SeqEdit.Tests
                 Focus(view, Child(view.Root, R("STD_TYPES")));
                 MenuItem insertStd = MenuEntry(view, R("INSERT_STD_TYPE"));
                 Assert.True(insertStd.Enabled);
-                Assert.Empty(CloseDialogs(() => insertStd.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Path").PerformClick()));
+                Assert.Empty(MainFormHarness.AnswerDialogs(() => insertStd.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Path").PerformClick()));
                 view.RefreshViews(false);
                 Assert.Equal(TypeCategories.TypeCategory_Standard, palette.TypeUsageList.GetTypeDefinition(palette.TypeUsageList.GetTypeIndex("Path")).TypeCategory);
                 Assert.Equal(new[] { "Path" }, ChildNames(Child(view.Root, R("STD_TYPES"))));
@@ -262,10 +232,10 @@ namespace SeqEdit.Tests
 
                 Focus(view, Child(Child(view.Root, R("CUSTOM_TYPES")), "Lockable"));
                 Assert.False(MenuEntry(view, R("LOCK_TYPES")).Enabled);
-                Assert.Single(CloseDialogs(() => MenuEntry(view, R("PASSWORD_PROTECT_TYPES")).PerformClick()));
+                Assert.Single(MainFormHarness.AnswerDialogs(() => MenuEntry(view, R("PASSWORD_PROTECT_TYPES")).PerformClick()));
                 Assert.True(lockable.TypeDefinitionLocked);
                 Assert.False(MenuEntry(view, R("LOCK_TYPES")).Enabled);
-                Assert.Single(CloseDialogs(() => MenuEntry(view, R("UNLOCK_TYPES")).PerformClick()));
+                Assert.Single(MainFormHarness.AnswerDialogs(() => MenuEntry(view, R("UNLOCK_TYPES")).PerformClick()));
                 Assert.False(lockable.TypeDefinitionLocked);
                 Assert.False(MenuEntry(view, R("UNLOCK_TYPES")).Enabled);
                 MenuEntry(view, R("LOCK_TYPES")).PerformClick();

@@ -31,45 +31,7 @@ namespace SeqEdit.Tests
         }
 
         // Runs the action the same way: file dialogs get the path, message boxes the answer.
-        List<string> Answer(Action action, string path = null, string answer = "OK")
-        {
-            var texts = new List<string>();
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        if (form.GetType().Name == "MessageBoxForm")
-                        {
-                            FieldInfo text = form.GetType().GetField("msgbox_text", Private);
-                            texts.Add(form.Text + " " + (text != null ? text.GetValue(form) : ""));
-                            Button button = form.Controls.OfType<Button>().FirstOrDefault(b => answer.Split(',').Contains(b.Text.Replace("&", "")));
-                            if (button != null)
-                                button.PerformClick();
-                            else
-                                form.Close();
-                        }
-                        else if (form.GetType().Name == "DialogForm" && path != null)
-                        {
-                            var dialog = (FileDialog)form.GetType().GetField("owner", Private).GetValue(form);
-                            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = path;
-                            ((Button)typeof(FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
-                        }
-                        else if (form.Modal && form.GetType().Name != "DialogForm")
-                        {
-                            // Any other dialog is unexpected: it is named in the texts and closed.
-                            texts.Add(form.GetType().Name + " " + form.Text);
-                            form.Close();
-                        }
-                    }
-                };
-                timer.Start();
-                action();
-                Application.DoEvents();
-            }
-            return texts;
-        }
+        List<string> Answer(Action action, string path = null, string answer = "OK") => MainFormHarness.AnswerDialogs(action, answer, path);
 
         WorkspaceCtrl Pane
         {
