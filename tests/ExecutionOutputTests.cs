@@ -19,6 +19,8 @@ namespace SeqEdit.Tests
             var menu = (ContextMenu)MainFormHarness.Get(pane, "mOutputContextMenu");
             MenuItem clear = MenuItemNamed(menu, MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_CLEAR"));
             clear.PerformClick();
+            // Clear leaves one set of columns.
+            Assert.Single(list.Columns.Cast<ColumnHeader>(), c => c.Tag is int tag && tag == (int)OutputPaneCtrl.ColumnInfoIndex.Message);
             int column = list.Columns.Cast<ColumnHeader>().ToList().FindIndex(c => c.Tag is int tag && tag == (int)OutputPaneCtrl.ColumnInfoIndex.Message);
             Func<string[]> rows = () => Enumerable.Range(0, list.Items.Count).Select(r => list.Items[r].SubItems[column].Text).ToArray();
             Action clickHeader = () => MainFormHarness.Call(pane, "mOutputListView_ColumnClick", list, new ColumnClickEventArgs(column));
@@ -44,7 +46,7 @@ namespace SeqEdit.Tests
                 pane.DoCopy();
                 string[] lines = Clipboard.GetText().Split(new[] { "\r\n" }, StringSplitOptions.None);
                 Assert.Equal(new[] { "Zeta note", "Mid note" }, lines.Select(l => l.Split('\t')[0]));
-                Assert.All(lines, l => Assert.Contains("\tSorting\t", l));
+                Assert.All(lines, l => Assert.Single(l.Split('\t'), f => f == "Sorting"));
 
                 clickHeader();
                 Assert.Equal(new[] { "Mid note", "Zeta note", "Alpha note" }, rows());

@@ -274,6 +274,11 @@ namespace SeqEdit.Tests
                 Assert.NotNull(exe);
                 Assert.Contains(rows(), r => r.Contains("Hello from the run") && r.Contains("Greeting"));
                 Assert.DoesNotContain(rows(), r => r.Contains("Internal data"));
+                // The message's Step and Execution columns name the step that posted it and its execution.
+                int hello = Array.FindIndex(rows(), r => r.Contains("Hello from the run"));
+                Func<OutputPaneCtrl.ColumnInfoIndex, string> cell = c => list.Items[hello].SubItems[list.Columns.Cast<ColumnHeader>().ToList().FindIndex(h => h.Tag is int t && t == (int)c)].Text;
+                Assert.Equal("Say0", cell(OutputPaneCtrl.ColumnInfoIndex.Step));
+                Assert.Equal(exe.mExecutionViewManager.Execution.DisplayName, cell(OutputPaneCtrl.ColumnInfoIndex.Execution));
             }
             finally
             {

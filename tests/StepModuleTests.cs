@@ -80,27 +80,30 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Choosing the called sequence in the sequence call panel loads its parameters from the sequence's prototype.
+        // Choosing the called sequence in the sequence call panel's list, as the user picks it there, stores it on the
+        // step and loads its parameters from the sequence's prototype into the grid.
         [Fact]
         public void SequenceCallLoadsParametersFromThePrototype()
         {
             SequenceFileDocument doc = StepDocuments.Open(mForm, "Caller.seq", (engine, file) =>
             {
-                var sub = new Sequence { Name = "Sub" };
+                var sub = new Sequence { Name = "Measure" };
                 sub.Parameters.NewSubProperty("count", PropertyValueTypes.Number, false, "", 0);
                 sub.Parameters.NewSubProperty("label", PropertyValueTypes.String, false, "", 0);
                 file.InsertSequence(sub, 1);
-                StepDocuments.AddStep(engine, file.GetSequence(0), "Sequence Adapter", "SequenceCall", "Call Sub");
+                StepDocuments.AddStep(engine, file.GetSequence(0), "Sequence Adapter", "SequenceCall", "Call Measure");
             });
             try
             {
                 StepDocuments.Select(doc, 0);
-                object sequenceControl = MainFormHarness.Get(ModulePanel("mSequencePanel"), "mSequenceControl");
-                TSComboBox sequences = ((SeqCallSequenceControl)sequenceControl).ComboBox;
-                Assert.True(sequences.SetControlValue("Sub"));
+                object panel = ModulePanel("mSequencePanel");
+                TSComboBox sequences = ((SeqCallSequenceControl)MainFormHarness.Get(panel, "mSequenceControl")).ComboBox;
+                sequences.Controls.OfType<ComboBox>().Single().SelectedIndex = sequences.FindItem("Measure");
+                Application.DoEvents();
                 var module = (SequenceCallModule)StepDocuments.MainStep(doc, 0).Module;
-                Assert.Equal("Sub", module.SequenceName);
+                Assert.Equal("Measure", module.SequenceName);
                 Assert.Equal(new[] { "count", "label" }, module.Parameters.Cast<SequenceCallParameter>().Select(p => p.Name).ToArray());
+                Assert.Equal(2, ((PropertyPanelControl)MainFormHarness.Get(panel, "mParametersPropertyPanelControl")).GetNumberOfLines());
             }
             finally
             {

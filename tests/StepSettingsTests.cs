@@ -372,7 +372,8 @@ namespace SeqEdit.Tests
         }
 
         // With three steps selected the view shows the property they share; a value edited there lands on all three and
-        // one Undo takes it back from all of them.
+        // one Undo takes it back from all of them. Text that is not a number is refused for a number, with the engine's
+        // error, and the value stays.
         [Fact]
         public void CustomPropertiesViewEditsEverySelectedStepWithOneUndo()
         {
@@ -383,20 +384,29 @@ namespace SeqEdit.Tests
                     Step step = StepDocuments.AddStep(engine, file.GetSequence(0), "", "Action", name);
                     step.NewSubProperty("Channel", PropertyValueTypes.String, false, "", 0);
                     step.SetValString("Channel", 0, "A");
+                    step.NewSubProperty("Gain", PropertyValueTypes.Number, false, "", 0);
+                    step.SetValNumber("Gain", 0, 2);
                 }
             });
             try
             {
                 StepDocuments.Select(doc, 0, 1, 2);
                 var view = (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewNet)MainFormHarness.Get(ShowCategory("Custom", "mCustomSettingsPanel"), "VariablesViewControl");
-                var channel = (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)Enumerable.Range(0, view.Root.GetNumChildren())
-                    .Select(i => view.Root.GetChild(i)).First(d => ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)d).PropertyObject.Name == "Channel");
+                Func<string, NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData> row = name => (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)Enumerable.Range(0, view.Root.GetNumChildren())
+                    .Select(i => view.Root.GetChild(i)).First(d => ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)d).PropertyObject.Name == name);
+                var channel = row("Channel");
                 var value = (NationalInstruments.TestStand.TSDotNetUIControls.ValueColumn)view.GetColumn(1);
                 Assert.Equal("A", value.GetStringValue(channel, null));
                 Assert.True(value.SetStringValue(channel, "B", null));
                 Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal("B", StepDocuments.MainStep(doc, i).GetValString("Channel", 0)));
                 StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
                 Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal("A", StepDocuments.MainStep(doc, i).GetValString("Channel", 0)));
+
+                bool refused = true;
+                string error = Assert.Single(MainFormHarness.AnswerDialogs(() => refused = !value.SetStringValue(row("Gain"), "x+", null)));
+                Assert.True(refused);
+                Assert.Contains("'x+' is not a number", error);
+                Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal(2.0, StepDocuments.MainStep(doc, i).GetValNumber("Gain", 0)));
             }
             finally
             {

@@ -168,6 +168,14 @@ namespace SeqEdit.Tests
                 Assert.Contains("Alpha", workspace);
                 Assert.DoesNotContain("m.seq", workspace);
                 Assert.True(File.GetLastWriteTimeUtc(projPath) > old);
+
+                // The project file holds the project's contents: added to another workspace, it brings them along.
+                Assert.Contains("z.seq", File.ReadAllText(projPath));
+                Click("CLOSE_WORKSPACE_FILE", null, "No");
+                Assert.Empty(Click("NEW_WORKSPACE_FILE", Path.Combine(MainFormHarness.EngineFolder, "Tree2.tsw")));
+                Select(Node());
+                Assert.Empty(Answer(() => MainFormHarness.Call(Pane, "OnAddProject", null, EventArgs.Empty), projPath));
+                Assert.Equal(new[] { "Alpha", "Zeta", "b.seq", "z.seq" }, Node("Proj.tpj").Nodes.Cast<UltraTreeNode>().Select(n => n.Text));
             }
             finally
             {
@@ -316,6 +324,14 @@ namespace SeqEdit.Tests
                 Assert.False(readOnly());
                 Assert.Empty(Click("CHECK_IN"));
                 Assert.True(NationalInstruments.TestStand.SeqEdit.Support.SourceControl.IsObjectCheckedIn(wsObj));
+                Assert.True(readOnly());
+
+                // Get Latest Version writes the checked-in version over a working copy changed on disk.
+                string checkedIn = File.ReadAllText(seqPath);
+                File.SetAttributes(seqPath, FileAttributes.Normal);
+                File.WriteAllText(seqPath, "changed");
+                Click("GET_LATEST_VERSION");
+                Assert.Equal(checkedIn, File.ReadAllText(seqPath));
                 Assert.True(readOnly());
             }
             finally

@@ -37,6 +37,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 if (c is Step s && StepIndex < 0)
                 {
                     StepIndex = s.StepIndex;
+                    StepName = s.Name;
                     StepGroup = s.StepGroup;
                     StepId = s.UniqueStepId;
                 }
@@ -149,7 +150,8 @@ namespace NationalInstruments.TestStand.Interop.API
                 SelStart = selStart,
                 SelLength = Math.Max(0, selEnd - selStart),
                 ContextId = (sequenceContext as SequenceContext)?.Id ?? sequenceContext?.GetHashCode() ?? 0,
-                ExecutionId = (sequenceContext as SequenceContext)?.Execution?.Id ?? 0
+                ExecutionId = (sequenceContext as SequenceContext)?.Execution?.Id ?? 0,
+                ExecutionDisplayName = (sequenceContext as SequenceContext)?.Execution?.DisplayName ?? ""
             });
         }
     }

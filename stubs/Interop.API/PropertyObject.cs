@@ -412,7 +412,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 double r;
                 if (double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out r)) return r;
                 if (s.StartsWith("0x", StringComparison.OrdinalIgnoreCase) && long.TryParse(s.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out long h)) return h;
-                return 0;
+                throw new COMException("'" + s + "' is not a number.");
             }
             if (v is IConvertible) return Convert.ToDouble(v, CultureInfo.InvariantCulture);
             return 0;

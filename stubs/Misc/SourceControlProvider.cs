@@ -47,6 +47,7 @@ namespace NationalInstruments.TestStand.Interop.API
         public static bool Remove(WorkspaceObject obj) => Sync(obj, Remove(obj.GetAbsolutePath()));
         public static bool CheckOut(WorkspaceObject obj) => Sync(obj, CheckOut(obj.GetAbsolutePath()));
         public static bool CheckIn(WorkspaceObject obj, bool undo) => Sync(obj, CheckIn(obj.GetAbsolutePath(), undo));
+        public static bool GetLatestVersion(WorkspaceObject obj) => Sync(obj, GetLatestVersion(obj.GetAbsolutePath()));
 
         private static bool Sync(WorkspaceObject obj, bool done)
         {
@@ -95,6 +96,20 @@ namespace NationalInstruments.TestStand.Interop.API
                 NewVersion(path, "checked in");
             SetReadOnly(path, true);
             sStatus[path] = (status & ~(CheckedOutFlag | LocalCopyCheckedOutFlag)) | ControlledFlag;
+            return true;
+        }
+
+        // Writes the checked-in version over the working copy of a file that is not checked out (a checked-out file
+        // keeps the user's changes).
+        public static bool GetLatestVersion(string path)
+        {
+            int status = GetStatus(path);
+            byte[] checkedIn;
+            if (status == 0 || (status & CheckedOutFlag) != 0 || !sCheckedInContents.TryGetValue(path, out checkedIn))
+                return false;
+            SetReadOnly(path, false);
+            File.WriteAllBytes(path, checkedIn);
+            SetReadOnly(path, true);
             return true;
         }
 

@@ -54,12 +54,13 @@ namespace Microsoft.Samples.VirtualListView
 		}
 
 		/// <summary>
-		/// Removes every item; the columns stay.
+		/// Removes every item and every column, as a list view's Clear does.
 		/// </summary>
 		public new void Clear()
 		{
 			SelectedIndices.Clear();
 			VirtualListSize = 0;
+			Columns.Clear();
 		}
 
 		/// <summary>

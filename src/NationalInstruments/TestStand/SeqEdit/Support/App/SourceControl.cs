@@ -334,7 +334,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
                     done = SourceControlProvider.CheckIn(obj, command == SourceControlCommands.SCCUndoCheckOut);
                     break;
                 case SourceControlCommands.SCCGetLatestVersion:
-                    done = obj.SourceControlStatus != 0;
+                    done = SourceControlProvider.GetLatestVersion(obj);
                     break;
                 default:
                     return false;

@@ -16,7 +16,8 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
 {
     public class TSComboBoxItem : ControlsComboBoxItem
     {
-        public TSComboBoxItem(string text) : base(text) { IsSelectable = true; }
+        // An item given only its text stands for that text: picking it commits the text.
+        public TSComboBoxItem(string text) : base(text, text) { IsSelectable = true; }
         public TSComboBoxItem(string text, object value) : base(text, value) { IsSelectable = true; }
         public TSComboBoxItem(string text, object value, int imageIndex) : base(text, value, imageIndex) { IsSelectable = true; }
 
