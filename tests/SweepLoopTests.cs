@@ -3,13 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinDock;
+using Infragistics.Win.UltraWinTabControl;
+using Infragistics.Win.UltraWinTree;
 using NationalInstruments.TestStand.Interop.API;
+using NationalInstruments.TestStand.SeqEdit.Support;
 using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Issue 19: the test vectors pane of a sweep step: the edit-time table of its value combinations, and the rows the
-    // engine's sweep messages add for each execution.
+    // Issues 19 and 36: the sweep loop step from the palette, its parameters on its step-type tab, and the test vectors
+    // pane its command opens: the edit-time table of its value combinations, and the rows a run's sweep messages add.
     [Collection("MainForm")]
     public class SweepLoopTests
     {
@@ -32,24 +35,26 @@ namespace SeqEdit.Tests
             Application.DoEvents();
         }
 
-        // A file whose MainSequence holds the sweep step "Sweep" (parameters a: 1,2 and b: x,y) and then "After".
+        // A file whose MainSequence holds the sweep loop "Sweep" over Locals.V (3.3, 5, 12) and Locals.Mode ("low",
+        // "high"), its body "Body" (whose status tells the values it ran with), its End and then "After".
         SequenceFileDocument OpenSweepFile(out Step sweep)
         {
             Engine engine = MainForm.GetTSEngine();
             SequenceFile file = engine.NewSequenceFile();
-            Step made = StepDocuments.AddStep(engine, file.GetSequence(0), "", "Statement", "Sweep");
-            // A sweep step carries the flag that tells whether its table is open, and its sweep parameters.
-            made.AsPropertyObject().SetValBoolean("IsEditTimeSweepTableOpen", PropertyObject.OptInsertIfMissing, false);
-            made.AsPropertyObject().NewSubProperty("SweepParameters", PropertyValueTypes.Container, true, "", 0);
-            PropertyObject parameters = made.AsPropertyObject().GetPropertyObject("SweepParameters", 0);
+            Sequence main = file.GetSequence(0);
+            main.Locals.NewSubProperty("V", PropertyValueTypes.Number, false, "", 0);
+            main.Locals.NewSubProperty("Mode", PropertyValueTypes.String, false, "", 0);
+            PropertyObject parameters = StepDocuments.AddStep(engine, main, "", "SweepLoop", "Sweep").AsPropertyObject().GetPropertyObject("SweepParameters", 0);
             parameters.SetNumElements(2, 0);
-            string[][] values = { new[] { "Locals.a", "1,2" }, new[] { "Locals.b", "x,y" } };
+            string[][] values = { new[] { "Locals.V", "3.3, 5, 12" }, new[] { "Locals.Mode", "\"low\", \"high\"" } };
             for (int i = 0; i < 2; i++)
             {
                 parameters.GetPropertyObjectByOffset(i, 0).SetValString("Variable", PropertyObject.OptInsertIfMissing, values[i][0]);
                 parameters.GetPropertyObjectByOffset(i, 0).SetValString("Values", PropertyObject.OptInsertIfMissing, values[i][1]);
             }
-            StepDocuments.AddStep(engine, file.GetSequence(0), "", "Statement", "After");
+            StepDocuments.AddStep(engine, main, "", "Statement", "Body").AsPropertyObject().SetValString("TS.StatusExpression", 0, "Locals.Mode + \" \" + Locals.V");
+            StepDocuments.AddStep(engine, main, "", "End", "End");
+            StepDocuments.AddStep(engine, main, "", "Statement", "After");
             // Opened as the user opens files, through the application manager, which closes it with the document.
             string path = System.IO.Path.Combine(MainFormHarness.EngineFolder, "Sweep" + Guid.NewGuid().ToString("N") + ".seq");
             file.Save(path);
@@ -59,6 +64,52 @@ namespace SeqEdit.Tests
             sweep = StepDocuments.MainStep(doc, 0);
             mOpenedChangeCount = doc.SequenceFile.ChangeCount;
             return doc;
+        }
+
+        // The edit-time rows of the example: every combination of the values, the last parameter's changing fastest.
+        static readonly string[] ExampleRows = { "1 3.3 \"low\"", "2 3.3 \"high\"", "3 5 \"low\"", "4 5 \"high\"", "5 12 \"low\"", "6 12 \"high\"" };
+
+        // Selects the document's first step and shows its step-type tab in the step settings pane; returns the tab's panel.
+        ParametricSweepSettingsPanel SweepTab(SequenceFileDocument doc)
+        {
+            StepDocuments.ClickTool(mForm, "VIEW_STEP_SETTINGS_PANE");
+            StepDocuments.Select(doc, 0);
+            var tabs = (UltraTabControl)MainFormHarness.Get(mForm.StepSettingsControl, "mSettingsTabControl");
+            tabs.SelectedTab = tabs.Tabs.Cast<UltraTab>().First(t => t.Visible && t.TabPage != null && t.TabPage.GetType().Name == "StepTypeTabPageCtrl");
+            Application.DoEvents();
+            return (ParametricSweepSettingsPanel)MainFormHarness.Get(tabs.SelectedTab.TabPage, "mStepSettingsPanel");
+        }
+
+        // The panel's own command: its button that shows the test vectors.
+        void ShowTestVectors(ParametricSweepSettingsPanel panel)
+        {
+            All(panel).OfType<Button>().Single(b => b.Text == "Show Test Vectors...").PerformClick();
+            Application.DoEvents();
+        }
+
+        // Types a value into a cell of the sweep parameters (column 0 the variable, 1 the values) as the user does.
+        static void EditCell(ParametricSweepParametersUserControl parameters, int row, int column, string value)
+        {
+            PropertyPanelControl panel = parameters.PropertyPanelControl;
+            Assert.True(panel.StartEditing(row, column));
+            Control editor = ((PropertyPanelInputWindow)panel.ActiveInputWindow).Editor;
+            Assert.True(editor is TSExprTextBox expr ? expr.SetControlValue(value) : ((TSTextBox)editor).SetControlValue(value));
+            panel.EndEditing(true);
+            Application.DoEvents();
+        }
+
+        // Runs the document's MainSequence to its end; returns its execution.
+        Execution Run(SequenceFileDocument doc)
+        {
+            doc.Activate();
+            var before = mForm.mApplicationManager.Executions.Cast<Execution>().ToList();
+            Execution exec = null;
+            StepDocuments.ClickTool(mForm, "CommandKind_RunCurrentSequence");
+            Pump(() => (exec = mForm.mApplicationManager.Executions.Cast<Execution>().FirstOrDefault(e => !before.Contains(e) && e.GetSequenceFile() == doc.SequenceFile)) != null
+                && exec.RunState == ExecutionRunStates.ExecRunState_Stopped);
+            Application.DoEvents();
+            Assert.Equal(ExecutionRunStates.ExecRunState_Stopped, exec?.RunState);
+            return exec;
         }
 
         DockableControlPane Pane(SequenceFileDocument doc, Step step)
@@ -86,31 +137,6 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Runs MainSequence to a break on its first step: the sweep messages come from a paused sweep step.
-        Execution RunPaused(SequenceFileDocument doc)
-        {
-            Execution exec = null;
-            StepDocuments.ClickTool(mForm, "CommandKind_BreakOnFirstStep");
-            try
-            {
-                StepDocuments.ClickTool(mForm, "CommandKind_RunCurrentSequence");
-                Pump(() => (exec = mForm.mApplicationManager.Executions.Cast<Execution>().FirstOrDefault(e => e.GetSequenceFile() == doc.SequenceFile)) != null
-                    && exec.RunState == ExecutionRunStates.ExecRunState_Paused);
-            }
-            finally
-            {
-                StepDocuments.ClickTool(mForm, "CommandKind_BreakOnFirstStep");
-            }
-            Assert.Equal(ExecutionRunStates.ExecRunState_Paused, exec?.RunState);
-            return exec;
-        }
-
-        void Post(Execution exec, UIMessageCodes code, double number, string text)
-        {
-            SequenceContext context = code == UIMessageCodes.UIMsg_InvokeUIForSweepExecution ? exec.ForegroundThread.GetSequenceContext(0, out int frame) : null;
-            MainForm.GetTSEngine().PostUIMessage(exec, exec.ForegroundThread, code, number, text, context, false);
-        }
-
         // Ends the run and closes its execution window: the application manager reports the execution closed.
         void CloseExecution(Execution exec)
         {
@@ -130,28 +156,29 @@ namespace SeqEdit.Tests
             Assert.DoesNotContain(mForm.dockManager.ControlPanes.Cast<DockableControlPane>(), p => p.IsDynamic);
         }
 
-        // The sweep messages of a run open the step's pane, captioned with the step and the file, and add each
-        // iteration's values as a row of the execution's table; a message for a sweep no pane knows is dropped.
+        // A run of the sweep loop runs its body once for each combination with the variables set to its values; the
+        // engine's sweep messages open the step's pane, captioned with the step and the file, and add each iteration's
+        // values as a row of the execution's table.
         [Fact]
-        public void SweepMessagesOpenTheStepsPaneAndAddTheIterationValuesAsRows()
+        public void RunningTheSweepRunsItsBodyForEachCombinationAndAddsTheRowsToItsPane()
         {
             SequenceFileDocument doc = OpenSweepFile(out Step sweep);
             Execution exec = null;
             try
             {
-                exec = RunPaused(doc);
-                Post(exec, UIMessageCodes.UIMsg_InvokeUIForSweepExecution, 2, "sweep-1");
-                Post(exec, UIMessageCodes.UIMsg_SweepExecutionIterationComplete, 0, "sweep-1!_##_!1!_##_!x");
-                Post(exec, UIMessageCodes.UIMsg_SweepExecutionIterationComplete, 0, "other!_##_!9!_##_!lost");
-                Post(exec, UIMessageCodes.UIMsg_SweepExecutionIterationComplete, 0, "sweep-1!_##_!2!_##_!y");
-                Pump(() => Pane(doc, sweep) != null && Tables(Pane(doc, sweep)).Values.Any(rows => rows.Length == 2 && rows[0].EndsWith("x")));
+                exec = Run(doc);
+                Assert.Equal(new[] { "low 3.3", "high 3.3", "low 5", "high 5", "low 12", "high 12" }, exec.Report.GetText().Split('\n')
+                    .Where(l => l.Contains("/ Body: ")).Select(l => l.Substring(l.IndexOf("/ Body: ") + 8).Trim()).ToArray());
+                Assert.Contains("MainSequence / Main / After: Done", exec.Report.GetText());
+                Pump(() => Pane(doc, sweep) != null && Tables(Pane(doc, sweep)).Values.Last().Length == 6);
 
                 DockableControlPane pane = Pane(doc, sweep);
                 Assert.NotNull(pane);
                 Assert.Equal("Sweep: " + System.IO.Path.GetFileName(doc.SequenceFile.Path), pane.Text);
                 Dictionary<string, string[]> tables = Tables(pane);
                 Assert.Equal(2, tables.Count);
-                Assert.Equal(new[] { "1 1 x", "2 2 y" }, tables.Values.Last());
+                Assert.Equal(ExampleRows, tables.Values.First());
+                Assert.Equal(ExampleRows, tables.Values.Last());
             }
             finally
             {
@@ -161,21 +188,21 @@ namespace SeqEdit.Tests
             }
         }
 
-        // A second run of the sweep gets a table of its own (the first is renamed to tell them apart); closing the
-        // execution takes its tables away while the file stays open, and the pane shows the edit-time table again.
+        // A second run of the sweep (the first one's window kept open) gets a table of its own (the first is renamed to
+        // tell them apart); closing the executions takes their tables away while the file stays open, and the pane shows
+        // the edit-time table again.
         [Fact]
         public void SecondRunKeepsItsOwnTableAndClosingTheExecutionRemovesItsTables()
         {
             SequenceFileDocument doc = OpenSweepFile(out Step sweep);
-            Execution exec = null;
+            Execution first = null, second = null;
+            bool closeCompleted = MainForm.GetConfigFile().CloseCompletedExecutionsOnExecutionStart;
             try
             {
-                exec = RunPaused(doc);
-                Post(exec, UIMessageCodes.UIMsg_InvokeUIForSweepExecution, 1, "run-1");
-                Post(exec, UIMessageCodes.UIMsg_SweepExecutionIterationComplete, 0, "run-1!_##_!1!_##_!x");
-                Post(exec, UIMessageCodes.UIMsg_InvokeUIForSweepExecution, 1, "run-2");
-                Post(exec, UIMessageCodes.UIMsg_SweepExecutionIterationComplete, 0, "run-2!_##_!2!_##_!y");
-                Pump(() => Pane(doc, sweep) != null && Tables(Pane(doc, sweep)).Count == 3 && Tables(Pane(doc, sweep)).Values.Last().Length == 1);
+                MainForm.GetConfigFile().CloseCompletedExecutionsOnExecutionStart = false;
+                first = Run(doc);
+                second = Run(doc);
+                Pump(() => Pane(doc, sweep) != null && Tables(Pane(doc, sweep)).Count == 3 && Tables(Pane(doc, sweep)).Values.Last().Length == 6);
 
                 DockableControlPane pane = Pane(doc, sweep);
                 string[] names = Tables(pane).Keys.ToArray();
@@ -183,36 +210,79 @@ namespace SeqEdit.Tests
                 Assert.EndsWith("1", names[1]);
                 Assert.EndsWith("2", names[2]);
                 Assert.Equal(names[1].Substring(0, names[1].Length - 1), names[2].Substring(0, names[2].Length - 1));
-                Assert.Equal(new[] { "1 1 x" }, Tables(pane)[names[1]]);
-                Assert.Equal(new[] { "1 2 y" }, Tables(pane)[names[2]]);
+                Assert.Equal(ExampleRows, Tables(pane)[names[1]]);
+                Assert.Equal(ExampleRows, Tables(pane)[names[2]]);
 
-                CloseExecution(exec);
-                exec = null;
+                CloseExecution(first);
+                CloseExecution(second);
+                first = second = null;
                 Assert.Same(pane, Pane(doc, sweep));
                 Assert.Equal(new[] { names[0] }, Tables(pane).Keys.ToArray());
             }
             finally
             {
-                if (exec != null)
-                    CloseExecution(exec);
+                MainForm.GetConfigFile().CloseCompletedExecutionsOnExecutionStart = closeCompleted;
+                foreach (Execution exec in new[] { first, second })
+                    if (exec != null)
+                        CloseExecution(exec);
                 CloseFile(doc);
             }
         }
 
-        // At edit time the pane lists every combination of the sweep parameters' values; saving the file under a new name
-        // renames the pane; deleting the step closes it.
+        // The palette offers the sweep loop; its step-type tab edits its sweep parameters (an edit is undone by Undo) and
+        // the tab's command shows the edit-time table of every combination of their values, which follows later edits.
         [Fact]
-        public void EditTimeTableListsTheValueCombinationsFollowsSaveAsAndClosesWithTheStep()
+        public void InsertedSweepLoopsTabEditsItsParametersAndShowsTheTestVectors()
+        {
+            StepDocuments.ClickTool(mForm, "CommandKind_Edit_NewSequenceFile");
+            var doc = (SequenceFileDocument)mForm.ActiveMdiChild;
+            try
+            {
+                var tree = mForm.stepInsertPaneCtrl.mStepInsertCtrl.StepTypesTree;
+                tree.ActiveNode = tree.Nodes.Cast<UltraTreeNode>().Single(n => (string)n.Tag == "SweepLoop");
+                MainFormHarness.AnswerDialogs(() => MainFormHarness.Call(tree, "OnKeyDown", new KeyEventArgs(Keys.Enter)));
+                Step sweep = StepDocuments.MainStep(doc, 0);
+                Assert.Equal("Sweep Loop", sweep.Name);
+
+                ParametricSweepSettingsPanel panel = SweepTab(doc);
+                ParametricSweepParametersUserControl parameters = panel.SweepParametersUserControl;
+                var add = (Button)MainFormHarness.Get(parameters, "mAddButton");
+                add.PerformClick();
+                add.PerformClick();
+                EditCell(parameters, 0, 0, "Locals.V");
+                EditCell(parameters, 0, 1, "3.3, 5, 12");
+                EditCell(parameters, 1, 0, "Locals.Mode");
+                EditCell(parameters, 1, 1, "\"low\", \"high\"");
+                PropertyObject second = sweep.AsPropertyObject().GetPropertyObject("SweepParameters", 0).GetPropertyObjectByOffset(1, 0);
+                Assert.Equal("\"low\", \"high\"", second.GetValString("Values", 0));
+
+                ShowTestVectors(panel);
+                DockableControlPane pane = Pane(doc, sweep);
+                Assert.True(pane.IsDynamic);
+                Assert.Equal(ExampleRows, Tables(pane).Values.Single());
+
+                EditCell(parameters, 1, 1, "\"low\"");
+                Assert.Equal(new[] { "1 3.3 \"low\"", "2 5 \"low\"", "3 12 \"low\"" }, Tables(pane).Values.Single());
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.Equal("\"low\", \"high\"", sweep.AsPropertyObject().GetPropertyObject("SweepParameters", 0).GetPropertyObjectByOffset(1, 0).GetValString("Values", 0));
+                Assert.Equal(ExampleRows, Tables(pane).Values.Single());
+            }
+            finally
+            {
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
+        // The edit-time pane of a step: saving the file under a new name renames the pane; deleting the step closes it.
+        [Fact]
+        public void EditTimeTableFollowsSaveAsAndClosesWithTheStep()
         {
             SequenceFileDocument doc = OpenSweepFile(out Step sweep);
             try
             {
-                mForm.ShowSweepLoopTestVectorsTable(sweep, null, null, null, null);
-                Application.DoEvents();
+                ShowTestVectors(SweepTab(doc));
                 DockableControlPane pane = Pane(doc, sweep);
                 Assert.NotNull(pane);
-                Assert.True(pane.IsDynamic);
-                Assert.Equal(new[] { "1 1 x", "2 1 y", "3 2 x", "4 2 y" }, Tables(pane).Values.Single());
                 Assert.True(sweep.AsPropertyObject().GetValBoolean("IsEditTimeSweepTableOpen", 0));
 
                 // Saved under a new name, the file's panes take the new name in their captions.
@@ -237,7 +307,7 @@ namespace SeqEdit.Tests
                 StepDocuments.Select(doc, 0);
                 ((Control)MainFormHarness.Get(doc.StepsList, "mList")).Focus();
                 StepDocuments.ClickTool(mForm, "EDIT_DELETE");
-                Assert.Equal("After", StepDocuments.MainStep(doc, 0).Name);
+                Assert.Equal("Body", StepDocuments.MainStep(doc, 0).Name);
                 Assert.DoesNotContain(mForm.dockManager.ControlPanes.Cast<DockableControlPane>(), p => p.IsDynamic);
             }
             finally
@@ -254,8 +324,7 @@ namespace SeqEdit.Tests
             SequenceFileDocument doc = OpenSweepFile(out Step sweep);
             try
             {
-                mForm.ShowSweepLoopTestVectorsTable(sweep, null, null, null, null);
-                Application.DoEvents();
+                ShowTestVectors(SweepTab(doc));
                 DockableControlPane pane = Pane(doc, sweep);
                 string file = System.IO.Path.GetFileName(doc.SequenceFile.Path);
                 Assert.Equal("Sweep: " + file, pane.Text);

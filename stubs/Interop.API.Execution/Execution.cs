@@ -1,6 +1,7 @@
 // Stand-in for the test engine's executions: an execution walks a sequence's Setup, Main and Cleanup steps on a
-// thread of its own, records each step's result in its report, pauses at breakpoints and on Break, resumes,
-// terminates and aborts, and posts the engine's UI messages (start, trace, break, resume, end).
+// thread of its own (a sweep loop's block once for each combination of its values), records each step's result in its
+// report, pauses at breakpoints and on Break, resumes, terminates and aborts, and posts the engine's UI messages (start,
+// trace, break, resume, sweep, end).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -344,30 +345,72 @@ namespace NationalInstruments.TestStand.Interop.API
             {
                 foreach (StepGroups group in new[] { StepGroups.StepGroup_Setup, StepGroups.StepGroup_Main, StepGroups.StepGroup_Cleanup })
                 {
-                    bool cleanup = group == StepGroups.StepGroup_Cleanup;
-                    int n = ExecModel.NumSteps(seq, group);
-                    for (int i = 0; i < n; i++)
-                    {
-                        if (interactive != null && !interactive.Includes(i, group)) continue;
-                        if (Execution.IsKilled || (!cleanup && Execution.IsTerminating)) break;
-                        Step editStep = ExecModel.GetStep(seq, i, group);
-                        Step step = ExecModel.RuntimeCopy(editStep);
-                        ctx.SetCurrentStep(step, i, group);
-                        Execution.CheckForBreak(ctx, Execution.Engine.HasBreakpoint(editStep) || Execution.Engine.WatchBreakDue(ctx));
-                        if (Execution.IsKilled || (!cleanup && Execution.IsTerminating)) break;
-                        ctx.LastError = "";
-                        string stepStatus = RunStep(ctx, step);
-                        ctx.NumStepsExecuted++;
-                        Execution.Report.AddResult(ctx, step, stepStatus);
-                        if (stepStatus == "Failed" && status == "Passed") status = "Failed";
-                        if (stepStatus == "Error") status = "Error";
-                        Execution.Trace(ctx);
-                    }
+                    status = Worse(status, RunSteps(ctx, seq, group, 0, ExecModel.NumSteps(seq, group), interactive));
                 }
             }
             finally
             {
                 lock (mCallStack) { mCallStack.Remove(ctx); }
+            }
+            return status;
+        }
+
+        // A result with one more step's: Failed over Passed, Error over both.
+        private static string Worse(string status, string stepStatus)
+        {
+            if (stepStatus == "Failed" && status == "Passed") return "Failed";
+            return stepStatus == "Error" ? "Error" : status;
+        }
+
+        // Runs the steps from up to (not including) to of a step group; a sweep loop runs the steps up to its End once
+        // for each combination of its parameters' values.
+        private string RunSteps(SequenceContext ctx, Sequence seq, StepGroups group, int from, int to, InteractiveArgs interactive)
+        {
+            string status = "Passed";
+            bool cleanup = group == StepGroups.StepGroup_Cleanup;
+            for (int i = from; i < to; i++)
+            {
+                if (interactive != null && !interactive.Includes(i, group)) continue;
+                if (Execution.IsKilled || (!cleanup && Execution.IsTerminating)) break;
+                Step editStep = ExecModel.GetStep(seq, i, group);
+                Step step = ExecModel.RuntimeCopy(editStep);
+                ctx.SetCurrentStep(step, i, group);
+                Execution.CheckForBreak(ctx, Execution.Engine.HasBreakpoint(editStep) || Execution.Engine.WatchBreakDue(ctx));
+                if (Execution.IsKilled || (!cleanup && Execution.IsTerminating)) break;
+                ctx.LastError = "";
+                string stepStatus = RunStep(ctx, step);
+                ctx.NumStepsExecuted++;
+                Execution.Report.AddResult(ctx, step, stepStatus);
+                status = Worse(status, stepStatus);
+                Execution.Trace(ctx);
+                if (SweepLoops.IsSweepLoop(step))
+                {
+                    int end = SweepLoops.BlockEnd(seq, group, i, to);
+                    if (stepStatus != "Skipped" && stepStatus != "Error")
+                        status = Worse(status, RunSweep(ctx, step, seq, group, i + 1, end, interactive));
+                    i = end - 1;
+                }
+            }
+            return status;
+        }
+
+        // The sweep tells the UI of its number of iterations (while the context is still at the sweep step, so the UI
+        // finds it), then for each combination sets the variables, runs the body and reports the values it ran with.
+        private string RunSweep(SequenceContext ctx, Step sweep, Sequence seq, StepGroups group, int from, int to, InteractiveArgs interactive)
+        {
+            List<KeyValuePair<string, string[]>> parameters = SweepLoops.Parameters(sweep);
+            List<string[]> vectors = SweepLoops.Combinations(parameters);
+            string id = Guid.NewGuid().ToString();
+            Execution.Engine.PostUIMessageAndWait(Execution, this, UIMessageCodes.UIMsg_InvokeUIForSweepExecution, vectors.Count, id, ctx);
+            string status = "Passed";
+            foreach (string[] vector in vectors)
+            {
+                if (Execution.IsKilled || (group != StepGroups.StepGroup_Cleanup && Execution.IsTerminating)) break;
+                for (int p = 0; p < vector.Length; p++)
+                    ExpressionEvaluator.Evaluate(parameters[p].Key + " = (" + vector[p] + ")", ctx);
+                status = Worse(status, RunSteps(ctx, seq, group, from, to, interactive));
+                Execution.Engine.PostUIMessage(Execution, this, UIMessageCodes.UIMsg_SweepExecutionIterationComplete, 0,
+                    id + Engine.SweepMessageDelimiter + string.Join(Engine.SweepMessageDelimiter, vector), null, false);
             }
             return status;
         }

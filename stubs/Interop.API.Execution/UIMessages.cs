@@ -59,10 +59,10 @@ namespace NationalInstruments.TestStand.Interop.API
         }
 
         // Posts a message from an execution's thread and waits (at most a few seconds) until the application manager
-        // has handled it, so that the UI knows of the execution before its steps run.
-        internal void PostUIMessageAndWait(Execution execution, Thread thread, UIMessageCodes eventCode)
+        // has handled it, so that the UI knows of the execution before its steps run (and of a sweep before its body runs).
+        internal void PostUIMessageAndWait(Execution execution, Thread thread, UIMessageCodes eventCode, double numericData = 0, string stringData = "", object activeXData = null)
         {
-            var msg = new UIMessage(eventCode, execution, thread, 0, "", null, true);
+            var msg = new UIMessage(eventCode, execution, thread, numericData, stringData, activeXData, true);
             lock (mUIMessages)
             {
                 mUIMessages.Enqueue(msg);

@@ -228,6 +228,8 @@ namespace NationalInstruments.TestStand.Interop.API
             dirs.Add(Path.Combine(mRoot, "Public"));
             dirs.Add(mRoot);
             dirs.Add(Path.Combine(mRoot, "Work"));
+            // The running program's own folder, where the libraries it loads by name (step type panels) are.
+            dirs.Add(AppDomain.CurrentDomain.BaseDirectory);
             string rel = fileToFind.Replace('\\', Path.DirectorySeparatorChar);
             if (Path.IsPathRooted(rel))
             {
@@ -639,6 +641,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 }
                 mTypesFile.TypeUsageList.InsertType(st, mTypesFile.TypeUsageList.NumTypes, TypeCategories.TypeCategory_Step);
             }
+            CreateSweepLoopTypes();
         }
 
         internal static PropertyObject FindGlobalType(string name)

@@ -7,7 +7,8 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
 {
     /// <summary>
     /// The application that hosts the documents: its engine, its top-level window and the
-    /// refresh and file lookup services the documents and file holders call.
+    /// refresh and file lookup services the documents and file holders call, and the test vectors
+    /// table that a sweep step's settings panel opens.
     /// </summary>
     public interface ITSApplication
     {
@@ -20,6 +21,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         void RefreshViewsWithThisFile(PropertyObjectFile file, object objToExcludeFromRefreshing, RefreshInfoFlags flags);
         void RefreshForAddUsedTypes(ITSFileHolder fileHolder);
         void RefreshWorkspaceView(bool refreshSCCStateOnly);
+        void ShowSweepLoopTestVectorsTable(Step sweepLoopStep, PropertyObject record, ParameterizedInputRecordStream inputStream, ParametricSweepParametersUserControl sweepLoopParametersUserControl, TestVectorsTableLocationsDetail testVectorsTableLocationsDetail);
     }
 
     /// <summary>

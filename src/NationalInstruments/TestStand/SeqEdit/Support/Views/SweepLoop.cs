@@ -106,15 +106,34 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         }
     }
 
-    // The settings panel of a sweep step type: its sweep parameters.
+    // The settings tab a sweep step type names (NI_Data.EditPanels): its settings panel.
+    public class ParametricSweepEditPanelTabInfo : StepTypeEditPanelTabInfo
+    {
+        public override StepSettingsPanel CreatePanel()
+        {
+            return new ParametricSweepSettingsPanel();
+        }
+    }
+
+    // The settings panel of a sweep step type: its sweep parameters, and the command that shows the step's test vectors.
     public class ParametricSweepSettingsPanel : StepTypeSettingsPanel
     {
         private readonly ParametricSweepParametersUserControl mParameters = new ParametricSweepParametersUserControl();
+        private readonly Button mShowTestVectorsButton = new Button();
 
         public ParametricSweepSettingsPanel()
         {
             mParameters.Dock = DockStyle.Fill;
+            mShowTestVectorsButton.Text = "Show Test Vectors...";
+            mShowTestVectorsButton.Dock = DockStyle.Bottom;
+            mShowTestVectorsButton.Click += ShowTestVectorsButton_Click;
             Controls.Add(mParameters);
+            Controls.Add(mShowTestVectorsButton);
+        }
+
+        private void ShowTestVectorsButton_Click(object sender, EventArgs e)
+        {
+            TSApplication.ShowSweepLoopTestVectorsTable(SelectedSteps[0], null, null, mParameters, null);
         }
 
         public ParametricSweepParametersUserControl SweepParametersUserControl
@@ -132,6 +151,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         {
             base.RefreshContents(refreshReason);
             mParameters.RefreshContents(refreshReason);
+            mShowTestVectorsButton.Enabled = SelectedSteps.Count == 1;
         }
     }
 
@@ -213,6 +233,14 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
                 if (mParametersControl != null)
                     mParametersControl.ElementsChanged += ParametersControl_ElementsChanged;
             }
+        }
+
+        // The parameters control belongs to a settings panel that outlives the table: the table lets go of it.
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                UpdateEditingInformationIfNeeded(null, null);
+            base.Dispose(disposing);
         }
 
         private void ParametersControl_ElementsChanged(object sender, EventArgs e)
