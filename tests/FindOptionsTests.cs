@@ -121,8 +121,9 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Two values hold "World": skip moves from the first match to the next; replace value puts the whole
-        // replacement text in the selected match's value only. Clicking the location column sorts the rows
+        // Two values hold "World": skip moves from the first match to the next; replace value (shown beside the
+        // "apply to type instances" check box, neither covering the other) puts the whole replacement text in the
+        // selected match's value only. Clicking the location column sorts the rows
         // ascending, then descending; copy puts the selected rows on the clipboard, one line each.
         [Fact]
         public void ResultsPaneSkipsReplacesAWholeValueSortsAndCopiesRows()
@@ -146,6 +147,11 @@ namespace SeqEdit.Tests
                 Run(() => MainFormHarness.Call(pane1, "mSkipToNextBtn_Click", null, EventArgs.Empty));
                 Assert.Equal(new[] { 1 }, Selected);
                 ((TextBox)MainFormHarness.Get(pane1, "mReplaceTextCtrl")).Text = "Mars";
+                foreach (Control c in new[] { (Control)MainFormHarness.Get(pane1, "mReplaceValueBtn"), (Control)MainFormHarness.Get(pane1, "mApplyToTypeInstCheckbox") })
+                {
+                    Assert.True(c.Visible);
+                    Assert.Same(c, pane1.GetChildAtPoint(new System.Drawing.Point(c.Left + c.Width / 2, c.Top + c.Height / 2)));
+                }
                 Run(() => MainFormHarness.Call(pane1, "mReplaceValueBtn_Click", null, EventArgs.Empty));
                 Assert.Empty(mMessages);
                 Assert.Equal("Mars", Locals(file).GetValString("Alt", 0));
@@ -166,9 +172,9 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Find in files on the open file, limited to instances of the type chosen in the Select Types dialog,
-        // finds "World" inside Locals.Err (an Error) and not in Locals.Msg; the next dialog shows the type;
-        // reset to defaults turns the type filter off and string values back on.
+        // Find in files on the open file, limited to instances of the type chosen in the Select Types dialog (which
+        // lists the open file's own types too), finds "World" inside Locals.Err (an Error) and not in Locals.Msg; the
+        // next dialog shows the type; reset to defaults turns the type filter off and string values back on.
         [Fact]
         public void FindInFilesLimitsToInstancesOfTheSelectedTypeAndResetsToDefaults()
         {
@@ -180,6 +186,9 @@ namespace SeqEdit.Tests
             {
                 Locals(file).NewSubProperty("Err", PropertyValueTypes.NamedType, false, "Error", 0);
                 Locals(file).SetValString("Err.Msg", 0, "World error");
+                PropertyObject rocket = MainForm.GetTSEngine().NewPropertyObject(PropertyValueTypes.Container, false, "", 0);
+                rocket.Name = "Rocket" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                file.TypeUsageList.InsertType(rocket, 0, TypeCategories.TypeCategory_Custom);
                 string[] listedTypes = null;
                 Tool("FIND_IN_FILES", f =>
                 {
@@ -199,6 +208,7 @@ namespace SeqEdit.Tests
                     ((Button)MainFormHarness.Get(f, "mOkBtn")).PerformClick();
                 });
                 Assert.Contains("Error", listedTypes);
+                Assert.Contains(rocket.Name, listedTypes);
                 Assert.Equal(1, Results.ItemCount);
                 Assert.Contains("Err.Msg", Row(0)[2]);
                 Assert.Contains(Path.GetFileName(file.Path), Row(0)[1]);
@@ -225,6 +235,48 @@ namespace SeqEdit.Tests
                 config.Find_SearchForOptions = searchFor;
                 config.Find_FilterOptions = filter;
                 config.Find_LimitToNamedTypes = types;
+            }
+        }
+
+        // Find in files on the open file finds "World" in Locals.Msg and in the step's precondition; unticking Variables
+        // leaves the step's match, unticking Steps leaves the local's, and another adapter than the step's leaves the local's.
+        [Fact]
+        public void FindInFilesObjectFiltersAndTheAdapterFilterNarrowTheMatches()
+        {
+            ConfigFile config = MainForm.GetConfigFile();
+            uint searchFor = config.Find_SearchForOptions, filter = config.Find_FilterOptions;
+            string adapter = config.Find_AdapterFilter;
+            SequenceFileDocument doc = OpenExampleFile(out SequenceFile file);
+            Step step = file.GetSequence(0).GetStep(0, StepGroups.StepGroup_Main);
+            step.Precondition = "Locals.Msg != \"World\"";
+            Engine engine = MainForm.GetTSEngine();
+            int otherAdapter = Enumerable.Range(0, engine.NumAdapters).First(i => engine.GetAdapter(i).KeyName != step.AdapterKeyName);
+            string[] Locations(bool variables, bool steps, int adapterIndex)
+            {
+                Tool("FIND_IN_FILES", f =>
+                {
+                    FindInFilesOptions(f, "World", "mOpenedFileRadioBtn");
+                    Check(f, "mVariablesCheckbox", variables);
+                    Check(f, "mStepsCheckbox", steps);
+                    ((AxTSComboBox)MainFormHarness.Get(f, "mAdapterCombobox")).SelectedValue = adapterIndex;
+                    ((Button)MainFormHarness.Get(f, "mOkBtn")).PerformClick();
+                });
+                return Enumerable.Range(0, Results.ItemCount).Select(i => Row(i)[2]).ToArray();
+            }
+            try
+            {
+                Assert.Equal(2, Locations(true, true, -1).Length);
+                Assert.Contains("Precondition", Assert.Single(Locations(false, true, -1)));
+                Assert.Contains("Locals.Msg", Assert.Single(Locations(true, false, -1)));
+                Assert.Contains("Locals.Msg", Assert.Single(Locations(true, true, otherAdapter)));
+                Assert.Empty(mMessages);
+            }
+            finally
+            {
+                Close(doc, file);
+                config.Find_SearchForOptions = searchFor;
+                config.Find_FilterOptions = filter;
+                config.Find_AdapterFilter = adapter;
             }
         }
 

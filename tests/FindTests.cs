@@ -100,14 +100,14 @@ namespace SeqEdit.Tests
             ((CheckBox)MainFormHarness.Get(dlg, name)).Checked = value;
         }
 
-        void Find(string text, bool comments, bool matchCase)
+        void Find(string text, bool comments, bool matchCase, bool names = false)
         {
             Tool("FIND", f =>
             {
                 FindText(f, text);
                 Check(f, "mValuesCheckbox", true);
                 Check(f, "mStringCheckbox", true);
-                Check(f, "mNamesCheckbox", false);
+                Check(f, "mNamesCheckbox", names);
                 Check(f, "mTypeNamesCheckbox", false);
                 Check(f, "mAttributesCheckbox", false);
                 Check(f, "mCommentsCheckbox", comments);
@@ -130,7 +130,7 @@ namespace SeqEdit.Tests
         }
 
         // "World" in string values finds Locals.Msg only; with comments also the step's comment; with Match case
-        // "world" finds nothing. The results show in Find Results 1; find next walks them and wraps; replacing
+        // "world" finds nothing; "Gree" with names finds the step's name. The results show in Find Results 1; find next walks them and wraps; replacing
         // the text of the value's match with "Earth" gives "Hello Earth".
         [Fact]
         public void FindListsMatchesInFindResults1AndReplaceEditsTheValue()
@@ -144,6 +144,10 @@ namespace SeqEdit.Tests
                 Assert.Empty(mMessages);
                 Assert.Same(pane1, mForm.GetFindResultsPaneCtrl());
                 Assert.Equal(0, Results.ItemCount);
+
+                Find("Gree", false, false, true);
+                Assert.Equal(1, Results.ItemCount);
+                Assert.Contains("Greet", string.Join(" ", Row(0)));
 
                 Find("World", true, false);
                 Assert.Equal(2, Results.ItemCount);
@@ -206,7 +210,8 @@ namespace SeqEdit.Tests
         }
 
         // With no row selected find previous goes to the last result and find next to the first; both wrap at
-        // the ends; each step goes to the result's location (Locals.Msg is focused in the variables view).
+        // the ends; each step goes to the result's location (Locals.Msg is focused in the variables view; the
+        // step's comment opens in its dialog, which closed without a change leaves the file unmodified).
         [Fact]
         public void FindNextAndPreviousWrapAtBothEndsAndGoToEachLocation()
         {
@@ -230,6 +235,7 @@ namespace SeqEdit.Tests
                 Assert.Equal(new[] { msgRow }, Selected);
                 Assert.Equal("Msg", FocusedVariable(doc));
                 Assert.Empty(mMessages);
+                Assert.False(doc.FileHolder.IsModified);
             }
             finally
             {

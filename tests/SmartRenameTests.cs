@@ -94,12 +94,32 @@ namespace SeqEdit.Tests
             Application.DoEvents();
         }
 
-        // Renaming Locals.Count to Total with comments unticked updates the precondition and leaves the comment;
-        // one Undo restores the name and the precondition.
+        // Closes and records each message box while the action runs (a dialog's handler runs inside its modal loop).
+        static List<string> MessageBoxes(Action action)
+        {
+            var texts = new List<string>();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    texts.Add((string)MainFormHarness.Get(f, "msgbox_text"));
+                    f.Close();
+                }
+            };
+            timer.Start();
+            try { action(); }
+            finally { timer.Stop(); timer.Dispose(); }
+            return texts;
+        }
+
+        // Renaming Locals.Count to Total with comments unticked updates both references in the precondition and
+        // leaves the comment; one Undo restores the name and the precondition.
         [Fact]
         public void RenameUpdatesThePreconditionNotTheCommentAndOneUndoRestores()
         {
             SequenceFileDocument doc = OpenExampleFile(out Step step);
+            step.Precondition = "Locals.Count < Locals.Other + Locals.Count";
             try
             {
                 PropertyObject locals = doc.SequenceFile.GetSequence(0).Locals;
@@ -111,13 +131,13 @@ namespace SeqEdit.Tests
                 });
                 Assert.True(locals.Exists("Total", 0));
                 Assert.False(locals.Exists("Count", 0));
-                Assert.Equal("Locals.Total > 0", step.Precondition);
+                Assert.Equal("Locals.Total < Locals.Other + Locals.Total", step.Precondition);
                 Assert.Equal("Locals.Count holds the count", step.Comment);
 
                 Tool("CommandKind_Edit_Undo");
                 Assert.True(locals.Exists("Count", 0));
                 Assert.False(locals.Exists("Total", 0));
-                Assert.Equal("Locals.Count > 0", step.Precondition);
+                Assert.Equal("Locals.Count < Locals.Other + Locals.Count", step.Precondition);
             }
             finally
             {
@@ -184,6 +204,54 @@ namespace SeqEdit.Tests
                 Assert.True(doc.SequenceFile.GetSequence(0).Locals.Exists("Count", 0));
                 Assert.Equal("Locals.Count > 0", step.Precondition);
                 Assert.Equal("Locals.Count holds the count", step.Comment);
+            }
+            finally
+            {
+                Close(doc);
+            }
+        }
+
+        // With the preview open, the precondition's node shows both references renamed; an edit of its expression is
+        // validated and kept, OK closes the dialog without an error and one Undo restores the name and the precondition.
+        [Fact]
+        public void PreviewKeepsAnEditedExpressionAndOneUndoRestoresEverything()
+        {
+            SequenceFileDocument doc = OpenExampleFile(out Step step);
+            step.Precondition = "Locals.Count < Locals.Other + Locals.Count";
+            try
+            {
+                string shown = null;
+                DialogResult result = DialogResult.None;
+                var messages = new List<string>();
+                SmartRename(doc, "Count", dlg => messages.AddRange(MessageBoxes(() =>
+                {
+                    try
+                    {
+                        Control<TextBox>(dlg, "mNewNameTextBox").Text = "Counter";
+                        Control<Button>(dlg, "mPreviewButton").PerformClick();
+                        var tree = Control<TreeView>(dlg, "mReferenceTreeView");
+                        tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag is NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType t && t == NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType.ResolvedEmbeddedReferences).Nodes[0];
+                        var expression = (Control)MainFormHarness.Get(dlg, "mNewExpressionTextBox");
+                        shown = expression.Text;
+                        MainFormHarness.Call(dlg, "mNewExpressionTextBox_Enter", expression, EventArgs.Empty);
+                        expression.Text = "Locals.Counter < Locals.Other + Locals.Counter + 1";
+                        MainFormHarness.Call(dlg, "mNewExpressionTextBox_Validating", expression, new System.ComponentModel.CancelEventArgs());
+                        Control<Button>(dlg, "mOKButton").PerformClick();
+                        result = dlg.DialogResult;
+                    }
+                    finally
+                    {
+                        if (dlg.Visible && dlg.DialogResult == DialogResult.None)
+                            Control<Button>(dlg, "mCancelButton").PerformClick();
+                    }
+                })));
+                Assert.Empty(messages);
+                Assert.Equal("Locals.Counter < Locals.Other + Locals.Counter", shown);
+                Assert.Equal(DialogResult.OK, result);
+                Assert.Equal("Locals.Counter < Locals.Other + Locals.Counter + 1", step.Precondition);
+                Tool("CommandKind_Edit_Undo");
+                Assert.True(doc.SequenceFile.GetSequence(0).Locals.Exists("Count", 0));
+                Assert.Equal("Locals.Count < Locals.Other + Locals.Count", step.Precondition);
             }
             finally
             {

@@ -434,6 +434,11 @@ namespace Infragistics.Win.UltraWinDock
             }
             mPending = false;
             mHost.SuspendLayout();
+            // The panes' controls are laid out once the containers have their sizes: squeezed into a new container's
+            // default size first, their anchored children would keep the squeezed bounds as anchor distances (Mono).
+            List<Control> controls = ControlPanes.mList.Select(cp => cp.Control).Where(c => c != null).ToList();
+            foreach (Control c in controls)
+                c.SuspendLayout();
             mRelayingOut = true;
             try
             {
@@ -466,6 +471,8 @@ namespace Infragistics.Win.UltraWinDock
             {
                 mRelayingOut = false;
                 mHost.ResumeLayout(true);
+                foreach (Control c in controls)
+                    c.ResumeLayout(true);
             }
         }
 

@@ -652,7 +652,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 t = f.TypeUsageList.FindType(name);
                 if (t != null) return t;
             }
-            foreach (var f in e.OpenSequenceFiles)
+            foreach (var f in e.FilesInMemory)
             {
                 t = f.TypeUsageList.FindType(name);
                 if (t != null) return t;
@@ -687,10 +687,13 @@ namespace NationalInstruments.TestStand.Interop.API
 
         public PropertyObject GetTypeDefinition(string typeName) => FindGlobalType(typeName);
 
+        // The sequence files in memory: made or loaded here and still in use, as a window's file is once the window holds it.
+        internal IEnumerable<SequenceFile> FilesInMemory => mKnownFiles.Select(w => w.TryGetTarget(out var f) ? f : null).Where(f => f != null);
+
         public string[] GetTypeNames()
         {
             var names = new List<string>();
-            foreach (var f in new[] { mTypesFile }.Concat(mPaletteFiles))
+            foreach (var f in new[] { mTypesFile }.Concat(mPaletteFiles).Concat(FilesInMemory))
             {
                 names.AddRange(f.TypeUsageList.Types.Where(t => !(t is StepType)).Select(t => t.Name));
             }

@@ -1,5 +1,6 @@
 // Stand-in for the test engine's search: matches names, values, comments and type names of property objects in files
-// (case, whole word, regular expression options) and reports file, property path, element, offset and length.
+// (case, whole word, regular expression options; a file search also takes the filter options and an adapter filter)
+// and reports file, property path, element, offset and length.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -102,6 +103,9 @@ namespace NationalInstruments.TestStand.Interop.API
     {
         public const int ElemName = 0x1, ElemComment = 0x2, ElemString = 0x4, ElemNumber = 0x8, ElemBoolean = 0x10, ElemTypeName = 0x40, ElemEnum = 0x80;
         public const int OptWholeWord = 0x1, OptMatchCase = 0x2, OptRegex = 0x4;
+        public const int FilterLocals = 0x1, FilterParameters = 0x2, FilterFileGlobals = 0x4, FilterSteps = 0x8, FilterCustomStepProps = 0x10,
+            FilterBuiltinStepProps = 0x20, FilterModuleStepProps = 0x40, FilterStepTypes = 0x80, FilterCustomTypes = 0x100,
+            FilterStandardTypes = 0x200, FilterBuiltinSeqProps = 0x400;
 
         public static string ElementText(PropertyObject p, int element)
         {
@@ -130,7 +134,7 @@ namespace NationalInstruments.TestStand.Interop.API
         }
 
         public static void Search(SearchResults results, PropertyObject start, PropertyObject root, PropertyObjectFile file, Regex re, int elements,
-            string[] limitToProps, string[] limitToTypes, TypeCategories category)
+            string[] limitToProps, string[] limitToTypes, TypeCategories category, int filter, string[] adapters)
         {
             var all = new List<PropertyObject>();
             TypeUsageList.Collect(start, all);
@@ -140,9 +144,13 @@ namespace NationalInstruments.TestStand.Interop.API
                 if (limitToProps != null && limitToProps.Length > 0 && !limitToProps.Any(n => string.Equals(n, p.Name, StringComparison.OrdinalIgnoreCase))) continue;
                 // Limiting to named types keeps the instances of those types and what they hold.
                 if (limitToTypes != null && limitToTypes.Length > 0 && !InstanceOf(p, limitToTypes)) continue;
+                int needs = FilterOf(p, category);
+                if ((filter & needs) != needs) continue;
+                // An adapter filter keeps the steps of those adapters.
+                if (adapters != null && adapters.Length > 0 && StepOf(p) is Step step && !adapters.Contains(step.AdapterKeyName, StringComparer.OrdinalIgnoreCase)) continue;
                 var vt = p.mIsArray ? PropertyValueTypes.Container : p.mValueType;
                 var candidates = new List<int>();
-                if ((elements & ElemName) != 0 && !p.IsArrayElement) candidates.Add(ElemName);
+                if ((elements & ElemName) != 0) candidates.Add(ElemName);
                 if ((elements & ElemComment) != 0) candidates.Add(ElemComment);
                 if ((elements & ElemString) != 0 && (vt == PropertyValueTypes.String || vt == PropertyValueTypes.Enum)) candidates.Add(ElemString);
                 if ((elements & ElemNumber) != 0 && vt == PropertyValueTypes.Number) candidates.Add(ElemNumber);
@@ -166,15 +174,39 @@ namespace NationalInstruments.TestStand.Interop.API
             }
         }
 
-        public static void SearchFile(SearchResults results, PropertyObjectFile file, Regex re, int elements, string[] props, string[] types)
+        public static void SearchFile(SearchResults results, PropertyObjectFile file, Regex re, int elements, string[] props, string[] types, int filter, string[] adapters)
         {
-            Search(results, file, file, file, re, elements, props, types, TypeCategories.TypeCategory_N_A);
+            Search(results, file, file, file, re, elements, props, types, TypeCategories.TypeCategory_N_A, filter, adapters);
             for (int i = 0; i < file.TypeUsageList.NumTypes; i++)
             {
                 var t = file.TypeUsageList.Types[i];
                 var cat = file.TypeUsageList.Categories[i];
-                Search(results, t, t, file, re, elements, props, types, cat == TypeCategories.TypeCategory_N_A ? (t is StepType ? TypeCategories.TypeCategory_Step : TypeCategories.TypeCategory_Custom) : cat);
+                Search(results, t, t, file, re, elements, props, types, cat == TypeCategories.TypeCategory_N_A ? (t is StepType ? TypeCategories.TypeCategory_Step : TypeCategories.TypeCategory_Custom) : cat, filter, adapters);
             }
+        }
+
+        // The filter options a property needs: those of its part of a sequence file (variables, steps and their custom,
+        // built-in and module properties, the built-in properties of sequences and the file), or its type's category.
+        static int FilterOf(PropertyObject p, TypeCategories category)
+        {
+            if (category != TypeCategories.TypeCategory_N_A)
+                return category == TypeCategories.TypeCategory_Step ? FilterStepTypes : category == TypeCategories.TypeCategory_Custom ? FilterCustomTypes : FilterStandardTypes;
+            for (PropertyObject q = p, below = null, below2 = null; q != null; below2 = below, below = q, q = q.mParent)
+            {
+                if (q is Step)
+                    return FilterSteps | (below == null ? 0 : below.Name != "TS" ? FilterCustomStepProps : below2?.Name == "SData" ? FilterModuleStepProps : FilterBuiltinStepProps);
+                if (q is Sequence)
+                    return below?.Name == "Locals" ? FilterLocals : below?.Name == "Parameters" ? FilterParameters : FilterBuiltinSeqProps;
+                if (q is SequenceFile)
+                    return below?.Name == "FileGlobalsDefaultValues" ? FilterFileGlobals : FilterBuiltinSeqProps;
+            }
+            return 0;
+        }
+
+        static Step StepOf(PropertyObject p)
+        {
+            while (p != null && !(p is Step)) p = p.mParent;
+            return (Step)p;
         }
 
         static bool InstanceOf(PropertyObject p, string[] types)
@@ -196,9 +228,10 @@ namespace NationalInstruments.TestStand.Interop.API
             var start = ResolveOrThrow(startingLocation, 0);
             var file = FindFile();
             var re = SearchEngine.MakeRegex(searchString, searchOptions);
+            // An object's own search looks at everything below the starting location.
             SearchEngine.Search(results, start, (PropertyObject)file ?? this, file, re, elementsToSearch,
                 SearchEngine.Strings(limitToNamedProperties), SearchEngine.Strings(limitToNamedTypes),
-                mIsTypeDefinition ? TypeCategories.TypeCategory_Custom : TypeCategories.TypeCategory_N_A);
+                mIsTypeDefinition ? TypeCategories.TypeCategory_Custom : TypeCategories.TypeCategory_N_A, ~0, null);
             return results;
         }
     }
@@ -212,20 +245,21 @@ namespace NationalInstruments.TestStand.Interop.API
             var re = SearchEngine.MakeRegex(searchString, searchOptions);
             var props = SearchEngine.Strings(limitToNamedProperties);
             var types = SearchEngine.Strings(limitToNamedTypes);
+            var adapters = SearchEngine.Strings(adapterFilter);
             var files = new List<PropertyObjectFile>();
             if (propertyObjectFilesToSearch is Array arr) files.AddRange(arr.Cast<object>().OfType<PropertyObjectFile>());
             var paths = SearchEngine.Strings(filePathsToSearch) ?? new string[0];
             // A folder stands for every sequence file under it.
             paths = paths.SelectMany(p => Directory.Exists(p) ? Directory.GetFiles(p, "*.seq", SearchOption.AllDirectories).OrderBy(f => f).ToArray() : new[] { p }).ToArray();
             if (propertyObjectFilesToSearch == null && paths.Length == 0) files.AddRange(OpenSequenceFiles);
-            foreach (var f in files) results.mPending.Enqueue(() => SearchEngine.SearchFile(results, f, re, elementsToSearch, props, types));
+            foreach (var f in files) results.mPending.Enqueue(() => SearchEngine.SearchFile(results, f, re, elementsToSearch, props, types, filterOptions, adapters));
             foreach (var path in paths.Distinct(StringComparer.OrdinalIgnoreCase).Where(p => !files.Any(f => string.Equals(f.Path, p, StringComparison.OrdinalIgnoreCase))))
             {
                 results.mPending.Enqueue(() =>
                 {
                     try
                     {
-                        if (File.Exists(path)) SearchEngine.SearchFile(results, XmlStore.Load(path), re, elementsToSearch, props, types);
+                        if (File.Exists(path)) SearchEngine.SearchFile(results, XmlStore.Load(path), re, elementsToSearch, props, types, filterOptions, adapters);
                         else results.mWarnings.Add("File not found: " + path);
                     }
                     catch (COMException e)

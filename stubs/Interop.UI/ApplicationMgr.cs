@@ -446,7 +446,6 @@ namespace NationalInstruments.TestStand.Interop.UI
 
         public void EndEdit(PropertyObjectFile file, EditKinds editKind, object editedObjects, bool cancelled)
         {
-            if (!cancelled && file != null && editKind != EditKinds.EditKind_None) file.IncChangeCount();
             EndEditEvent?.Invoke(this, new _ApplicationMgrEvents_EndEditEvent(file, editKind, ObjectList(editedObjects), cancelled));
             RefreshAllViewMgrs();
         }

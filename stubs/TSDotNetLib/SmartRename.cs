@@ -119,7 +119,8 @@ namespace NationalInstruments.TestStand.Shared.TSDotNetLib
             UpdateReferences(matches, qualifiedNewName, out status, updateUnresolvedReferences, postUndoItem);
         }
 
-        // Rewrites the matches from the end of each text backwards, so earlier offsets stay right.
+        // Rewrites the matches from the end of each text backwards, so earlier offsets stay right; each match is judged
+        // against its text before any is rewritten, so a second reference in one text is not taken for an edit since the search.
         private IUndoItem UpdateReferences(List<SearchMatch> matches, string qualifiedNewName, out SmartRenameStatus status, bool updateUnresolved, bool postUndoItem)
         {
             status = new SmartRenameStatus { referencesNotUpdated = new List<SearchMatch>() };
@@ -130,10 +131,11 @@ namespace NationalInstruments.TestStand.Shared.TSDotNetLib
                 m.GetLocation(out element, out start, out length);
                 return start;
             }).ToList();
+            List<SearchMatch> stale = ordered.Where(m => !m.MatchIsValid).ToList();
             foreach (SearchMatch match in ordered)
             {
                 bool unresolved = SmartRenameHelper.Classify(match) == SearchType.UnresolvedReferences;
-                if (unresolved && !updateUnresolved || !match.MatchIsValid)
+                if (unresolved && !updateUnresolved || stale.Contains(match))
                 {
                     status.referencesNotUpdated.Add(match);
                     continue;
@@ -254,6 +256,7 @@ namespace NationalInstruments.TestStand.Shared.TSDotNetLib
             matches = collated;
         }
 
+        // Each kind's matches by the property path they are in (a kind has one element, so the path names the location).
         public static Dictionary<SmartRename.SearchType, Dictionary<string, List<SearchMatch>>> CollateFilteredResultsAndRetainAll(
             Dictionary<SmartRename.SearchType, List<SearchMatch>> filteredResults)
         {
@@ -264,7 +267,7 @@ namespace NationalInstruments.TestStand.Shared.TSDotNetLib
                 foreach (SearchMatch match in pair.Value)
                 {
                     List<SearchMatch> list;
-                    string key = LocationKey(match);
+                    string key = match.GetPropertyPath(false);
                     if (!byLocation.TryGetValue(key, out list))
                         byLocation[key] = list = new List<SearchMatch>();
                     list.Add(match);
