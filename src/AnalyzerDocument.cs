@@ -344,8 +344,8 @@ namespace SeqEdit
             {
                 OnOpenedProject();
 
-                // Keep track of the path for the current project.
-                MainForm.GetConfigFile().CurrentAnalyzerProject = projectPath;
+                // Keep track of the path for the current project (the analyzer's own dialog picks it when none is given).
+                MainForm.GetConfigFile().CurrentAnalyzerProject = AnalyzerManager.Project.Path;
             }
             return projectOpened;
         }

@@ -120,6 +120,10 @@ namespace SeqEdit
 
         private void MainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            // The station globals, users and type palettes windows cancel their own close and hide instead; that
+            // cancel does not keep the application from exiting.
+            if (mAppState == AppState.Exiting)
+                e.Cancel = false;
         }
 
         /// <summary>

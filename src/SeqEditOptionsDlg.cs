@@ -102,6 +102,8 @@ namespace SeqEdit
             // Required for Windows Form Designer support
             //
             InitializeComponent();
+            // Mono closes a modal form as soon as the OK button sets its result; it stays open until OK is done.
+            FormClosing += (s, e) => e.Cancel |= DialogResult == DialogResult.OK && !mOkDone;
 
             //
             // Establish string values in the GUI.
@@ -1064,6 +1066,7 @@ namespace SeqEdit
 
             // Set after saving, so the Closed handler keeps the live changes.
             mOkDone = true;
+            DialogResult = DialogResult.OK;
         }
 
         // Called when the "Tabbed MDI Mode" checkbox is toggled.

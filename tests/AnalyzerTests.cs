@@ -110,7 +110,8 @@ namespace SeqEdit.Tests
 
         // A new project takes a file through its Files pane's Add button; Save As writes it under the chosen name, which
         // the configuration keeps as the current project; changed on disk by someone else, it is reloaded once the
-        // user agrees, and the Files pane shows the file added there.
+        // user agrees, and the Files pane shows the file added there. A project opened from the menu becomes the
+        // configuration's current project too.
         [Fact]
         public void AnalyzerProjectIsSavedAsAndReloadedWhenChangedOnDisk()
         {
@@ -146,6 +147,12 @@ namespace SeqEdit.Tests
                 Assert.Equal(new[] { first, second }, files());
                 // Asked once: unchanged since, the file is not offered again.
                 Assert.Empty(Answer(() => mForm.CheckToLoadModifiedDiskFiles(), null, "Yes"));
+
+                string lab = Path("lab.tsaproj");
+                File.Copy(project, lab);
+                Assert.Empty(Answer(() => Tool("OPEN_ANALYZER_PROJECT"), lab));
+                Assert.Equal(lab, doc.AnalyzerManager.Project.Path);
+                Assert.Equal(lab, MainForm.GetConfigFile().CurrentAnalyzerProject);
             }
             finally
             {

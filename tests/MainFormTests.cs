@@ -7,10 +7,11 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // One main form, built behind the licence check, for every test that runs a job through it.
+    // One main form, built behind the licence check, for every test that runs a job through it (built again after a
+    // test that exits it).
     public class MainFormFixture
     {
-        public MainForm Form { get; } = MainFormHarness.Build();
+        public MainForm Form { get; set; } = MainFormHarness.Build();
     }
 
     [CollectionDefinition("MainForm")]

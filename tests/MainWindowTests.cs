@@ -14,10 +14,12 @@ namespace SeqEdit.Tests
     [Collection("MainForm")]
     public class MainWindowTests
     {
+        readonly MainFormFixture mFixture;
         readonly MainForm mForm;
 
         public MainWindowTests(MainFormFixture fixture)
         {
+            mFixture = fixture;
             mForm = fixture.Form;
         }
 
@@ -69,22 +71,26 @@ namespace SeqEdit.Tests
             return new SeqEditOptionsDlg((LayoutManager)MainFormHarness.Get(mForm, "mLayoutManager"), (ConfigFile)MainFormHarness.Get(mForm, "mConfigFile"));
         }
 
-        // SEQEDIT_OPTIONS_DLG: changes on the General tab, confirmed with OK, are written and read back the same.
+        // SEQEDIT_OPTIONS_DLG: changes on the General tab, confirmed with OK, are written and read back the same; the
+        // tabbed windows option changed on the UI Configuration tab stays as OK leaves it.
         [Fact]
         public void OptionsDialogOkWritesTheConfigurationThatReadsBackTheSame()
         {
             var config = (ConfigFile)MainFormHarness.Get(mForm, "mConfigFile");
             int oldSize = config.SequenceFileMaxMRUListSize;
             bool oldUnique = config.MakeStepNamesUnique;
+            bool tabbed = mForm.UseTabbedMDIMode;
             WhenOpen(f => f is SeqEditOptionsDlg, f =>
             {
                 ((NumericUpDown)MainFormHarness.Get(f, "mSequenceFileMRUMaxSize")).Value = 7;
                 ((CheckBox)MainFormHarness.Get(f, "mMakeStepNamesUniqueCheckbox")).Checked = !oldUnique;
+                ((Infragistics.Win.UltraWinEditors.UltraCheckEditor)MainFormHarness.Get(f, "tabbedMDICheckbox")).Checked = !tabbed;
                 ((Button)MainFormHarness.Get(f, "okBtn")).PerformClick();
             });
             Click("SEQEDIT_OPTIONS_DLG");
             try
             {
+                Assert.Equal(!tabbed, mForm.UseTabbedMDIMode);
                 mForm.mApplicationManager.ReloadConfigFile();
                 var reread = new ConfigFile(mForm.mApplicationManager.ConfigFile);
                 Assert.Equal(7, reread.SequenceFileMaxMRUListSize);
@@ -92,6 +98,7 @@ namespace SeqEdit.Tests
             }
             finally
             {
+                mForm.UseTabbedMDIMode = tabbed;
                 config = new ConfigFile(mForm.mApplicationManager.ConfigFile);
                 MainFormHarness.Set(mForm, "mConfigFile", config);
                 config.SequenceFileMaxMRUListSize = oldSize;
@@ -282,6 +289,24 @@ namespace SeqEdit.Tests
                 file.AsPropertyObjectFile().ChangeCount = changeCount;
                 doc.Close();
                 Application.DoEvents();
+            }
+        }
+
+        // EXIT_APP with nothing modified closes the main window: the station globals, users and type palettes windows,
+        // which hide instead of closing, don't keep it open. The tests that follow get a newly built main form.
+        [Fact]
+        public void ExitClosesTheMainWindow()
+        {
+            try
+            {
+                Assert.Empty(MainFormHarness.AnswerDialogs(() => Click("EXIT_APP")));
+                Assert.True(mForm.IsDisposed);
+            }
+            finally
+            {
+                if (!mForm.IsDisposed)
+                    mForm.Dispose();
+                mFixture.Form = MainFormHarness.Build();
             }
         }
 

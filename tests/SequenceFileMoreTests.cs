@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -81,7 +80,8 @@ namespace SeqEdit.Tests
         }
 
         // Insert Sequence adds a sequence below the current one and makes it current; Rename and Delete act on the
-        // sequence selected in the pane; a name another sequence has is refused with a message.
+        // sequence selected in the pane; Undo and Redo take back and do again the insert and the rename; a name another
+        // sequence has is refused with a message.
         [Fact]
         public void SequencesPaneInsertsRenamesAndDeletesSequences()
         {
@@ -93,9 +93,17 @@ namespace SeqEdit.Tests
                 Click("CommandKind_Edit_InsertSequence");
                 Assert.Equal(new[] { "MainSequence", "Sequence" }, SequenceRows(doc));
                 Assert.Equal("Sequence", CurrentSequence(doc));
+                Click("CommandKind_Edit_Undo");
+                Assert.Equal(new[] { "MainSequence" }, SequenceRows(doc));
+                Click("CommandKind_Edit_Redo");
+                Assert.Equal(new[] { "MainSequence", "Sequence" }, SequenceRows(doc));
 
                 SelectSequence(doc, "Sequence");
                 Click("EDIT_RENAME", "Power Up");
+                Assert.Equal(new[] { "MainSequence", "Power Up" }, SequenceRows(doc));
+                Click("CommandKind_Edit_Undo");
+                Assert.Equal(new[] { "MainSequence", "Sequence" }, SequenceRows(doc));
+                Click("CommandKind_Edit_Redo");
                 Assert.Equal(new[] { "MainSequence", "Power Up" }, SequenceRows(doc));
 
                 SelectSequence(doc, "Power Up");
@@ -234,7 +242,7 @@ namespace SeqEdit.Tests
         }
 
         // Diff with the disk version hands the disk file and a copy of the file as edited to the file differ, which
-        // finds them different; an untitled file has no disk version and the command does nothing.
+        // finds them the same until the file is edited; an untitled file has no disk version and the command does nothing.
         [Fact]
         public void DiffWithDiskVersionHandsTheDiskFileAndTheEditedCopyToTheDiffer()
         {
@@ -244,20 +252,15 @@ namespace SeqEdit.Tests
                 string log = Path.Combine(MainForm.GetTSEngine().GetTestStandPath(TestStandPaths.Application), "FileDiffer.log");
                 File.Delete(log);
                 Click("FILE_OPEN", path);
+                Click("DIFF_SEQUENCE_FILE_WITH_DISK_VERSION");
+                Assert.Equal(": same", DifferReport(log, 1)[2]);
                 InsertFromPalette("Action");
                 Click("DIFF_SEQUENCE_FILE_WITH_DISK_VERSION");
-                var watch = Stopwatch.StartNew();
-                while (!(File.Exists(log) && File.ReadAllText(log).EndsWith("\n")) && watch.ElapsedMilliseconds < 10000)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(50);
-                }
-                Assert.True(File.Exists(log), "the file differ did not report");
-                string[] report = File.ReadAllText(log).Trim().Split('"');
-                Assert.Equal(path, report[1]);
-                Assert.True(FileHasStep(report[3], "Action"), report[3]);
+                string[] report = DifferReport(log, 2);
+                Assert.Equal(path, report[0]);
+                Assert.True(FileHasStep(report[1], "Action"), report[1]);
                 Assert.False(FileHasStep(path, "Action"));
-                Assert.Equal(": differ", report[4]);
+                Assert.Equal(": differ", report[2]);
                 Click("FILE_CLOSE", "No");
 
                 Click("CommandKind_Edit_NewSequenceFile");

@@ -140,8 +140,8 @@ namespace SeqEdit.Tests
             return path;
         }
 
-        // New gives an untitled window; an opened file shows MainSequence's steps; Save As writes a file that reopens
-        // with the same steps, and the caption follows the new name.
+        // New gives an untitled window, whose caption becomes the file's name once saved under one; an opened file shows
+        // MainSequence's steps; Save As writes a file that reopens with the same steps, and the caption follows the new name.
         [Fact]
         public void NewOpenSaveAsAndReopenShowTheSameSteps()
         {
@@ -149,8 +149,15 @@ namespace SeqEdit.Tests
             Click("CommandKind_Edit_NewSequenceFile");
             Assert.Equal(before + 1, mForm.MdiChildren.Length);
             Assert.StartsWith("SequenceFile", ActiveDocument.Text);
+            InsertFromPalette("Action");
+            string named = Path.Combine(MainFormHarness.EngineFolder, "named.seq");
+            Click("SAVE_AS_CURRENT", named);
+            Assert.Contains("named.seq", ActiveDocument.Text);
             Click("FILE_CLOSE");
             Assert.Equal(before, mForm.MdiChildren.Length);
+            Click("FILE_OPEN", named);
+            Assert.Contains("named.seq", ActiveDocument.Text);
+            Click("FILE_CLOSE");
 
             string path = MakeFile("open.seq", "Alpha", "Beta");
             Click("FILE_OPEN", path);
@@ -204,7 +211,8 @@ namespace SeqEdit.Tests
             MainForm.GetConfigFile().MakeStepNamesUnique = false;
         }
 
-        // The save prompt of a modified file: Cancel keeps the window and its changes, Yes writes them to the file.
+        // The save prompt of a modified file: Cancel keeps the window and its changes, Yes writes them to the file, No
+        // discards them and the file reopens as it is on disk.
         [Fact]
         public void ClosePromptCancelKeepsTheWindowAndYesSaves()
         {
@@ -220,7 +228,13 @@ namespace SeqEdit.Tests
             Click("FILE_CLOSE", "Yes");
             Assert.DoesNotContain(doc, mForm.MdiChildren);
             Click("FILE_OPEN", path);
-            Assert.Contains("Action", StepRows(ActiveDocument));
+            string[] saved = StepRows(ActiveDocument);
+            Assert.Contains("Action", saved);
+            InsertFromPalette("Wait");
+            Click("FILE_CLOSE", "No");
+            Click("FILE_OPEN", path);
+            Assert.Equal(saved, StepRows(ActiveDocument));
+            Assert.False(ActiveDocument.FileHolder.IsModified);
             Click("FILE_CLOSE");
         }
 

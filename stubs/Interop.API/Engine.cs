@@ -554,15 +554,21 @@ namespace NationalInstruments.TestStand.Interop.API
         public bool ReleaseSequenceFileEx(SequenceFile file, int options)
         {
             if (file == null) return false;
+            bool released = false;
             foreach (var kv in mOpenFiles.ToList())
             {
                 if (kv.Value.File == file)
                 {
                     if (kv.Value.Refs <= 1) mOpenFiles.Remove(kv.Key); else mOpenFiles[kv.Key] = (file, kv.Value.Refs - 1);
-                    return true;
+                    released = true;
+                    break;
                 }
             }
-            return false;
+            // Unloaded once no one holds it, the file is read again from disk when next asked for; else a released file
+            // stays in memory and is the one handed out for its path while it lives.
+            if ((options & (int)ReleaseSeqFileOptions.ReleaseSeqFile_UnloadFile) != 0 && !OpenSequenceFiles.Contains(file))
+                mKnownFiles.RemoveAll(w => !w.TryGetTarget(out var known) || known == file);
+            return released;
         }
 
         internal IEnumerable<SequenceFile> OpenSequenceFiles => mOpenFiles.Values.Select(v => v.File);

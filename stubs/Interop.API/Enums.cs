@@ -445,6 +445,14 @@ namespace NationalInstruments.TestStand.Interop.API
         eBackupFileIfModeDifferent = 0x1
     }
 
+    // ReleaseSequenceFileEx options: UnloadFile lets the engine drop the file from memory once no one holds it.
+    [Flags]
+    public enum ReleaseSeqFileOptions
+    {
+        ReleaseSeqFile_NoOptions = 0,
+        ReleaseSeqFile_UnloadFile = 0x4
+    }
+
     [Flags]
     public enum OpenStatusFlags
     {

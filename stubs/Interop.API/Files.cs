@@ -58,7 +58,7 @@ namespace NationalInstruments.TestStand.Interop.API
         public bool CurrentUserHasSavePrivilege => Engine.Current == null || Engine.Current.CurrentUserHasPrivilege("Save");
         public override string DisplayName
         {
-            get => mDisplayName ?? (string.IsNullOrEmpty(mPath) ? (string.IsNullOrEmpty(mName) ? "Untitled" : mName) : System.IO.Path.GetFileName(mPath));
+            get => string.IsNullOrEmpty(mPath) ? mDisplayName ?? (string.IsNullOrEmpty(mName) ? "Untitled" : mName) : System.IO.Path.GetFileName(mPath);
             set => mDisplayName = value;
         }
 
@@ -171,7 +171,7 @@ namespace NationalInstruments.TestStand.Interop.API
             {
                 mFileType = f.mFileType;
                 mTypes = new TypeUsageList(this);
-                foreach (var t in f.mTypes.Types) mTypes.Add(t.Clone("", 0));
+                for (int i = 0; i < f.mTypes.NumTypes; i++) mTypes.InsertType(f.mTypes.Types[i].Clone("", 0), i, f.mTypes.Categories[i]);
             }
         }
     }

@@ -290,7 +290,7 @@ namespace NationalInstruments.TestStand.Interop.UI
             {
                 if (mgr.SequenceFile == file && mgr.ReplaceSequenceFileOnClose) mgr.SequenceFile = mFiles.Count > 0 ? mFiles[mFiles.Count - 1] : null;
             }
-            if (file.Path != "") GetEngine().ReleaseSequenceFileEx(file, 0);
+            if (file.Path != "") GetEngine().ReleaseSequenceFileEx(file, (int)ReleaseSeqFileOptions.ReleaseSeqFile_UnloadFile);
             RefreshCaptions();
             return true;
         }

@@ -615,7 +615,9 @@ namespace NationalInstruments.TestStand.Interop.UI
                 return;
             }
             if (mApp.BeginEdit(file, EditKinds.kEditKindRenameSequence, seq)) return;
+            UndoItemCreator undo = BeginUndo(file, EditKinds.kEditKindRenameSequence, new[] { seq });
             seq.Name = name;
+            PostUndo(undo);
             mApp.EndEdit(file, EditKinds.kEditKindRenameSequence, seq, false);
         }
 
@@ -626,9 +628,11 @@ namespace NationalInstruments.TestStand.Interop.UI
             Sequence seq = Engine.NewSequence();
             seq.Name = UniqueSequenceName(file, "Sequence");
             if (mApp.BeginEdit(file, EditKinds.kEditKindCreateSequence, seq)) return;
+            UndoItemCreator undo = BeginUndo(file, EditKinds.kEditKindCreateSequence, new[] { seq });
             int index = mgr.Sequence == null ? file.NumSequences : file.GetSequenceIndex(mgr.Sequence.Name) + 1;
             file.InsertSequence(seq, index);
             mgr.Sequence = seq;
+            PostUndo(undo);
             mApp.EndEdit(file, EditKinds.kEditKindCreateSequence, seq, false);
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Xml;
 
 namespace NationalInstruments.TestStand.FileDiffer
 {
@@ -45,7 +46,7 @@ namespace NationalInstruments.TestStand.FileDiffer
             assembly.Save(ProgramName);
         }
 
-        // The program's work: 0 when both files hold the same bytes, 1 when they differ, 2 when a file is missing.
+        // The program's work: 0 when both files hold the same content, 1 when they differ, 2 when a file is missing.
         public static int Compare(string[] args, string folder)
         {
             string first = args.Length > 0 ? args[0] : "", second = args.Length > 1 ? args[1] : "";
@@ -58,12 +59,27 @@ namespace NationalInstruments.TestStand.FileDiffer
             }
             else
             {
-                result = File.ReadAllBytes(first).SequenceEqual(File.ReadAllBytes(second)) ? 0 : 1;
+                result = Content(first) == Content(second) ? 0 : 1;
                 verdict = result == 0 ? "same" : "differ";
             }
             string line = "\"" + first + "\" \"" + second + "\": " + verdict;
             File.AppendAllText(Path.Combine(folder, LogName), line + Environment.NewLine);
             return result;
+        }
+
+        // A file's content as compared: the id of the editor's file that a temporary copy records (an attribute of its
+        // data) tells where the copy came from and is no difference.
+        static string Content(string path)
+        {
+            var doc = new XmlDocument();
+            doc.Load(path);
+            foreach (XmlNode id in doc.SelectNodes("//Attributes/Prop[@name='NI_TS_UNSAVED_FILE_ID']").Cast<XmlNode>().ToList())
+            {
+                XmlNode attributes = id.ParentNode;
+                attributes.RemoveChild(id);
+                if (!attributes.HasChildNodes) attributes.ParentNode.RemoveChild(attributes);
+            }
+            return doc.OuterXml;
         }
     }
 }
