@@ -945,10 +945,10 @@ namespace SeqEdit
             foreach (string typeName in Engine.GetTypeNames())
                 stdTypesMenu.MenuItems.Add(new MenuItem(typeName, DoInsertStdType));
             DisableIfNotBuiltinOrInTypeUsageList(stdTypesMenu, FileHolder.FileObject.TypeUsageList);
-            stdTypesMenu.Enabled = insertable && data.GroupName == MainForm.RString("VARIABLES_VIEW_CONTROL", "STD_TYPES");
+            stdTypesMenu.Enabled = insertable && target.PropertyObject.Name == MainForm.RString("VARIABLES_VIEW_CONTROL", "STD_TYPES");
             menuItems.Add(stdTypesMenu);
             menuItems.Add(new MenuItem(MainForm.RString("VARIABLES_VIEW_CONTROL", "INSERT_STEP_TYPE"), DoInsertStepType)
-                { Enabled = insertable && data.GroupName == MainForm.RString("VARIABLES_VIEW_CONTROL", "STEP_TYPES") });
+                { Enabled = insertable && target.PropertyObject.Name == MainForm.RString("VARIABLES_VIEW_CONTROL", "STEP_TYPES") });
             MenuItem combineMenu = MainForm.GetMainForm().mMenuManager.CreateDotNetInsertStepMenuItems(FileHolder.FileObject, DoCombineStep);
             combineMenu.Text = MainForm.RString("VARIABLES_VIEW_CONTROL", "COMBINE_STEP_TYPE");
             combineMenu.Enabled = CanCombineStep();

@@ -396,9 +396,9 @@ namespace SeqEdit
                 bool insertable = target != null && target.IsGroupName && target != Root && target.AcceptsInsertions;
                 contextMenu.MenuItems.Add(new MenuItem("-"));
                 contextMenu.MenuItems.Add(new MenuItem(MainForm.RString("SEQEDIT_USER_DOC", "INSERT_USER"), OnInsertUser)
-                    { Enabled = insertable && data.GroupName == MainForm.RString("SEQEDIT_USER_DOC", "USERS") });
+                    { Enabled = insertable && target.PropertyObject.Name == MainForm.RString("SEQEDIT_USER_DOC", "USERS") });
                 contextMenu.MenuItems.Add(new MenuItem(MainForm.RString("SEQEDIT_USER_DOC", "INSERT_USER_TEMPLATE"), OnInsertUserTemplate)
-                    { Enabled = insertable && data.GroupName == MainForm.RString("SEQEDIT_USER_DOC", "USER_TEMPLATES") });
+                    { Enabled = insertable && target.PropertyObject.Name == MainForm.RString("SEQEDIT_USER_DOC", "USER_TEMPLATES") });
 
                 // On a member list: every other user and group, checked when already a member (clicking toggles).
                 if (data.PropertyObject != null && data.PropertyObject.Name == Members && !data.IsInsertionLine)

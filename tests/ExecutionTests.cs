@@ -735,8 +735,9 @@ namespace SeqEdit.Tests
             return Enumerable.Range(0, panel.GetNumberOfLines()).First(r => panel.GetRowData(r).GetStringValue(CellArgs(panel, r, 0)) == expression);
         }
 
-        // Watch pane editing: the hexadecimal numeric format shows the value in hex, Copy and Paste duplicate a
-        // watch, and Delete removes the selected one.
+        // Watch pane editing: an expression typed into the empty insertion line adds a watch, the hexadecimal numeric
+        // format shows the value in hex, Copy and Paste duplicate a watch, Delete removes the selected one and Delete
+        // All the last one.
         [Fact]
         public void WatchFormatCopyPasteAndDelete()
         {
@@ -754,7 +755,9 @@ namespace SeqEdit.Tests
             {
                 Assert.Empty(sBoxes);
                 Assert.NotNull(exe);
-                view.InsertNewWatch(null, expression, WatchView.InsertOptions.Nothing);
+                var panel = view.WndPropertyPanel;
+                int line = Enumerable.Range(0, panel.GetNumberOfLines()).Single(r => ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)panel.GetRowData(r)).IsInsertionLine);
+                Assert.True(panel.GetRowData(line).SetStringValue(CellArgs(panel, line, 0), expression));
                 Assert.Equal("10", WatchCell(view, expression, 1, out color));
 
                 view.WndPropertyPanel.SelectSingleRow(WatchRow(view, expression));
@@ -769,6 +772,8 @@ namespace SeqEdit.Tests
                 view.WndPropertyPanel.SelectSingleRow(WatchRow(view, expression));
                 ContextMenuClick(view, "Delete");
                 Assert.Equal(1, count());
+                ContextMenuClick(view, MainForm.RString("WATCH_VIEW_CONTROL", "MENU_ITEM_DELETE_ALL"));
+                Assert.Equal(0, count());
             }
             finally
             {

@@ -105,6 +105,44 @@ namespace SeqEdit.Tests
             }
         }
 
+        // With the focus on Locals and the group box set to Parameters, a Boolean array from the list and a variable
+        // template go into Parameters.
+        [Fact]
+        public void GroupBoxPutsAnArrayAndATemplateIntoParametersWithTheFocusOnLocals()
+        {
+            SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
+            PropertyObject templates = MainForm.GetTSEngine().GetTemplatesFile(0).Data.GetPropertyObject("Root", 0);
+            PropertyObject template = MainForm.GetTSEngine().NewPropertyObject(PropertyValueTypes.PropValType_String, false, "", 0);
+            template.Name = "SerialNo";
+            int templateIndex = templates.GetNumElements();
+            templates.SetPropertyObjectByOffset(templateIndex, 0, template);
+            try
+            {
+                var panel = document.VariablesViewControl.WndPropertyPanel;
+                foreach (string item in new[] { QuickDropString("ARRAY_PREFIX") + TypeString("Bool"), QuickDropString("TEMPLATE_PREFIX") + "SerialNo" })
+                {
+                    panel.FocusCellRow = Enumerable.Range(0, panel.GetNumberOfLines()).First(i => (panel.GetRowData(i) as VariablesViewData)?.Identifier == "Locals");
+                    LaunchQuickDrop(dialog =>
+                    {
+                        TypeText(dialog, item);
+                        ((ComboBox)MainFormHarness.Get(dialog, "mGroupToDrop")).SelectedIndex = 1;
+                        Key(dialog, '\r');
+                    });
+                }
+                PropertyObject parameters = sequence.Parameters;
+                Assert.Equal(0, sequence.Locals.GetNumSubProperties(""));
+                Assert.Equal(2, parameters.GetNumSubProperties(""));
+                Assert.True(parameters.Exists("SerialNo", 0));
+                PropertyObject array = Enumerable.Range(0, 2).Select(i => parameters.GetNthSubProperty("", i, 0)).Single(p => p.Name != "SerialNo");
+                Assert.Equal(PropertyValueTypes.PropValType_Boolean, array.Type.ElementType.ValueType);
+            }
+            finally
+            {
+                templates.DeleteElements(templateIndex, 1, 0);
+                CloseDiscarding(document);
+            }
+        }
+
         // Enter on the new sequence inserts a blank sequence after the current one and makes it current; a second one
         // gets a numbered name. Enter on a callback inserts its override, which the list then no longer offers.
         [Fact]

@@ -42,7 +42,7 @@ namespace SeqEdit.Tests
             MenuItem insert = menu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Insert");
             Assert.Empty(MainFormHarness.AnswerDialogs(() => insert.MenuItems.Cast<MenuItem>().First(m => m.Text == "Number").PerformClick()));
 
-            Assert.True(engine.Globals.Exists("NewNumber", 0));
+            Assert.Equal(PropertyValueTypes.Number, engine.Globals.GetPropertyObject("NewNumber", 0).Type.ValueType);
             Assert.EndsWith(MainForm.RString("SEQEDIT_MISC", "MODIFIED_INDICATOR"), doc.Text);
 
             doc.Activate();
@@ -64,7 +64,7 @@ namespace SeqEdit.Tests
         }
 
         // A user "bob" in group "G" that grants Debug: bob's Debug row shows it granted by G. Renaming bob in the name
-        // column renames him in G's member list too, and one Undo restores both.
+        // column renames him in G's member list too, G still grants him Debug, and one Undo restores both.
         [Fact]
         public void UserManagerShowsTheGrantingGroupAndRenameFollowsIntoGroupsWithOneUndo()
         {
@@ -78,8 +78,9 @@ namespace SeqEdit.Tests
             group.Members.SetValStringByOffset(0, 1, "bob");
             users.UserGroupList.InsertPropertyObject(group, users.UserGroupList.GetNumElements());
             users.UserList.InsertPropertyObject(bob, 0);
-            engine.CurrentUser = bob;
-            bob.Privileges.SetValBoolean("GrantAll", 0, true);
+            User admin = engine.NewUser(null);
+            admin.Privileges.SetValBoolean("GrantAll", 0, true);
+            engine.CurrentUser = admin;
             try
             {
                 Assert.Empty(Click("SHOW_USERS"));
@@ -98,6 +99,9 @@ namespace SeqEdit.Tests
                 Assert.True(nameColumn.SetStringValue(bobRow, "bobby", new DragonNet.TIWValueArgs()));
                 Assert.Equal("bobby", bob.Name);
                 Assert.Equal("bobby", group.Members.GetValStringByOffset(0, 0));
+                view.RefreshViews(false);
+                Assert.Equal(MainForm.RString("SEQEDIT_USER_DOC", "GRANTED_DETAILS") + "G",
+                    details.GetStringValue(Child(Child(Child(usersRow, "bobby"), "Privileges"), "Debug"), new DragonNet.TIWValueArgs()));
 
                 doc.UndoStack.Undo();
                 Assert.Equal("bob", bob.Name);
@@ -244,8 +248,9 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Users through the context menu: Insert User adds one to the users list; on group G's member list Add
-        // Member adds the new user and Remove Member removes bob; deleting the new user removes it from G too.
+        // Users through the context menu: Insert User adds one to the users list and opens its name editor, which
+        // refuses bob's name; Insert User Template adds a group; on group G's member list Add Member adds the new user
+        // and Remove Member removes bob; deleting the new user removes it from G too.
         [Fact]
         public void UserInsertMembersAndDeleteThroughTheContextMenu()
         {
@@ -272,8 +277,18 @@ namespace SeqEdit.Tests
                 view.RefreshViews(false);
                 Focus(view, Child(view.Root, MainForm.RString("SEQEDIT_USER_DOC", "USERS")));
                 MainFormHarness.AnswerDialogs(() => MenuEntry(view, MainForm.RString("SEQEDIT_USER_DOC", "INSERT_USER")).PerformClick());
-                view.WndPropertyPanel.EndEditing(false);
+                var editor = (DragonNet.TextInputWindow)view.WndPropertyPanel.ActiveInputWindow;
+                Assert.Same(users.UserList.GetPropertyObjectByOffset(userIndex(newName), 0), ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)editor.RowData).PropertyObject);
+                editor.TextBox.Text = "bob";
+                Assert.Contains("already in use", Assert.Single(MainFormHarness.AnswerDialogs(() => view.WndPropertyPanel.EndEditing(true))));
                 Assert.True(userIndex(newName) >= 0);
+
+                Focus(view, Child(view.Root, MainForm.RString("SEQEDIT_USER_DOC", "USER_TEMPLATES")));
+                MainFormHarness.AnswerDialogs(() => MenuEntry(view, MainForm.RString("SEQEDIT_USER_DOC", "INSERT_USER_TEMPLATE")).PerformClick());
+                view.WndPropertyPanel.EndEditing(false);
+                Assert.IsType<User>(users.UserGroupList.GetPropertyObjectByOffset(users.UserGroupList.GetNumElements() - 1, 0));
+                var details = view.VariablesViewColumns.First(c => c is UserManagerDocument.DetailsColumn);
+                Assert.Equal("G", details.GetStringValue(Child(Child(view.Root, MainForm.RString("SEQEDIT_USER_DOC", "USERS")), "bob"), new DragonNet.TIWValueArgs()));
 
                 view.RefreshViews(false);
                 var membersRow = Child(Child(Child(view.Root, MainForm.RString("SEQEDIT_USER_DOC", "USER_TEMPLATES")), "G"), "Members");
@@ -306,7 +321,8 @@ namespace SeqEdit.Tests
                 if (added >= 0)
                     users.UserList.DeleteElements(added, 1, 0);
                 users.UserList.DeleteElements(userIndex("bob"), 1, 0);
-                users.UserGroupList.DeleteElements(users.UserGroupList.GetNumElements() - 1, 1, 0);
+                int groupIndex = Enumerable.Range(0, users.UserGroupList.GetNumElements()).First(i => users.UserGroupList.GetPropertyObjectByOffset(i, 0) == group);
+                users.UserGroupList.DeleteElements(groupIndex, users.UserGroupList.GetNumElements() - groupIndex, 0);
                 if (doc != null)
                     MainFormHarness.AnswerDialogs(() => doc.Close(), "No");
             }

@@ -22,11 +22,11 @@ namespace SeqEdit.Tests
         }
 
         // MainSequence with steps A, B, C whose preconditions are given (null: none), and Locals.x when asked; the editor's
-        // strings the creation uses for names and its output message.
+        // strings for the new sequence's name and the output message (the format of a numbered name ships with the engine).
         SequenceFileDocument Open(bool withLocalX, params string[] preconditions)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(mStrings));
-            File.WriteAllText(mStrings, "[TSUI_COMMANDS]\nNEW_SEQUENCE_DEFAULT_NAME=\"Sequence\"\nITEM_INSERT_NAME_FORMAT_N=\"%1 %2\"\n"
+            File.WriteAllText(mStrings, "[TSUI_COMMANDS]\nNEW_SEQUENCE_DEFAULT_NAME=\"Sequence\"\n"
                 + "[CREATE_SUBSEQUENCE]\nOUTPUT_STATUS_MESSAGE=\"Created {0} in {1}\"\n");
             return StepDocuments.Open(mForm, "Subsequence" + Guid.NewGuid().ToString("N") + ".seq", (engine, file) =>
             {

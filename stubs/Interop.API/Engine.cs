@@ -95,12 +95,16 @@ namespace NationalInstruments.TestStand.Interop.API
             {
                 Directory.CreateDirectory(Path.Combine(mRoot, sub));
             }
-            // The installation's files (default layouts, placeholder art) ship beside the program, in its Install folder.
+            // The installation's files ship beside the program, in its Install folder: its own files (default layouts,
+            // placeholder art) go into Bin, the files of its sub-folders into the installation's folders of that name
+            // (Components/Language: the string files).
             string installFiles = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Install");
             if (Directory.Exists(installFiles))
-                foreach (string file in Directory.GetFiles(installFiles))
+                foreach (string file in Directory.GetFiles(installFiles, "*", SearchOption.AllDirectories))
                 {
-                    string installed = Path.Combine(mRoot, "Bin", Path.GetFileName(file));
+                    string relative = file.Substring(installFiles.Length + 1);
+                    string installed = Path.Combine(mRoot, relative == Path.GetFileName(file) ? "Bin" : "", relative);
+                    Directory.CreateDirectory(Path.GetDirectoryName(installed));
                     if (!File.Exists(installed))
                         File.Copy(file, installed);
                 }
@@ -459,6 +463,7 @@ namespace NationalInstruments.TestStand.Interop.API
         {
             if (!asArray && valueType == PropertyValueTypes.NamedType && !string.IsNullOrEmpty(typeNameParam))
             {
+                if (typeNameParam == "User") return NewUser(null);
                 var inst = CreateInstanceOfType(typeNameParam, null);
                 if (inst != null) return inst;
             }

@@ -31,6 +31,8 @@ namespace NationalInstruments.TestStand.Interop.API
         internal void FillFromObject(PropertyObject obj, PropertyObject root)
         {
             PropertyPath = obj.GetLocation(root);
+            // The object itself, not one of its attributes, is what the location names.
+            BaseAttributesPath = PropertyPath;
             PropertyPathWithNames = obj.GetLocationWithNames(root);
             for (var c = obj; c != null; c = c.mParent)
             {

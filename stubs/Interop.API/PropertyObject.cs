@@ -816,7 +816,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 isValid = false;
                 return "'" + newName + "' is not a valid name.";
             }
-            isValid = mParent == null || mParent.mSubs.All(s => s == this || !string.Equals(s.mName, newName, StringComparison.OrdinalIgnoreCase));
+            isValid = mParent == null || (mParent.mIsArray ? mParent.mElements : mParent.mSubs).All(s => s == this || !string.Equals(s.mName, newName, StringComparison.OrdinalIgnoreCase));
             return isValid ? "" : "The name '" + newName + "' is already in use.";
         }
 

@@ -24,9 +24,10 @@ namespace NationalInstruments.TestStand.Interop.API
             AddSub(privs, -1);
         }
 
+        // A user is known by its name: a rename renames the login.
         public string LoginName
         {
-            get => GetValString("LoginName", 0);
+            get => mName;
             set
             {
                 SetValString("LoginName", 0, value);

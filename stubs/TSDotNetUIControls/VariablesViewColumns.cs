@@ -205,7 +205,7 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
 
         public override bool SetStringValue(VariablesViewData data, string str, TIWValueArgs args)
         {
-            if (data.PropertyObject == null || data.IsArrayElement || str == data.PropertyObject.Name)
+            if (data.PropertyObject == null || !data.IsRenameable || str == data.PropertyObject.Name)
                 return false;
             bool valid;
             data.PropertyObject.ValidateNewName(str, false, out valid);

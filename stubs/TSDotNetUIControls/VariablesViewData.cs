@@ -121,9 +121,10 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
 
         // ---- group and root
 
+        // The root, and the rows (Locals, Parameters ...) of a sequence context shown as the root, are groups.
         public virtual bool IsGroupName
         {
-            get { return PropertyIsGroupName(PropertyObject); }
+            get { return mParentData == null || (mParentData.mParentData == null && mParentData.PropertyObject is SequenceContext) || PropertyIsGroupName(PropertyObject); }
         }
 
         protected virtual bool PropertyIsGroupName(PropertyObject propertyObject)
@@ -131,15 +132,15 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             return false;
         }
 
-        // The name of the top-level property this row is under (Locals, Parameters, FileGlobals ...).
+        // The name of the group row this row is under (Locals, Parameters, FileGlobals ...); none for the groups and the root.
         public string GroupName
         {
             get
             {
-                VariablesViewData data = this;
-                while (data.mParentData != null && data.mParentData.mParentData != null)
+                VariablesViewData data = mParentData;
+                while (data != null && !data.IsGroupName)
                     data = data.mParentData;
-                return data.PropertyObject?.Name ?? "";
+                return data == null || data.mParentData == null ? "" : data.PropertyObject?.Name ?? "";
             }
         }
 
@@ -201,7 +202,7 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
 
         public bool GetIsRenameable(bool excludeFlags)
         {
-            return !IsArrayElement && GetIsDeletable(excludeFlags);
+            return (!IsArrayElement || mParentData.IsGroupName) && GetIsDeletable(excludeFlags);
         }
 
         public virtual bool IsCopyable
@@ -224,10 +225,11 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             get { return !IsInsertionLine && !IsReferencedObject && (IsObject || IsArray) && GetIsEditable(false, true); }
         }
 
-        // The root's rows are the view's fixed top level: only rows below it end in an insertion line.
+        // A root object's sub-properties are the view's fixed top level (Locals, Parameters ..., or none in a cleared view);
+        // a root array (the watch list) ends in an insertion line as any array does.
         public bool HasInsertionLine
         {
-            get { return mParentData != null && VariablesViewControl != null && VariablesViewControl.ShowInsertionLines && AcceptsInsertions; }
+            get { return (mParentData != null || IsArray) && VariablesViewControl != null && VariablesViewControl.ShowInsertionLines && AcceptsInsertions; }
         }
 
         public bool CanInsertArrayElement

@@ -698,19 +698,19 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
 
         PropertyValueTypes ValueTypeFromText(string text)
         {
-            // The standard types' menu texts are the engine's "OBJECT TYPES" strings.
+            // The standard types' menu texts are the engine's "OBJECT TYPES" strings (an array's text puts a prefix before it).
             string[] symbols = { "Num", "Str", "Bool", "Ref" };
             PropertyValueTypes[] types = { PropertyValueTypes.Number, PropertyValueTypes.String, PropertyValueTypes.Boolean, PropertyValueTypes.ObjectReference };
             object found;
             for (int i = 0; i < symbols.Length; i++)
-                if (text == mEngine.GetResourceString("OBJECT TYPES", symbols[i], symbols[i], out found))
+                if (text.EndsWith(mEngine.GetResourceString("OBJECT TYPES", symbols[i], symbols[i], out found), StringComparison.Ordinal))
                     return types[i];
-            foreach (PropertyValueTypes type in new[] { PropertyValueTypes.Number, PropertyValueTypes.String, PropertyValueTypes.Boolean,
-                PropertyValueTypes.ObjectReference, PropertyValueTypes.Enum })
-                if (text.IndexOf(type.ToString(), StringComparison.OrdinalIgnoreCase) >= 0)
-                    return type;
-            if (text.IndexOf("Reference", StringComparison.OrdinalIgnoreCase) >= 0)
-                return PropertyValueTypes.ObjectReference;
+            // Other texts name the type in words (the enum's names have aliases, so its ToString is no such word).
+            string[] words = { "Number", "String", "Boolean", "Reference", "Enum" };
+            PropertyValueTypes[] named = { PropertyValueTypes.Number, PropertyValueTypes.String, PropertyValueTypes.Boolean, PropertyValueTypes.ObjectReference, PropertyValueTypes.Enum };
+            for (int i = 0; i < words.Length; i++)
+                if (text.IndexOf(words[i], StringComparison.OrdinalIgnoreCase) >= 0)
+                    return named[i];
             return PropertyValueTypes.Container;
         }
 
