@@ -106,7 +106,7 @@ namespace SeqEdit.Tests
         }
 
         // With the focus on Locals and the group box set to Parameters, a Boolean array from the list and a variable
-        // template go into Parameters.
+        // template go into Parameters, the last one selected; one Undo takes the template back out, Redo puts it back.
         [Fact]
         public void GroupBoxPutsAnArrayAndATemplateIntoParametersWithTheFocusOnLocals()
         {
@@ -129,12 +129,17 @@ namespace SeqEdit.Tests
                         Key(dialog, '\r');
                     });
                 }
+                Assert.Equal("SerialNo", (panel.GetRowData(panel.FocusCellRow) as VariablesViewData)?.PropertyObject.Name);
                 PropertyObject parameters = sequence.Parameters;
                 Assert.Equal(0, sequence.Locals.GetNumSubProperties(""));
                 Assert.Equal(2, parameters.GetNumSubProperties(""));
                 Assert.True(parameters.Exists("SerialNo", 0));
                 PropertyObject array = Enumerable.Range(0, 2).Select(i => parameters.GetNthSubProperty("", i, 0)).Single(p => p.Name != "SerialNo");
                 Assert.Equal(PropertyValueTypes.PropValType_Boolean, array.Type.ElementType.ValueType);
+                Tool("CommandKind_Edit_Undo");
+                Assert.Equal(new[] { array.Name }, Enumerable.Range(0, parameters.GetNumSubProperties("")).Select(i => parameters.GetNthSubProperty("", i, 0).Name));
+                Tool("CommandKind_Edit_Redo");
+                Assert.True(parameters.Exists("SerialNo", 0));
             }
             finally
             {

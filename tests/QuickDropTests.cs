@@ -109,6 +109,12 @@ namespace SeqEdit.Tests
                 throw new Exception("In the QuickDrop dialog: " + failure.Message, failure);
         }
 
+        void Tool(string key)
+        {
+            MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools[key], null));
+            Application.DoEvents();
+        }
+
         static void TypeText(Form dialog, string text)
         {
             ((TextBox)MainFormHarness.Get(dialog, "mSearchBox")).Text = text;

@@ -56,6 +56,7 @@ namespace NationalInstruments.TestStand.Interop.API
             return new PropertyObject
             {
                 mName = name,
+                mTarget = target,
                 mValueType = target.mValueType,
                 mElementType = target.mElementType,
                 mIsArray = target.mIsArray,

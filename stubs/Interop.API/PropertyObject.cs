@@ -49,6 +49,8 @@ namespace NationalInstruments.TestStand.Interop.API
         internal string mComment = "";
         internal PropertyObject mAttributes;
         internal PropertyObject mParent;
+        // The object this one is a second name for (ExecModel.Named): what is put into it belongs to that object.
+        internal PropertyObject mTarget;
         internal bool mIsTypeDefinition;
         internal bool mTypeDefinitionLocked;
         internal TypeDefinitionProtection mProtection;
@@ -366,7 +368,7 @@ namespace NationalInstruments.TestStand.Interop.API
 
         internal void AddSub(PropertyObject p, int index)
         {
-            p.mParent = this;
+            p.mParent = mTarget ?? this;
             if (index < 0 || index > mSubs.Count) mSubs.Add(p); else mSubs.Insert(index, p);
         }
 
@@ -972,8 +974,11 @@ namespace NationalInstruments.TestStand.Interop.API
             Func<PropertyObject, PropertyObject> take = s => map.TryGetValue(s, out var o) ? RestoreInto(o, s, map) : s.Clone("", 0);
             var subs = state.mSubs.Select(take).ToList();
             var elems = state.mElements.Select(take).ToList();
-            live.mSubs = subs;
-            live.mElements = elems;
+            // The lists are refilled, not replaced: a second name for the object shares them.
+            live.mSubs.Clear();
+            live.mSubs.AddRange(subs);
+            live.mElements.Clear();
+            live.mElements.AddRange(elems);
             foreach (var s in subs) s.mParent = live;
             foreach (var e in elems) e.mParent = live;
             live.mAttributes = state.mAttributes == null ? null : take(state.mAttributes);

@@ -193,6 +193,7 @@ namespace NationalInstruments.TestStand.Interop.API
         {
             if (obj == null) return;
             var target = string.IsNullOrEmpty(lookupString) ? obj : obj.GetPropertyObject(lookupString, 0);
+            target = target.mTarget ?? target;
             if (mEdits.Any(e => e.Live == target)) return;
             if (target.mParent == null && (target is Step || target is Sequence)) mAdded.Add(target);
             mEnded = false;
