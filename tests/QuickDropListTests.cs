@@ -105,10 +105,12 @@ namespace SeqEdit.Tests
             }
         }
 
-        // With the focus on Locals and the group box set to Parameters, a Boolean array from the list and a variable
-        // template go into Parameters, the last one selected; one Undo takes the template back out, Redo puts it back.
+        // With the focus on Locals and the group box set to Parameters, an array of a named type from the list and a
+        // variable template go into Parameters, the last one selected; one Undo takes the template back out, Redo puts it
+        // back. With the focus on Parameters a string goes into Locals above it, then a number into StationGlobals, the
+        // last group (issue 46).
         [Fact]
-        public void GroupBoxPutsAnArrayAndATemplateIntoParametersWithTheFocusOnLocals()
+        public void GroupBoxPutsVariablesIntoGroupsOtherThanTheFocusedOne()
         {
             SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
             PropertyObject templates = MainForm.GetTSEngine().GetTemplatesFile(0).Data.GetPropertyObject("Root", 0);
@@ -116,33 +118,42 @@ namespace SeqEdit.Tests
             template.Name = "SerialNo";
             int templateIndex = templates.GetNumElements();
             templates.SetPropertyObjectByOffset(templateIndex, 0, template);
+            PropertyObject stationGlobals = MainForm.GetTSEngine().Globals;
             try
             {
                 var panel = document.VariablesViewControl.WndPropertyPanel;
-                foreach (string item in new[] { QuickDropString("ARRAY_PREFIX") + TypeString("Bool"), QuickDropString("TEMPLATE_PREFIX") + "SerialNo" })
+                void Drop(string focus, string item, int group)
                 {
-                    panel.FocusCellRow = Enumerable.Range(0, panel.GetNumberOfLines()).First(i => (panel.GetRowData(i) as VariablesViewData)?.Identifier == "Locals");
+                    panel.FocusCellRow = Enumerable.Range(0, panel.GetNumberOfLines()).First(i => (panel.GetRowData(i) as VariablesViewData)?.Identifier == focus);
                     LaunchQuickDrop(dialog =>
                     {
                         TypeText(dialog, item);
-                        ((ComboBox)MainFormHarness.Get(dialog, "mGroupToDrop")).SelectedIndex = 1;
+                        ((ComboBox)MainFormHarness.Get(dialog, "mGroupToDrop")).SelectedIndex = group;
                         Key(dialog, '\r');
                     });
                 }
+                Drop("Locals", QuickDropString("ARRAY_PREFIX") + "Path", 1);
+                Drop("Locals", QuickDropString("TEMPLATE_PREFIX") + "SerialNo", 1);
                 Assert.Equal("SerialNo", (panel.GetRowData(panel.FocusCellRow) as VariablesViewData)?.PropertyObject.Name);
                 PropertyObject parameters = sequence.Parameters;
                 Assert.Equal(0, sequence.Locals.GetNumSubProperties(""));
                 Assert.Equal(2, parameters.GetNumSubProperties(""));
                 Assert.True(parameters.Exists("SerialNo", 0));
                 PropertyObject array = Enumerable.Range(0, 2).Select(i => parameters.GetNthSubProperty("", i, 0)).Single(p => p.Name != "SerialNo");
-                Assert.Equal(PropertyValueTypes.PropValType_Boolean, array.Type.ElementType.ValueType);
+                Assert.Equal("Path", array.Type.ElementType.TypeName);
                 Tool("CommandKind_Edit_Undo");
                 Assert.Equal(new[] { array.Name }, Enumerable.Range(0, parameters.GetNumSubProperties("")).Select(i => parameters.GetNthSubProperty("", i, 0).Name));
                 Tool("CommandKind_Edit_Redo");
                 Assert.True(parameters.Exists("SerialNo", 0));
+
+                Drop("Parameters", TypeString("Str"), 0);
+                Drop("Locals", TypeString("Num"), 3);
+                Assert.Equal(PropertyValueTypes.PropValType_String, sequence.Locals.GetPropertyObject("NewStr", 0).Type.ValueType);
+                Assert.Equal(PropertyValueTypes.PropValType_Number, stationGlobals.GetPropertyObject("NewNum", 0).Type.ValueType);
             }
             finally
             {
+                stationGlobals.DeleteSubProperty("NewNum", 0);
                 templates.DeleteElements(templateIndex, 1, 0);
                 CloseDiscarding(document);
             }

@@ -916,7 +916,7 @@ namespace SeqEditQuickDrop
                 else
                 {
                     selectedRow = SetFocusAtEndOfGroup(dropGroup);
-                    using (MenuItem menu = new MenuItem(tempNew))
+                    using (MenuItem menu = new MenuItem(mSelectedItem.MenuStructureName))
                     {
                         mSeqFileDoc.VariablesViewControl.CreateNewVariableAndInsert(menu, isArray, isNamedType);
                     }
@@ -1000,7 +1000,8 @@ namespace SeqEditQuickDrop
             // current top-level group: its row, plus its expanded children, plus one. The loop
             // stops once the target group has been passed and the next row is not a group member.
             // If the focus runs past the last line, it wraps to row 0, so the walk can continue
-            // from the top when the target group lies above the start point.
+            // from the top when the target group lies above the start point; past the target
+            // group it stays there, and the step back below lands on the last line.
             while (!isLastGroup)
             {
                 currentGroup = string.IsNullOrEmpty(selectedData.GroupName) ? selectedData.Identifier : selectedData.GroupName;
@@ -1021,16 +1022,17 @@ namespace SeqEditQuickDrop
 
                 if (appendToLastGroup)
                 {
-                    if (string.IsNullOrEmpty(selectedData.GroupName))
+                    if (selectedData == null || string.IsNullOrEmpty(selectedData.GroupName))
                     {
                         isLastGroup = true;
                     }
                 }
                 
                 dataItemsCount = varPanel.GetNumberOfLines();
-                if (mSeqFileDoc.VariablesViewControl.FocusCellRow >= dataItemsCount)
+                if (!isLastGroup && mSeqFileDoc.VariablesViewControl.FocusCellRow >= dataItemsCount)
                 {
                     varPanel.FocusCellRow = 0;
+                    selectedData = mSeqFileDoc.VariablesViewControl.WndPropertyPanel.GetRowData(0) as VariablesViewData;
                 }
             }
             // Steps back one row from the first row after the target group, so the focus lands on

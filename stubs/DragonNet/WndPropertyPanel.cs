@@ -425,9 +425,10 @@ namespace DragonNet.WndPropertyPanel
 
         public int FocusCellColumn { get { return mFocusColumn; } }
 
+        // A row past the last line is kept as given (no row shows the focus), so that a caller reads it back.
         public void SetFocusCell(int row, int column)
         {
-            row = Math.Max(-1, Math.Min(row, GetNumberOfLines() - 1));
+            row = Math.Max(-1, row);
             if (row == mFocusRow && column == mFocusColumn)
                 return;
             EndEditing(true);
