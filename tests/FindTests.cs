@@ -40,6 +40,7 @@ namespace SeqEdit.Tests
         }
 
         readonly List<string> mMessages = new List<string>();
+        Action<Form> mOtherDialog = f => f.Close();
 
         // Runs a step of the job while a timer hands each new Find dialog to the handler, records and closes each
         // message box and closes other dialogs (posted, because mono's timer does not tick again while its handler waits in a nested dialog).
@@ -56,7 +57,7 @@ namespace SeqEdit.Tests
                             if (f is FindDlg || f is FindInFilesDlg)
                                 dialogHandler(f);
                             else if (f.GetType().Name != "MessageBoxForm")
-                                f.Close(); // going to a comment shows it in the object's dialog
+                                mOtherDialog(f); // going to a comment shows it in the object's dialog
                             else
                             {
                                 var text = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -211,7 +212,8 @@ namespace SeqEdit.Tests
 
         // With no row selected find previous goes to the last result and find next to the first; both wrap at
         // the ends; each step goes to the result's location (Locals.Msg is focused in the variables view; the
-        // step's comment opens in its dialog, which closed without a change leaves the file unmodified).
+        // step's comment opens in its dialog, which closed without a change leaves the file unmodified; an attribute
+        // added there marks it modified and one Undo takes it back, issue 45).
         [Fact]
         public void FindNextAndPreviousWrapAtBothEndsAndGoToEachLocation()
         {
@@ -236,6 +238,14 @@ namespace SeqEdit.Tests
                 Assert.Equal("Msg", FocusedVariable(doc));
                 Assert.Empty(mMessages);
                 Assert.False(doc.FileHolder.IsModified);
+
+                mOtherDialog = f => { f.Controls.OfType<TextBox>().Last().Text = "Note"; f.AcceptButton.PerformClick(); };
+                Tool("FIND_NEXT");
+                PropertyObject step = file.GetSequence(0).GetStep(0, StepGroups.StepGroup_Main).AsPropertyObject();
+                Assert.True(step.Exists("Attributes.Note", 0));
+                Assert.True(doc.FileHolder.IsModified);
+                Tool("CommandKind_Edit_Undo");
+                Assert.False(step.Exists("Attributes.Note", 0));
             }
             finally
             {
@@ -327,7 +337,7 @@ namespace SeqEdit.Tests
         }
 
         // A value edited since the search is refused by replace (a warning, the value kept); after a new search the
-        // replace goes through, and one Undo restores the value.
+        // replace of both rows of the value goes through (issue 45), and one Undo restores the value.
         [Fact]
         public void ReplaceRefusesAValueEditedSinceTheSearchAndUndoRestoresAReplace()
         {
@@ -337,20 +347,21 @@ namespace SeqEdit.Tests
             {
                 Find("World", false, false);
                 Assert.Equal(1, Results.ItemCount);
-                Locals(file).SetValString("Msg", 0, "Hello World again");
+                Locals(file).SetValString("Msg", 0, "World to World");
                 Results.SelectItem(0, true);
-                ((TextBox)MainFormHarness.Get(pane1, "mReplaceTextCtrl")).Text = "Earth";
+                ((TextBox)MainFormHarness.Get(pane1, "mReplaceTextCtrl")).Text = "Sea";
                 Run(() => MainFormHarness.Call(pane1, "mReplaceTextBtn_Click", null, EventArgs.Empty));
                 Assert.Contains("REPLACE_FAILED", Assert.Single(mMessages));
-                Assert.Equal("Hello World again", Locals(file).GetValString("Msg", 0));
+                Assert.Equal("World to World", Locals(file).GetValString("Msg", 0));
 
                 Find("World", false, false);
                 Results.SelectItem(0, true);
+                Results.SelectItem(1, true);
                 Run(() => MainFormHarness.Call(pane1, "mReplaceTextBtn_Click", null, EventArgs.Empty));
                 Assert.Single(mMessages);
-                Assert.Equal("Hello Earth again", Locals(file).GetValString("Msg", 0));
+                Assert.Equal("Sea to Sea", Locals(file).GetValString("Msg", 0));
                 Tool("CommandKind_Edit_Undo");
-                Assert.Equal("Hello World again", Locals(file).GetValString("Msg", 0));
+                Assert.Equal("World to World", Locals(file).GetValString("Msg", 0));
             }
             finally
             {

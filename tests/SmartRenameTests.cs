@@ -260,7 +260,8 @@ namespace SeqEdit.Tests
         }
 
         // A bare "Count" in an expression is an unresolved reference: OK keeps the dialog open on the preview with it
-        // unticked; ticking it and OK again writes the qualified new name there too, and one Undo restores everything.
+        // unticked and both references of the other expression renamed; a new name in the open preview renames them
+        // again (issue 45); ticking it and OK again writes the qualified new name there too, and one Undo restores everything.
         [Fact]
         public void UnresolvedReferenceOpensThePreviewAndATickedOneIsRenamed()
         {
@@ -268,16 +269,21 @@ namespace SeqEdit.Tests
             Step other = MainForm.GetTSEngine().NewStep("", "Action");
             other.Precondition = "Count * 2 > 0";
             doc.SequenceFile.GetSequence(0).InsertStep(other, 1, StepGroups.StepGroup_Main);
+            step.Precondition = "Locals.Count * 2 > Locals.Count + Locals.Other";
             try
             {
                 bool? stayedOpen = null, unresolvedTicked = null;
+                string during = null;
                 SmartRename(doc, "Count", dlg =>
                 {
                     try
                     {
-                        Control<TextBox>(dlg, "mNewNameTextBox").Text = "Total";
+                        Control<TextBox>(dlg, "mNewNameTextBox").Text = "Counter";
                         Control<Button>(dlg, "mOKButton").PerformClick();
                         stayedOpen = dlg.Visible && dlg.DialogResult == DialogResult.None;
+                        during = step.Precondition;
+                        Control<TextBox>(dlg, "mNewNameTextBox").Text = "Cnt";
+                        Control<Button>(dlg, "mRefreshPreviewButton").PerformClick();
                         TreeNode unresolved = Control<TreeView>(dlg, "mReferenceTreeView").Nodes.Cast<TreeNode>().Single(n => n.Tag is NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType t && t == NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType.UnresolvedReferences);
                         unresolvedTicked = unresolved.Nodes[0].Checked;
                         unresolved.Nodes[0].Checked = true;
@@ -291,10 +297,11 @@ namespace SeqEdit.Tests
                 });
                 Assert.True(stayedOpen);
                 Assert.False(unresolvedTicked);
-                Assert.Equal(new[] { "Locals.Total > 0", "Locals.Total * 2 > 0" }, new[] { step.Precondition, other.Precondition });
+                Assert.Equal("Locals.Counter * 2 > Locals.Counter + Locals.Other", during);
+                Assert.Equal(new[] { "Locals.Cnt * 2 > Locals.Cnt + Locals.Other", "Locals.Cnt * 2 > 0" }, new[] { step.Precondition, other.Precondition });
                 Tool("CommandKind_Edit_Undo");
                 Assert.True(doc.SequenceFile.GetSequence(0).Locals.Exists("Count", 0));
-                Assert.Equal(new[] { "Locals.Count > 0", "Count * 2 > 0" }, new[] { step.Precondition, other.Precondition });
+                Assert.Equal(new[] { "Locals.Count * 2 > Locals.Count + Locals.Other", "Count * 2 > 0" }, new[] { step.Precondition, other.Precondition });
             }
             finally
             {

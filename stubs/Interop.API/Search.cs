@@ -13,6 +13,7 @@ namespace NationalInstruments.TestStand.Interop.API
     public partial class SearchMatch
     {
         internal PropertyObject mObject;
+        internal SearchResults mResults;
         internal PropertyObject mRoot;
         internal PropertyObjectFile mFile;
         internal int mElement;
@@ -63,7 +64,15 @@ namespace NationalInstruments.TestStand.Interop.API
         public void UpdateForReplace(string replacementText)
         {
             replacementText = replacementText ?? "";
-            mSource = SearchEngine.ElementText(mObject, mElement);
+            string before = mSource, now = SearchEngine.ElementText(mObject, mElement);
+            // The other matches in the same text take its new text; those after this one move by the change in length.
+            foreach (var m in mResults?.mMatches ?? new List<SearchMatch>())
+                if (m != this && m.mObject == mObject && m.mElement == mElement && m.mSource == before)
+                {
+                    if (m.mStart > mStart) m.mStart += replacementText.Length - mLength;
+                    m.mSource = now;
+                }
+            mSource = now;
             mLength = replacementText.Length;
         }
 
@@ -96,7 +105,11 @@ namespace NationalInstruments.TestStand.Interop.API
         }
 
         public void Cancel(bool waitForCompletion, bool processMessages) => mCancelled = true;
-        public void Add(SearchMatch match) => mMatches.Add(match);
+        public void Add(SearchMatch match)
+        {
+            match.mResults = this;
+            mMatches.Add(match);
+        }
     }
 
     internal static class SearchEngine
@@ -164,7 +177,7 @@ namespace NationalInstruments.TestStand.Interop.API
                     foreach (Match m in re.Matches(text))
                     {
                         if (m.Length == 0) continue;
-                        results.mMatches.Add(new SearchMatch
+                        results.Add(new SearchMatch
                         {
                             mObject = p, mRoot = root, mFile = file, mElement = el, mStart = m.Index, mLength = m.Length, mSource = text,
                             TypeCategoryOfMatch = category

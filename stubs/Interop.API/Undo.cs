@@ -206,7 +206,8 @@ namespace NationalInstruments.TestStand.Interop.API
             mEnded = true;
         }
 
-        public bool HaveEditsBeenMade => mAdded.Any(a => a.mParent != null) || mEdits.Any(e => !e.Live.IsEqualTo(e.Before, 0) || e.Live.Comment != e.Before.Comment || e.Live.mFlags != e.Before.mFlags);
+        public bool HaveEditsBeenMade => mAdded.Any(a => a.mParent != null) || mEdits.Any(e => !e.Live.IsEqualTo(e.Before, 0) || e.Live.Comment != e.Before.Comment || e.Live.mFlags != e.Before.mFlags
+            || e.Live.HasAttributes != e.Before.HasAttributes || e.Live.HasAttributes && !e.Live.mAttributes.IsEqualTo(e.Before.mAttributes, 0));
 
         public IUndoItem CreateAndPostUndoItem(int undoStackFlags, ApplicationSites site, object locationDetails = null)
         {
