@@ -25,6 +25,8 @@ namespace SeqEdit.Tests
             Func<string[]> rows = () => Enumerable.Range(0, list.Items.Count).Select(r => list.Items[r].SubItems[column].Text).ToArray();
             Action clickHeader = () => MainFormHarness.Call(pane, "mOutputListView_ColumnClick", list, new ColumnClickEventArgs(column));
             Engine engine = MainForm.GetTSEngine();
+            SequenceFileDocument doc = null;
+            ExecutionDocument exe = null;
             try
             {
                 foreach (string text in new[] { "Mid note", "Zeta note", "Alpha note" })
@@ -50,10 +52,22 @@ namespace SeqEdit.Tests
 
                 clickHeader();
                 Assert.Equal(new[] { "Mid note", "Zeta note", "Alpha note" }, rows());
+
+                // A message that a running step posts shows the posting thread's id in the Thread column.
+                doc = OpenFileWithSteps("Threads.seq");
+                Step say = engine.NewStep("", "MessagePopup");
+                say.SetValString("MessageExpr", 0, "\"Run note\"");
+                doc.SequenceFile.GetSequence(0).InsertStep(say, 0, StepGroups.StepGroup_Main);
+                doc.SequenceFile.Save("");
+                Click("CommandKind_RunCurrentSequence");
+                Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && rows().Contains("Run note"));
+                int thread = list.Columns.Cast<ColumnHeader>().ToList().FindIndex(c => c.Tag is int tag && tag == (int)OutputPaneCtrl.ColumnInfoIndex.Thread);
+                Assert.Equal(exe.mExecutionViewManager.Execution.ForegroundThread.Id.ToString(), list.Items[Array.IndexOf(rows(), "Run note")].SubItems[thread].Text);
             }
             finally
             {
                 clear.PerformClick();
+                CloseAll(exe, doc);
             }
         }
     }

@@ -40,14 +40,14 @@ namespace SeqEdit.Tests
             var menu = new ContextMenu();
             doc.VariablesViewControl.BuildContextMenu(menu, false);
             MenuItem insert = menu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Insert");
-            Assert.Empty(MainFormHarness.AnswerDialogs(() => insert.MenuItems.Cast<MenuItem>().First(m => m.Text == "Number").PerformClick()));
+            Assert.Empty(MainFormHarness.AnswerDialogs(() => insert.MenuItems.Cast<MenuItem>().First(m => m.Text == MainForm.RString("OBJECT TYPES", "Num")).PerformClick()));
 
-            Assert.Equal(PropertyValueTypes.Number, engine.Globals.GetPropertyObject("NewNumber", 0).Type.ValueType);
+            Assert.Equal(PropertyValueTypes.Number, engine.Globals.GetPropertyObject("New" + MainForm.RString("OBJECT TYPES", "Num"), 0).Type.ValueType);
             Assert.EndsWith(MainForm.RString("SEQEDIT_MISC", "MODIFIED_INDICATOR"), doc.Text);
 
             doc.Activate();
             Assert.Empty(Click("SAVE_CURRENT"));
-            Assert.Contains("NewNumber", File.ReadAllText(engine.GlobalsFile.Path));
+            Assert.Contains("New" + MainForm.RString("OBJECT TYPES", "Num"), File.ReadAllText(engine.GlobalsFile.Path));
             Assert.False(doc.Text.EndsWith(MainForm.RString("SEQEDIT_MISC", "MODIFIED_INDICATOR")));
             doc.Close();
         }
@@ -405,9 +405,9 @@ namespace SeqEdit.Tests
                 var menu = new ContextMenu();
                 doc.VariablesViewControl.BuildContextMenu(menu, false);
                 MenuItem insert = menu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Insert");
-                MainFormHarness.AnswerDialogs(() => insert.MenuItems.Cast<MenuItem>().First(m => m.Text == "String").PerformClick());
+                MainFormHarness.AnswerDialogs(() => insert.MenuItems.Cast<MenuItem>().First(m => m.Text == MainForm.RString("OBJECT TYPES", "Str")).PerformClick());
                 Assert.Equal(before, engine.Globals.GetNumSubProperties(""));
-                Assert.False(engine.Globals.Exists("NewString", 0));
+                Assert.False(engine.Globals.Exists("New" + MainForm.RString("OBJECT TYPES", "Str"), 0));
                 doc.Close();
             }
             finally

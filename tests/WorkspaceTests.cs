@@ -176,6 +176,19 @@ namespace SeqEdit.Tests
                 Select(Node());
                 Assert.Empty(Answer(() => MainFormHarness.Call(Pane, "OnAddProject", null, EventArgs.Empty), projPath));
                 Assert.Equal(new[] { "Alpha", "Zeta", "b.seq", "z.seq" }, Node("Proj.tpj").Nodes.Cast<UltraTreeNode>().Select(n => n.Text));
+
+                // A file the other workspace adds to the shared project is there when the first workspace opens again,
+                // and the first workspace's next save keeps it in the project file.
+                Select(Node("Proj.tpj"));
+                Assert.Empty(Answer(() => MainFormHarness.Call(Pane, "OnAddFilesToContainer", null, EventArgs.Empty), mPath));
+                Assert.Empty(Answer(() => Assert.True(Pane.FileHolder.Save())));
+                Click("CLOSE_WORKSPACE_FILE", null, "No");
+                Assert.Empty(Click("OPEN_WORKSPACE_FILE", wsPath));
+                Assert.Equal(new[] { "Alpha", "Zeta", "b.seq", "m.seq", "z.seq" }, Node("Proj.tpj").Nodes.Cast<UltraTreeNode>().Select(n => n.Text));
+                Select(Node("Proj.tpj"));
+                NewFolder("Beta");
+                Assert.Empty(Answer(() => Assert.True(Pane.FileHolder.Save())));
+                Assert.Contains("m.seq", File.ReadAllText(projPath));
             }
             finally
             {

@@ -104,6 +104,7 @@ namespace NationalInstruments.TestStand.Interop.API
             while (root?.mParent != null && root.mParent.mIsTypeDefinition) root = root.mParent;
             if (obj != null) loc.FillFromObject(obj, root);
             loc.TypeName = root?.Name ?? "";
+            loc.TypeCategory = root?.TypeCategory ?? TypeCategories.TypeCategory_N_A;
             mItems.Add(loc);
         }
 
@@ -152,6 +153,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 SelStart = selStart,
                 SelLength = Math.Max(0, selEnd - selStart),
                 ContextId = (sequenceContext as SequenceContext)?.Id ?? sequenceContext?.GetHashCode() ?? 0,
+                ThreadId = (sequenceContext as SequenceContext)?.Thread?.Id ?? 0,
                 ExecutionId = (sequenceContext as SequenceContext)?.Execution?.Id ?? 0,
                 ExecutionDisplayName = (sequenceContext as SequenceContext)?.Execution?.DisplayName ?? ""
             });

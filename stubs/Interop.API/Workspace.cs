@@ -73,11 +73,13 @@ namespace NationalInstruments.TestStand.Interop.API
                 {
                     mProjectFile = new PropertyObjectFile(PropertyObjectFileTypes.OTProjectFile) { Path = GetAbsolutePath() };
                     try { mProjectFile.ReadFile(TypeConflictHandlerTypes.TypeConflictHandler_UseExisting); } catch (COMException) { }
-                    // The file's root object holds the project's contents: an empty project takes what the file read,
-                    // and from then on the file and the project share one list, which the file writes.
+                    // The file's root object holds the project's contents: the project takes what the file read, in
+                    // place of the copy its workspace file kept, and from then on the file and the project share one
+                    // list, which the file writes.
                     var root = mProjectFile.Resolve("RootWorkspaceObject", 0, false) as WorkspaceObject;
                     if (root == null) mProjectFile.AddSub(root = new WorkspaceObject(WorkspaceObjectTypes.wsProject, "") { mName = "RootWorkspaceObject" }, -1);
-                    for (int i = 0, n = NumContainedObjects == 0 ? root.NumContainedObjects : 0; i < n; i++) InsertObject(root.GetContainedObject(i), i);
+                    else Contents.DeleteElements(0, NumContainedObjects, 0);
+                    for (int i = 0; i < root.NumContainedObjects; i++) InsertObject(root.GetContainedObject(i), i);
                     root.mSubs[root.mSubs.IndexOf(root.Contents)] = Contents;
                 }
                 return mProjectFile;

@@ -705,12 +705,6 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             for (int i = 0; i < symbols.Length; i++)
                 if (text.EndsWith(mEngine.GetResourceString("OBJECT TYPES", symbols[i], symbols[i], out found), StringComparison.Ordinal))
                     return types[i];
-            // Other texts name the type in words (the enum's names have aliases, so its ToString is no such word).
-            string[] words = { "Number", "String", "Boolean", "Reference", "Enum" };
-            PropertyValueTypes[] named = { PropertyValueTypes.Number, PropertyValueTypes.String, PropertyValueTypes.Boolean, PropertyValueTypes.ObjectReference, PropertyValueTypes.Enum };
-            for (int i = 0; i < words.Length; i++)
-                if (text.IndexOf(words[i], StringComparison.OrdinalIgnoreCase) >= 0)
-                    return named[i];
             return PropertyValueTypes.Container;
         }
 
@@ -985,9 +979,11 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             VariablesViewData data = FocusedData;
             contextMenu.MenuItems.Clear();
             var insert = new MenuItem("Insert");
-            foreach (string type in new[] { "Number", "String", "Boolean", "Container", "Object Reference" })
+            // The items are named by the engine's "OBJECT TYPES" strings, which the insertion reads the type from.
+            foreach (string symbol in new[] { "Num", "Str", "Bool", "Obj", "Ref" })
             {
-                var item = new MenuItem(type);
+                object found;
+                var item = new MenuItem(mEngine.GetResourceString("OBJECT TYPES", symbol, symbol, out found));
                 item.Click += (s, e) => CreateAndInsertProperty((MenuItem)s, false, false);
                 insert.MenuItems.Add(item);
             }
