@@ -220,12 +220,14 @@ namespace SeqEdit.Tests
                 Assert.Contains(newName, ChildNames(Child(view.Root, R("STEP_TYPES"))));
                 Assert.True(palette.IsModified);
 
-                // Insert > String (the engine's "OBJECT TYPES" name) on Custom Types makes a String type, and its row is selected.
+                // Insert > String (the engine's "OBJECT TYPES" name) on Custom Types makes a String type, and its row is selected with its name editor open.
                 Focus(view, Child(view.Root, R("CUSTOM_TYPES")));
                 Assert.Empty(MainFormHarness.AnswerDialogs(() => MenuEntry(view, MainForm.RString("OBJECT TYPES", "Str")).PerformClick()));
                 PropertyObject inserted = ((VariablesViewData)view.WndPropertyPanel.GetRowData(view.SelectedRows.FirstSelectedRow)).PropertyObject;
                 Assert.Equal(R("TYPE_DEFAULT_NAME") + "2", inserted.Name);
                 Assert.Equal(PropertyValueTypes.String, inserted.Type.ValueType);
+                Assert.Same(view.WndPropertyPanel.GetRowData(view.SelectedRows.FirstSelectedRow), view.WndPropertyPanel.ActiveInputWindow?.RowData);
+                view.WndPropertyPanel.EndEditing(false);
 
                 Focus(view, Child(view.Root, R("STD_TYPES")));
                 MenuItem insertStd = MenuEntry(view, R("INSERT_STD_TYPE"));

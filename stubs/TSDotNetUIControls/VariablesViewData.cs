@@ -98,9 +98,10 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             get { return PropertyObject == null ? PropertyValueTypes.Container : PropertyObject.Type.ValueType; }
         }
 
+        // A root type definition is an object of its own type, whatever its value type.
         public bool IsObject
         {
-            get { return PropertyObject != null && PropertyObject.IsObject && !IsArray; }
+            get { return PropertyObject != null && (PropertyObject.IsObject || PropertyObject.IsRootTypeDefinition) && !IsArray; }
         }
 
         public bool IsArray
