@@ -762,7 +762,16 @@ namespace SeqEdit.Tests
                 Assert.NotNull(exe);
                 var panel = view.WndPropertyPanel;
                 int line = Enumerable.Range(0, panel.GetNumberOfLines()).Single(r => ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)panel.GetRowData(r)).IsInsertionLine);
-                Assert.True(panel.GetRowData(line).SetStringValue(CellArgs(panel, line, 0), expression));
+                // Typed as the user types: the first key opens the editor, the rest goes to the box it focuses, Enter commits.
+                Click("VIEW_WATCH_PANE");
+                System.Drawing.Rectangle cell = panel.GetCellBounds(line, 0);
+                MainFormHarness.Call(panel, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 4, cell.Y + 4, 0));
+                MainFormHarness.Call(panel, "OnKeyPress", new KeyPressEventArgs(expression[0]));
+                Control box = mForm;
+                while (box is ContainerControl container && container.ActiveControl != null)
+                    box = container.ActiveControl;
+                ((TextBox)box).SelectedText = expression.Substring(1);
+                MainFormHarness.Call(box, "OnKeyDown", new KeyEventArgs(Keys.Enter));
                 Assert.Equal("10", WatchCell(view, expression, 1, out color));
 
                 view.WndPropertyPanel.SelectSingleRow(WatchRow(view, expression));

@@ -35,9 +35,9 @@ namespace SeqEdit.Tests
             Application.DoEvents();
         }
 
-        // A file whose MainSequence holds the sweep loop "Sweep" over Locals.V (3.3, 5, 12) and Locals.Mode ("low",
-        // "high"), its body "Body" (whose status tells the values it ran with), its End and then "After".
-        SequenceFileDocument OpenSweepFile(out Step sweep)
+        // A file whose MainSequence holds the sweep loop "Sweep" over Locals.V (or the variable given) (3.3, 5, 12) and
+        // Locals.Mode ("low", "high"), its body "Body" (whose status tells the values it ran with), its End and then "After".
+        SequenceFileDocument OpenSweepFile(out Step sweep, string variable = "Locals.V")
         {
             Engine engine = MainForm.GetTSEngine();
             SequenceFile file = engine.NewSequenceFile();
@@ -46,7 +46,7 @@ namespace SeqEdit.Tests
             main.Locals.NewSubProperty("Mode", PropertyValueTypes.String, false, "", 0);
             PropertyObject parameters = StepDocuments.AddStep(engine, main, "", "SweepLoop", "Sweep").AsPropertyObject().GetPropertyObject("SweepParameters", 0);
             parameters.SetNumElements(2, 0);
-            string[][] values = { new[] { "Locals.V", "3.3, 5, 12" }, new[] { "Locals.Mode", "\"low\", \"high\"" } };
+            string[][] values = { new[] { variable, "3.3, 5, 12" }, new[] { "Locals.Mode", "\"low\", \"high\"" } };
             for (int i = 0; i < 2; i++)
             {
                 parameters.GetPropertyObjectByOffset(i, 0).SetValString("Variable", PropertyObject.OptInsertIfMissing, values[i][0]);
@@ -188,9 +188,31 @@ namespace SeqEdit.Tests
             }
         }
 
+        // A sweep parameter whose variable does not exist is the sweep step's error: its body does not run, the run goes on.
+        [Fact]
+        public void AnUnknownSweepVariableIsTheSweepStepsError()
+        {
+            SequenceFileDocument doc = OpenSweepFile(out _, "Locals.Vx");
+            Execution exec = null;
+            try
+            {
+                exec = Run(doc);
+                string report = exec.Report.GetText();
+                Assert.Contains("MainSequence / Main / Sweep: Error (", report);
+                Assert.DoesNotContain("/ Body: ", report);
+                Assert.Contains("MainSequence / Main / After: Done", report);
+            }
+            finally
+            {
+                if (exec != null)
+                    CloseExecution(exec);
+                CloseFile(doc);
+            }
+        }
+
         // A second run of the sweep (the first one's window kept open) gets a table of its own (the first is renamed to
         // tell them apart); closing the executions takes their tables away while the file stays open, and the pane shows
-        // the edit-time table again.
+        // the edit-time table again, which follows later edits.
         [Fact]
         public void SecondRunKeepsItsOwnTableAndClosingTheExecutionRemovesItsTables()
         {
@@ -218,6 +240,9 @@ namespace SeqEdit.Tests
                 first = second = null;
                 Assert.Same(pane, Pane(doc, sweep));
                 Assert.Equal(new[] { names[0] }, Tables(pane).Keys.ToArray());
+                // The edit-time table follows edits again.
+                EditCell(SweepTab(doc).SweepParametersUserControl, 1, 1, "\"low\"");
+                Assert.Equal(new[] { "1 3.3 \"low\"", "2 5 \"low\"", "3 12 \"low\"" }, Tables(pane)[names[0]]);
             }
             finally
             {

@@ -140,7 +140,7 @@ namespace DragonNet
             mTextBox.Multiline = EditorArgs.Multiline;
             mTextBox.Dock = DockStyle.Fill;
             mTextBox.KeyDown += OnTextKeyDown;
-            mTextBox.Leave += (s, e) => { if (IsEditing) RequestEndEdit(true); };
+            Leave += (s, e) => { if (IsEditing) RequestEndEdit(true); };
             Controls.Add(mTextBox);
             int buttons = elements != null ? Math.Max(0, Math.Min(elements.Buttons, 4)) : 0;
             for (int i = buttons - 1; i >= 0; i--)
@@ -156,7 +156,7 @@ namespace DragonNet
 
         public TIWEditorArgs EditorArgs { get; private set; }
         public TIWElementArgs Elements { get; private set; }
-        public TextBox TextBox { get { return mTextBox; } }
+        public virtual TextBox TextBox { get { return mTextBox; } }
         public override string Text { get { return mTextBox.Text; } set { mTextBox.Text = value; } }
 
         public override void LoadValue()

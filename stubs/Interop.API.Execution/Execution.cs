@@ -363,7 +363,7 @@ namespace NationalInstruments.TestStand.Interop.API
         }
 
         // Runs the steps from up to (not including) to of a step group; a sweep loop runs the steps up to its End once
-        // for each combination of its parameters' values.
+        // for each combination of its parameters' values, and its result is reported once they have run.
         private string RunSteps(SequenceContext ctx, Sequence seq, StepGroups group, int from, int to, InteractiveArgs interactive)
         {
             string status = "Passed";
@@ -379,24 +379,25 @@ namespace NationalInstruments.TestStand.Interop.API
                 if (Execution.IsKilled || (!cleanup && Execution.IsTerminating)) break;
                 ctx.LastError = "";
                 string stepStatus = RunStep(ctx, step);
-                ctx.NumStepsExecuted++;
-                Execution.Report.AddResult(ctx, step, stepStatus);
-                status = Worse(status, stepStatus);
-                Execution.Trace(ctx);
                 if (SweepLoops.IsSweepLoop(step))
                 {
                     int end = SweepLoops.BlockEnd(seq, group, i, to);
                     if (stepStatus != "Skipped" && stepStatus != "Error")
-                        status = Worse(status, RunSweep(ctx, step, seq, group, i + 1, end, interactive));
+                        status = Worse(status, RunSweep(ctx, step, seq, group, i + 1, end, interactive, ref stepStatus));
                     i = end - 1;
                 }
+                ctx.NumStepsExecuted++;
+                Execution.Report.AddResult(ctx, step, stepStatus);
+                status = Worse(status, stepStatus);
+                Execution.Trace(ctx);
             }
             return status;
         }
 
         // The sweep tells the UI of its number of iterations (while the context is still at the sweep step, so the UI
-        // finds it), then for each combination sets the variables, runs the body and reports the values it ran with.
-        private string RunSweep(SequenceContext ctx, Step sweep, Sequence seq, StepGroups group, int from, int to, InteractiveArgs interactive)
+        // finds it), then for each combination sets the variables, runs the body and reports the values it ran with; a
+        // variable that cannot be set ends the loop with the sweep step in error. The context ends at the sweep step.
+        private string RunSweep(SequenceContext ctx, Step sweep, Sequence seq, StepGroups group, int from, int to, InteractiveArgs interactive, ref string sweepStatus)
         {
             List<KeyValuePair<string, string[]>> parameters = SweepLoops.Parameters(sweep);
             List<string[]> vectors = SweepLoops.Combinations(parameters);
@@ -406,12 +407,22 @@ namespace NationalInstruments.TestStand.Interop.API
             foreach (string[] vector in vectors)
             {
                 if (Execution.IsKilled || (group != StepGroups.StepGroup_Cleanup && Execution.IsTerminating)) break;
-                for (int p = 0; p < vector.Length; p++)
-                    ExpressionEvaluator.Evaluate(parameters[p].Key + " = (" + vector[p] + ")", ctx);
+                try
+                {
+                    for (int p = 0; p < vector.Length; p++)
+                        ExpressionEvaluator.Evaluate(parameters[p].Key + " = (" + vector[p] + ")", ctx);
+                }
+                catch (Exception e)
+                {
+                    ctx.LastError = e.Message;
+                    sweepStatus = "Error";
+                    break;
+                }
                 status = Worse(status, RunSteps(ctx, seq, group, from, to, interactive));
                 Execution.Engine.PostUIMessage(Execution, this, UIMessageCodes.UIMsg_SweepExecutionIterationComplete, 0,
                     id + Engine.SweepMessageDelimiter + string.Join(Engine.SweepMessageDelimiter, vector), null, false);
             }
+            ctx.SetCurrentStep(sweep, from - 1, group);
             return status;
         }
 

@@ -714,6 +714,7 @@ namespace NationalInstruments.TestStand.Interop.UI
         {
             mBox = new TextBox { Dock = DockStyle.Fill, BorderStyle = BorderStyle.None };
             mBox.TextChanged += (s, e) => Change?.Invoke(this, EventArgs.Empty);
+            mBox.KeyDown += (s, e) => OnKeyDown(e);
             mBox.Leave += (s, e) => { if (ErrorCheck == ErrorCheck.TS_ErrorCheck_OnFocusLost) CheckForErrors(); };
             Strip = new ToolStrip { Dock = DockStyle.Right, GripStyle = ToolStripGripStyle.Hidden, AutoSize = true, Visible = false };
             Controls.Add(mBox);

@@ -168,7 +168,6 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         private readonly Dictionary<string, int> mDisplayNameToExecutionId = new Dictionary<string, int>();
         private IEditManager mEditManager;
         private ParametricSweepParametersUserControl mParametersControl;
-        private bool mShowEditTimeTable = true;
         private bool mExportEnabledForExecutionView;
 
         public SweepLoopTableControl()
@@ -245,8 +244,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
 
         private void ParametersControl_ElementsChanged(object sender, EventArgs e)
         {
-            if (mShowEditTimeTable)
-                StartGeneratingEditTimeData(null, null, null);
+            StartGeneratingEditTimeData(null, null, null);
         }
 
         public void OnFinishingAddingDynamicPane()
@@ -261,7 +259,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             mEditTimeList.Enabled = SweepLoopStep != null && (mEditManager == null || !mEditManager.ReadOnly);
             if (SweepLoopStep == null)
                 mEditTimeList.Items.Clear();
-            else if (mShowEditTimeTable)
+            else
                 StartGeneratingEditTimeData(null, null, null);
             UpdateExportButton();
         }
@@ -271,7 +269,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             StartGeneratingEditTimeData(null, null, null);
         }
 
-        // Shows an execution's table, or (false) stops showing the edit-time values until they are generated again.
+        // Shows an execution's table, or (false) the edit-time table.
         public void DisplayTestVectorTable(bool shouldDisplayExecutionViewTab, string executionName)
         {
             if (shouldDisplayExecutionViewTab)
@@ -281,10 +279,7 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
                     mTabs.SelectedTab = page;
             }
             else
-            {
-                mShowEditTimeTable = false;
                 mTabs.SelectedTab = mEditTimePage;
-            }
             UpdateExportButton();
         }
 
@@ -292,7 +287,6 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         // record's or the step's sweep parameters.
         public void StartGeneratingEditTimeData(PropertyObject record, ParameterizedInputRecordStream inputStream, int[] selectItems)
         {
-            mShowEditTimeTable = true;
             mEditTimeList.BeginUpdate();
             try
             {
