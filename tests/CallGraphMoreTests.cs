@@ -25,8 +25,10 @@ namespace SeqEdit.Tests
             Call(sub1, Path("graph5-b.seq"), "Sub2");
             Call(sub1, null, "NoSuch");
             ((SequenceCallModule)Call(sub1, null, "Locals.Target").Module).SpecifyByExpression = true;
-            a.Save(Path("graph5-a.seq"));
-            SequenceFileDocument fileDoc = mForm.OpenSequenceFileDoc(Path("graph5-a.seq")), bDoc = null;
+            // Not over WriteFiles' a.seq: the engine opens a file saved under a path from memory, and whether that earlier one
+            // is still held there is up to the garbage collector.
+            a.Save(Path("graph5-sub1.seq"));
+            SequenceFileDocument fileDoc = mForm.OpenSequenceFileDoc(Path("graph5-sub1.seq")), bDoc = null;
             fileDoc.SelectNewActiveSequence(fileDoc.SequenceFile.GetSequenceByName("Sub1"));
             SequenceCallGraphDocument graphDoc = ShowHierarchy(fileDoc, "DISPLAY_HIERARCHY_FOR_SEQUENCE"), fromNode = null;
             try
