@@ -587,6 +587,8 @@ namespace SeqEdit
         {
             windowListPaneCtrl.UpdateOnMDIWindowClosed(mdiChild);
             mAnalyzerPane.NotifyMDIWindowClosed(mdiChild);
+            // Mono raises no MdiChildActivate for the child (or none) that takes the place of a closed or hidden one.
+            MainForm_MdiChildActivate(this, EventArgs.Empty);
         }
     }
 }

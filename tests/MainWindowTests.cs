@@ -71,8 +71,9 @@ namespace SeqEdit.Tests
             return new SeqEditOptionsDlg((LayoutManager)MainFormHarness.Get(mForm, "mLayoutManager"), (ConfigFile)MainFormHarness.Get(mForm, "mConfigFile"));
         }
 
-        // SEQEDIT_OPTIONS_DLG: changes on the General tab, confirmed with OK, are written and read back the same; the
-        // tabbed windows option changed on the UI Configuration tab stays as OK leaves it.
+        // SEQEDIT_OPTIONS_DLG: changes on the General tab, made after loading a layout and confirmed with OK, are the
+        // editor's and are written and read back the same; the tabbed windows option changed on the UI Configuration
+        // tab stays as OK leaves it.
         [Fact]
         public void OptionsDialogOkWritesTheConfigurationThatReadsBackTheSame()
         {
@@ -82,6 +83,9 @@ namespace SeqEdit.Tests
             bool tabbed = mForm.UseTabbedMDIMode;
             WhenOpen(f => f is SeqEditOptionsDlg, f =>
             {
+                ((TextBox)MainFormHarness.Get(f, "saveLayoutNameTextBox")).Text = "OptionsLayout";
+                MainFormHarness.Call(f, "saveLayoutBtn_Click", null, EventArgs.Empty);
+                MainFormHarness.Call(f, "loadLayoutBtn_Click", null, EventArgs.Empty);
                 ((NumericUpDown)MainFormHarness.Get(f, "mSequenceFileMRUMaxSize")).Value = 7;
                 ((CheckBox)MainFormHarness.Get(f, "mMakeStepNamesUniqueCheckbox")).Checked = !oldUnique;
                 ((Infragistics.Win.UltraWinEditors.UltraCheckEditor)MainFormHarness.Get(f, "tabbedMDICheckbox")).Checked = !tabbed;
@@ -91,6 +95,7 @@ namespace SeqEdit.Tests
             try
             {
                 Assert.Equal(!tabbed, mForm.UseTabbedMDIMode);
+                Assert.Equal(!oldUnique, ((ConfigFile)MainFormHarness.Get(mForm, "mConfigFile")).MakeStepNamesUnique);
                 mForm.mApplicationManager.ReloadConfigFile();
                 var reread = new ConfigFile(mForm.mApplicationManager.ConfigFile);
                 Assert.Equal(7, reread.SequenceFileMaxMRUListSize);
@@ -98,6 +103,7 @@ namespace SeqEdit.Tests
             }
             finally
             {
+                File.Delete(Path.Combine(mForm.Engine.ConfigDirectory, "SeqEdit", "layout_OptionsLayout.bin"));
                 mForm.UseTabbedMDIMode = tabbed;
                 config = new ConfigFile(mForm.mApplicationManager.ConfigFile);
                 MainFormHarness.Set(mForm, "mConfigFile", config);

@@ -51,9 +51,9 @@ namespace SeqEdit.Tests
             return new[] { parts[1], parts[3], parts[4] };
         }
 
-        // With one file open a file dialog picks the other file; with two open, the selection dialog lists the other
-        // one. The differ gets the chosen file first and the active file second. A modified active file is offered for
-        // saving first: Cancel diffs nothing, Yes saves it and diffs the saved file.
+        // With one file open a file dialog picks the other file (one that is not XML differs); with two open, the
+        // selection dialog lists the other one. The differ gets the chosen file first and the active file second. A
+        // modified active file is offered for saving first: Cancel diffs nothing, Yes saves it and diffs the saved file.
         [Fact]
         public void DiffWithAnotherFileHandsTheChosenFileAndTheActiveFileToTheDiffer()
         {
@@ -69,6 +69,10 @@ namespace SeqEdit.Tests
                 SequenceFileDocument doc1 = ActiveDocument;
                 Click("DIFF_SEQUENCE_FILE_WITH", second);
                 Assert.Equal(new[] { second, first, ": differ" }, DifferReport(log, 1));
+                string junk = Path.Combine(MainFormHarness.EngineFolder, "junk.seq");
+                File.WriteAllText(junk, "not a sequence file");
+                Click("DIFF_SEQUENCE_FILE_WITH", junk);
+                Assert.Equal(new[] { junk, first, ": differ" }, DifferReport(log, 2));
 
                 Click("FILE_OPEN", second);
                 doc1.Activate();
@@ -80,8 +84,8 @@ namespace SeqEdit.Tests
 
                 Click("DIFF_SEQUENCE_FILE_WITH", "OK", "Yes");
                 Assert.True(FileHasStep(first, "Action"));
-                Assert.Equal(new[] { second, first, ": differ" }, DifferReport(log, 2));
-                Assert.Equal(2, File.ReadAllLines(log).Length);
+                Assert.Equal(new[] { second, first, ": differ" }, DifferReport(log, 3));
+                Assert.Equal(3, File.ReadAllLines(log).Length);
             }
             finally
             {

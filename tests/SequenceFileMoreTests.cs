@@ -229,6 +229,14 @@ namespace SeqEdit.Tests
                 Click("NAV_FORWARD");
                 Assert.Same(callee, ActiveDocument);
 
+                // A followed file, edited, asks to save when closed; No leaves the disk file as it is, and it is read
+                // from there when the call is followed again.
+                InsertFromPalette("Action");
+                Click("FILE_CLOSE", "No");
+                Assert.Equal("PROMPT_SAVE_CHANGES", mMessages.Last());
+                DoubleClickStep(caller, "Call Target");
+                Assert.DoesNotContain("Action", StepRows(ActiveDocument));
+
                 Click("FILE_CLOSE");
                 caller.Activate();
                 Click("FILE_CLOSE");

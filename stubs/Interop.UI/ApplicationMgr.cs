@@ -114,7 +114,15 @@ namespace NationalInstruments.TestStand.Interop.UI
             foreach (string configurations in new[] { "TSUIConfig.FileStepListConfigurations", "TSUIConfig.ExecutionStepListConfigurations" })
                 if (!file.Data.Exists(configurations, 0))
                     file.Data.NewSubProperty(configurations, PropertyValueTypes.PropValType_Container, false, "", (int)PropertyOptions.PropOption_InsertIfMissing);
-            mConfigFile = file;
+            if (mConfigFile == null)
+            {
+                mConfigFile = file;
+                return;
+            }
+            // Read again, the configuration goes into the file object handed out before, which the editor keeps.
+            mConfigFile.CopyFrom(file);
+            mConfigFile.mData = null;
+            mConfigFile.MarkLoaded();
         }
 
         public void AddCommandLineArgumentsHelp(string usage, string paramHelp, string reserved)
@@ -263,7 +271,7 @@ namespace NationalInstruments.TestStand.Interop.UI
 
         public bool CloseSequenceFile(SequenceFile file)
         {
-            if (file == null || !mFiles.Contains(file)) return true;
+            if (file == null) return true;
             var query = new _ApplicationMgrEvents_QueryCloseSequenceFileEvent(file, false);
             QueryCloseSequenceFile?.Invoke(this, query);
             if (query.cancel) return false;

@@ -68,11 +68,18 @@ namespace NationalInstruments.TestStand.FileDiffer
         }
 
         // A file's content as compared: the id of the editor's file that a temporary copy records (an attribute of its
-        // data) tells where the copy came from and is no difference.
+        // data) tells where the copy came from and is no difference; a file that is not XML is compared as its text.
         static string Content(string path)
         {
             var doc = new XmlDocument();
-            doc.Load(path);
+            try
+            {
+                doc.Load(path);
+            }
+            catch (XmlException)
+            {
+                return File.ReadAllText(path);
+            }
             foreach (XmlNode id in doc.SelectNodes("//Attributes/Prop[@name='NI_TS_UNSAVED_FILE_ID']").Cast<XmlNode>().ToList())
             {
                 XmlNode attributes = id.ParentNode;
