@@ -87,13 +87,15 @@ namespace SeqEdit.Tests
             Application.DoEvents();
         }
 
-        // Types a value into a cell of the sweep parameters (column 0 the variable, 1 the values) as the user does.
+        // Types a value into an idle cell of the sweep parameters (column 0 the variable, 1 the values) as the user does: the
+        // first key opens the editor, the rest goes to its text box.
         static void EditCell(ParametricSweepParametersUserControl parameters, int row, int column, string value)
         {
             PropertyPanelControl panel = parameters.PropertyPanelControl;
-            Assert.True(panel.StartEditing(row, column));
+            panel.SetFocusCell(row, column);
+            MainFormHarness.Call(panel, "OnKeyPress", new KeyPressEventArgs(value[0]));
             Control editor = ((PropertyPanelInputWindow)panel.ActiveInputWindow).Editor;
-            Assert.True(editor is TSExprTextBox expr ? expr.SetControlValue(value) : ((TSTextBox)editor).SetControlValue(value));
+            (editor as TextBox ?? editor.Controls.OfType<TextBox>().Single()).SelectedText = value.Substring(1);
             panel.EndEditing(true);
             Application.DoEvents();
         }

@@ -576,10 +576,17 @@ namespace DragonNet.WndPropertyPanel
                 return;
             TIWMsg msg = new TIWMsg { Kind = kind, Panel = this, Data = d, Row = row, ColumnID = Columns[columnIndex].Id, Key = key, Char = ch, Location = location };
             d.MessageItem(ref msg);
-            if (msg.StartEditing && StartEditing(row, columnIndex) && kind == TIWMsgKind.Char && mEditor is TextInputWindow t && !t.TextBox.ReadOnly)
+            // A typed key that opened the editor is its first character, in the text box the editor has focused.
+            if (msg.StartEditing && StartEditing(row, columnIndex) && kind == TIWMsgKind.Char)
             {
-                t.TextBox.Text = ch.ToString();
-                t.TextBox.SelectionStart = 1;
+                Control c = mEditor;
+                while (c is ContainerControl cc && cc.ActiveControl != null)
+                    c = cc.ActiveControl;
+                if (c is TextBoxBase t && !t.ReadOnly)
+                {
+                    t.Text = ch.ToString();
+                    t.SelectionStart = 1;
+                }
             }
         }
 
