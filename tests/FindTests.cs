@@ -132,7 +132,8 @@ namespace SeqEdit.Tests
 
         // "World" in string values finds Locals.Msg only; with comments also the step's comment; with Match case
         // "world" finds nothing; "Gree" with names finds the step's name. The results show in Find Results 1; find next walks them and wraps; replacing
-        // the text of the value's match with "Earth" gives "Hello Earth".
+        // the text of the value's match with the shorter "Sea" is undone, the row then replaced with "Earth" gives "Hello Earth";
+        // a shorter Replace Value is undone too (issue 52).
         [Fact]
         public void FindListsMatchesInFindResults1AndReplaceEditsTheValue()
         {
@@ -163,11 +164,23 @@ namespace SeqEdit.Tests
                 Assert.Equal(1, Results.ItemCount);
                 Assert.Contains("Locals.Msg", string.Concat(Results.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(i => i.Text)));
 
-                Results.SelectItem(0, true);
-                ((TextBox)MainFormHarness.Get(pane1, "mReplaceTextCtrl")).Text = "Earth";
-                Run(() => MainFormHarness.Call(pane1, "mReplaceTextBtn_Click", null, EventArgs.Empty));
-                Assert.Empty(mMessages);
+                var replace = (TextBox)MainFormHarness.Get(pane1, "mReplaceTextCtrl");
+                Action<string, string> replaceWith = (text, handler) =>
+                {
+                    Results.SelectItem(0, true);
+                    replace.Text = text;
+                    Run(() => MainFormHarness.Call(pane1, handler, null, EventArgs.Empty));
+                };
+                replaceWith("Sea", "mReplaceTextBtn_Click");
+                Tool("CommandKind_Edit_Undo");
+                Assert.Equal("Hello World", file.GetSequence(0).Locals.GetValString("Msg", 0));
+                replaceWith("Earth", "mReplaceTextBtn_Click");
                 Assert.Equal("Hello Earth", file.GetSequence(0).Locals.GetValString("Msg", 0));
+                replaceWith("Hi", "mReplaceValueBtn_Click");
+                Assert.Equal("Hi", file.GetSequence(0).Locals.GetValString("Msg", 0));
+                Tool("CommandKind_Edit_Undo");
+                Assert.Equal("Hello Earth", file.GetSequence(0).Locals.GetValString("Msg", 0));
+                Assert.Empty(mMessages);
             }
             finally
             {

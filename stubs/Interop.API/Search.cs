@@ -64,7 +64,8 @@ namespace NationalInstruments.TestStand.Interop.API
         public void UpdateForReplace(string replacementText)
         {
             replacementText = replacementText ?? "";
-            string before = mSource, now = SearchEngine.ElementText(mObject, mElement);
+            // The match's own text with the replacement in place of the match (an undo updates the match before the value is put back).
+            string before = mSource, now = mSource.Substring(0, mStart) + replacementText + mSource.Substring(mStart + mLength);
             // The other matches in the same text take its new text; those after this one move by the change in length.
             foreach (var m in mResults?.mMatches ?? new List<SearchMatch>())
                 if (m != this && m.mObject == mObject && m.mElement == mElement && m.mSource == before)
@@ -78,7 +79,7 @@ namespace NationalInstruments.TestStand.Interop.API
 
         public void UpdateForReplaceValue(string newValue)
         {
-            mSource = SearchEngine.ElementText(mObject, mElement);
+            mSource = newValue ?? "";
             mStart = 0;
             mLength = (newValue ?? "").Length;
         }
