@@ -77,11 +77,7 @@ namespace SeqEdit
 			this.SuspendLayout();
 
 			// Mono does not raise VisibleChanged for the Hide of a closing MDI child: the parent is told of the close here.
-			if (mVisibleNotified && MdiParent != null)
-			{
-				mVisibleNotified = false;
-				((MainForm)MdiParent).MdiChildWindowClosed(this);
-			}
+			NotifyParentOfVisible(false);
             
 			// This prevents crash related to IsMdiChild on a de-allocated object.
 			this.MdiParent = null;
@@ -613,11 +609,17 @@ namespace SeqEdit
 		{
       // Open and close notifications go to the parent only for MDI children, and they follow every
       // change in visibility.
-      // Mono raises VisibleChanged more than once for one Show, so only a real change is passed on.
-      if(MdiParent != null && this.Visible != mVisibleNotified)
+      NotifyParentOfVisible(this.Visible);
+		}
+
+		// Mono raises VisibleChanged more than once for one Show, so only a real change is passed on; where Mono raises
+		// none (the Hide of a closing or cached MDI child, the Show of a reused one) the caller tells the parent itself.
+		protected void NotifyParentOfVisible(bool visible)
+		{
+      if(MdiParent != null && visible != mVisibleNotified)
       {
-        mVisibleNotified = this.Visible;
-        if(this.Visible == true)
+        mVisibleNotified = visible;
+        if(visible == true)
 					((MainForm) MdiParent).MdiChildWindowOpened(this);
         else
           ((MainForm) MdiParent).MdiChildWindowClosed(this);

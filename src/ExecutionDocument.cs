@@ -485,6 +485,7 @@ namespace SeqEdit
             // The handlers are added last so they do not fire for the pane clearing and re-docking
             // done above.
             this.AddStandardDocumentBaseDockManagerEventHandlers();   // Removed before caching for reuse, added back here.
+            NotifyParentOfVisible(true);    // Listed again: the caller shows the form next.
         }
         #endregion
 
@@ -1248,6 +1249,7 @@ namespace SeqEdit
                     // calls ResumeLayout first, so the SuspendLayout here must stay paired with
                     // it.
                     Hide();
+                    NotifyParentOfVisible(false);
                     SuspendLayout();
                     this.MdiParent = null;
                     // The form is now unreachable except through the cache, so a deferred

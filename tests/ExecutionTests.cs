@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinExplorerBar;
 using Infragistics.Win.UltraWinToolbars;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.AdapterAPI;
@@ -381,9 +382,9 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Run Selected Steps runs only the selected step; its window, once closed, is kept hidden in the cache and
-        // reused for the next run, here the process model's first entry point (RUN_FIRST_EXE_ENTRYPT), which calls
-        // the file's MainSequence; RUN_SECOND_EXE_ENTRYPT runs the second entry point.
+        // Run Selected Steps runs only the selected step; its window, once closed, leaves the window list and is kept
+        // hidden in the cache and reused (and listed again) for the next run, here the process model's first entry point
+        // (RUN_FIRST_EXE_ENTRYPT), which calls the file's MainSequence; RUN_SECOND_EXE_ENTRYPT runs the second entry point.
         [Fact]
         public void RunSelectedStepsAndEntryPointsReuseTheClosedExecutionWindow()
         {
@@ -422,6 +423,9 @@ namespace SeqEdit.Tests
                 Application.DoEvents();
                 Assert.False(exe.IsDisposed || exe.Visible);
                 Assert.True(ExecutionDocument.NumDocumentsCached > 0);
+                object pane = MainFormHarness.Get(mForm, "windowListPaneCtrl");
+                var executions = ((UltraExplorerBar)MainFormHarness.Get(pane, "mExplorerBar")).Groups["EXECUTIONS"].Items;
+                Assert.DoesNotContain(executions.Cast<UltraExplorerBarItem>(), i => i.Tag == exe);
 
                 BringToFront(doc);
                 Click("RUN_FIRST_EXE_ENTRYPT");
@@ -432,6 +436,11 @@ namespace SeqEdit.Tests
                 Assert.Contains("Test UUTs / Main / Call MainSequence: Passed", report);
                 Assert.Contains("MainSequence / Main / A: Done", report);
                 Assert.Contains("MainSequence / Main / C: Done", report);
+                // A click on the reused window's entry activates it.
+                BringToFront(doc);
+                MainFormHarness.Call(pane, "mExplorerBar_ItemClick", null, new ItemEventArgs(executions.Cast<UltraExplorerBarItem>().Single(i => i.Tag == reused)));
+                Pump(() => mForm.ActiveMdiChild == reused, 5);
+                Assert.Same(reused, mForm.ActiveMdiChild);
 
                 Pump(() => DebugTool(reused, "RESTART_EXECUTION").Caption == "Restart", 5);
                 BringToFront(doc);
