@@ -156,7 +156,7 @@ namespace DragonNet
 
         public TIWEditorArgs EditorArgs { get; private set; }
         public TIWElementArgs Elements { get; private set; }
-        public virtual TextBox TextBox { get { return mTextBox; } }
+        public TextBox TextBox { get { return mTextBox; } }
         public override string Text { get { return mTextBox.Text; } set { mTextBox.Text = value; } }
 
         public override void LoadValue()

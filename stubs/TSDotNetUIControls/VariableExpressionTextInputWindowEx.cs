@@ -27,12 +27,6 @@ namespace NationalInstruments.TestStand.TSDotNetControls
             get { return mEdit; }
         }
 
-        // The box the user types into (the panel puts the key that opens the editor there).
-        public override TextBox TextBox
-        {
-            get { return (TextBox)mEdit.Inner; }
-        }
-
         public override void LoadValue()
         {
             base.LoadValue();
