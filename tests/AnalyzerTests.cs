@@ -46,8 +46,9 @@ namespace SeqEdit.Tests
         static List<string> Answer(Action action, string path = null, string answer = "OK") => MainFormHarness.AnswerDialogs(action, answer, path);
 
         // Opens the file, runs ANALYZER_START_ANALYSIS on it and waits for the analysis to end; returns the rows of the
-        // analyzer pane's tab for the file (severity, message, file, sequence, step, rule).
-        ListViewItem[] Analyze(SequenceFile file, string name)
+        // analyzer pane's tab for the file (severity, message, file, sequence, step, rule); then runs open on the list and
+        // the file's window before the window is closed.
+        ListViewItem[] Analyze(SequenceFile file, string name, Action<ListView, SequenceFileDocument> open = null)
         {
             file.Save(Path(name));
             SequenceFileDocument doc = mForm.OpenSequenceFileDoc(Path(name));
@@ -65,6 +66,7 @@ namespace SeqEdit.Tests
                 }
                 Assert.False(manager.IsAnalyzing);
                 ListView list = manager.MessagesControl.Controls.OfType<ListView>().Single();
+                open?.Invoke(list, doc);
                 return list.Items.Cast<ListViewItem>().ToArray();
             }
             finally
@@ -86,8 +88,8 @@ namespace SeqEdit.Tests
             Assert.Equal("Call Nowhere", error.SubItems[4].Text);
         }
 
-        // Calls that resolve (in the file, in another file) are not errors; a call to a sequence that the called file
-        // doesn't hold is, and names the missing sequence.
+        // Calls that resolve (in the file, in another file) are not errors; a call to a sequence that the called file (another,
+        // this one) doesn't hold is, and names the missing sequence. Double-clicking an error shows its sequence with its step selected.
         [Fact]
         public void OnlyCallsThatDoNotResolveAreErrors()
         {
@@ -99,13 +101,19 @@ namespace SeqEdit.Tests
             sub.Name = "Sub";
             file.InsertSequence(sub, 1);
             Call(file.GetSequenceByName("Sub"), "Call Other", Path("analyzer-other.seq"), "MainSequence");
+            Call(file.GetSequenceByName("Sub"), "Call Missing", null, "Absent");
             Sequence main = file.GetSequenceByName("MainSequence");
             Call(main, "Call Sub", null, "Sub");
             Call(main, "Call Absent", Path("analyzer-other.seq"), "Absent");
-            ListViewItem[] errors = Analyze(file, "analyzer2.seq").Where(r => r.SubItems[0].Text == "Error").ToArray();
-            ListViewItem error = Assert.Single(errors);
-            Assert.Equal("Call Absent", error.SubItems[4].Text);
-            Assert.Contains("'Absent'", error.SubItems[1].Text);
+            ListViewItem[] errors = Analyze(file, "analyzer2.seq", (list, doc) =>
+            {
+                list.Items.Cast<ListViewItem>().Single(r => r.SubItems[4].Text == "Call Missing").Selected = true;
+                Answer(() => MainFormHarness.Call(list, "OnDoubleClick", EventArgs.Empty));
+                Assert.Equal("Sub", doc.mSeqFileMgr.Sequence.Name);
+                Assert.Equal("Call Missing", Assert.Single(doc.mSeqFileMgr.SelectedSteps.Cast<Step>()).Name);
+            }).Where(r => r.SubItems[0].Text == "Error").ToArray();
+            Assert.Equal(new[] { "Call Absent", "Call Missing" }, errors.Select(r => r.SubItems[4].Text));
+            Assert.All(errors, error => Assert.Contains("'Absent'", error.SubItems[1].Text));
         }
 
         // A new project takes a file through its Files pane's Add button; Save As writes it under the chosen name, which

@@ -1,10 +1,12 @@
-// Stand-in for the analyzer messages pane: lists the messages of an analysis, with its buttons, layout and ignore/configure commands.
+// Stand-in for the analyzer messages pane: lists the messages of an analysis, with its buttons, layout and ignore/configure commands,
+// and takes the host to a message's location when it is double-clicked.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Analyzer.UI;
+using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.SequenceAnalyzer;
 
 namespace AnalyzerUI
@@ -48,6 +50,7 @@ namespace AnalyzerUI
             mList.ContextMenuStrip = mContextMenu;
             mList.ColumnWidthChanged += List_ColumnWidthChanged;
             mList.SelectedIndexChanged += (s, e) => Manager?.OnSelectionChanged();
+            mList.DoubleClick += (s, e) => GotoSelectedMessage();
             Controls.Add(mList);
             Controls.Add(mFilesList);
             Controls.Add(mButtonPanel);
@@ -227,6 +230,31 @@ namespace AnalyzerUI
                 project.SetMessageStatus(message, status);
             RefreshData();
             Modified?.Invoke(this, EventArgs.Empty);
+        }
+
+        // Hands the host the selected message's location: its file, and its sequence and step where the message names them.
+        void GotoSelectedMessage()
+        {
+            AnalysisMessage message = SelectedMessage;
+            Engine engine = Utilities.Engine;
+            if (mHost == null || message == null || engine == null || !System.IO.File.Exists(message.FilePath))
+                return;
+            SequenceFile file = engine.GetSequenceFileEx(message.FilePath, 0, TypeConflictHandlerTypes.ConflictHandler_Error);
+            PropertyObject target = file;
+            if (file.SequenceNameExists(message.SequenceName))
+            {
+                Sequence sequence = file.GetSequenceByName(message.SequenceName);
+                target = sequence;
+                foreach (StepGroups group in new[] { StepGroups.StepGroup_Setup, StepGroups.StepGroup_Main, StepGroups.StepGroup_Cleanup })
+                    if (message.StepName.Length > 0 && sequence.StepNameExists(message.StepName, group))
+                    {
+                        target = sequence.GetStepByName(message.StepName, group);
+                        break;
+                    }
+            }
+            Locations locations = engine.NewLocations().AddFileLocationByObject(target, PropertyObjectElements.PropertyObjectElement_None, 0, 0);
+            engine.ReleaseSequenceFileEx(file, 0);
+            mHost.GotoAnalyzerMessageLocations(locations);
         }
 
         void ConfigureSelectedRule()

@@ -45,6 +45,7 @@ namespace AnalyzerUI
     {
         bool CanEditSequenceFiles { get; }
         void ShowAnalyzerDocument();
+        void GotoAnalyzerMessageLocations(Locations locations);
     }
 
     public static class Utilities
