@@ -108,7 +108,7 @@ namespace SeqEdit.Tests
             ListViewItem[] errors = Analyze(file, "analyzer2.seq", (list, doc) =>
             {
                 list.Items.Cast<ListViewItem>().Single(r => r.SubItems[4].Text == "Call Missing").Selected = true;
-                Answer(() => MainFormHarness.Call(list, "OnDoubleClick", EventArgs.Empty));
+                Assert.Empty(Answer(() => MainFormHarness.Call(list, "OnDoubleClick", EventArgs.Empty)));
                 Assert.Equal("Sub", doc.mSeqFileMgr.Sequence.Name);
                 Assert.Equal("Call Missing", Assert.Single(doc.mSeqFileMgr.SelectedSteps.Cast<Step>()).Name);
             }).Where(r => r.SubItems[0].Text == "Error").ToArray();

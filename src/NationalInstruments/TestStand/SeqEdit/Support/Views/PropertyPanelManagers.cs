@@ -74,10 +74,12 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             return new PropertyArrayData(this);
         }
 
-        // The row a lookup string names ("<array>[2].Value" is row 2), with the rest of the lookup string; -1 when none.
+        // The row a lookup string names ("<array>[2].Value" is row 2), with the rest of the lookup string; -1 when none
+        // (no array shown yet has no rows).
         internal int FindRow(string propertyLookupString, out string remainingLookupString)
         {
-            return ParseLocation(propertyLookupString, out remainingLookupString);
+            remainingLookupString = propertyLookupString;
+            return CollectionAccessor != null ? ParseLocation(propertyLookupString, out remainingLookupString) : -1;
         }
 
         protected virtual int ParseLocation(string propertyLookupString, out string remainingLookupString)
