@@ -98,6 +98,13 @@ namespace SeqEdit.Tests
                 Assert.Equal(locals + 1, sequence.Locals.GetNumSubProperties(""));
                 PropertyObject added = sequence.Locals.GetNthSubProperty("", locals, 0);
                 Assert.Equal(PropertyValueTypes.PropValType_Number, added.Type.ValueType);
+
+                // A number dropped on a number array focused in the view goes into it as an element (issue 53).
+                LaunchQuickDrop(dialog => { TypeText(dialog, QuickDropString("ARRAY_PREFIX") + TypeString("Num")); Key(dialog, '\r'); });
+                PropertyObject array = sequence.Locals.GetNthSubProperty("", locals + 1, 0);
+                panel.FocusCellRow = Enumerable.Range(0, panel.GetNumberOfLines()).First(i => (panel.GetRowData(i) as VariablesViewData)?.PropertyObject == array);
+                LaunchQuickDrop(dialog => { TypeText(dialog, TypeString("Num")); Key(dialog, '\r'); });
+                Assert.Equal(1, array.GetNumElements());
             }
             finally
             {

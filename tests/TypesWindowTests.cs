@@ -227,7 +227,12 @@ namespace SeqEdit.Tests
                 Assert.Equal(R("TYPE_DEFAULT_NAME") + "2", inserted.Name);
                 Assert.Equal(PropertyValueTypes.String, inserted.Type.ValueType);
                 Assert.Same(view.WndPropertyPanel.GetRowData(view.SelectedRows.FirstSelectedRow), view.WndPropertyPanel.ActiveInputWindow?.RowData);
-                view.WndPropertyPanel.EndEditing(false);
+                // Named in its editor, the type is known by its new name in the Type column and the saved file (issue 53).
+                ((DragonNet.TextInputWindow)view.WndPropertyPanel.ActiveInputWindow).TextBox.Text = "Armed";
+                Assert.Empty(MainFormHarness.AnswerDialogs(() => view.WndPropertyPanel.EndEditing(true)));
+                Assert.Equal("Armed", view.VariablesViewColumns.OfType<TypeColumn>().Single().GetStringValue(Child(Child(view.Root, R("CUSTOM_TYPES")), "Armed"), new DragonNet.TIWValueArgs()));
+                palette.Save(palette.Path);
+                Assert.Contains("type=\"Armed\"", File.ReadAllText(palette.Path));
 
                 Focus(view, Child(view.Root, R("STD_TYPES")));
                 MenuItem insertStd = MenuEntry(view, R("INSERT_STD_TYPE"));

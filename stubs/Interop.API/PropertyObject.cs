@@ -97,23 +97,28 @@ namespace NationalInstruments.TestStand.Interop.API
             }
         }
 
+        // The standard types are named by the engine's "OBJECT TYPES" strings, as the editor's menus name them.
         internal static string ValueTypeName(PropertyValueTypes t)
         {
+            string symbol;
             switch (t)
             {
-                case PropertyValueTypes.Number: return "Number";
-                case PropertyValueTypes.String: return "String";
-                case PropertyValueTypes.Boolean: return "Boolean";
-                case PropertyValueTypes.ObjectReference: return "Object Reference";
-                case PropertyValueTypes.Enum: return "Enumeration";
+                case PropertyValueTypes.Number: symbol = "Num"; break;
+                case PropertyValueTypes.String: symbol = "Str"; break;
+                case PropertyValueTypes.Boolean: symbol = "Bool"; break;
+                case PropertyValueTypes.ObjectReference: symbol = "Ref"; break;
+                case PropertyValueTypes.Enum: symbol = "Enum"; break;
                 case PropertyValueTypes.NamedType: return "Named Type";
                 case PropertyValueTypes.PropValType_Array: return "Array";
-                default: return "Container";
+                default: symbol = "Obj"; break;
             }
+            object found;
+            return Engine.Current?.GetResourceString("OBJECT TYPES", symbol, symbol, out found) ?? symbol;
         }
 
         // ---- identity and basic state ----
-        public virtual string Name { get => mName; set => mName = value ?? ""; }
+        // A root type definition is known by its name: its type name follows it.
+        public virtual string Name { get => mName; set { mName = value ?? ""; if (IsRootTypeDefinition) mTypeName = mName; } }
         public string Comment { get => mComment; set => mComment = value ?? ""; }
         public PropertyObject Parent => mParent;
         public int Flags { get => mFlags; set => mFlags = value; }
