@@ -632,7 +632,6 @@ namespace NationalInstruments.TestStand.Interop.API
         string Info(string n) => Exists("StepTypeInfo." + n) ? GetValString("StepTypeInfo." + n, 0) : "";
         void Info(string n, string v) => SetValString("StepTypeInfo." + n, OptInsertIfMissing, v);
 
-        public override string Name { get => mName; set { mName = value ?? ""; mTypeName = mName; } }
         public string IconName { get => Info("IconName"); set => Info("IconName", value); }
         public string DefaultNameExpr { get => Info("DefaultNameExpr"); set => Info("DefaultNameExpr", value); }
         public string MenuItemNameExpr { get => Info("MenuItemNameExpr"); set => Info("MenuItemNameExpr", value); }

@@ -81,7 +81,7 @@ namespace NationalInstruments.TestStand.Interop.API
         {
             mSource = newValue ?? "";
             mStart = 0;
-            mLength = (newValue ?? "").Length;
+            mLength = mSource.Length;
         }
     }
 
