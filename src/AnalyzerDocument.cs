@@ -360,6 +360,7 @@ namespace SeqEdit
         {
             // We're going to hide the document instead of truly closing it.
             Hide();
+            NotifyParentOfVisible(false);
         }
 
         protected override void OnClosing(CancelEventArgs e)

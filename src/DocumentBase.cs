@@ -613,7 +613,7 @@ namespace SeqEdit
 		}
 
 		// Mono raises VisibleChanged more than once for one Show, so only a real change is passed on; where Mono raises
-		// none (the Hide of a closing or cached MDI child, the Show of a reused one) the caller tells the parent itself.
+		// none (the Hide of a closing, cached or hidden-on-close MDI child, the Show of a reused one) the caller tells the parent itself.
 		protected void NotifyParentOfVisible(bool visible)
 		{
       if(MdiParent != null && visible != mVisibleNotified)

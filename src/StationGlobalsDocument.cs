@@ -231,6 +231,7 @@ namespace SeqEdit
             // its undo stack persist until shutdown.
             e.Cancel = true;
             this.Hide();
+            NotifyParentOfVisible(false);
         }
 
         private void StationGlobalsDoc_VisibleChanged(object sender, System.EventArgs e)

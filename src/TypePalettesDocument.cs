@@ -887,6 +887,7 @@ namespace SeqEdit
             {
                 e.Cancel = true;
                 this.Hide();
+                NotifyParentOfVisible(false);
             }
         }
 

@@ -1584,6 +1584,7 @@ namespace SeqEdit
             // its undo stack survive until it is shown again.
             e.Cancel = true;
             Hide();
+            NotifyParentOfVisible(false);
         }
 
         private void UserManagerDoc_VisibleChanged(object sender, System.EventArgs e)

@@ -192,6 +192,8 @@ namespace SeqEdit.Tests
         }
 
         // The window list pane counts the open windows per group; a new sequence file shows under "Sequence Files (n)".
+        // The station globals, types, users and analyzer windows, which hide when closed, leave "Other" when closed
+        // maximized.
         [Fact]
         public void WindowListGroupsCountTheOpenWindows()
         {
@@ -214,6 +216,23 @@ namespace SeqEdit.Tests
             }
             Assert.True(doc.IsDisposed || !doc.Visible, "document still open");
             Assert.Equal("SEQFILES_GRP (" + before + ")", bar.Groups["SEQUENCE FILES"].Text);
+
+            string project = MainForm.GetConfigFile().CurrentAnalyzerProject;
+            foreach (string key in new[] { "SHOW_GLOBALS", "SHOW_TYPES", "SHOW_USERS", "SHOW_ANALYZER" })
+            {
+                Assert.Empty(MainFormHarness.AnswerDialogs(() => Click(key)));
+                Form other = mForm.ActiveMdiChild;
+                other.WindowState = FormWindowState.Maximized;
+                Application.DoEvents();
+                var items = bar.Groups["OTHER"].Items.Cast<Infragistics.Win.UltraWinExplorerBar.UltraExplorerBarItem>();
+                Assert.Single(items, i => i.Tag == other);
+                other.Close();
+                Application.DoEvents();
+                Assert.False(other.Visible, key);
+                Assert.DoesNotContain(items, i => i.Tag == other);
+                other.WindowState = FormWindowState.Normal;
+            }
+            MainForm.GetConfigFile().CurrentAnalyzerProject = project;
         }
 
         // ABOUT_BOX opens the splash screen as the about box, which draws the engine's and editor's version lines.
