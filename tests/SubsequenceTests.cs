@@ -221,6 +221,14 @@ namespace SeqEdit.Tests
                 Assert.True(created.Parameters.Exists("x", 0));
                 Assert.Equal("Measure", CallModule(sequence).SequenceName);
                 Assert.Equal(new[] { "Locals.x" }, CallModule(sequence).Parameters.Cast<SequenceCallParameter>().Select(p => p.ValueExpr));
+
+                // Undo gives the original back; Redo puts back the whole creation, call step included.
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.Equal(new[] { "A", "B", "C" }, MainStepNames(sequence));
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Redo");
+                Assert.Equal(new[] { "A", "B" }, MainStepNames(doc.SequenceFile.GetSequenceByName("Measure")));
+                Assert.Equal(new[] { "Locals.x" }, CallModule(sequence).Parameters.Cast<SequenceCallParameter>().Select(p => p.ValueExpr));
+                Assert.Equal("C", MainStepNames(sequence)[1]);
             }
             finally
             {

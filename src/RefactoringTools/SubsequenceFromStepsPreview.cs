@@ -914,7 +914,7 @@ namespace SeqEdit.RefactoringTools
                 baseObjectAccess = InsertSequenceInDifferentFile();
             }
 
-            //if be successful then delete steps from the host sequence.
+            //if be successful then delete steps from the host sequence, delete the moved locals and insert the call step, in one undo item.
             if (!baseObjectAccess)
             {
                 UndoItemCreator creator = MainForm.GetTSEngine().NewUndoItemCreator(
@@ -922,6 +922,23 @@ namespace SeqEdit.RefactoringTools
                     mUndoItemName);
                 creator.BeginEditEx(mSequenceFileViewMgr.Sequence.AsPropertyObject(), "");
                 DeleteSelectedStepsFromSequence();
+
+                if (mDeleteLocalsInParentSequence)
+                {
+                    DeleteLocalVariables();
+                }
+
+                //Create a sequence call step at the first step index in the parent sequence.
+                if (String.Equals(this.mSequenceFileDocument.SequenceFile.Path, this.SequenceFilePath))
+                {
+                    // The call step goes where the first selected step was. An empty path means
+                    // the call targets the same file.
+                    CreateAndInsertSequenceCallStep(this.mFirstSelectedStep.mStepIndex, this.mFirstSelectedStep.mStepGroup, "");
+                }
+                else
+                {
+                    CreateAndInsertSequenceCallStep(this.mFirstSelectedStep.mStepIndex, this.mFirstSelectedStep.mStepGroup, this.mSequenceFilePath);
+                }
 
                 mSequenceFileDocument.SequenceFile.IncChangeCount();
                 creator.EndEdit();
@@ -941,27 +958,10 @@ namespace SeqEdit.RefactoringTools
                 mUndoStack.AggregateTopUndoItems(2, mUndoItemName, null, null);
             }
 
-            //create a create sequence step in the parent sequence, display output messages and release the file
+            //display output messages and release the file
             //if no exception has occured.
             if (!baseObjectAccess)
             {
-                if (mDeleteLocalsInParentSequence)
-                {
-                    DeleteLocalVariables();
-                }
-
-                //Create a sequence call step at the first step index in the parent sequence.
-                if (String.Equals(this.mSequenceFileDocument.SequenceFile.Path, this.SequenceFilePath))
-                {
-                    // The call step goes where the first selected step was. An empty path means
-                    // the call targets the same file.
-                    CreateAndInsertSequenceCallStep(this.mFirstSelectedStep.mStepIndex, this.mFirstSelectedStep.mStepGroup, "");
-                }
-                else
-                {
-                    CreateAndInsertSequenceCallStep(this.mFirstSelectedStep.mStepIndex, this.mFirstSelectedStep.mStepGroup, this.mSequenceFilePath);
-                }
-                
                 DisplayOutputMessages();
                 mSequenceFileDocument.RefreshViews(null, NationalInstruments.TestStand.SeqEdit.Support.RefreshInfoFlags.RefreshInfoFlag_RecomputeLayouts);
 
