@@ -192,8 +192,8 @@ namespace SeqEdit.Tests
         }
 
         // The window list pane counts the open windows per group; a new sequence file shows under "Sequence Files (n)".
-        // The station globals, types, users and analyzer windows, which hide when closed, leave "Other" when closed
-        // maximized.
+        // The station globals, types, users and analyzer windows, which hide when closed, leave "Other" when FILE_CLOSE
+        // closes them maximized.
         [Fact]
         public void WindowListGroupsCountTheOpenWindows()
         {
@@ -226,7 +226,7 @@ namespace SeqEdit.Tests
                 Application.DoEvents();
                 var items = bar.Groups["OTHER"].Items.Cast<Infragistics.Win.UltraWinExplorerBar.UltraExplorerBarItem>();
                 Assert.Single(items, i => i.Tag == other);
-                other.Close();
+                Click("FILE_CLOSE");
                 Application.DoEvents();
                 Assert.False(other.Visible, key);
                 Assert.DoesNotContain(items, i => i.Tag == other);
