@@ -426,12 +426,14 @@ namespace SeqEdit.Tests
                 object pane = MainFormHarness.Get(mForm, "windowListPaneCtrl");
                 var executions = ((UltraExplorerBar)MainFormHarness.Get(pane, "mExplorerBar")).Groups["EXECUTIONS"].Items;
                 Assert.DoesNotContain(executions.Cast<UltraExplorerBarItem>(), i => i.Tag == exe);
+                Assert.DoesNotContain(exe, MainFormHarness.TabbedForms(mForm));
 
                 BringToFront(doc);
                 Click("RUN_FIRST_EXE_ENTRYPT");
                 Pump(() => (reused = ExecutionWindow(doc.SequenceFile)) != null && ReportText(reused).Contains("Result:"));
                 Assert.Empty(sBoxes);
                 Assert.Same(exe, reused);
+                Assert.Single(MainFormHarness.TabbedForms(mForm), f => f == reused);
                 string report = ReportText(reused);
                 Assert.Contains("Test UUTs / Main / Call MainSequence: Passed", report);
                 Assert.Contains("MainSequence / Main / A: Done", report);

@@ -198,6 +198,8 @@ namespace SeqEdit.Tests
         public void WindowListGroupsCountTheOpenWindows()
         {
             var bar = (Infragistics.Win.UltraWinExplorerBar.UltraExplorerBar)MainFormHarness.Get(MainFormHarness.Get(mForm, "windowListPaneCtrl"), "mExplorerBar");
+            // The tab strip, like the list, holds the windows on screen, each once.
+            Assert.Equal(mForm.MdiChildren.Where(f => f.Visible).OrderBy(f => f.GetHashCode()), MainFormHarness.TabbedForms(mForm).OrderBy(f => f.GetHashCode()));
             int before = bar.Groups["SEQUENCE FILES"].Items.Count;
             SequenceFile file = mForm.mApplicationManager.NewSequenceFile();
             Application.DoEvents();
@@ -226,10 +228,12 @@ namespace SeqEdit.Tests
                 Application.DoEvents();
                 var items = bar.Groups["OTHER"].Items.Cast<Infragistics.Win.UltraWinExplorerBar.UltraExplorerBarItem>();
                 Assert.Single(items, i => i.Tag == other);
+                Assert.Single(MainFormHarness.TabbedForms(mForm), f => f == other);
                 Click("FILE_CLOSE");
                 Application.DoEvents();
                 Assert.False(other.Visible, key);
                 Assert.DoesNotContain(items, i => i.Tag == other);
+                Assert.DoesNotContain(other, MainFormHarness.TabbedForms(mForm));
                 other.WindowState = FormWindowState.Normal;
             }
             MainForm.GetConfigFile().CurrentAnalyzerProject = project;
@@ -506,7 +510,7 @@ namespace SeqEdit.Tests
             }
         }
 
-        // A click on a window list item activates its window.
+        // A click on a window list item, or on a window's tab, activates its window.
         [Fact]
         public void WindowListClickActivatesTheWindow()
         {
@@ -520,6 +524,14 @@ namespace SeqEdit.Tests
                 MainFormHarness.Call(pane, "mExplorerBar_ItemClick", bar, new Infragistics.Win.UltraWinExplorerBar.ItemEventArgs(item));
                 Application.DoEvents();
                 Assert.Same(first, mForm.ActiveMdiChild);
+
+                // A mouse click on the second window's tab activates it.
+                TabControl tabs = mForm.Controls.Find("MdiTabStrip", false).Single().Controls.OfType<TabControl>().Single();
+                int index = tabs.TabPages.Cast<TabPage>().ToList().FindIndex(p => ((Infragistics.Win.UltraWinTabbedMdi.MdiTab)p.Tag).Form == second);
+                System.Drawing.Rectangle rect = tabs.GetTabRect(index);
+                MainFormHarness.Call(tabs, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, rect.X + rect.Width / 2, rect.Y + rect.Height / 2, 0));
+                Application.DoEvents();
+                Assert.Same(second, mForm.ActiveMdiChild);
             }
             finally
             {

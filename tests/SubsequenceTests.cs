@@ -292,8 +292,14 @@ namespace SeqEdit.Tests
                 Sequence sequence = doc.SequenceFile.GetSequence(0);
                 SequenceCallModule call = CallModule(sequence);
                 SequenceFileDocument target = mForm.MdiChildren.OfType<SequenceFileDocument>().Single(d => d.SequenceFile.Path == other);
+                // The calling file's window is the active one, and Undo is its own.
+                Application.DoEvents();
+                Form active = mForm.ActiveMdiChild;
+                object undoStack = mForm.mApplicationManager.UndoStack;
                 Sequence created = target.SequenceFile.GetSequenceByName(call.SequenceName);
                 StepDocuments.Close(mForm, target);
+                Assert.Same(doc, active);
+                Assert.Same(doc.UndoStack, undoStack);
                 Assert.Equal(new[] { "A", "B" }, MainStepNames(created));
                 Assert.True(created.Parameters.Exists("x", 0));
                 Assert.Equal(other, call.SequenceFilePath);

@@ -852,7 +852,7 @@ namespace SeqEdit.RefactoringTools
             }
             else
             {
-                mSequenceFileDocument.BringToFront();
+                mSequenceFileDocument.Activate();
             }
 
             return baseObjectAccess;

@@ -1,4 +1,5 @@
-// Stand-in for the UI library's tabbed MDI manager: the MDI parent's children are listed as tabs (one tab strip per tab group) above the MDI client, and picking a tab activates its child.
+// Stand-in for the UI library's tabbed MDI manager: the MDI parent's children on screen are listed as tabs (one tab strip per tab group) above the MDI client, and picking a tab activates its child.
+// The tab of a child that is hidden or has left the MDI client is kept aside, in no group, and joins a group when the child is shown again.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -141,6 +142,7 @@ namespace Infragistics.Win.UltraWinTabbedMdi
         private bool mEnabled = true;
         private int mUpdate;
         private bool mBuilding;
+        private readonly List<MdiTab> mHiddenTabs = new List<MdiTab>();
 
         public UltraTabbedMdiManager(IContainer container) { container?.Add(this); }
 
@@ -191,7 +193,10 @@ namespace Infragistics.Win.UltraWinTabbedMdi
                 return;
             mClient = mParent.Controls.OfType<MdiClient>().FirstOrDefault();
             if (mClient != null)
+            {
                 mClient.ControlAdded += (s, e) => { if (e.Control is Form f) AddForm(f); };
+                mClient.Layout += (s, e) => SyncHiddenTabs();
+            }
         }
         public void BeginUpdate() { mUpdate++; }
         public void EndUpdate() { if (mUpdate > 0) mUpdate--; Rebuild(); }
@@ -202,28 +207,60 @@ namespace Infragistics.Win.UltraWinTabbedMdi
         {
             if (form == null)
                 return null;
-            return AllTabs().FirstOrDefault(t => t.Form == form);
+            return AllTabs().Concat(mHiddenTabs).FirstOrDefault(t => t.Form == form);
+        }
+
+        private bool OnScreen(Form form) { return form.Visible && form.MdiParent == mParent; }
+
+        // Puts the tabs of children hidden or taken off the MDI client aside, and those of children shown again into the
+        // first group. Mono raises no VisibleChanged for the Hide of a maximized MDI child, but lays out the MDI client.
+        private void SyncHiddenTabs()
+        {
+            if (mBuilding)
+                return;
+            bool changed = false;
+            foreach (MdiTab tab in AllTabs().Where(t => !OnScreen(t.Form)).ToList())
+            {
+                MdiTabGroup g = tab.mGroup;
+                g.mTabs.Remove(tab);
+                tab.mGroup = null;
+                mHiddenTabs.Add(tab);
+                RemoveIfEmpty(g);
+                changed = true;
+            }
+            foreach (MdiTab tab in mHiddenTabs.Where(t => OnScreen(t.Form)).ToList())
+            {
+                mHiddenTabs.Remove(tab);
+                if (TabGroups.Count == 0)
+                    TabGroups.mList.Add(new MdiTabGroup(this));
+                tab.mGroup = TabGroups.mList[0];
+                tab.mGroup.mTabs.Add(tab);
+                changed = true;
+            }
+            if (changed)
+                Rebuild();
         }
 
         private void AddForm(Form form)
         {
             if (TabFromForm(form) != null)
+            {
+                SyncHiddenTabs();
                 return;
+            }
             EnsureClient();
-            if (TabGroups.Count == 0)
-                TabGroups.mList.Add(new MdiTabGroup(this));
             MdiTab tab = new MdiTab(this, form);
-            tab.mGroup = TabGroups.mList[0];
-            TabGroups.mList[0].mTabs.Add(tab);
+            mHiddenTabs.Add(tab);
             form.TextChanged += delegate { Rebuild(); };
             form.FormClosed += delegate
             {
                 MdiTabGroup g = tab.mGroup;
                 g?.mTabs.Remove(tab);
+                mHiddenTabs.Remove(tab);
                 RemoveIfEmpty(g);
                 Rebuild();
             };
-            Rebuild();
+            SyncHiddenTabs();
         }
 
         internal void RemoveIfEmpty(MdiTabGroup group)
@@ -237,7 +274,7 @@ namespace Infragistics.Win.UltraWinTabbedMdi
             if (mParent.ActiveMdiChild != null)
                 AddForm(mParent.ActiveMdiChild);
             MdiTab tab = ActiveTab;
-            if (tab != null)
+            if (tab != null && tab.mGroup != null)
             {
                 tab.mGroup.SelectedTab = tab;
                 if (mEnabled && tab.Form.WindowState != FormWindowState.Maximized)
@@ -289,8 +326,9 @@ namespace Infragistics.Win.UltraWinTabbedMdi
                     tabs.SelectedIndex = group.mTabs.IndexOf(group.SelectedTab);
                     tabs.Selected += (s, e) =>
                     {
+                        // Activating rebuilds the strip, so it waits until this tab control's own event is over.
                         if (!mBuilding && e.TabPage?.Tag is MdiTab t)
-                            t.Activate();
+                            mParent.BeginInvoke((Action)t.Activate);
                     };
                     tabs.MouseClick += (s, e) =>
                     {
