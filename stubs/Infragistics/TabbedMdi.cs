@@ -243,23 +243,21 @@ namespace Infragistics.Win.UltraWinTabbedMdi
 
         private void AddForm(Form form)
         {
-            if (TabFromForm(form) != null)
+            if (TabFromForm(form) == null)
             {
-                SyncHiddenTabs();
-                return;
+                EnsureClient();
+                MdiTab tab = new MdiTab(this, form);
+                mHiddenTabs.Add(tab);
+                form.TextChanged += delegate { Rebuild(); };
+                form.FormClosed += delegate
+                {
+                    MdiTabGroup g = tab.mGroup;
+                    g?.mTabs.Remove(tab);
+                    mHiddenTabs.Remove(tab);
+                    RemoveIfEmpty(g);
+                    Rebuild();
+                };
             }
-            EnsureClient();
-            MdiTab tab = new MdiTab(this, form);
-            mHiddenTabs.Add(tab);
-            form.TextChanged += delegate { Rebuild(); };
-            form.FormClosed += delegate
-            {
-                MdiTabGroup g = tab.mGroup;
-                g?.mTabs.Remove(tab);
-                mHiddenTabs.Remove(tab);
-                RemoveIfEmpty(g);
-                Rebuild();
-            };
             SyncHiddenTabs();
         }
 
