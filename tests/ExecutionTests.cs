@@ -287,8 +287,8 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Run with a modified file while the option asks to save first: Cancel in the prompt runs nothing, Yes saves
-        // the file and then runs it.
+        // Run with a modified file while the option asks to save first: Cancel in the prompt runs nothing; Yes, here
+        // after a click on the button part of the file window's split Run button, saves the file and then runs it.
         [Fact]
         public void RunAsksToSaveAModifiedFileAndCancelRunsNothing()
         {
@@ -309,7 +309,8 @@ namespace SeqEdit.Tests
                 Assert.True(doc.SequenceFile.IsModified);
 
                 sBoxAnswer = DialogResult.Yes;
-                Click("CommandKind_RunCurrentSequence");
+                ToolStripItem run = ((ToolStrip)doc.Controls.Find("SEQUENCE_FILE_TOOLBAR", true).Single()).Items["RUN_SEQUENCE"];
+                Assert.IsType<ToolStripSplitButton>(run).PerformButtonClick();
                 Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && ReportText(exe).Contains("Result:"));
                 Assert.Equal(2, sBoxes.Count);
                 Assert.False(doc.SequenceFile.IsModified);

@@ -187,13 +187,29 @@ namespace Infragistics.Win.UltraWinToolbars
 
     public class PopupMenuTool : ToolBase
     {
+        private sealed class ArrowState { public DropDownArrowStyle Style; }
+        private ArrowState mArrow = new ArrowState();
+
         public PopupMenuTool(string key) : base(key)
         {
             Tools = new ToolsCollection(this);
         }
 
         public ToolsCollection Tools { get; }
-        public DropDownArrowStyle DropDownArrowStyle { get; set; }
+
+        // Shared by every instance; a change remakes the toolbars that hold one (a split button or a plain drop-down).
+        public DropDownArrowStyle DropDownArrowStyle
+        {
+            get { return mArrow.Style; }
+            set
+            {
+                if (mArrow.Style == value)
+                    return;
+                mArrow.Style = value;
+                foreach (ToolBase t in AllCopies())
+                    t.StructureChanged();
+            }
+        }
     }
 
     public class ComboBoxTool : ToolBase
