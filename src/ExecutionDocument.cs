@@ -439,6 +439,19 @@ namespace SeqEdit
         #endregion
 
         #region Reinitialization when cached
+        // Mono makes the window of a form that leaves its MDI parent anew, and shows it on the screen although the form
+        // is hidden: a hidden form that is no MDI child (one kept for reuse) gets a hidden window.
+        protected override CreateParams CreateParams
+        {
+            get
+            {
+                CreateParams cp = base.CreateParams;
+                if (!Visible && !IsMdiChild)
+                    cp.Style &= ~0x10000000;    // WS_VISIBLE
+                return cp;
+            }
+        }
+
         private void ReinitializeFormForReuse(Execution exec)
         {
             // Layout was suspended when the document was cached, so resume it now.

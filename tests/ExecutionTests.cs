@@ -125,6 +125,18 @@ namespace SeqEdit.Tests
             return ((Control)MainFormHarness.Get(doc, "mReportView")).Controls[0].Text;
         }
 
+        // The window that the X display has under the pointer, once moved to the point.
+        static Control WindowAt(System.Drawing.Point point)
+        {
+            var info = new System.Diagnostics.ProcessStartInfo("xdotool", $"mousemove {point.X} {point.Y} getmouselocation --shell") { RedirectStandardOutput = true, UseShellExecute = false };
+            using (var xdotool = System.Diagnostics.Process.Start(info))
+            {
+                string window = xdotool.StandardOutput.ReadToEnd().Split('\n').Single(l => l.StartsWith("WINDOW=")).Substring(7);
+                xdotool.WaitForExit();
+                return Control.FromHandle(new IntPtr(long.Parse(window)));
+            }
+        }
+
         void CloseAll(params Form[] docs)
         {
             foreach (Form doc in docs)
@@ -382,8 +394,8 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Run Selected Steps runs only the selected step; its window, once closed, leaves the window list and is kept
-        // hidden in the cache and reused (and listed again) for the next run, here the process model's first entry point
+        // Run Selected Steps runs only the selected step; its window, once closed, leaves the window list and the screen
+        // (the main window is under the pointer again where it was) and is kept hidden in the cache and reused (and listed again) for the next run, here the process model's first entry point
         // (RUN_FIRST_EXE_ENTRYPT), which calls the file's MainSequence; RUN_SECOND_EXE_ENTRYPT runs the second entry point.
         [Fact]
         public void RunSelectedStepsAndEntryPointsReuseTheClosedExecutionWindow()
@@ -427,6 +439,8 @@ namespace SeqEdit.Tests
                 var executions = ((UltraExplorerBar)MainFormHarness.Get(pane, "mExplorerBar")).Groups["EXECUTIONS"].Items;
                 Assert.DoesNotContain(executions.Cast<UltraExplorerBarItem>(), i => i.Tag == exe);
                 Assert.DoesNotContain(exe, MainFormHarness.TabbedForms(mForm));
+                Control strip = mForm.Controls.Find("MdiTabStrip", false).Single();
+                Assert.Same(mForm, WindowAt(strip.PointToScreen(new System.Drawing.Point(10, 5))));
 
                 BringToFront(doc);
                 Click("RUN_FIRST_EXE_ENTRYPT");

@@ -510,7 +510,10 @@ namespace SeqEdit.Tests
             }
         }
 
-        // A click on a window list item, or on a window's tab, activates its window.
+        // A click on a window list item, or on a window's tab, activates its window. In tabbed mode TILE_WINDOWS puts each
+        // window on screen in a tab group of its own, the active one too, and each fills its group's part of the client,
+        // so that none covers another; a real click on the tab of another group activates its window; CASCADE_WINDOWS
+        // then gathers them into one group, which the active window fills.
         [Fact]
         public void WindowListClickActivatesTheWindow()
         {
@@ -532,6 +535,33 @@ namespace SeqEdit.Tests
                 MainFormHarness.Call(tabs, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, rect.X + rect.Width / 2, rect.Y + rect.Height / 2, 0));
                 Application.DoEvents();
                 Assert.Same(second, mForm.ActiveMdiChild);
+
+                Click("TILE_WINDOWS");
+                Application.DoEvents();
+                Form[] shown = mForm.MdiChildren.Where(f => f.Visible).ToArray();
+                var client = ((MdiClient)MainFormHarness.Get(mForm, "mMdiClient")).ClientRectangle;
+                Control strip = mForm.Controls.Find("MdiTabStrip", false).Single();
+                Assert.Equal(shown.Length, strip.Controls.OfType<TabControl>().Count());
+                foreach (Form f in shown)
+                {
+                    Assert.True(client.Contains(f.Bounds), f.Text + " " + f.Bounds + " " + client);
+                    Assert.DoesNotContain(shown, o => o != f && o.Bounds.IntersectsWith(f.Bounds));
+                }
+                tabs = strip.Controls.OfType<TabControl>().Single(t => ((Infragistics.Win.UltraWinTabbedMdi.MdiTab)t.TabPages[0].Tag).Form == first);
+                rect = tabs.GetTabRect(0);
+                System.Drawing.Point point = tabs.PointToScreen(new System.Drawing.Point(rect.X + rect.Width / 2, rect.Y + rect.Height / 2));
+                System.Diagnostics.Process.Start("xdotool", $"mousemove {point.X} {point.Y} click 1").WaitForExit();
+                for (int i = 0; i < 100 && mForm.ActiveMdiChild != first; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Same(first, mForm.ActiveMdiChild);
+
+                Click("CASCADE_WINDOWS");
+                Application.DoEvents();
+                Assert.Single(strip.Controls.OfType<TabControl>());
+                Assert.Equal(((MdiClient)MainFormHarness.Get(mForm, "mMdiClient")).ClientRectangle, first.Bounds);
             }
             finally
             {

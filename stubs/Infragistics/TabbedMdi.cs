@@ -1,4 +1,5 @@
 // Stand-in for the UI library's tabbed MDI manager: the MDI parent's children on screen are listed as tabs (one tab strip per tab group) above the MDI client, and picking a tab activates its child.
+// Each tab group has its part of the MDI client (groups stacked or side by side, a group of groups sharing its part likewise), which its windows fill, its selected one in front; its tab strip lies above the client at the same place across, one strip row per row of groups.
 // The tab of a child that is hidden or has left the MDI client is kept aside, in no group, and joins a group when the child is shown again.
 using System;
 using System.Collections;
@@ -97,7 +98,17 @@ namespace Infragistics.Win.UltraWinTabbedMdi
         public MdiTabGroup MoveToNewGroup(MdiTabGroup relativeTo, RelativePosition position, Orientation orientation)
         {
             MdiTabGroup group = new MdiTabGroup(mManager);
-            MdiTabGroupsCollection groups = mManager.TabGroups;
+            MdiTabGroupsCollection groups = relativeTo == null ? mManager.TabGroups : relativeTo.Siblings;
+            if (relativeTo != null && orientation != (relativeTo.mParentGroup?.mOrientation ?? mManager.Orientation))
+            {
+                // Across the way its siblings lie: a group of groups takes its place and shares its part between the two.
+                MdiTabGroup pair = new MdiTabGroup(mManager) { mParentGroup = relativeTo.mParentGroup, mOrientation = orientation, ClientExtent = relativeTo.ClientExtent };
+                groups.mList[groups.mList.IndexOf(relativeTo)] = pair;
+                pair.TabGroups.mList.Add(relativeTo);
+                relativeTo.mParentGroup = pair;
+                groups = pair.TabGroups;
+            }
+            group.mParentGroup = relativeTo?.mParentGroup;
             int index = relativeTo == null ? groups.Count : groups.mList.IndexOf(relativeTo) + (position == RelativePosition.After ? 1 : 0);
             groups.mList.Insert(Math.Max(0, Math.Min(index, groups.Count)), group);
             MoveToGroup(group);
@@ -112,8 +123,13 @@ namespace Infragistics.Win.UltraWinTabbedMdi
         internal readonly List<MdiTab> mTabs = new List<MdiTab>();
         private readonly UltraTabbedMdiManager mManager;
         private MdiTab mSelected;
+        internal MdiTabGroup mParentGroup;      // the group of groups it is in, null at the top
+        internal Orientation mOrientation;      // how its own groups lie
+        internal Rectangle mBounds;             // its part of the MDI client
 
         internal MdiTabGroup(UltraTabbedMdiManager manager) { mManager = manager; TabGroups = new MdiTabGroupsCollection(); }
+
+        internal MdiTabGroupsCollection Siblings { get { return mParentGroup?.TabGroups ?? mManager.TabGroups; } }
 
         public int ClientExtent { get; set; } = 100;
         public MdiTabGroupsCollection TabGroups { get; }
@@ -138,7 +154,7 @@ namespace Infragistics.Win.UltraWinTabbedMdi
     {
         private Form mParent;
         private MdiClient mClient;
-        private TableLayoutPanel mStrip;
+        private Panel mStrip;
         private bool mEnabled = true;
         private int mUpdate;
         private bool mBuilding;
@@ -163,7 +179,8 @@ namespace Infragistics.Win.UltraWinTabbedMdi
             set { mEnabled = value; Rebuild(); }
         }
 
-        public bool CanCreateNewGroup { get { return AllTabs().Count() > TabGroups.Count; } }
+        // No MaxTabGroups is set, so there is no limit to the number of tab groups.
+        public bool CanCreateNewGroup { get { return true; } }
 
         public MdiTab ActiveTab { get { return mParent == null ? null : TabFromForm(mParent.ActiveMdiChild); } }
 
@@ -195,13 +212,19 @@ namespace Infragistics.Win.UltraWinTabbedMdi
             if (mClient != null)
             {
                 mClient.ControlAdded += (s, e) => { if (e.Control is Form f) AddForm(f); };
-                mClient.Layout += (s, e) => SyncHiddenTabs();
+                mClient.Layout += (s, e) => { SyncHiddenTabs(); Arrange(); };
             }
         }
         public void BeginUpdate() { mUpdate++; }
         public void EndUpdate() { if (mUpdate > 0) mUpdate--; Rebuild(); }
 
-        private IEnumerable<MdiTab> AllTabs() { return TabGroups.SelectMany(g => g.mTabs); }
+        private IEnumerable<MdiTab> AllTabs() { return Leaves(TabGroups).SelectMany(g => g.mTabs); }
+
+        // The groups that hold tabs, in order, those within a group of groups in its place.
+        private static IEnumerable<MdiTabGroup> Leaves(MdiTabGroupsCollection groups)
+        {
+            return groups.SelectMany(g => g.HasTabGroups ? Leaves(g.TabGroups) : new[] { g });
+        }
 
         public MdiTab TabFromForm(Form form)
         {
@@ -233,7 +256,7 @@ namespace Infragistics.Win.UltraWinTabbedMdi
                 mHiddenTabs.Remove(tab);
                 if (TabGroups.Count == 0)
                     TabGroups.mList.Add(new MdiTabGroup(this));
-                tab.mGroup = TabGroups.mList[0];
+                tab.mGroup = Leaves(TabGroups).First();
                 tab.mGroup.mTabs.Add(tab);
                 changed = true;
             }
@@ -263,8 +286,11 @@ namespace Infragistics.Win.UltraWinTabbedMdi
 
         internal void RemoveIfEmpty(MdiTabGroup group)
         {
-            if (group != null && group.mTabs.Count == 0)
-                TabGroups.mList.Remove(group);
+            if (group != null && group.mTabs.Count == 0 && !group.HasTabGroups)
+            {
+                group.Siblings.mList.Remove(group);
+                RemoveIfEmpty(group.mParentGroup);
+            }
         }
 
         private void Parent_MdiChildActivate(object sender, EventArgs e)
@@ -275,13 +301,11 @@ namespace Infragistics.Win.UltraWinTabbedMdi
             if (tab != null && tab.mGroup != null)
             {
                 tab.mGroup.SelectedTab = tab;
-                if (mEnabled && tab.Form.WindowState != FormWindowState.Maximized)
-                    tab.Form.WindowState = FormWindowState.Maximized;
                 Rebuild();
             }
         }
 
-        // One header-only tab control per group, side by side (or stacked), sized by each group's extent.
+        // One header-only tab control per group, put in place by Place.
         internal void Rebuild()
         {
             if (mUpdate > 0 || mParent == null || mBuilding)
@@ -291,29 +315,23 @@ namespace Infragistics.Win.UltraWinTabbedMdi
             {
                 if (mStrip == null)
                 {
-                    mStrip = new TableLayoutPanel { Dock = DockStyle.Top, Height = 26, Name = "MdiTabStrip" };
+                    mStrip = new Panel { Dock = DockStyle.Top, Height = 26, Name = "MdiTabStrip" };
                     mParent.Controls.Add(mStrip);
                     mClient?.BringToFront();
                 }
+                // The active window's tab is the one its group shows.
+                MdiTab active = ActiveTab;
+                if (active?.mGroup != null)
+                    active.mGroup.SelectedTab = active;
                 mStrip.SuspendLayout();
                 foreach (Control c in mStrip.Controls.Cast<Control>().ToList())
                     c.Dispose();
                 mStrip.Controls.Clear();
-                mStrip.ColumnStyles.Clear();
-                mStrip.RowStyles.Clear();
-                List<MdiTabGroup> groups = TabGroups.Where(g => g.mTabs.Count > 0).ToList();
-                bool vertical = Orientation == Orientation.Horizontal;
-                mStrip.ColumnCount = vertical ? 1 : Math.Max(1, groups.Count);
-                mStrip.RowCount = vertical ? Math.Max(1, groups.Count) : 1;
-                mStrip.Height = 26 * (vertical ? Math.Max(1, groups.Count) : 1);
-                int total = Math.Max(1, groups.Sum(g => Math.Max(1, g.ClientExtent)));
-                for (int i = 0; i < groups.Count; i++)
+                List<MdiTabGroup> groups = Leaves(TabGroups).ToList();
+                foreach (MdiTabGroup group in groups)
                 {
-                    MdiTabGroup group = groups[i];
-                    float pct = 100f * Math.Max(1, group.ClientExtent) / total;
-                    if (vertical) mStrip.RowStyles.Add(new RowStyle(SizeType.Absolute, 26));
-                    else mStrip.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, pct));
-                    TabControl tabs = new TabControl { Dock = DockStyle.Fill, Margin = Padding.Empty, ShowToolTips = true };
+                    // Shown once in place: one made under the pointer and moved away would keep the pointer and show its tool tip there.
+                    TabControl tabs = new TabControl { Margin = Padding.Empty, ShowToolTips = true, Tag = group, Visible = false };
                     foreach (MdiTab tab in group.mTabs)
                     {
                         string tip = tab.ToolTip;
@@ -330,18 +348,94 @@ namespace Infragistics.Win.UltraWinTabbedMdi
                     };
                     tabs.MouseClick += (s, e) =>
                     {
+                        // A click on the selected tab activates its window, as the only tab of a group raises no Selected.
                         MdiTab t = tabs.SelectedTab?.Tag as MdiTab;
-                        if (t != null && tabs.GetTabRect(tabs.SelectedIndex).Contains(e.Location) && mParent.ActiveMdiChild == t.Form)
+                        if (t == null || !tabs.GetTabRect(tabs.SelectedIndex).Contains(e.Location))
+                            return;
+                        if (mParent.ActiveMdiChild == t.Form)
                             AlreadyActiveTabClicked?.Invoke(this, new MdiTabEventArgs(t));
+                        else
+                            mParent.BeginInvoke((Action)t.Activate);
                     };
-                    if (vertical) mStrip.Controls.Add(tabs, 0, i); else mStrip.Controls.Add(tabs, i, 0);
+                    mStrip.Controls.Add(tabs);
                 }
                 mStrip.Visible = mEnabled && groups.Count > 0;
                 mStrip.ResumeLayout(true);
+                Place();
             }
             finally
             {
                 mBuilding = false;
+            }
+        }
+
+        // Fits the windows and tab strips to the MDI client as it is now.
+        private void Arrange()
+        {
+            if (mUpdate > 0 || mParent == null || mBuilding || mStrip == null)
+                return;
+            mBuilding = true;
+            try
+            {
+                Place();
+            }
+            finally
+            {
+                mBuilding = false;
+            }
+        }
+
+        private void Place()
+        {
+            if (!mEnabled || mClient == null)
+                return;
+            List<TabControl> strips = mStrip.Controls.OfType<TabControl>().ToList();
+            Func<List<int>> rowTops = () =>
+            {
+                Place(TabGroups, Orientation, mClient.ClientRectangle);
+                return strips.Select(t => ((MdiTabGroup)t.Tag).mBounds.Y).Distinct().OrderBy(y => y).ToList();
+            };
+            List<int> rows = rowTops();
+            if (mStrip.Height != 26 * Math.Max(1, rows.Count))
+            {
+                // The client shrinks or grows with the strip, one row for each row of groups.
+                mStrip.Height = 26 * Math.Max(1, rows.Count);
+                rows = rowTops();
+            }
+            float across = (float)mStrip.ClientSize.Width / Math.Max(1, mClient.ClientSize.Width);
+            Form active = mParent.ActiveMdiChild;
+            foreach (TabControl tabs in strips)
+            {
+                MdiTabGroup group = (MdiTabGroup)tabs.Tag;
+                Rectangle r = group.mBounds;
+                tabs.Bounds = new Rectangle((int)(r.X * across), 26 * rows.IndexOf(r.Y), (int)(r.Width * across), 26);
+                tabs.Visible = true;
+                foreach (MdiTab tab in group.mTabs)
+                {
+                    tab.Form.WindowState = FormWindowState.Normal;
+                    tab.Form.Bounds = r;
+                }
+                if (group.SelectedTab != null && group.SelectedTab.Form != active)
+                    group.SelectedTab.Form.BringToFront();
+            }
+            active?.BringToFront();
+        }
+
+        // Gives each group its share of the area by its extent, stacked downwards when the orientation is Horizontal, else
+        // side by side; a group of groups shares its part among its own.
+        private static void Place(MdiTabGroupsCollection groups, Orientation orientation, Rectangle area)
+        {
+            bool stacked = orientation == Orientation.Horizontal;
+            int length = stacked ? area.Height : area.Width;
+            int total = Math.Max(1, groups.Sum(g => Math.Max(1, g.ClientExtent))), done = 0;
+            foreach (MdiTabGroup group in groups)
+            {
+                int from = length * done / total;
+                done += Math.Max(1, group.ClientExtent);
+                int to = length * done / total;
+                group.mBounds = stacked ? new Rectangle(area.X, area.Y + from, area.Width, to - from) : new Rectangle(area.X + from, area.Y, to - from, area.Height);
+                if (group.HasTabGroups)
+                    Place(group.TabGroups, group.mOrientation, group.mBounds);
             }
         }
 
