@@ -180,6 +180,114 @@ namespace SeqEdit.Tests
             }
         }
 
+        static void XDoTool(string arguments)
+        {
+            using (var tool = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+                tool.WaitForExit();
+        }
+
+        // Real mouse input while the main form's loop runs (mixer.seq: MainSequence calls Blend and Stir, Stir calls doser.seq's
+        // Dose): the pointer rests on Blend until its tip shows and a double click there goes to Blend (the dialog that brings
+        // up is closed after a while); moved from Blend down onto Stir, which Blend's tip covers, a click then only selects
+        // Stir; moved from a blank spot straight onto Dose, a double click at once opens doser.seq at Dose. The tip, a window
+        // of its own under Mono, must not lie under the pointer, where it would take the presses.
+        [Fact]
+        public void RealDoubleClickOnANodeGoesToItsSequenceWithItsTipShown()
+        {
+            Engine engine = MainForm.GetTSEngine();
+            SequenceFile doser = engine.NewSequenceFile();
+            AddSequence(doser, "Dose");
+            doser.Save(Path("graph8-doser.seq"));
+            SequenceFile mixer = engine.NewSequenceFile();
+            AddSequence(mixer, "Blend");
+            Call(AddSequence(mixer, "Stir"), Path("graph8-doser.seq"), "Dose");
+            Call(mixer.GetSequenceByName("MainSequence"), null, "Blend");
+            Call(mixer.GetSequenceByName("MainSequence"), null, "Stir");
+            mixer.Save(Path("graph8-mixer.seq"));
+            SequenceFileDocument fileDoc = mForm.OpenSequenceFileDoc(Path("graph8-mixer.seq")), doserDoc = null;
+            SequenceCallGraphDocument graphDoc = ShowHierarchy(fileDoc);
+            var loop = new ApplicationContext();
+            bool done = false;
+            // Closes each dialog on the second look, as a user does after a while; once the input is done, ends the loop (which
+            // only the loop's own level, no dialog's, takes).
+            var seen = new List<Form>();
+            var closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToList())
+                    if (seen.Contains(form))
+                        form.Close();
+                    else
+                        seen.Add(form);
+                if (done)
+                    loop.ExitThread();
+            };
+            try
+            {
+                var view = (GoView)MainFormHarness.Get(graphDoc, "mGraphGoView");
+                var tip = (NationalInstruments.TestStand.TSUtils.TSToolTip)MainFormHarness.Get(graphDoc, "mObjectToolTip");
+                System.Func<string, string> at = name =>
+                {
+                    System.Drawing.Point p = view.PointToScreen(view.ConvertDocToView(view.Document.OfType<NormalNode>().Single(n => n.SequenceName == name).Center));
+                    return "mousemove " + p.X + " " + p.Y;
+                };
+                System.Drawing.Point b = view.PointToScreen(new System.Drawing.Point(5, view.ClientSize.Height - 5));
+                string blank = "mousemove " + b.X + " " + b.Y, blend = at("Blend"), stir = at("Stir"), dose = at("Dose");
+                string shownTip = null, onBlend = null, afterClick = null, onDose = null;
+                System.Func<System.Func<string>, string> read = f => (string)mForm.Invoke(f);
+                System.Func<SequenceFileDocument, string> sequence = d => read(() => d?.mSeqFileMgr.Sequence?.Name);
+                System.Action<System.Func<bool>> until = met => { for (int i = 0; i < 50 && !met(); i++) System.Threading.Thread.Sleep(100); };
+                var worker = new System.Threading.Thread(() =>
+                {
+                    try
+                    {
+                        XDoTool(blank);
+                        XDoTool(blend);
+                        System.Threading.Thread.Sleep(1000);
+                        shownTip = read(() => tip.CurrentText);
+                        XDoTool("click --repeat 2 --delay 100 1");
+                        until(() => sequence(fileDoc) == "Blend" && read(() => Application.OpenForms.Cast<Form>().Any(f => f.Modal) ? null : "") != null);
+                        onBlend = sequence(fileDoc);
+                        mForm.Invoke(new MethodInvoker(graphDoc.Activate));
+                        System.Func<string> selected = () => read(() => string.Join(",", view.Selection.OfType<NormalNode>().Select(n => n.SequenceName)));
+                        XDoTool(blank);
+                        until(() => read(() => tip.CurrentText) == null);
+                        XDoTool(blend);
+                        until(() => read(() => tip.CurrentText ?? "").Contains("Blend"));
+                        XDoTool(stir);
+                        until(() => !read(() => tip.CurrentText ?? "").Contains("Blend"));
+                        XDoTool("click 1");
+                        until(() => selected() == "Stir");
+                        afterClick = sequence(fileDoc) + " " + selected();
+                        mForm.Invoke(new MethodInvoker(graphDoc.Activate));
+                        XDoTool(blank);
+                        XDoTool(dose);
+                        XDoTool("click --repeat 2 --delay 100 1");
+                        until(() => sequence(mForm.FindSequenceFileForm(Path("graph8-doser.seq"))) == "Dose");
+                        onDose = sequence(mForm.FindSequenceFileForm(Path("graph8-doser.seq")));
+                    }
+                    finally
+                    {
+                        done = true;
+                    }
+                });
+                closer.Start();
+                worker.Start();
+                Application.Run(loop);
+                doserDoc = mForm.FindSequenceFileForm(Path("graph8-doser.seq"));
+                Assert.Contains("Blend", shownTip);
+                Assert.Equal("Blend", onBlend);
+                Assert.Equal("Blend Stir", afterClick);
+                Assert.Equal("Dose", onDose);
+            }
+            finally
+            {
+                closer.Dispose();
+                Close(graphDoc, doserDoc);
+                Close(null, fileDoc);
+            }
+        }
+
         // SPECIFY_SEQUENCE_CALL_EXPRESSIONS on a call by expression naming a sequence the file lacks: the dialog shows that
         // name and refuses it with a message; picking MainSequence replaces the expression node with a link from Sub1 to
         // MainSequence. Saved with the BMP type picked in the save dialog, the graph is a BMP image.

@@ -183,6 +183,7 @@ namespace Northwoods.Go
         private IGoTool mTool, mDefaultTool;
         private readonly ToolTip mToolTip = new ToolTip();
         private string mShownToolTip;
+        private bool mPressed;
 
         public GoView()
         {
@@ -509,11 +510,14 @@ namespace Northwoods.Go
             };
         }
 
+        // Mono counts clicks on until the view sees a release, which a dialog that a double click opens takes: a press after
+        // a press never released here is no double click.
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
             Focus();
-            SetInput(e, e.Clicks >= 2);
+            SetInput(e, e.Clicks >= 2 && !mPressed);
+            mPressed = true;
             Tool.DoMouseDown();
         }
 
@@ -528,6 +532,7 @@ namespace Northwoods.Go
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
+            mPressed = false;
             SetInput(e, false);
             Tool.DoMouseUp();
             base.OnMouseUp(e);

@@ -105,7 +105,8 @@ namespace NationalInstruments.TestStand.TSUtils
                 return;
             mShownArea = area;
             CurrentText = text;
-            mToolTip.Show(text, mControl, area.X + HorizOffset + HorizTextPadding, area.Y + mVertTextPadding);
+            // Under Mono the tip is a window of its own that takes the presses, so it lies just below the area, not over it.
+            mToolTip.Show(text, mControl, area.X + HorizOffset + HorizTextPadding, area.Bottom + mVertTextPadding);
         }
 
         private bool Query(Point location, out Rectangle area, out string text, out TSToolTipFlags flags)
@@ -132,12 +133,9 @@ namespace NationalInstruments.TestStand.TSUtils
             UpdateTip(e.Location);
         }
 
-        // The tip lies over the cell it completes and lets the mouse through: the control losing the mouse to its own tip
-        // window, with the pointer still inside the control, is no leave.
+        // The pointer moved onto the tip window leaves the control too: the tip goes, so the control gets the mouse back.
         private void OnControlMouseLeave(object sender, EventArgs e)
         {
-            if (CurrentText != null && mControl.ClientRectangle.Contains(mControl.PointToClient(Control.MousePosition)))
-                return;
             Hide();
         }
 
