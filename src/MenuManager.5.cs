@@ -234,12 +234,21 @@ namespace SeqEdit
 
         private class KeyDownMessageFilter : IMessageFilter
         {
+            private const int WM_KEYUP = 0x0101;
+            private const int WM_SYSKEYUP = 0x0105;
+            // The key last pressed, until a key is released.
+            private int mKeyDown = -1;
+
             public bool PreFilterMessage(ref Message m)
             {
+                if (m.Msg == WM_KEYUP || m.Msg == WM_SYSKEYUP)
+                    mKeyDown = -1;
                 if (m.Msg == MainForm.WM_KEYDOWN || m.Msg == MainForm.WM_SYSKEYDOWN)
                 {
-                    // Don't process automatically repeating key press messages
-                    bool isRepeatingMessage = (((int)m.LParam & (1 << 30)) != 0);
+                    // Don't process automatically repeating key press messages: the key was already down (bit 30,
+                    // which Mono sets on every press) and is the one last pressed, with no key released since.
+                    bool isRepeatingMessage = (((int)m.LParam & (1 << 30)) != 0) && (int)m.WParam == mKeyDown;
+                    mKeyDown = (int)m.WParam;
                     // Special hotkeys are checked even for repeated messages. Returning true
                     // swallows the message so no control receives the key.
                     if (CheckForSpecialHotkeys((int)m.WParam))

@@ -1,17 +1,19 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.AdapterAPI;
+using NationalInstruments.TestStand.TSUtils;
 using Xunit;
 
 namespace SeqEdit.Tests
 {
     // Sequence files, continued: the diff with another file, opening from the recent-files list and by a drop, Save As
-    // renaming the file in captions and history, and renaming, moving and selecting steps.
+    // renaming the file in captions and history, and renaming, moving and selecting steps, also with real clicks and keys.
     public partial class SequenceFileTests
     {
         // Opens the menu as a click on it does, so that its lists are filled.
@@ -204,6 +206,105 @@ namespace SeqEdit.Tests
 
                 Click("FILE_CLOSE", "No");
                 Assert.DoesNotContain(doc, mForm.MdiChildren);
+            }
+            finally
+            {
+                CloseDocuments();
+            }
+        }
+
+        // Runs the program's own message loop (only there do keys reach the message filters and Mono's key
+        // preprocessing) while the input, on a worker thread, drives the X display and reads the form through Invoke.
+        void WithMessageLoop(Action input)
+        {
+            var loop = new ApplicationContext();
+            Exception failure = null;
+            var worker = new System.Threading.Thread(() =>
+            {
+                try { input(); }
+                catch (Exception ex) { failure = ex; }
+                finally { mForm.BeginInvoke((Action)loop.ExitThread); }
+            });
+            worker.Start();
+            Application.Run(loop);
+            worker.Join();
+            if (failure != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        T OnForm<T>(Func<T> read)
+        {
+            return (T)mForm.Invoke(read);
+        }
+
+        // Sends real input (xdotool) and gives the form up to five seconds to reach the expected state.
+        void Input(string xdotool, Func<bool> done)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo("xdotool", xdotool) { UseShellExecute = false }))
+                process.WaitForExit();
+            for (int i = 0; i < 50 && !OnForm(done); i++)
+                System.Threading.Thread.Sleep(100);
+        }
+
+        // A click on a step keeps the keyboard focus in the steps list, so the EDIT menu, opened next, offers Delete for it.
+        [Fact]
+        public void ClickOnStepKeepsTheFocusInTheStepsList()
+        {
+            try
+            {
+                Click("FILE_OPEN", MakeFile("seqfile2-click.seq", "Prime Pump", "Flush", "Dry"));
+                SequenceFileDocument doc = ActiveDocument;
+                doc.ShowStepsPane();
+                var list = (ListView)MainFormHarness.Get(doc.StepsList, "mList");
+                WithMessageLoop(() =>
+                {
+                    foreach (string step in new[] { "Flush", "Dry" })
+                    {
+                        Point p = OnForm(() =>
+                        {
+                            ListViewItem row = list.Items.Cast<ListViewItem>().First(r => r.Text == step);
+                            row.EnsureVisible();
+                            return list.PointToScreen(new Point(row.Bounds.Left + 20, row.Bounds.Top + row.Bounds.Height / 2));
+                        });
+                        Input("mousemove " + p.X + " " + p.Y + " click 1", () => list.SelectedItems.Count == 1 && list.SelectedItems[0].Text == step);
+                        // What the selection change sets off (pane refreshes, deferred activations) is let run first.
+                        System.Threading.Thread.Sleep(500);
+                        OnForm(() => { OpenMenu("EDIT"); return 0; });
+                        Assert.Same(doc.StepsList, OnForm(() => MiscUtil.GetDeepestActiveControlWithType<IEditSupport>()));
+                        Assert.True(OnForm(() => mForm.toolbarsMgr.Tools["EDIT_DELETE"].SharedProps.Enabled), step);
+                    }
+                });
+            }
+            finally
+            {
+                CloseDocuments();
+            }
+        }
+
+        // With the steps list focused, Delete deletes the selected step, Ctrl+Z brings it back and F2 renames a step, as
+        // the EDIT menu's items do: real keys, each press a new one.
+        [Fact]
+        public void ShortcutKeysDeleteUndoAndRenameSteps()
+        {
+            try
+            {
+                Click("FILE_OPEN", MakeFile("seqfile2-keys.seq", "Prime Pump", "Flush", "Dry"));
+                SequenceFileDocument doc = ActiveDocument;
+                SelectStep(doc, "Flush");
+                var list = (ListView)MainFormHarness.Get(doc.StepsList, "mList");
+                Func<TextBox> box = () => (TextBox)MainFormHarness.Get(MainFormHarness.Get(list, "item_control"), "edit_text_box");
+                WithMessageLoop(() =>
+                {
+                    Input("key Delete", () => MainRows(doc).Length == 4);
+                    Assert.Equal(new[] { "Main (2)", "Prime Pump", "Dry", "<End Group>" }, OnForm(() => MainRows(doc)));
+                    Input("key ctrl+z", () => MainRows(doc).Length == 5);
+                    Assert.Equal(new[] { "Main (3)", "Prime Pump", "Flush", "Dry", "<End Group>" }, OnForm(() => MainRows(doc)));
+                    OnForm(() => { SelectStep(doc, "Dry"); return 0; });
+                    Input("key F2", () => box() != null && box().Visible);
+                    Input("type Bake", () => box().Text == "Bake");
+                    Input("key Return", () => MainRows(doc).Contains("Bake"));
+                    Assert.Equal(new[] { "Main (3)", "Prime Pump", "Flush", "Bake", "<End Group>" }, OnForm(() => MainRows(doc)));
+                });
             }
             finally
             {

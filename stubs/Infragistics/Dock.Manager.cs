@@ -129,8 +129,6 @@ namespace Infragistics.Win.UltraWinDock
 
         internal void RemovePane(DockableControlPane pane)
         {
-            if (mActive == pane)
-                SetActive(null, pane);
             if (mFlyout == pane)
                 FlyIn();
             ControlPanes.mList.Remove(pane);
@@ -139,6 +137,10 @@ namespace Infragistics.Win.UltraWinDock
             pane.Parent?.Panes.Remove(pane);
             pane.mManager = null;
             PanesMoved();
+            // An active pane is deactivated once it has left: a relayout that the handlers start no longer reaches its
+            // control, which may be disposed.
+            if (mActive == pane)
+                SetActive(null, pane);
         }
 
         internal void PanesMoved()

@@ -262,6 +262,9 @@ namespace Infragistics.Win.UltraWinTabControl
             if (mUpdate > 0)
                 return;
             mSyncing = true;
+            // Mono's TabControl focuses itself whenever its selected index changes, which the pages added here
+            // change too; a disabled header cannot take the focus from where the user has it.
+            mHeader.Enabled = mHeader.Focused;
             try
             {
                 List<UltraTab> visible = Tabs.Where(t => t.Visible).ToList();
@@ -274,6 +277,7 @@ namespace Infragistics.Win.UltraWinTabControl
             finally
             {
                 mSyncing = false;
+                mHeader.Enabled = true;
             }
         }
 
