@@ -325,6 +325,53 @@ namespace SeqEdit.Tests
             return null;
         }
 
+        // A step type dragged from the insertion palette and dropped on a row of the steps list is inserted at that row,
+        // selected, as one undo item; the pane turns from the tab chosen before to the new step's own tab, as on an insert.
+        [Fact]
+        public void StepTypeDroppedOnTheStepsListIsInsertedAtTheRowWithItsTab()
+        {
+            SequenceFileDocument doc = StepDocuments.Open(mForm, "Drop.seq", (engine, file) =>
+            {
+                StepDocuments.AddStep(engine, file.GetSequence(0), "", "Wait", "A");
+                StepDocuments.AddStep(engine, file.GetSequence(0), "", "Action", "B");
+            });
+            var palette = mForm.stepInsertPaneCtrl.mStepInsertCtrl;
+            try
+            {
+                StepDocuments.ClickTool(mForm, "VIEW_STEP_SETTINGS_PANE");
+                StepDocuments.Select(doc, 0);
+                // The Properties tab, chosen as the user chooses it.
+                var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)MainFormHarness.Get(mForm.StepSettingsControl, "mSettingsTabControl");
+                tabs.SelectedTab = tabs.Tabs.Cast<Infragistics.Win.UltraWinTabControl.UltraTab>().First(t => t.Text == "PROPERTIES_TAB");
+                var list = (ListView)doc.StepsList.Controls[0];
+                System.Drawing.Rectangle row = list.Items[doc.StepsList.StepToItemIndex(StepGroups.StepGroup_Main, 1)].Bounds;
+                System.Drawing.Point at = list.PointToScreen(new System.Drawing.Point(row.X + 5, row.Y + row.Height / 2));
+                // The data the palette drags, dropped while its drag lasts.
+                Engine engine = MainForm.GetTSEngine();
+                var data = new DataObject();
+                NationalInstruments.TestStand.TSDotNetUIControls.Support.VariablesClipboard.SetObjects(data, new PropertyObject[] { engine.NewStep("", "Wait") }, engine);
+                var drag = new DragEventArgs(data, 0, at.X, at.Y, DragDropEffects.Copy, DragDropEffects.None);
+                MainFormHarness.Set(palette, "mDragging", true);
+                MainFormHarness.Call(list, "OnDragEnter", drag);
+                Assert.Equal(DragDropEffects.Copy, drag.Effect);
+                MainFormHarness.Call(list, "OnDragDrop", drag);
+                MainFormHarness.Set(palette, "mDragging", false);
+                Application.DoEvents();
+
+                Sequence seq = doc.SequenceFile.GetSequence(0);
+                Assert.Equal(new[] { "A", "Wait", "B" }, Enumerable.Range(0, seq.GetNumSteps(StepGroups.StepGroup_Main)).Select(i => StepDocuments.MainStep(doc, i).Name));
+                Assert.Equal(new[] { StepDocuments.MainStep(doc, 1) }, doc.mSeqFileMgr.SelectedSteps.Cast<Step>());
+                Assert.Equal("Wait", tabs.SelectedTab.Text);
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.Equal(2, seq.GetNumSteps(StepGroups.StepGroup_Main));
+            }
+            finally
+            {
+                MainFormHarness.Set(palette, "mDragging", false);
+                StepDocuments.Close(mForm, doc);
+            }
+        }
+
         // The step-type tab of a step type with an edit substep shows the substep's button; the button runs the substep
         // (its dialog edits the step) and one Undo takes the edit back. The Edit menu's first panel-or-substep entry
         // runs the same substep; cancelling its dialog changes nothing.

@@ -568,10 +568,6 @@ namespace NationalInstruments.TestStand.Interop.UI
         private void InsertStep()
         {
             SequenceFileViewMgr mgr = FileMgr;
-            Step step = Engine.NewStep("", StepTypeName);
-            if (mApp.MakeStepNamesUnique) step.Name = UniqueStepName(mgr.Sequence, step.Name);
-            if (mApp.BeginEdit(mgr.SequenceFile, EditKinds.kEditKindAddStep, step)) return;
-            UndoItemCreator undo = BeginUndo(mgr.SequenceFile, EditKinds.kEditKindAddStep, new[] { step });
             StepGroups group = mgr.StepGroup;
             int index = mgr.Sequence.GetNumSteps(group);
             if (mgr.SelectedSteps.Count > 0)
@@ -580,13 +576,22 @@ namespace NationalInstruments.TestStand.Interop.UI
                 group = last.StepGroup;
                 index = last.StepIndex + 1;
             }
+            InsertStep(Engine.NewStep("", StepTypeName), group, index, false);
+        }
+
+        // Inserts the step at the index of the group as one undo item between the edit events and selects it; a drop on the
+        // steps list selects it after the end event, as the step settings pane, told of the insert while a drag lasts, waits.
+        internal void InsertStep(Step step, StepGroups group, int index, bool selectAfterEdit)
+        {
+            SequenceFileViewMgr mgr = FileMgr;
+            if (mApp.MakeStepNamesUnique) step.Name = UniqueStepName(mgr.Sequence, step.Name);
+            if (mApp.BeginEdit(mgr.SequenceFile, EditKinds.kEditKindAddStep, step)) return;
+            UndoItemCreator undo = BeginUndo(mgr.SequenceFile, EditKinds.kEditKindAddStep, new[] { step });
             mgr.Sequence.InsertStep(step, index, group);
-            mgr.SelectedSteps.BeginUpdate();
-            mgr.SelectedSteps.Clear();
-            mgr.SelectedSteps.AddStep(mgr.Sequence.GetStep(index, group));
-            mgr.SelectedSteps.EndUpdate();
+            if (!selectAfterEdit) mgr.SelectedSteps.SetItems(new[] { mgr.Sequence.GetStep(index, group) });
             PostUndo(undo);
             mApp.EndEdit(mgr.SequenceFile, EditKinds.kEditKindAddStep, step, false);
+            if (selectAfterEdit) mgr.SelectedSteps.SetItems(new[] { mgr.Sequence.GetStep(index, group) });
         }
 
         // Records an edit of the file for undo: the arrays that hold the objects, or the new objects themselves.

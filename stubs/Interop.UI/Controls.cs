@@ -5,10 +5,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.API;
 using NationalInstruments.TestStand.Interop.UI.Ax;
 using NationalInstruments.TestStand.Interop.UI.Support;
+using NationalInstruments.TestStand.TSDotNetUIControls.Support;
 
 namespace NationalInstruments.TestStand.Interop.UI
 {
@@ -158,6 +160,8 @@ namespace NationalInstruments.TestStand.Interop.UI
             mList.MouseDown += (s, e) => MouseDownEvent?.Invoke(this, new _SequenceViewEvents_MouseDownEvent(e.Button, e.X, e.Y));
             mList.MouseUp += (s, e) => { if (e.Button == MouseButtons.Right) CreateContextMenu?.Invoke(this, new _SequenceViewEvents_CreateContextMenuEvent(e.X, e.Y)); };
             mList.AfterLabelEdit += OnAfterLabelEdit;
+            mList.DragEnter += (s, e) => { if (DroppedStep(e.Data) != null) e.Effect = DragDropEffects.Copy; };
+            mList.DragDrop += (s, e) => DropStep(e);
             Controls.Add(mList);
             Inner = mList;
         }
@@ -364,6 +368,22 @@ namespace NationalInstruments.TestStand.Interop.UI
         {
             DblClick?.Invoke(this, EventArgs.Empty);
             if (DoubleClickEditsStepProperties && mFileMgr != null) mFileMgr.GetCommand(CommandKinds.CommandKind_Edit_StepProperties, 0).Execute(true);
+        }
+
+        // The step that a drag from the insertion palette carries, when a file's sequence is shown.
+        private Step DroppedStep(IDataObject data) => mFileMgr?.Sequence == null ? null : VariablesClipboard.GetObjects(data, mFileMgr.Engine).FirstOrDefault() as Step;
+
+        // Inserts a dropped step at the row under the pointer; below the last row, at the end of the last group.
+        private void DropStep(DragEventArgs e)
+        {
+            Step step = DroppedStep(e.Data);
+            if (step == null) return;
+            Point point = mList.PointToClient(new Point(e.X, e.Y));
+            int row = HitTest(point.X, point.Y);
+            StepGroups group;
+            int index;
+            ItemIndexToStep(row < 0 ? mRows.Count - 1 : row, out group, out index);
+            mFileMgr.GetCommand(CommandKinds.InsertStepItem, 0).InsertStep(step, group, Math.Max(index, 0), true);
         }
 
         private void OnAfterLabelEdit(object sender, LabelEditEventArgs e)
