@@ -325,8 +325,9 @@ namespace SeqEdit.Tests
             return null;
         }
 
-        // A step type dragged from the insertion palette and dropped on a row of the steps list is inserted at that row,
-        // selected, as one undo item; the pane turns from the tab chosen before to the new step's own tab, as on an insert.
+        // A step type dragged from the insertion palette with real mouse input and dropped on a row of the steps list is
+        // inserted at that row, selected, as one undo item; the pane turns from the tab chosen before to the new step's own
+        // tab, as on an insert.
         [Fact]
         public void StepTypeDroppedOnTheStepsListIsInsertedAtTheRowWithItsTab()
         {
@@ -343,19 +344,19 @@ namespace SeqEdit.Tests
                 // The Properties tab, chosen as the user chooses it.
                 var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)MainFormHarness.Get(mForm.StepSettingsControl, "mSettingsTabControl");
                 tabs.SelectedTab = tabs.Tabs.Cast<Infragistics.Win.UltraWinTabControl.UltraTab>().First(t => t.Text == "PROPERTIES_TAB");
+                MainFormHarness.Call(mForm, "OnViewDockablePane", mForm.stepInsertPaneCtrl);
+                Application.DoEvents();
                 var list = (ListView)doc.StepsList.Controls[0];
-                System.Drawing.Rectangle row = list.Items[doc.StepsList.StepToItemIndex(StepGroups.StepGroup_Main, 1)].Bounds;
+                ListViewItem item = list.Items[doc.StepsList.StepToItemIndex(StepGroups.StepGroup_Main, 1)];
+                item.EnsureVisible();
+                System.Drawing.Rectangle row = item.Bounds;
                 System.Drawing.Point at = list.PointToScreen(new System.Drawing.Point(row.X + 5, row.Y + row.Height / 2));
-                // The data the palette drags, dropped while its drag lasts.
-                Engine engine = MainForm.GetTSEngine();
-                var data = new DataObject();
-                NationalInstruments.TestStand.TSDotNetUIControls.Support.VariablesClipboard.SetObjects(data, new PropertyObject[] { engine.NewStep("", "Wait") }, engine);
-                var drag = new DragEventArgs(data, 0, at.X, at.Y, DragDropEffects.Copy, DragDropEffects.None);
-                MainFormHarness.Set(palette, "mDragging", true);
-                MainFormHarness.Call(list, "OnDragEnter", drag);
-                Assert.Equal(DragDropEffects.Copy, drag.Effect);
-                MainFormHarness.Call(list, "OnDragDrop", drag);
-                MainFormHarness.Set(palette, "mDragging", false);
+                var node = palette.StepTypesTree.Nodes.Cast<Infragistics.Win.UltraWinTree.UltraTreeNode>().First(n => (string)n.Tag == "Wait");
+                System.Drawing.Point from = palette.StepTypesTree.PointToScreen(new System.Drawing.Point(node.Bounds.X + 5, node.Bounds.Y + node.Bounds.Height / 2));
+                // A real drag: a quick first move leaves the pressed node by more than a row before the drag starts.
+                using (var xdotool = System.Diagnostics.Process.Start("xdotool", $"mousemove {from.X} {from.Y} mousedown 1 sleep 0.2 mousemove {from.X} {from.Y + 29} sleep 0.3 mousemove {at.X} {at.Y} sleep 0.3 mousemove {at.X + 2} {at.Y} sleep 0.3 mouseup 1"))
+                    while (!xdotool.HasExited)
+                        Application.DoEvents();
                 Application.DoEvents();
 
                 Sequence seq = doc.SequenceFile.GetSequence(0);
@@ -367,7 +368,6 @@ namespace SeqEdit.Tests
             }
             finally
             {
-                MainFormHarness.Set(palette, "mDragging", false);
                 StepDocuments.Close(mForm, doc);
             }
         }

@@ -360,9 +360,18 @@ namespace Infragistics.Win.UltraWinTree
             (e.Node as UltraTreeNode)?.UpdateImage();
         }
 
+        private UltraTreeNode mPressedNode;
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            mPressedNode = GetNodeFromPoint(e.Location);
+            base.OnMouseDown(e);
+        }
+
+        // A drag takes the node that was pressed (Mono's tree names the node under the pointer once it has moved away).
         protected override void OnItemDrag(ItemDragEventArgs e)
         {
-            base.OnItemDrag(e);
+            base.OnItemDrag(mPressedNode != null ? new ItemDragEventArgs(e.Button, mPressedNode) : e);
             SelectionDragStart?.Invoke(this, EventArgs.Empty);
         }
     }
