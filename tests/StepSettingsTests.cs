@@ -365,6 +365,8 @@ namespace SeqEdit.Tests
                 Assert.Equal("Wait", tabs.SelectedTab.Text);
                 StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
                 Assert.Equal(2, seq.GetNumSteps(StepGroups.StepGroup_Main));
+                // The step that Undo took out is no longer selected (issue 75).
+                Assert.Empty(doc.mSeqFileMgr.SelectedSteps);
             }
             finally
             {

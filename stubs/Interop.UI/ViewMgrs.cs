@@ -234,6 +234,8 @@ namespace NationalInstruments.TestStand.Interop.UI
 
         internal override void RefreshViews()
         {
+            // A step that an edit (an undo or redo among them) took out of the sequence is no longer selected.
+            SelectedSteps.SetItems(SelectedSteps.mItems.FindAll(s => s.Sequence == mSequence && s.StepIndex >= 0));
             Connections.Refill();
         }
     }
