@@ -517,6 +517,9 @@ namespace SeqEdit.Tests
                 Assert.Equal(new[] { "Sub - Inner", "MainSequence - Call Sub" }, ListItems(mForm.mCallStackCtrl, "mCallStackListBox"));
                 Assert.Contains(ListItems(mForm.mThreadListCtrl, "mThreadListBox"), item => item.Contains("Thread 0"));
                 Assert.DoesNotContain(mForm.MdiChildren.OfType<SequenceFileDocument>(), d => d.Visible && d.SequenceFile.Path == calleePath);
+                // The panes' lists take clicks while the execution is connected to them (issue 85).
+                Assert.True(((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Enabled);
+                Assert.True(((Control)MainFormHarness.Get(mForm.mThreadListCtrl, "mThreadListBox")).Enabled);
 
                 var list = (ListView)((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Controls[0];
                 Click("VIEW_CALLSTACK_PANE");

@@ -316,12 +316,14 @@ namespace NationalInstruments.TestStand.Interop.UI
 
         public void ConnectCallStack(ListBox listBox)
         {
+            listBox.Enabled = true;
             Connections.CallStack.Add(new ListBoxConnection(listBox, ListBoxConnection.Kinds.CallStack, this));
             Connections.Refill();
         }
 
         public void ConnectThreadList(ListBox listBox)
         {
+            listBox.Enabled = true;
             Connections.ThreadList.Add(new ListBoxConnection(listBox, ListBoxConnection.Kinds.Threads, this));
             Connections.Refill();
         }
