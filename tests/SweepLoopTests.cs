@@ -88,15 +88,28 @@ namespace SeqEdit.Tests
         }
 
         // Types a value into an idle cell of the sweep parameters (column 0 the variable, 1 the values) as the user does: the
-        // first key opens the editor, the rest goes to its text box.
-        static void EditCell(ParametricSweepParametersUserControl parameters, int row, int column, string value)
+        // first key opens the editor, the rest goes to its text box; a real key given (sent while the form's loop runs) ends the edit.
+        static void EditCell(ParametricSweepParametersUserControl parameters, int row, int column, string value, string key = null)
         {
             PropertyPanelControl panel = parameters.PropertyPanelControl;
             panel.SetFocusCell(row, column);
             MainFormHarness.Call(panel, "OnKeyPress", new KeyPressEventArgs(value[0]));
             Control editor = ((PropertyPanelInputWindow)panel.ActiveInputWindow).Editor;
             (editor as TextBox ?? editor.Controls.OfType<TextBox>().Single()).SelectedText = value.Substring(1);
-            panel.EndEditing(true);
+            if (key == null)
+                panel.EndEditing(true);
+            else
+            {
+                var loop = new ApplicationContext();
+                int ticks = 0;
+                using (var tool = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", "key " + key) { UseShellExecute = false }))
+                using (var timer = new Timer { Interval = 100, Enabled = true })
+                {
+                    timer.Tick += (s, e) => { if (tool.HasExited && (panel.ActiveInputWindow == null || ++ticks > 30)) loop.ExitThread(); };
+                    Application.Run(loop);
+                }
+                Assert.Null(panel.ActiveInputWindow);
+            }
             Application.DoEvents();
         }
 
@@ -278,9 +291,12 @@ namespace SeqEdit.Tests
                 add.PerformClick();
                 EditCell(parameters, 0, 0, "Locals.V");
                 EditCell(parameters, 0, 1, "3.3, 5, 12");
-                EditCell(parameters, 1, 0, "Locals.Mode");
+                // Return ends an expression cell's edit, keeping its value; Escape ends it, putting the old value back (issue 84).
+                EditCell(parameters, 1, 0, "Locals.Mode", "Return");
+                EditCell(parameters, 1, 0, "Locals.Lable", "Escape");
                 EditCell(parameters, 1, 1, "\"low\", \"high\"");
                 PropertyObject second = sweep.AsPropertyObject().GetPropertyObject("SweepParameters", 0).GetPropertyObjectByOffset(1, 0);
+                Assert.Equal("Locals.Mode", second.GetValString("Variable", 0));
                 Assert.Equal("\"low\", \"high\"", second.GetValString("Values", 0));
 
                 ShowTestVectors(panel);

@@ -815,12 +815,10 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
             if (keyData == Keys.Enter)
             {
                 CommitIfModified();
-                return true;
             }
             if (keyData == Keys.Escape && mModified)
             {
                 RefreshControlValue();
-                return true;
             }
             return base.ProcessCmdKey(ref msg, keyData);
         }
