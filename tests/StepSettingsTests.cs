@@ -43,7 +43,7 @@ namespace SeqEdit.Tests
         }
 
         // Eight selected steps: the caption names five, then "..." and the last; a comment typed in the General panel lands
-        // on all eight, and one Undo takes it back from all of them.
+        // on all eight, and one Undo takes it back from all of them, which stay selected (issue 79).
         [Fact]
         public void SelectedStepsFillTheCaptionAndOneEditLandsOnEveryStep()
         {
@@ -63,6 +63,7 @@ namespace SeqEdit.Tests
                 StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
                 Assert.All(steps, s => Assert.Equal("", s.Comment));
                 Assert.Equal("", comment.Text);
+                Assert.Equal("Step Settings - A, B, C, D, E, ..., H", mForm.StepSettingsPane.Text);
             }
             finally
             {

@@ -613,7 +613,8 @@ namespace NationalInstruments.TestStand.Interop.UI
                     if (exec != null) DisplayReport?.Invoke(this, new _ApplicationMgrEvents_DisplayReportEvent(exec));
                     break;
                 case UIMessageCodes.UIMsg_GotoLocation:
-                    // A file location shows its sequence, step group and step in the view managers of that file.
+                    // A file location shows its sequence, step group and steps (those of every location of the set in
+                    // that sequence and group) in the view managers of that file.
                     Locations locations = msg.ActiveXData as Locations;
                     Location loc = locations != null && locations.Count > 0 ? locations[0] : null;
                     if (loc == null || loc.Kind != LocationKinds.File_Location_Kind) break;
@@ -623,9 +624,17 @@ namespace NationalInstruments.TestStand.Interop.UI
                         if (f == null || f.Id != loc.FileId || !f.SequenceNameExists(loc.SequenceName)) continue;
                         Sequence seq = f.GetSequenceByName(loc.SequenceName);
                         m.SetSequenceAndGroup(seq, loc.StepGroup);
-                        if (loc.StepIndex >= 0 && loc.StepIndex < seq.GetNumSteps(loc.StepGroup))
+                        var steps = new List<Step>();
+                        for (int i = 0; i < locations.Count; i++)
                         {
-                            m.SelectedSteps.SetItems(new[] { seq.GetStep(loc.StepIndex, loc.StepGroup) });
+                            Location l = locations[i];
+                            if (l.Kind == loc.Kind && l.FileId == loc.FileId && l.SequenceName == loc.SequenceName && l.StepGroup == loc.StepGroup
+                                && l.StepIndex >= 0 && l.StepIndex < seq.GetNumSteps(l.StepGroup))
+                                steps.Add(seq.GetStep(l.StepIndex, l.StepGroup));
+                        }
+                        if (steps.Count > 0)
+                        {
+                            m.SelectedSteps.SetItems(steps);
                             m.Connections.ShowSelection();
                         }
                     }
