@@ -113,9 +113,9 @@ namespace SeqEdit.Tests
         }
 
         // With the focus on Locals and the group box set to Parameters, an array of a named type from the list and a
-        // variable template go into Parameters, the last one selected; one Undo takes the template back out, Redo puts it
-        // back. With the focus on Parameters a string goes into Locals above it, then a number into StationGlobals, the
-        // last group (issue 46).
+        // variable template go into Parameters, the last one selected; one Undo takes the template back out, of the pane too
+        // (issue 89), Redo puts it back. With the focus on Parameters a string goes into Locals above it, then a number into
+        // StationGlobals, the last group (issue 46).
         [Fact]
         public void GroupBoxPutsVariablesIntoGroupsOtherThanTheFocusedOne()
         {
@@ -150,6 +150,7 @@ namespace SeqEdit.Tests
                 Assert.Equal("Path", array.Type.ElementType.TypeName);
                 Tool("CommandKind_Edit_Undo");
                 Assert.Equal(new[] { array.Name }, Enumerable.Range(0, parameters.GetNumSubProperties("")).Select(i => parameters.GetNthSubProperty("", i, 0).Name));
+                Assert.DoesNotContain(Enumerable.Range(0, panel.GetNumberOfLines()), i => (panel.GetRowData(i) as VariablesViewData)?.PropertyObject?.Name == "SerialNo");
                 Tool("CommandKind_Edit_Redo");
                 Assert.True(parameters.Exists("SerialNo", 0));
 

@@ -80,6 +80,7 @@ namespace NationalInstruments.TestStand.Interop.API
             for (int i = mAdded.Count - 1; i >= 0; i--) SetElement(mAdded[i].Array, mAdded[i].Added, -1);
             mUndone = true;
             mFile?.IncChangeCount();
+            PostRefresh();
         }
 
         public void Redo()
@@ -89,6 +90,13 @@ namespace NationalInstruments.TestStand.Interop.API
             foreach (var c in mCombined) c.Redo();
             mUndone = false;
             mFile?.IncChangeCount();
+            PostRefresh();
+        }
+
+        // The windows that show the edited file hear of the undone or redone edit, unless the item's refresh is off.
+        void PostRefresh()
+        {
+            if (RefreshEnabled) Engine.Current?.PostUIMessage(null, null, UIMessageCodes.UIMsg_RefreshWindows, 0, "", mFile, true);
         }
     }
 
