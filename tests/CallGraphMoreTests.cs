@@ -106,26 +106,36 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Answers the pick-a-call dialog: notes its rows, then picks the row given (-1: Escape cancels).
+        // Answers the pick-a-call dialog: notes its rows, then picks the row given (-1: real keys type text that names no
+        // call, press Return, which picks nothing, and Escape, which cancels).
         static System.Action<Form> PickCall(List<string> rows, int row)
         {
+            bool answered = false;
             return form =>
             {
                 var dlg = form as SelectSequenceCallStepDlg;
-                if (dlg == null || dlg.DialogResult != DialogResult.None)
+                if (dlg == null || answered)
                     return;
+                answered = true;
                 var combo = (NationalInstruments.TestStand.SeqEdit.Support.TSComboBox)MainFormHarness.Get(dlg, "mSequenceCallStepNamesCombo");
                 rows.AddRange(Enumerable.Range(0, combo.Items.Count).Select(i => combo.Items[i].Text));
                 if (row < 0)
-                    MainFormHarness.Call(dlg, "mSequenceCallStepNamesCombo_PreviewKeyDown", combo, new PreviewKeyDownEventArgs(Keys.Escape));
+                    new System.Threading.Thread(() =>
+                    {
+                        for (int i = 0; i < 50 && !(bool)dlg.Invoke((System.Func<bool>)(() => combo.ContainsFocus)); i++)
+                            System.Threading.Thread.Sleep(100);
+                        XDoTool("type Nope");
+                        XDoTool("key Return Escape");
+                    }).Start();
                 else
                     combo.Controls.OfType<ComboBox>().Single().SelectedIndex = row; // as the user picks it
             };
         }
 
         // GOTO_SEQUENCE_CALL on Sub1 (called twice over one link) lists both calls in the pick-a-call dialog and selects the
-        // step picked; a double click on the link offers its calls (Escape cancels and leaves the selection); a call added to
-        // the open file after the graph was drawn shows after SEQCALLGRAPH_REFRESH, and going to it, the only call, needs no dialog.
+        // step picked; a double click on the link offers its calls (typed text picks none, Escape cancels and leaves the
+        // selection); a call added to the open file after the graph was drawn shows after SEQCALLGRAPH_REFRESH, and going to
+        // it, the only call, needs no dialog.
         [Fact]
         public void GoToSequenceCallFromNodeAndLinkAndRefreshShowsANewCall()
         {
@@ -150,8 +160,9 @@ namespace SeqEdit.Tests
 
                 TSLabeledNormalLink link = view.Document.OfType<TSLabeledNormalLink>().Single(l => ((NormalNode)l.ToNode).SequenceName == "Sub1");
                 rows.Clear();
+                var watch = System.Diagnostics.Stopwatch.StartNew();
                 WithDialogs(() => link.OnDoubleClick(new GoInputEventArgs(), view), PickCall(rows, -1));
-                Application.DoEvents();
+                Assert.True(watch.Elapsed.TotalSeconds < 8, "Escape left the dialog open");
                 Assert.Equal(new[] { prompt, "Call Sub1", "Call Sub1" }, rows);
                 Assert.Equal(second, selected());
                 WithDialogs(() => link.OnDoubleClick(new GoInputEventArgs(), view), PickCall(rows, 1));

@@ -2,6 +2,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
 using System.Windows.Forms;
 using NationalInstruments.TestStand.Interop.UI;
 
@@ -80,6 +83,22 @@ namespace NationalInstruments.TestStand.Interop.Controls.Ax
     }
     public delegate void _TSComboBoxEvents_ChangedEventHandler(object sender, _TSComboBoxEvents_ChangedEvent e);
 
+    // The combo box's designer state, which a .resx gives as the name of its style (DropDownList: only the rows can be picked).
+    [TypeConverter(typeof(Converter))]
+    public class TSComboBoxState : AxHost.State
+    {
+        public TSComboBoxState(ComboBoxStyle style) : base(new MemoryStream(), 1, false, null) { Style = style; }
+
+        public ComboBoxStyle Style { get; }
+
+        public class Converter : TypeConverter
+        {
+            public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType) => sourceType == typeof(string);
+            public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value) =>
+                new TSComboBoxState((ComboBoxStyle)Enum.Parse(typeof(ComboBoxStyle), (string)value));
+        }
+    }
+
     public class AxTSComboBox : UIControlBase
     {
         private readonly ComboBox mBox;
@@ -88,6 +107,7 @@ namespace NationalInstruments.TestStand.Interop.Controls.Ax
         {
             mBox = new ComboBox { Dock = DockStyle.Fill, DropDownStyle = ComboBoxStyle.DropDown, DrawMode = DrawMode.OwnerDrawFixed };
             mBox.DrawItem += DrawItem;
+            mBox.PreviewKeyDown += (s, e) => OnPreviewKeyDown(e);
             mBox.SelectedIndexChanged += (s, e) => Changed?.Invoke(this, new _TSComboBoxEvents_ChangedEvent(SelectedValue));
             mBox.TextChanged += (s, e) => { if (mBox.SelectedIndex < 0) Changed?.Invoke(this, new _TSComboBoxEvents_ChangedEvent(mBox.Text)); };
             Controls.Add(mBox);
@@ -97,6 +117,17 @@ namespace NationalInstruments.TestStand.Interop.Controls.Ax
         }
 
         public event _TSComboBoxEvents_ChangedEventHandler Changed;
+
+        // The designer state sets the box's style; without one it takes typed text.
+        public new AxHost.State OcxState
+        {
+            get => base.OcxState;
+            set
+            {
+                base.OcxState = value;
+                if (value is TSComboBoxState state) mBox.DropDownStyle = state.Style;
+            }
+        }
 
         public ITSComboBoxItems Items { get; }
         public ImageList ImageList { get; set; }
