@@ -213,6 +213,62 @@ namespace SeqEdit.Tests
             }
         }
 
+        // With a variable selected in the focused Variables pane, the EDIT menu's Rename opens its name for editing, Select All
+        // selects every row, and Copy, Paste, Cut and Delete act on it, each taken back by one Undo.
+        [Fact]
+        public void EditMenuActsOnTheSelectedVariables()
+        {
+            try
+            {
+                SequenceFile file = MainForm.GetTSEngine().NewSequenceFile();
+                PropertyObject locals = file.GetSequenceByName("MainSequence").Locals;
+                foreach (string name in new[] { "Tins", "Lid", "Open" })
+                    locals.NewSubProperty(name, PropertyValueTypes.Number, false, "", 0);
+                string path = Path.Combine(MainFormHarness.EngineFolder, "seqfile2-vars.seq");
+                file.Save(path);
+                Click("FILE_OPEN", path);
+                SequenceFileDocument doc = ActiveDocument;
+                locals = doc.SequenceFile.GetSequenceByName("MainSequence").Locals;
+                doc.ShowVariablesPane();
+                var panel = doc.VariablesViewControl.WndPropertyPanel;
+                Func<string> names = () => string.Join(" ", Enumerable.Range(0, locals.GetNumSubProperties("")).Select(i => locals.GetNthSubProperty("", i, 0).Name));
+                Func<string, int> row = name => Enumerable.Range(0, panel.GetNumberOfLines()).First(r => (panel.GetRowData(r) as NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewData)?.Identifier == name);
+                Action<string> select = name =>
+                {
+                    if (!panel.GetRowData(row("Locals")).IsExpanded())
+                        panel.GetRowData(row("Locals")).Expand();
+                    panel.SelectSingleRow(row(name));
+                    panel.Focus();
+                    Application.DoEvents();
+                };
+                select("Lid");
+                Click("EDIT_RENAME");
+                Assert.NotNull(panel.ActiveInputWindow);
+                panel.EndEditing(false);
+                Click("EDIT_SELECT_ALL");
+                Assert.Equal(panel.GetNumberOfLines(), panel.SelectedRows.Count);
+                select("Tins");
+                Click("EDIT_COPY");
+                Click("EDIT_PASTE");
+                Assert.Equal("Tins Tins_2 Lid Open", names());
+                select("Open");
+                Click("EDIT_CUT");
+                Assert.Equal("Tins Tins_2 Lid", names());
+                select("Lid");
+                Click("EDIT_DELETE");
+                Assert.Equal("Tins Tins_2", names());
+                foreach (string state in new[] { "Tins Tins_2 Lid", "Tins Tins_2 Lid Open", "Tins Lid Open" })
+                {
+                    Click("CommandKind_Edit_Undo");
+                    Assert.Equal(state, names());
+                }
+            }
+            finally
+            {
+                CloseDocuments();
+            }
+        }
+
         // Runs the program's own message loop (only there do keys reach the message filters and Mono's key
         // preprocessing) while the input, on a worker thread, drives the X display and reads the form through Invoke.
         void WithMessageLoop(Action input)

@@ -11,7 +11,7 @@ using NationalInstruments.TestStand.TSDotNetUIControls.Support;
 
 namespace NationalInstruments.TestStand.TSDotNetUIControls
 {
-    public partial class VariablesViewNet : UserControl
+    public partial class VariablesViewNet : UserControl, NationalInstruments.TestStand.TSUtils.IEditSupport
     {
         public delegate void FileEditedEventHandler(FileEditedEventArgs e);
 
@@ -869,6 +869,33 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
             parent.DeletePropertyObject(data.RealIndex, undo);
             undo.EndEdit();
             OnFileEdited(new FileEditedEventArgs(false, parent, EditKinds.Delete, objects));
+        }
+
+        // ---- the main form's edit commands: on the rows as the context menu offers them, while the panel (not a cell's editor)
+        // has the focus
+
+        VariablesViewData FocusedRow
+        {
+            get { return mWndPropertyPanel.Focused ? FocusedData : null; }
+        }
+
+        public bool CanCopy() { return FocusedRow != null && FocusedRow.IsCopyable; }
+        public bool CanCut() { return FocusedRow != null && FocusedRow.IsCuttable; }
+        bool NationalInstruments.TestStand.TSUtils.IEditSupport.CanPaste() { return mWndPropertyPanel.Focused && CanPaste(); }
+        public bool CanDelete() { return FocusedRow != null && FocusedRow.IsDeletable; }
+        public void DoDelete() { DoDelete(false); }
+        public bool CanRename() { return FocusedRow != null && FocusedRow.IsRenameable; }
+        public bool CanSelectAll() { return mWndPropertyPanel.Focused && mWndPropertyPanel.GetNumberOfLines() > 0; }
+
+        // Opens the focused row's name for editing.
+        public void DoRename()
+        {
+            mWndPropertyPanel.StartEditing(FocusCellRow, new List<DragonNet.HeaderManager.Column>(mWndPropertyPanel.Columns).FindIndex(c => c is NameColumn));
+        }
+
+        public void DoSelectAll()
+        {
+            SelectedRows.AddRange(0, mWndPropertyPanel.GetNumberOfLines() - 1);
         }
 
         // ---- commands behind the context menu and double click
