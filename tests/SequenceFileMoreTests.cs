@@ -250,7 +250,8 @@ namespace SeqEdit.Tests
         }
 
         // Diff with the disk version hands the disk file and a copy of the file as edited to the file differ, which
-        // finds them the same until the file is edited; an untitled file has no disk version and the command does nothing.
+        // finds them the same until the file is edited (a click on a step is no edit); an untitled file has no disk
+        // version and the command does nothing.
         [Fact]
         public void DiffWithDiskVersionHandsTheDiskFileAndTheEditedCopyToTheDiffer()
         {
@@ -260,6 +261,7 @@ namespace SeqEdit.Tests
                 string log = Path.Combine(MainForm.GetTSEngine().GetTestStandPath(TestStandPaths.Application), "FileDiffer.log");
                 File.Delete(log);
                 Click("FILE_OPEN", path);
+                SelectStep(ActiveDocument, "Alpha"); // the step settings pane reads its module (issue 81)
                 Click("DIFF_SEQUENCE_FILE_WITH_DISK_VERSION");
                 Assert.Equal(": same", DifferReport(log, 1)[2]);
                 InsertFromPalette("Action");

@@ -113,6 +113,8 @@ namespace NationalInstruments.TestStand.Interop.API
                 PropertyObject ts = Resolve("TS", 0, false);
                 PropertyObject old = ts?.FindSub("SData");
                 if (old != null) ts.mSubs.Remove(old);
+                // The new adapter's module takes its place at once, so that reading it later leaves the file as it is.
+                _ = Module;
                 IncChangeCount();
             }
         }
@@ -158,7 +160,8 @@ namespace NationalInstruments.TestStand.Interop.API
             Engine.Current.LaunchExternalViewer(path);
         }
 
-        // The module lives at TS.SData. A plain object read back from a file is turned into the adapter's module class.
+        // The module lives at TS.SData, given to the step with its adapter. A plain object read back from a file is turned
+        // into the adapter's module class.
         public Module Module
         {
             get

@@ -516,7 +516,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 step.Name = stepTypeName ?? "Step";
             }
             string key = string.IsNullOrEmpty(adapterKeyName) ? type?.DesignatedAdapterKeyName ?? "" : adapterKeyName;
-            step.SetValString("TS.AdapterKeyName", PropertyObject.OptInsertIfMissing, key);
+            step.AdapterKeyName = key;
             return step;
         }
 
