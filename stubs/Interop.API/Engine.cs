@@ -500,6 +500,10 @@ namespace NationalInstruments.TestStand.Interop.API
 
         public StepType NewStepType() => new StepType();
 
+        // The adapter picked on the insertion palette's adapter bar: a step made with no adapter key gets it, unless its
+        // type designates its own.
+        internal string DefaultAdapterKeyName = "";
+
         public Step NewStep(string adapterKeyName, string stepTypeName)
         {
             var step = new Step();
@@ -515,7 +519,8 @@ namespace NationalInstruments.TestStand.Interop.API
                 step.SetValString("TS.StepType", 0, stepTypeName ?? "");
                 step.Name = stepTypeName ?? "Step";
             }
-            string key = string.IsNullOrEmpty(adapterKeyName) ? type?.DesignatedAdapterKeyName ?? "" : adapterKeyName;
+            string designated = type?.DesignatedAdapterKeyName ?? "";
+            string key = string.IsNullOrEmpty(adapterKeyName) ? (designated.Length > 0 ? designated : DefaultAdapterKeyName) : adapterKeyName;
             step.AdapterKeyName = key;
             return step;
         }

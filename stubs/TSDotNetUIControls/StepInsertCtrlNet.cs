@@ -196,6 +196,7 @@ namespace NationalInstruments.TestStand.TSDotNetUIControls
         void SelectAdapter(string keyName)
         {
             SelectedAdapterKeyName = keyName;
+            mEngine.DefaultAdapterKeyName = keyName;
             foreach (ToolStripItem item in mAdapterToolbar.Items)
                 if (item is ToolStripButton button)
                     button.Checked = (string)button.Tag == keyName;
