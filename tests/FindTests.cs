@@ -133,7 +133,7 @@ namespace SeqEdit.Tests
         // "World" in string values finds Locals.Msg only; with comments also the step's comment; with Match case
         // "world" finds nothing; "Gree" with names finds the step's name. The results show in Find Results 1; find next walks them and wraps; replacing
         // the text of the value's match with the shorter "Sea" is undone, the row then replaced with "Earth" gives "Hello Earth";
-        // a shorter Replace Value is undone too (issue 52).
+        // a shorter Replace Value is undone too (issue 52); the step's name takes a replace with a space (issue 82).
         [Fact]
         public void FindListsMatchesInFindResults1AndReplaceEditsTheValue()
         {
@@ -180,6 +180,9 @@ namespace SeqEdit.Tests
                 Assert.Equal("Hi", file.GetSequence(0).Locals.GetValString("Msg", 0));
                 Tool("CommandKind_Edit_Undo");
                 Assert.Equal("Hello Earth", file.GetSequence(0).Locals.GetValString("Msg", 0));
+                Find("Gree", false, false, true);
+                replaceWith("Warm Gree", "mReplaceTextBtn_Click");
+                Assert.Equal("Warm Greet", file.GetSequence(0).GetStep(0, StepGroups.StepGroup_Main).Name);
                 Assert.Empty(mMessages);
             }
             finally

@@ -816,9 +816,10 @@ namespace NationalInstruments.TestStand.Interop.API
         internal PropertyObjectFile mOwnerFile;
 
         // ---- names ----
+        // An array element's name (a step's) may be any text but empty; a property's is letters, digits and underscores.
         public string ValidateNewName(string newName, bool isArrayElement, out bool isValid)
         {
-            if (!IsValidName(newName))
+            if (isArrayElement ? string.IsNullOrEmpty(newName) : !IsValidName(newName))
             {
                 isValid = false;
                 return "'" + newName + "' is not a valid name.";
