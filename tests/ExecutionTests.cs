@@ -167,6 +167,19 @@ namespace SeqEdit.Tests
             CloseAll(exe, doc);
         }
 
+        // SHOW_PROFILER runs the MainSequence of the profiler's launcher found in the engine's folders: the button is
+        // disabled while that execution runs and enabled again once it has ended (issue 92).
+        [Fact]
+        public void ProfilerButtonRunsTheLauncherAndIsDisabledWhileItRuns()
+        {
+            Click("SHOW_PROFILER");
+            Assert.False(mForm.ProfilerButtonIsEnabled());
+            Pump(() => mForm.ProfilerButtonIsEnabled());
+            Assert.True(mForm.ProfilerButtonIsEnabled());
+            Assert.Empty(sBoxes);
+            CloseAll(mForm.MdiChildren.OfType<ExecutionDocument>().ToArray());
+        }
+
         static string[] ListItems(Control paneCtrl, string listBoxField)
         {
             var list = (ListView)((Control)MainFormHarness.Get(paneCtrl, listBoxField)).Controls[0];
