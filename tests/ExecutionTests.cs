@@ -198,9 +198,22 @@ namespace SeqEdit.Tests
                 Assert.Contains(ListItems(mForm.mCallStackCtrl, "mCallStackListBox"), item => item.Contains("MainSequence"));
                 Assert.Contains(ListItems(mForm.mThreadListCtrl, "mThreadListBox"), item => item.Contains("Thread 0"));
 
+                // Show In Variables selects the paused step in the variables tab, brought to the front; Show In List goes back.
+                exe.mExecutionViewManager.SelectedSteps.AddStep(b);
+                Click("CommandKind_ShowInVariables");
+                var variables = (NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewNet)MainFormHarness.Get(exe, "mExecutionViewControl");
+                Assert.Equal("Step", variables.GetSelectedObjects().Single().Name);
+                Assert.True(exe.mDockManager.PaneFromControl(exe.mVariablesContainer).IsSelectedTab);
+                Click("CommandKind_ShowInList");
+                Assert.True(exe.mDockManager.PaneFromControl(exe.mStepsListContainer).IsSelectedTab);
+                // Set Next Step on C: Resume runs C, not B.
+                exe.mExecutionViewManager.SelectedSteps.Clear();
+                exe.mExecutionViewManager.SelectedSteps.AddStep(doc.SequenceFile.GetSequence(0).GetStep(2, StepGroups.StepGroup_Main));
+                Click("CommandKind_SetNextStep");
                 Click("CommandKind_Resume");
                 Pump(() => exe.mExecutionViewManager.Execution.RunState == ExecutionRunStates.ExecRunState_Stopped && ReportText(exe).Contains("Result:"));
                 Assert.Contains("C: Done", ReportText(exe));
+                Assert.DoesNotContain("B: Done", ReportText(exe));
             }
             finally
             {
@@ -475,6 +488,55 @@ namespace SeqEdit.Tests
                 CloseAll(mForm.MdiChildren.OfType<ExecutionDocument>().Where(d => d.Visible && d.mExecutionViewManager.Execution?.GetSequenceFile() == doc?.SequenceFile).ToArray());
                 CloseAll(doc);
             }
+        }
+
+        // Loop On Selected Steps asks for the number of loops: Cancel and a count that is no positive whole number run
+        // nothing (the count is refused with a message); 3 runs the selected step three times in one execution.
+        [Fact]
+        public void LoopOnSelectedStepsAsksTheCountAndRunsTheStepsThatOften()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("Loop.seq", "A", "B");
+            doc.SelectNewActiveStep(doc.SequenceFile.GetSequence(0).GetStep(1, StepGroups.StepGroup_Main));
+            List<string> texts = MainFormHarness.AnswerDialogs(() => Click("CommandKind_LoopOnSelectedSteps"), "Cancel");
+            texts.AddRange(MainFormHarness.AnswerDialogs(() => Click("CommandKind_LoopOnSelectedSteps"), "OK", edit: _ => "0"));
+            Pump(() => false, 1);
+            Assert.Null(ExecutionWindow(doc.SequenceFile));
+            Assert.Contains(texts.Concat(sBoxes), t => t.Contains("whole number"));
+            MainFormHarness.AnswerDialogs(() => Click("CommandKind_LoopOnSelectedSteps"), "OK", edit: _ => "3");
+            ExecutionDocument exe = null;
+            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && ReportText(exe).Contains("Result:"));
+            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(ReportText(exe), "B: Done").Count);
+            Assert.DoesNotContain("A: Done", ReportText(exe));
+            CloseAll(exe, doc);
+        }
+
+        // Set Run Mode: Skip and Force Fail on two steps, each one undo item, the mode of the selected step checked in the
+        // submenu; the run honours them.
+        [Fact]
+        public void SetRunModeSetsTheSelectedStepsModeAndTheRunHonoursIt()
+        {
+            SequenceFileDocument doc = OpenFileWithSteps("Modes.seq", "A", "B", "C");
+            Sequence seq = doc.SequenceFile.GetSequence(0);
+            doc.SelectNewActiveStep(seq.GetStep(0, StepGroups.StepGroup_Main));
+            Click("CommandKind_RunModeSkip");
+            doc.SelectNewActiveStep(seq.GetStep(1, StepGroups.StepGroup_Main));
+            Click("CommandKind_RunModeForceFail");
+            Click("CommandKind_Edit_Undo");
+            Assert.Equal("Normal", seq.GetStep(1, StepGroups.StepGroup_Main).RunMode);
+            Assert.Equal("Skip", seq.GetStep(0, StepGroups.StepGroup_Main).RunMode);
+            Click("CommandKind_Edit_Redo");
+            mForm.mMenuManager.UpdateTools_ThisMenu((PopupMenuTool)mForm.toolbarsMgr.Tools["CommandKind_SetRunModeSubmenu"]);
+            Assert.True(((StateButtonTool)mForm.toolbarsMgr.Tools["CommandKind_RunModeForceFail"]).Checked);
+            Assert.False(((StateButtonTool)mForm.toolbarsMgr.Tools["CommandKind_RunModeNormal"]).Checked);
+            doc.SequenceFile.Save("");
+            Click("CommandKind_RunCurrentSequence");
+            ExecutionDocument exe = null;
+            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && ReportText(exe).Contains("Result:"));
+            Assert.Empty(sBoxes);
+            Assert.Contains("A: Skipped", ReportText(exe));
+            Assert.Contains("B: Failed", ReportText(exe));
+            Assert.Contains("C: Done", ReportText(exe));
+            CloseAll(exe, doc);
         }
 
         // Paused inside a sequence of another file (Step Into from the caller's first step): the call stack lists

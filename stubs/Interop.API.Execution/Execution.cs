@@ -157,6 +157,15 @@ namespace NationalInstruments.TestStand.Interop.API
             WakeIfPaused();
         }
 
+        // Set Next Step: the paused sequence goes to a step of its step group, which runs next once it resumes or steps.
+        internal void SetNextStep(SequenceContext context, Step step)
+        {
+            lock (mLock)
+            {
+                context.SetCurrentStep(ExecModel.RuntimeCopy(step), step.StepIndex, step.StepGroup);
+            }
+        }
+
         private void WakeIfPaused()
         {
             lock (mLock)
@@ -343,9 +352,13 @@ namespace NationalInstruments.TestStand.Interop.API
             string status = "Passed";
             try
             {
-                foreach (StepGroups group in new[] { StepGroups.StepGroup_Setup, StepGroups.StepGroup_Main, StepGroups.StepGroup_Cleanup })
+                // An interactive run loops on its steps as many times as it was asked to.
+                for (int pass = 0; pass < (interactive == null ? 1 : interactive.LoopCount) && (pass == 0 || !Execution.IsTerminating); pass++)
                 {
-                    status = Worse(status, RunSteps(ctx, seq, group, 0, ExecModel.NumSteps(seq, group), interactive));
+                    foreach (StepGroups group in new[] { StepGroups.StepGroup_Setup, StepGroups.StepGroup_Main, StepGroups.StepGroup_Cleanup })
+                    {
+                        status = Worse(status, RunSteps(ctx, seq, group, 0, ExecModel.NumSteps(seq, group), interactive));
+                    }
                 }
             }
             finally
@@ -376,6 +389,9 @@ namespace NationalInstruments.TestStand.Interop.API
                 Step step = ExecModel.RuntimeCopy(editStep);
                 ctx.SetCurrentStep(step, i, group);
                 Execution.CheckForBreak(ctx, Execution.Engine.HasBreakpoint(editStep) || Execution.Engine.WatchBreakDue(ctx));
+                // While paused, Set Next Step may have moved the context to another step: that one runs now.
+                i = ctx.StepIndex;
+                step = ctx.Step;
                 if (Execution.IsKilled || (!cleanup && Execution.IsTerminating)) break;
                 ctx.LastError = "";
                 string stepStatus = RunStep(ctx, step);
@@ -431,8 +447,8 @@ namespace NationalInstruments.TestStand.Interop.API
             switch (step.RunMode)
             {
                 case "Skip": return "Skipped";
-                case "Force Pass": return "Passed";
-                case "Force Fail": return "Failed";
+                case "Pass": return "Passed";
+                case "Fail": return "Failed";
             }
             try
             {
@@ -640,6 +656,8 @@ namespace NationalInstruments.TestStand.Interop.API
         private readonly List<int> mStepIndexes = new List<int>();
 
         public StepGroups StepGroup { get; set; } = StepGroups.StepGroup_Main;
+        // How many times the steps run (Loop On Selected Steps).
+        internal int LoopCount { get; set; } = 1;
 
         public void AddStepIndex(int stepIndex)
         {
@@ -653,7 +671,7 @@ namespace NationalInstruments.TestStand.Interop.API
 
     public partial class Step
     {
-        // "Normal", "Skip", "Force Pass" or "Force Fail": how an execution treats the step.
+        // "Normal", "Skip", "Pass" or "Fail" (forced), as the step's run mode setting holds them: how an execution treats the step.
         public string RunMode
         {
             get { string m = Exists("TS.RunMode", 0) ? GetValString("TS.RunMode", 0) : ""; return m.Length == 0 ? "Normal" : m; }

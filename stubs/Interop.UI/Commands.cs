@@ -140,7 +140,24 @@ namespace NationalInstruments.TestStand.Interop.UI
         }
 
         public bool IsToggle => Kind == CommandKinds.CommandKind_ToggleBreakpoint || Kind == CommandKinds.CommandKind_TracingEnabled
-            || Kind == CommandKinds.CommandKind_BreakOnFirstStep || Kind == CommandKinds.CommandKind_BreakOnStepFailure || Kind == CommandKinds.CommandKind_BreakOnSequenceFailure;
+            || Kind == CommandKinds.CommandKind_BreakOnFirstStep || Kind == CommandKinds.CommandKind_BreakOnStepFailure || Kind == CommandKinds.CommandKind_BreakOnSequenceFailure
+            || RunMode != null;
+
+        // The run mode a Set Run Mode item gives the steps, in the values the step's run mode setting holds; null for other kinds.
+        private string RunMode
+        {
+            get
+            {
+                switch (Kind)
+                {
+                    case CommandKinds.CommandKind_RunModeNormal: return "Normal";
+                    case CommandKinds.CommandKind_RunModeSkip: return "Skip";
+                    case CommandKinds.CommandKind_RunModeForcePass: return "Pass";
+                    case CommandKinds.CommandKind_RunModeForceFail: return "Fail";
+                }
+                return null;
+            }
+        }
 
         public bool ToggleState
         {
@@ -155,7 +172,7 @@ namespace NationalInstruments.TestStand.Interop.UI
                     case CommandKinds.CommandKind_BreakOnFirstStep:
                         return sBreakOnFirstStep;
                 }
-                return false;
+                return RunMode != null && Steps != null && Steps.Count > 0 && Steps[0].RunMode == RunMode;
             }
         }
 
@@ -257,6 +274,17 @@ namespace NationalInstruments.TestStand.Interop.UI
                         return File != null;
                     case CommandKinds.InsertStepItem:
                         return StepTypeName != null && FileMgr?.Sequence != null && CanEditFile();
+                    case CommandKinds.CommandKind_RunModeNormal:
+                    case CommandKinds.CommandKind_RunModeSkip:
+                    case CommandKinds.CommandKind_RunModeForcePass:
+                    case CommandKinds.CommandKind_RunModeForceFail:
+                        return numSteps > 0 && CanEditFile();
+                    case CommandKinds.CommandKind_SetNextStep:
+                        return state == ExecutionRunStates.ExecRunState_Paused && numSteps == 1 && IsInPausedGroup(steps[0], false);
+                    case CommandKinds.CommandKind_ShowInList:
+                        return state == ExecutionRunStates.ExecRunState_Paused && numSteps > 0;
+                    case CommandKinds.CommandKind_ShowInVariables:
+                        return state == ExecutionRunStates.ExecRunState_Paused && numSteps == 1 && IsInPausedGroup(steps[0], true);
                     case CommandKinds.Separator:
                         return false;
                 }
@@ -386,8 +414,10 @@ namespace NationalInstruments.TestStand.Interop.UI
                     mApp.Run(FileMgr.SequenceFile, FileMgr.Sequence.Name, null, null);
                     break;
                 case CommandKinds.CommandKind_RunSelectedSteps:
-                case CommandKinds.CommandKind_LoopOnSelectedSteps:
                     mApp.Run(FileMgr.SequenceFile, FileMgr.Sequence.Name, null, SelectedStepArgs());
+                    break;
+                case CommandKinds.CommandKind_LoopOnSelectedSteps:
+                    LoopOnSelectedSteps();
                     break;
                 case CommandKinds.CommandKind_RunEntryPoint:
                     mApp.Run(File, EntryPoint.Sequence.Name, EntryPoint.ModelFile, null);
@@ -460,10 +490,64 @@ namespace NationalInstruments.TestStand.Interop.UI
                 case CommandKinds.InsertStepItem:
                     InsertStep();
                     break;
+                case CommandKinds.CommandKind_RunModeNormal:
+                case CommandKinds.CommandKind_RunModeSkip:
+                case CommandKinds.CommandKind_RunModeForcePass:
+                case CommandKinds.CommandKind_RunModeForceFail:
+                    SetRunMode();
+                    break;
+                case CommandKinds.CommandKind_SetNextStep:
+                    exec.SetNextStep(ExecMgr.SequenceContext, Steps[0]);
+                    break;
+                case CommandKinds.CommandKind_ShowInList:
+                case CommandKinds.CommandKind_ShowInVariables:
+                    // The execution window goes to the paused step: in its steps list (a location of the sequence) or in its
+                    // variables view (the context's Step, a location of no sequence site).
+                    Locations locations = Engine.NewLocations();
+                    locations.AddExecutionLocation(ExecMgr.SequenceContext, "Step", PropertyObjectElements.PropertyObjectElement_None, 0, 0);
+                    locations.ApplicationSite = Kind == CommandKinds.CommandKind_ShowInList ? ApplicationSites.ApplicationSite_Sequence : ApplicationSites.PropertyBrowser;
+                    locations.GotoLocation(0);
+                    break;
                 case CommandKinds.ToolsItem:
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(ToolItem.GetValString("Command", 0), ToolItem.Exists("Arguments", 0) ? ToolItem.GetValString("Arguments", 0) : "") { UseShellExecute = false });
                     break;
             }
+        }
+
+        // Asks how many times to loop on the selected steps and runs them that often in one execution.
+        private void LoopOnSelectedSteps()
+        {
+            string text = ApplicationMgr.Prompt("Loop On Selected Steps", "Number of loops:", "1");
+            if (text == null) return;
+            int count;
+            if (!int.TryParse(text, out count) || count < 1)
+            {
+                mApp.ReportErrorText(-1, "The number of loops must be a whole number greater than 0.");
+                return;
+            }
+            InteractiveArgs args = SelectedStepArgs();
+            args.LoopCount = count;
+            mApp.Run(FileMgr.SequenceFile, FileMgr.Sequence.Name, null, args);
+        }
+
+        // True when the step is in the step group of the paused sequence, and, when current, is the step it is paused at.
+        private bool IsInPausedGroup(Step step, bool current)
+        {
+            SequenceContext ctx = ExecMgr?.SequenceContext;
+            return ctx != null && step.Sequence == ctx.Sequence && step.StepGroup == ctx.StepGroup && (!current || step.StepIndex == ctx.StepIndex);
+        }
+
+        // Sets the selected steps' run mode as one undo item between the edit events.
+        private void SetRunMode()
+        {
+            SequenceFile file = FileMgr.SequenceFile;
+            var steps = new List<Step>();
+            foreach (Step s in Steps) steps.Add(s);
+            if (mApp.BeginEdit(file, EditKinds.Change, steps)) return;
+            UndoItemCreator undo = BeginUndo(file, EditKinds.Change, steps);
+            foreach (Step s in steps) s.RunMode = RunMode;
+            PostUndo(undo);
+            mApp.EndEdit(file, EditKinds.Change, steps, false);
         }
 
         private InteractiveArgs SelectedStepArgs()
