@@ -373,8 +373,8 @@ namespace SeqEdit.Tests
         }
 
         // The step-type tab of a step type with an edit substep shows the substep's button; the button runs the substep
-        // (its dialog edits the step) and one Undo takes the edit back. The Edit menu's first panel-or-substep entry
-        // runs the same substep; cancelling its dialog changes nothing.
+        // (its dialog edits the step), one Undo takes the edit back and Redo brings it again. The Edit menu's first
+        // panel-or-substep entry runs the same substep; cancelling its dialog changes nothing.
         [Fact]
         public void StepTypeTabButtonRunsItsSubstep()
         {
@@ -405,12 +405,16 @@ namespace SeqEdit.Tests
                 Assert.Equal("waits for the fixture", StepDocuments.MainStep(doc, 0).Comment);
                 StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
                 Assert.Equal("", StepDocuments.MainStep(doc, 0).Comment);
+                // Undo leaves the keyboard in the pane, not on the button its refresh replaced; Redo brings the edit back.
+                Assert.True(mForm.StepSettingsControl.ContainsFocus);
+                Assert.Empty(MainFormHarness.AnswerDialogs(() => StepDocuments.ClickTool(mForm, "CommandKind_Edit_Redo")));
+                Assert.Equal("waits for the fixture", StepDocuments.MainStep(doc, 0).Comment);
 
                 bool shown = false;
                 using (StepDocuments.WhenShown(f => f.Text == "Edit Wait Settings", f => { shown = true; f.DialogResult = DialogResult.Cancel; }))
                     StepDocuments.ClickTool(mForm, "FIRST_EDIT_PANEL_OR_SUBSTEP");
                 Assert.True(shown);
-                Assert.Equal("", StepDocuments.MainStep(doc, 0).Comment);
+                Assert.Equal("waits for the fixture", StepDocuments.MainStep(doc, 0).Comment);
             }
             finally
             {

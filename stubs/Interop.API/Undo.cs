@@ -73,13 +73,15 @@ namespace NationalInstruments.TestStand.Interop.API
             if (path != null) ((PropertyObjectFile)live).mPath = path;
         }
 
+        // A combined item leaves the file's change count to the items it combines, which check it (a step settings item
+        // redoes only on the count it left).
         public void Undo()
         {
             for (int i = mCombined.Count - 1; i >= 0; i--) mCombined[i].Undo();
             for (int i = mEdits.Count - 1; i >= 0; i--) Restore(mEdits[i].Live, mEdits[i].Before);
             for (int i = mAdded.Count - 1; i >= 0; i--) SetElement(mAdded[i].Array, mAdded[i].Added, -1);
             mUndone = true;
-            mFile?.IncChangeCount();
+            if (mCombined.Count == 0) mFile?.IncChangeCount();
         }
 
         public void Redo()
@@ -88,7 +90,7 @@ namespace NationalInstruments.TestStand.Interop.API
             foreach (var e in mEdits) Restore(e.Live, e.After);
             foreach (var c in mCombined) c.Redo();
             mUndone = false;
-            mFile?.IncChangeCount();
+            if (mCombined.Count == 0) mFile?.IncChangeCount();
         }
     }
 

@@ -152,8 +152,10 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         /// </summary>
         public bool FocusControl(int selectionStart, int selectionLength, string lookupString)
         {
+            // A control that has left the root (a panel rebuilt since) is gone too: Mono would give
+            // it the keyboard focus outside any window.
             Control target = (mLocation == null) ? null : mLocation.Control;
-            if (target == null || target.IsDisposed)
+            if (target == null || target.IsDisposed || !mRootControl.Contains(target))
             {
                 return false;
             }
