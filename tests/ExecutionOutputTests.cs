@@ -9,8 +9,18 @@ namespace SeqEdit.Tests
 {
     public partial class ExecutionTests
     {
-        // Output pane: a click on the Message column header sorts the messages ascending, a second click descending,
-        // and Copy puts the selected messages on the clipboard as tab separated lines in the order shown.
+        // A real click (xdotool) at a point of the control, then the form's messages until done (at most five seconds).
+        internal static void RealClick(Control control, int x, int y, Func<bool> done)
+        {
+            System.Drawing.Point p = control.PointToScreen(new System.Drawing.Point(x, y));
+            using (var xdotool = System.Diagnostics.Process.Start("xdotool", $"mousemove {p.X} {p.Y} click 1"))
+                xdotool.WaitForExit();
+            Pump(done, 5);
+        }
+
+        // Output pane: shown by a real click on its tab, a real click on the Message column header sorts the messages
+        // ascending, a second click descending (the header stays on top of the rows, issue 86), and Copy puts the
+        // selected messages on the clipboard as tab separated lines in the order shown.
         [Fact]
         public void OutputPaneSortsByAColumnAndCopiesTheSelectedMessages()
         {
@@ -23,7 +33,11 @@ namespace SeqEdit.Tests
             Assert.Single(list.Columns.Cast<ColumnHeader>(), c => c.Tag is int tag && tag == (int)OutputPaneCtrl.ColumnInfoIndex.Message);
             int column = list.Columns.Cast<ColumnHeader>().ToList().FindIndex(c => c.Tag is int tag && tag == (int)OutputPaneCtrl.ColumnInfoIndex.Message);
             Func<string[]> rows = () => Enumerable.Range(0, list.Items.Count).Select(r => list.Items[r].SubItems[column].Text).ToArray();
-            Action clickHeader = () => MainFormHarness.Call(pane, "mOutputListView_ColumnClick", list, new ColumnClickEventArgs(column));
+            Action clickHeader = () =>
+            {
+                string[] before = rows();
+                RealClick(list, list.Columns.Cast<ColumnHeader>().Take(column).Sum(c => c.Width) + list.Columns[column].Width / 2, 6, () => !rows().SequenceEqual(before));
+            };
             Engine engine = MainForm.GetTSEngine();
             SequenceFileDocument doc = null;
             ExecutionDocument exe = null;
@@ -33,6 +47,10 @@ namespace SeqEdit.Tests
                     engine.NewOutputMessage(text, "Sorting", OutputMessageSeverityTypes.OutputMsgSev_Information).Post();
                 Pump(() => rows().Length == 3, 5);
                 Assert.Equal(new[] { "Mid note", "Zeta note", "Alpha note" }, rows());
+                Click("VIEW_WATCH_PANE");
+                var tabs = (TabControl)pane.Parent.Parent;
+                System.Drawing.Rectangle tab = tabs.GetTabRect(tabs.TabPages.IndexOf((TabPage)pane.Parent));
+                RealClick(tabs, tab.X + tab.Width / 2, tab.Y + tab.Height / 2, () => list.Visible);
 
                 clickHeader();
                 Assert.Equal(new[] { "Alpha note", "Mid note", "Zeta note" }, rows());

@@ -259,6 +259,12 @@ namespace SeqEdit.Tests
                 Assert.True(doc.FileHolder.IsModified);
                 Tool("CommandKind_Edit_Undo");
                 Assert.False(step.Exists("Attributes.Note", 0));
+
+                // Shown again after going to a step, the pane's header takes a real click, which sorts (issue 90).
+                Tool("VIEW_FIND_RESULTS_1_PANE");
+                Func<object> sortColumn = () => MainFormHarness.Get(mForm.GetFindResultsPaneCtrl(), "m_lastSortColumn");
+                ExecutionTests.RealClick(Results, Results.Columns[2].Width / 2, 6, () => (int)sortColumn() == 2);
+                Assert.Equal(2, sortColumn());
             }
             finally
             {

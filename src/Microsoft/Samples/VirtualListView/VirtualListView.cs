@@ -182,6 +182,22 @@ namespace Microsoft.Samples.VirtualListView
 			base.OnDrawColumnHeader(e);
 		}
 
+		/// <summary>
+		/// Mono's list lays its item area over the whole list, under its header; each layout adds the header, the item area
+		/// and the scroll bars again, each then on top, and restacks them, which does nothing while the list is not shown:
+		/// laid out then (a dock relayout), it keeps the header under the rows, not drawn and not clickable. Once shown, the
+		/// list is laid out again.
+		/// </summary>
+		protected override void OnVisibleChanged(EventArgs e)
+		{
+			base.OnVisibleChanged(e);
+			if (Visible)
+			{
+				BeginUpdate();
+				EndUpdate();
+			}
+		}
+
 		protected override void OnDrawItem(DrawListViewItemEventArgs e)
 		{
 			e.DrawDefault = true;
