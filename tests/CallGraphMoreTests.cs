@@ -190,7 +190,8 @@ namespace SeqEdit.Tests
         // Dose): the pointer rests on Blend until its tip shows and a double click there goes to Blend (the dialog that brings
         // up is closed after a while); moved from Blend down onto Stir, which Blend's tip covers, a click then only selects
         // Stir; moved from a blank spot straight onto Dose, a double click at once opens doser.seq at Dose. The tip, a window
-        // of its own under Mono, must not lie under the pointer, where it would take the presses.
+        // of its own under Mono, must not lie under the pointer, where it would take the presses. First the pointer rests on
+        // doser.seq in the legend, whose tip (the view's own) shows the file's path (issue 78).
         [Fact]
         public void RealDoubleClickOnANodeGoesToItsSequenceWithItsTipShown()
         {
@@ -222,8 +223,17 @@ namespace SeqEdit.Tests
                 if (done)
                     loop.ExitThread();
             };
+            int width = mForm.Width;
             try
             {
+                mForm.Width = Screen.PrimaryScreen.Bounds.Width; // room for the legend beside the graph's 800 wide pane
+                graphDoc.ShowLegendPane();
+                var legend = (GoView)MainFormHarness.Get(graphDoc, "mLegendGoView");
+                var legendTip = (ToolTip)MainFormHarness.Get(legend, "mToolTip");
+                string legendTipShown = null;
+                legendTip.Popup += (s, e) => legendTipShown = legendTip.GetToolTip(e.AssociatedControl);
+                var doserText = legend.Document.OfType<GoTextWithToolTip>().Single(t => t.Text == "graph8-doser.seq");
+                System.Drawing.Point d = legend.PointToScreen(legend.ConvertDocToView(new System.Drawing.PointF(doserText.Bounds.X + 5, doserText.Center.Y)));
                 var view = (GoView)MainFormHarness.Get(graphDoc, "mGraphGoView");
                 var tip = (NationalInstruments.TestStand.TSUtils.TSToolTip)MainFormHarness.Get(graphDoc, "mObjectToolTip");
                 System.Func<string, string> at = name =>
@@ -241,6 +251,8 @@ namespace SeqEdit.Tests
                 {
                     try
                     {
+                        XDoTool("mousemove " + d.X + " " + d.Y);
+                        until(() => read(() => legendTipShown) != null);
                         XDoTool(blank);
                         XDoTool(blend);
                         System.Threading.Thread.Sleep(1000);
@@ -275,6 +287,7 @@ namespace SeqEdit.Tests
                 worker.Start();
                 Application.Run(loop);
                 doserDoc = mForm.FindSequenceFileForm(Path("graph8-doser.seq"));
+                Assert.Equal(Path("graph8-doser.seq"), legendTipShown);
                 Assert.Contains("Blend", shownTip);
                 Assert.Equal("Blend", onBlend);
                 Assert.Equal("Blend Stir", afterClick);
@@ -282,6 +295,7 @@ namespace SeqEdit.Tests
             }
             finally
             {
+                mForm.Width = width;
                 closer.Dispose();
                 Close(graphDoc, doserDoc);
                 Close(null, fileDoc);

@@ -181,7 +181,9 @@ namespace Northwoods.Go
         private PointF mDocPosition;
         private int mUpdateCount;
         private IGoTool mTool, mDefaultTool;
-        private readonly ToolTip mToolTip = new ToolTip();
+        // Mono's ToolTip shows a tip only while the control's own form is the active form, which a view in an MDI child
+        // form never is there (the MDI parent is): ShowAlways skips that check.
+        private readonly ToolTip mToolTip = new ToolTip { ShowAlways = true };
         private string mShownToolTip;
         private bool mPressed;
 
