@@ -513,7 +513,8 @@ namespace SeqEdit.Tests
         // A click on a window list item, or on a window's tab, activates its window. In tabbed mode TILE_WINDOWS puts each
         // window on screen in a tab group of its own, the active one too, and each fills its group's part of the client,
         // so that none covers another; a real click on the tab of another group activates its window; CASCADE_WINDOWS
-        // then gathers them into one group, which the active window fills.
+        // then gathers them into one group, which the active window fills. A window of a tab group offers no maximize box,
+        // and its title bar's close box closes it, also after a maximize.
         [Fact]
         public void WindowListClickActivatesTheWindow()
         {
@@ -562,6 +563,27 @@ namespace SeqEdit.Tests
                 Application.DoEvents();
                 Assert.Single(strip.Controls.OfType<TabControl>());
                 Assert.Equal(((MdiClient)MainFormHarness.Get(mForm, "mMdiClient")).ClientRectangle, first.Bounds);
+
+                // Maximized as its window menu does it, the window is put back in its group; then the window's own title bar
+                // (Mono draws its boxes): a real click where the maximize box would be, left of the close box, maximizes
+                // nothing; one on the close box closes the window.
+                first.WindowState = FormWindowState.Maximized;
+                Application.DoEvents();
+                bool maximized = false;
+                first.Resize += (s, e) => maximized |= first.WindowState == FormWindowState.Maximized;
+                rect = (System.Drawing.Rectangle)MainFormHarness.Get(MainFormHarness.Get(MainFormHarness.Get(MainFormHarness.Get(first, "window_manager"), "title_buttons"), "CloseButton"), "Rectangle");
+                foreach (int left in new[] { rect.Width + 2, 0 })
+                {
+                    point = first.Parent.PointToScreen(new System.Drawing.Point(first.Left + rect.X - left + rect.Width / 2, first.Top + rect.Y + rect.Height / 2));
+                    System.Diagnostics.Process.Start("xdotool", $"mousemove {point.X} {point.Y} click 1").WaitForExit();
+                    for (int i = 0; i < 50 && !first.IsDisposed; i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(20);
+                    }
+                }
+                Assert.False(maximized);
+                Assert.True(first.IsDisposed);
             }
             finally
             {

@@ -387,6 +387,13 @@ namespace Infragistics.Win.UltraWinTabbedMdi
 
         private void Place()
         {
+            // A window of a tab group takes its size and place from its group, so it offers no maximize or minimize box while
+            // the tabs are on (Mono lays out the boxes of a window on screen anew when its border style is set).
+            foreach (Form form in AllTabs().Select(t => t.Form).Where(f => f.MaximizeBox == mEnabled))
+            {
+                form.MaximizeBox = form.MinimizeBox = !mEnabled;
+                form.FormBorderStyle = form.FormBorderStyle;
+            }
             if (!mEnabled || mClient == null)
                 return;
             List<TabControl> strips = mStrip.Controls.OfType<TabControl>().ToList();
@@ -412,8 +419,13 @@ namespace Infragistics.Win.UltraWinTabbedMdi
                 tabs.Visible = true;
                 foreach (MdiTab tab in group.mTabs)
                 {
-                    tab.Form.WindowState = FormWindowState.Normal;
-                    tab.Form.Bounds = r;
+                    // A window maximized or minimized (from its window menu, or in code) is put back once Mono's change of its
+                    // state is over: Mono lays the MDI client out midway through it, and a window put back there kept the
+                    // maximized window's title bar, whose close box does nothing.
+                    if (tab.Form.WindowState != FormWindowState.Normal)
+                        mParent.BeginInvoke((Action)(() => tab.Form.WindowState = FormWindowState.Normal));
+                    else
+                        tab.Form.Bounds = r;
                 }
                 if (group.SelectedTab != null && group.SelectedTab.Form != active)
                     group.SelectedTab.Form.BringToFront();
