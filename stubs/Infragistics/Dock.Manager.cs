@@ -636,8 +636,13 @@ namespace Infragistics.Win.UltraWinDock
                 tabs.SelectedIndex = shown.IndexOf(group.SelectedTab);
                 tabs.SelectedIndexChanged += delegate
                 {
-                    if (tabs.SelectedTab != null)
-                        group.SelectedTab = (DockablePaneBase)tabs.SelectedTab.Tag;
+                    if (tabs.SelectedTab == null)
+                        return;
+                    DockablePaneBase picked = (DockablePaneBase)tabs.SelectedTab.Tag;
+                    group.SelectedTab = picked;
+                    // The pane whose tab is picked is activated once this tab control's own event is over, as activating
+                    // may lay the group out anew.
+                    mHost.BeginInvoke((Action)(() => ActivatePane(picked)));
                 };
                 return tabs;
             }
