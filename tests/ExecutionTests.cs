@@ -680,6 +680,7 @@ namespace SeqEdit.Tests
                 Pump(() => execution.RunState == ExecutionRunStates.ExecRunState_Paused && ReportText(exe).Contains("Two: Done"));
                 Assert.Equal(ExecutionRunStates.ExecRunState_Paused, execution.RunState);
                 Assert.DoesNotContain("Three: Done", ReportText(exe));
+                Pump(() => WatchCell(view, "Locals.x", 1, out color) == "3", 5);
                 Assert.Equal("3", WatchCell(view, "Locals.x", 1, out color));
             }
             finally
