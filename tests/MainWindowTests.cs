@@ -15,7 +15,7 @@ namespace SeqEdit.Tests
     public class MainWindowTests
     {
         readonly MainFormFixture mFixture;
-        readonly MainForm mForm;
+        MainForm mForm;
 
         public MainWindowTests(MainFormFixture fixture)
         {
@@ -322,10 +322,13 @@ namespace SeqEdit.Tests
         }
 
         // EXIT_APP with nothing modified closes the main window: the station globals, users and type palettes windows,
-        // which hide instead of closing, don't keep it open. The tests that follow get a newly built main form.
+        // which hide instead of closing, don't keep it open. It starts from a newly built main form (files the tests before
+        // left modified would be asked about); the tests that follow get one too.
         [Fact]
         public void ExitClosesTheMainWindow()
         {
+            mForm.Dispose();
+            mForm = mFixture.Form = MainFormHarness.Build();
             try
             {
                 Assert.Empty(MainFormHarness.AnswerDialogs(() => Click("EXIT_APP")));

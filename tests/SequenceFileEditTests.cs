@@ -159,8 +159,8 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Clicks Rename and gives the edit box it opens on the step's name, if one is open (a box that loses the
-        // focus takes its text as it is, so the name is typed right away).
+        // Clicks Rename and gives the edit box it opens on the step's or sequence's name, if one is open (a box that loses
+        // the focus takes its text as it is, so the name is typed right away).
         TextBox StartRename(ListView list)
         {
             MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools["EDIT_RENAME"], null));

@@ -79,9 +79,9 @@ namespace SeqEdit.Tests
             return File.ReadAllText(path).Contains("kind=\"Step\" name=\"" + stepName + "\"");
         }
 
-        // Insert Sequence adds a sequence below the current one and makes it current; Rename and Delete act on the
-        // sequence selected in the pane; Undo and Redo take back and do again the insert and the rename; a name another
-        // sequence has is refused with a message.
+        // Insert Sequence adds a sequence below the current one and makes it current; Rename (in the row's edit box, Enter
+        // takes the name) and Delete act on the sequence selected in the pane; Undo and Redo take back and do again the
+        // insert and the rename; a name another sequence has is refused with a message.
         [Fact]
         public void SequencesPaneInsertsRenamesAndDeletesSequences()
         {
@@ -90,6 +90,12 @@ namespace SeqEdit.Tests
                 string path = MakeFile("seqfile-sequences.seq", "Alpha");
                 Click("FILE_OPEN", path);
                 SequenceFileDocument doc = ActiveDocument;
+                void Rename(string name, params string[] answers)
+                {
+                    TextBox box = StartRename(SequencesList(doc));
+                    box.Text = name;
+                    WithAnswers(() => MainFormHarness.Call(box, "OnKeyDown", new KeyEventArgs(Keys.Enter)), answers);
+                }
                 Click("CommandKind_Edit_InsertSequence");
                 Assert.Equal(new[] { "MainSequence", "Sequence" }, SequenceRows(doc));
                 Assert.Equal("Sequence", CurrentSequence(doc));
@@ -99,7 +105,7 @@ namespace SeqEdit.Tests
                 Assert.Equal(new[] { "MainSequence", "Sequence" }, SequenceRows(doc));
 
                 SelectSequence(doc, "Sequence");
-                Click("EDIT_RENAME", "Power Up");
+                Rename("Power Up");
                 Assert.Equal(new[] { "MainSequence", "Power Up" }, SequenceRows(doc));
                 Click("CommandKind_Edit_Undo");
                 Assert.Equal(new[] { "MainSequence", "Sequence" }, SequenceRows(doc));
@@ -107,7 +113,7 @@ namespace SeqEdit.Tests
                 Assert.Equal(new[] { "MainSequence", "Power Up" }, SequenceRows(doc));
 
                 SelectSequence(doc, "Power Up");
-                Click("EDIT_RENAME", "MainSequence", "OK");
+                Rename("MainSequence", "OK");
                 Assert.Equal(new[] { "MainSequence", "Power Up" }, SequenceRows(doc));
                 Assert.Contains("MainSequence", mMessages.Last());
 

@@ -397,7 +397,8 @@ namespace NationalInstruments.TestStand.Interop.UI
                     }
                     else
                     {
-                        RenameSequence(FileMgr.SelectedSequences[0]);
+                        int row = FileMgr.SequenceFile.GetSequenceIndex(FileMgr.SelectedSequences[0].Name);
+                        foreach (SequenceListConnection c in FileMgr.Connections.SequenceList) c.ListBox.EditLabel(row);
                     }
                     break;
                 case CommandKinds.eSelectAllCmd:
@@ -693,21 +694,22 @@ namespace NationalInstruments.TestStand.Interop.UI
             undo.CreateAndPostUndoItem(0, ApplicationSites.ApplicationSite_Unknown);
         }
 
-        private void RenameSequence(Sequence seq)
+        // The name typed into the sequence list's edit box; false refuses it.
+        internal bool RenameSequence(Sequence seq, string name)
         {
             SequenceFile file = FileMgr.SequenceFile;
-            string name = ApplicationMgr.Prompt("Rename Sequence", "New name:", seq.Name);
-            if (string.IsNullOrEmpty(name) || name == seq.Name) return;
+            if (string.IsNullOrEmpty(name) || name == seq.Name) return false;
             if (file.SequenceNameExists(name))
             {
                 mApp.ReportErrorText(-1, "A sequence named '" + name + "' already exists.");
-                return;
+                return false;
             }
-            if (mApp.BeginEdit(file, EditKinds.kEditKindRenameSequence, seq)) return;
+            if (mApp.BeginEdit(file, EditKinds.kEditKindRenameSequence, seq)) return false;
             UndoItemCreator undo = BeginUndo(file, EditKinds.kEditKindRenameSequence, new[] { seq });
             seq.Name = name;
             PostUndo(undo);
             mApp.EndEdit(file, EditKinds.kEditKindRenameSequence, seq, false);
+            return true;
         }
 
         private void InsertSequence()

@@ -427,8 +427,20 @@ namespace NationalInstruments.TestStand.Interop.UI
             mList.DoubleClick += (s, e) => DblClick?.Invoke(this, EventArgs.Empty);
             mList.ColumnWidthChanged += (s, e) => { if (!mSyncing) ColumnsResized?.Invoke(this, EventArgs.Empty); };
             mList.MouseUp += (s, e) => { if (e.Button == MouseButtons.Right) CreateContextMenu?.Invoke(this, new _ListBoxEvents_CreateContextMenuEvent(e.X, e.Y)); };
+            mList.AfterLabelEdit += (s, e) => { mList.LabelEdit = false; e.CancelEdit = e.Label == null || LabelEdited == null || !LabelEdited(e.Item, e.Label); };
             Controls.Add(mList);
             Inner = mList;
+        }
+
+        // Takes the text typed into a row's edit box (false refuses it).
+        internal Func<int, string, bool> LabelEdited;
+
+        // Opens the edit box on the row's first cell.
+        internal void EditLabel(int row)
+        {
+            if (row < 0 || row >= mList.Items.Count) return;
+            mList.LabelEdit = true;
+            mList.Items[row].BeginEdit();
         }
 
         public event EventHandler DblClick;

@@ -523,6 +523,7 @@ namespace NationalInstruments.TestStand.Interop.UI.Support
                 SequenceFile file = Manager.SequenceFile;
                 if (file != null && ListBox.ItemIndex >= 0 && ListBox.ItemIndex < file.NumSequences) Manager.Sequence = file.GetSequence(ListBox.ItemIndex);
             };
+            listBox.LabelEdited = (row, name) => Manager.GetCommand(CommandKinds.eRenameCmd, 0).RenameSequence(Manager.SequenceFile.GetSequence(row), name);
         }
 
         internal ListBox ListBox { get; }
