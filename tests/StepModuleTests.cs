@@ -103,7 +103,23 @@ namespace SeqEdit.Tests
                 var module = (SequenceCallModule)StepDocuments.MainStep(doc, 0).Module;
                 Assert.Equal("Measure", module.SequenceName);
                 Assert.Equal(new[] { "count", "label" }, module.Parameters.Cast<SequenceCallParameter>().Select(p => p.Name).ToArray());
-                Assert.Equal(2, ((PropertyPanelControl)MainFormHarness.Get(panel, "mParametersPropertyPanelControl")).GetNumberOfLines());
+                var grid = (PropertyPanelControl)MainFormHarness.Get(panel, "mParametersPropertyPanelControl");
+                Assert.Equal(2, grid.GetNumberOfLines());
+
+                // A value typed into the grid (its Default box cleared first), then undone: Undo shows the grid, the keyboard on the
+                // edit's row (issue 106).
+                grid.StartEditing(1, 3);
+                grid.EndEditing(true);
+                Application.DoEvents();
+                grid.SetFocusCell(1, 4);
+                MainFormHarness.Call(grid, "OnKeyPress", new KeyPressEventArgs('"'));
+                ((PropertyPanelInputWindow)grid.ActiveInputWindow).Editor.Controls.OfType<TextBox>().Single().SelectedText = "probe\"";
+                grid.EndEditing(true);
+                Assert.Equal("\"probe\"", module.Parameters[1].ValueExpr);
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.Equal("", module.Parameters[1].ValueExpr);
+                Assert.True(grid.Focused);
+                Assert.Equal(new[] { 1 }, grid.SelectedRows.CreateOrderedIndexList());
             }
             finally
             {

@@ -309,6 +309,11 @@ namespace SeqEdit.Tests
                 StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
                 Assert.Equal("\"low\", \"high\"", sweep.AsPropertyObject().GetPropertyObject("SweepParameters", 0).GetPropertyObjectByOffset(1, 0).GetValString("Values", 0));
                 Assert.Equal(ExampleRows, Tables(pane).Values.Single());
+                // Undo goes to where the edit was made: the sweep tab's table, its row selected and the keyboard in it (issue 106).
+                var tabs = (UltraTabControl)MainFormHarness.Get(mForm.StepSettingsControl, "mSettingsTabControl");
+                Assert.Equal("StepTypeTabPageCtrl", tabs.SelectedTab.TabPage.GetType().Name);
+                Assert.True(parameters.PropertyPanelControl.Focused);
+                Assert.Equal(new[] { 1 }, parameters.PropertyPanelControl.SelectedRows.CreateOrderedIndexList());
             }
             finally
             {

@@ -152,17 +152,25 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
         /// </summary>
         public bool FocusControl(int selectionStart, int selectionLength, string lookupString)
         {
-            // A control that has left the root (a panel rebuilt since) is gone too: Mono would give
-            // it the keyboard focus outside any window.
             Control target = (mLocation == null) ? null : mLocation.Control;
-            if (target == null || target.IsDisposed || !mRootControl.Contains(target))
+            if (target == null)
             {
                 return false;
             }
 
+            Control shown = null;
             foreach (ChildLocation childLocation in mChildLocations)
             {
-                childLocation.Parent.GotoChildControl(childLocation.Location, ref selectionStart, ref selectionLength);
+                shown = (childLocation.Parent.GotoChildControl(childLocation.Location, ref selectionStart, ref selectionLength) as Control) ?? shown;
+            }
+
+            // A control that has left the root (a panel rebuilt since, a cell's editor once its edit
+            // has ended) is gone too: Mono would give it the keyboard focus outside any window. The
+            // control that the containers showed for it (a property panel on the cell's row) stands
+            // for it when it takes the focus.
+            if (target.IsDisposed || !mRootControl.Contains(target))
+            {
+                return shown != null && mRootControl.Contains(shown) && shown.Focus();
             }
 
             Control focusTarget = target;

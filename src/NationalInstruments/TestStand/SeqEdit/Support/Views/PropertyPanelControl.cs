@@ -126,9 +126,11 @@ namespace NationalInstruments.TestStand.SeqEdit.Support
 
         // ---- undo and redo locations: a list of rows to select
 
+        // On the way to a cell's editor, the cell's row: the editor is gone once its edit has ended.
         public object GetChildLocation(Stack childControls)
         {
-            return null;
+            InputWindow window = (childControls.Count > 0) ? childControls.Peek() as InputWindow : null;
+            return (window != null) ? (object)window.CreateStruct.Row : null;
         }
 
         public Component GotoChildControl(object childLocation, ref int selectionStart, ref int selectionLength)
