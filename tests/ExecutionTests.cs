@@ -164,7 +164,16 @@ namespace SeqEdit.Tests
             Assert.Contains("MainSequence / Main / First: Done", report);
             Assert.Contains("MainSequence / Main / Second: Done", report);
             Assert.Contains("Result: Passed", report);
-            CloseAll(exe, doc);
+
+            // Once its execution window is closed, the file window's status bar shows the file's selection and steps (issue 99).
+            BringToFront(exe);
+            CloseAll(exe);
+            BringToFront(doc);
+            doc.SelectNewActiveStep(doc.SequenceFile.GetSequence(0).GetStep(1, StepGroups.StepGroup_Main));
+            Pump(() => false, 1);
+            var panes = ((MainFormStatusBarCtrl)MainFormHarness.Get(mForm, "statusBarCtrl")).statusBar.Panes;
+            Assert.Equal("1 Step Selected | 2 Steps", panes["SelectedTests"].Text + " | " + panes["NumberOfTests"].Text);
+            CloseAll(doc);
         }
 
         // SHOW_PROFILER runs the MainSequence of the profiler's launcher found in the engine's folders: the button is

@@ -406,6 +406,7 @@ namespace NationalInstruments.TestStand.Interop.UI
         public CaptionConnection ConnectCaption(object uiObj, CaptionSources source, bool longName)
         {
             var connection = new CaptionConnection(uiObj, source, longName, () => this.CaptionContext());
+            DropCaptions(uiObj);
             mCaptions.Add(connection);
             connection.Refresh();
             return connection;
@@ -414,6 +415,14 @@ namespace NationalInstruments.TestStand.Interop.UI
         internal CaptionContext CaptionContext()
         {
             return new CaptionContext { Engine = GetEngine(), File = SelectedPropertyObjectFile as SequenceFile };
+        }
+
+        // A pane or control shows the caption it was last connected to: its earlier connections, in any manager, go.
+        internal void DropCaptions(object uiObj)
+        {
+            mCaptions.RemoveAll(c => c.mTarget == uiObj);
+            foreach (SequenceFileViewMgr m in mSeqFileViewMgrs) m.mCaptions.RemoveAll(c => c.mTarget == uiObj);
+            foreach (ExecutionViewMgr m in mExecViewMgrs) m.mCaptions.RemoveAll(c => c.mTarget == uiObj);
         }
 
         internal void RefreshCaptions()

@@ -49,6 +49,7 @@ namespace NationalInstruments.TestStand.Interop.UI
         public CaptionConnection ConnectCaption(object uiObj, CaptionSources source, bool longName)
         {
             var connection = new CaptionConnection(uiObj, source, longName, CaptionContext);
+            AppMgr?.DropCaptions(uiObj);
             mCaptions.Add(connection);
             connection.Refresh();
             return connection;
@@ -334,6 +335,8 @@ namespace NationalInstruments.TestStand.Interop.UI
             mNumerics.Add(connection);
             connection.Refresh();
             return connection;
+            // Like a caption, a pane shows the number it was last connected to.
+            if (AppMgr != null) foreach (ExecutionViewMgr m in AppMgr.mExecViewMgrs) m.mNumerics.RemoveAll(n => n.mTarget == uiObj);
         }
 
         public SequenceContext NewEditContext()
@@ -642,7 +645,7 @@ namespace NationalInstruments.TestStand.Interop.UI.Support
     // Keeps a status bar pane, label or control text equal to a caption computed from the manager's state.
     public class CaptionConnection
     {
-        private readonly object mTarget;
+        internal readonly object mTarget;
         private readonly Func<CaptionContext> mContext;
         private bool mLongName;
 
@@ -731,7 +734,7 @@ namespace NationalInstruments.TestStand.Interop.UI.Support
     // Keeps a status bar pane's progress value equal to a number computed from the manager's state.
     public class NumericConnection
     {
-        private readonly object mTarget;
+        internal readonly object mTarget;
         private readonly Func<CaptionContext> mContext;
 
         internal NumericConnection(object target, NumericSources source, Func<CaptionContext> context)
