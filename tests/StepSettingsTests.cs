@@ -50,7 +50,13 @@ namespace SeqEdit.Tests
             string strings = Path.Combine(MainFormHarness.EngineFolder, "Components", "Language", "StepSettings.ini");
             Directory.CreateDirectory(Path.GetDirectoryName(strings));
             File.WriteAllText(strings, "[STEP_SETTINGS]\nCAPTION_WITH_STEPNAMES = \"Step Settings - %1\"\n");
-            SequenceFileDocument doc = OpenFileWithSteps("Eight.seq", "A", "B", "C", "D", "E", "F", "G", "H");
+            SequenceFileDocument doc = StepDocuments.Open(mForm, "Eight.seq", (engine, file) =>
+            {
+                foreach (string name in new[] { "A", "B", "C", "D", "E", "F", "G", "H" })
+                    StepDocuments.AddStep(engine, file.GetSequence(0), "", "Action", name);
+                file.GetSequence(0).InsertStep(engine.NewStep("", "Action"), 0, StepGroups.StepGroup_Setup);
+            });
+            Step warm = doc.SequenceFile.GetSequence(0).GetStep(0, StepGroups.StepGroup_Setup);
             try
             {
                 StepDocuments.Select(doc, 0, 1, 2, 3, 4, 5, 6, 7);
@@ -64,6 +70,17 @@ namespace SeqEdit.Tests
                 Assert.All(steps, s => Assert.Equal("", s.Comment));
                 Assert.Equal("", comment.Text);
                 Assert.Equal("Step Settings - A, B, C, D, E, ..., H", mForm.StepSettingsPane.Text);
+
+                // With a Setup step among them and another step selected since, Undo selects the steps of both groups (issue 100).
+                var list = (ListView)doc.StepsList.Controls[0];
+                list.Items[doc.StepsList.StepToItemIndex(StepGroups.StepGroup_Setup, 0)].Selected = true;
+                Application.DoEvents();
+                Assert.True(comment.SetControlValue("both groups"));
+                list.SelectedItems.Clear();
+                StepDocuments.Select(doc, 0);
+                StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
+                Assert.Equal("", warm.Comment);
+                Assert.Equal(9, doc.mSeqFileMgr.SelectedSteps.Count);
             }
             finally
             {

@@ -623,7 +623,7 @@ namespace NationalInstruments.TestStand.Interop.UI
                     break;
                 case UIMessageCodes.UIMsg_GotoLocation:
                     // A file location shows its sequence, step group and steps (those of every location of the set in
-                    // that sequence and group) in the view managers of that file.
+                    // that sequence, in any of its step groups) in the view managers of that file.
                     Locations locations = msg.ActiveXData as Locations;
                     Location loc = locations != null && locations.Count > 0 ? locations[0] : null;
                     if (loc == null || loc.Kind != LocationKinds.File_Location_Kind) break;
@@ -637,7 +637,7 @@ namespace NationalInstruments.TestStand.Interop.UI
                         for (int i = 0; i < locations.Count; i++)
                         {
                             Location l = locations[i];
-                            if (l.Kind == loc.Kind && l.FileId == loc.FileId && l.SequenceName == loc.SequenceName && l.StepGroup == loc.StepGroup
+                            if (l.Kind == loc.Kind && l.FileId == loc.FileId && l.SequenceName == loc.SequenceName
                                 && l.StepIndex >= 0 && l.StepIndex < seq.GetNumSteps(l.StepGroup))
                                 steps.Add(seq.GetStep(l.StepIndex, l.StepGroup));
                         }
