@@ -605,6 +605,9 @@ namespace SeqEdit.Tests
                 Assert.True(((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Enabled);
                 Assert.True(((Control)MainFormHarness.Get(mForm.mThreadListCtrl, "mThreadListBox")).Enabled);
 
+                // The execution window marks the step it is paused at (issue 102). A click on the caller's frame makes it
+                // the execution view's context: its steps, the variables pane and the watch pane follow (issue 104).
+                Assert.Contains("> Inner", ListItems(exe, "mStepsList"));
                 var list = (ListView)((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Controls[0];
                 Click("VIEW_CALLSTACK_PANE");
                 Pump(() => list.IsHandleCreated, 5);

@@ -282,7 +282,7 @@ namespace NationalInstruments.TestStand.Interop.UI
                     for (int i = 0; i < count; i++)
                     {
                         Step step = seq.GetStep(i, g);
-                        bool current = ctx != null && ctx.Step == step;
+                        bool current = ctx != null && ctx.StepGroup == g && ctx.StepIndex == i;
                         string status = mExecMgr != null ? (current ? "Executing" : "") : step.StepTypeName;
                         AddRow(new Row { Group = g, Index = i, IsStep = true }, (current ? "> " : "") + step.Name, status, step.Comment);
                     }
