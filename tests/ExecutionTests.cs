@@ -611,6 +611,13 @@ namespace SeqEdit.Tests
                 var list = (ListView)((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Controls[0];
                 Click("VIEW_CALLSTACK_PANE");
                 Pump(() => list.IsHandleCreated, 5);
+                list.Items[1].Selected = true;
+                Application.DoEvents();
+                SequenceContext frame = exe.mExecutionViewManager.SequenceContext;
+                Assert.Equal("MainSequence", frame.Sequence.Name);
+                Assert.Contains("> Call Sub", ListItems(exe, "mStepsList"));
+                Assert.Same(frame, ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewNet)MainFormHarness.Get(exe, "mExecutionViewControl")).Root.PropertyObject);
+                Assert.Same(frame, ((WatchView)MainFormHarness.Get(mForm.mWatchViewCtrl, "mWatchView")).EvaluationContext);
                 list.Items[0].Selected = true;
                 Click("CALL_STACK_GOTO_SEQUENCE_FILE");
                 Pump(() => (opened = mForm.ActiveMdiChild as SequenceFileDocument) != null && opened.SequenceFile.Path == calleePath, 5);

@@ -247,6 +247,8 @@ namespace NationalInstruments.TestStand.Interop.UI
         private ExecutionRunStates mLastRunState = ExecutionRunStates.ExecRunState_Stopped;
         private ExecutionTerminationStates mLastTermState = ExecutionTerminationStates.ExecTermState_Normal;
         private SequenceContext mLastContext;
+        // The call stack frame shown, 0 the innermost; one picked in the call stack list is shown until the next message.
+        internal int mFrame;
 
         public ExecutionViewMgr()
         {
@@ -276,6 +278,7 @@ namespace NationalInstruments.TestStand.Interop.UI
                 if (AppMgr != null) AppMgr.Register(this);
                 // Pauses and ends are reported from the engine's messages still queued for this execution.
                 mLastRunState = value == null || value.RunState == ExecutionRunStates.ExecRunState_Stopped ? ExecutionRunStates.ExecRunState_Stopped : ExecutionRunStates.ExecRunState_Running;
+                mFrame = 0;
                 mLastContext = SequenceContext;
                 SelectedSteps.Clear();
                 ExecutionChanged?.Invoke(this, new _ExecutionViewMgrEvents_ExecutionChangedEvent(value));
@@ -293,7 +296,7 @@ namespace NationalInstruments.TestStand.Interop.UI
                 int frameId;
                 try
                 {
-                    return mExecution.ForegroundThread.GetSequenceContext(0, out frameId);
+                    return mExecution.ForegroundThread.GetSequenceContext(mFrame, out frameId);
                 }
                 catch (ArgumentOutOfRangeException)
                 {
@@ -332,11 +335,11 @@ namespace NationalInstruments.TestStand.Interop.UI
         public NumericConnection ConnectNumeric(object uiObj, NumericSources source)
         {
             var connection = new NumericConnection(uiObj, source, CaptionContext);
+            // Like a caption, a pane shows the number it was last connected to.
+            if (AppMgr != null) foreach (ExecutionViewMgr m in AppMgr.mExecViewMgrs) m.mNumerics.RemoveAll(n => n.mTarget == uiObj);
             mNumerics.Add(connection);
             connection.Refresh();
             return connection;
-            // Like a caption, a pane shows the number it was last connected to.
-            if (AppMgr != null) foreach (ExecutionViewMgr m in AppMgr.mExecViewMgrs) m.mNumerics.RemoveAll(n => n.mTarget == uiObj);
         }
 
         public SequenceContext NewEditContext()
@@ -360,13 +363,10 @@ namespace NationalInstruments.TestStand.Interop.UI
         // Turns an engine UI message about the shown execution into this manager's events.
         internal void OnUIMessage(UIMessage msg)
         {
+            mFrame = 0;
             SequenceContext ctx = SequenceContext;
             if (msg.Event == UIMessageCodes.UIMsg_Trace && ctx != null) Trace?.Invoke(this, new _ExecutionViewMgrEvents_TraceEvent(ctx));
-            if (ctx != mLastContext)
-            {
-                mLastContext = ctx;
-                ContextChanged?.Invoke(this, new _ExecutionViewMgrEvents_ContextChangedEvent(ctx));
-            }
+            RaiseContextChanged(ctx);
             if (msg.Event == UIMessageCodes.UIMsg_BreakOnBreakpoint || msg.Event == UIMessageCodes.UIMsg_BreakOnUserRequest || msg.Event == UIMessageCodes.UIMsg_BreakOnRunTimeError)
             {
                 Break?.Invoke(this, new _ExecutionViewMgrEvents_BreakEvent(ctx));
@@ -399,6 +399,21 @@ namespace NationalInstruments.TestStand.Interop.UI
                 mLastTermState = termState;
                 TerminationStateChanged?.Invoke(this, new _ExecutionViewMgrEvents_TerminationStateChangedEvent(termState));
             }
+            Refresh();
+        }
+
+        private void RaiseContextChanged(SequenceContext ctx)
+        {
+            if (ctx == mLastContext) return;
+            mLastContext = ctx;
+            ContextChanged?.Invoke(this, new _ExecutionViewMgrEvents_ContextChangedEvent(ctx));
+        }
+
+        // A frame picked in the call stack list becomes the context that the views show.
+        internal void ShowFrame(int frame)
+        {
+            mFrame = frame;
+            RaiseContextChanged(SequenceContext);
             Refresh();
         }
 
@@ -598,6 +613,8 @@ namespace NationalInstruments.TestStand.Interop.UI.Support
             mKind = kind;
             Manager = mgr;
             listBox.SetColumns(new[] { kind == Kinds.CallStack ? "Call Stack" : "Threads" });
+            // A frame picked in the list, while this connection holds it, becomes the manager's context.
+            if (kind == Kinds.CallStack) listBox.ItemIndexChanged += (s, e) => { if (ListBox.ItemIndex >= 0 && Manager.Connections.CallStack.mItems.Contains(this)) Manager.ShowFrame(ListBox.ItemIndex); };
         }
 
         internal ListBox ListBox { get; }
@@ -625,7 +642,7 @@ namespace NationalInstruments.TestStand.Interop.UI.Support
                     }
                 }
             }
-            ListBox.SetRows(rows, rows.Count > 0 ? 0 : -1);
+            ListBox.SetRows(rows, rows.Count > 0 ? (mKind == Kinds.CallStack ? Manager.mFrame : 0) : -1);
         }
     }
 
