@@ -164,7 +164,16 @@ namespace SeqEdit.Tests
             Assert.Contains("MainSequence / Main / First: Done", report);
             Assert.Contains("MainSequence / Main / Second: Done", report);
             Assert.Contains("Result: Passed", report);
-            CloseAll(exe, doc);
+
+            // Once its execution window is closed, the file window's status bar shows the file's selection and steps (issue 99).
+            BringToFront(exe);
+            CloseAll(exe);
+            BringToFront(doc);
+            doc.SelectNewActiveStep(doc.SequenceFile.GetSequence(0).GetStep(1, StepGroups.StepGroup_Main));
+            Pump(() => false, 1);
+            var panes = ((MainFormStatusBarCtrl)MainFormHarness.Get(mForm, "statusBarCtrl")).statusBar.Panes;
+            Assert.Equal("1 Step Selected | 2 Steps", panes["SelectedTests"].Text + " | " + panes["NumberOfTests"].Text);
+            CloseAll(doc);
         }
 
         // SHOW_PROFILER runs the MainSequence of the profiler's launcher found in the engine's folders: the button is
@@ -596,9 +605,19 @@ namespace SeqEdit.Tests
                 Assert.True(((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Enabled);
                 Assert.True(((Control)MainFormHarness.Get(mForm.mThreadListCtrl, "mThreadListBox")).Enabled);
 
+                // The execution window marks the step it is paused at (issue 102). A click on the caller's frame makes it
+                // the execution view's context: its steps, the variables pane and the watch pane follow (issue 104).
+                Assert.Contains("> Inner", ListItems(exe, "mStepsList"));
                 var list = (ListView)((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Controls[0];
                 Click("VIEW_CALLSTACK_PANE");
                 Pump(() => list.IsHandleCreated, 5);
+                list.Items[1].Selected = true;
+                Application.DoEvents();
+                SequenceContext frame = exe.mExecutionViewManager.SequenceContext;
+                Assert.Equal("MainSequence", frame.Sequence.Name);
+                Assert.Contains("> Call Sub", ListItems(exe, "mStepsList"));
+                Assert.Same(frame, ((NationalInstruments.TestStand.TSDotNetUIControls.VariablesViewNet)MainFormHarness.Get(exe, "mExecutionViewControl")).Root.PropertyObject);
+                Assert.Same(frame, ((WatchView)MainFormHarness.Get(mForm.mWatchViewCtrl, "mWatchView")).EvaluationContext);
                 list.Items[0].Selected = true;
                 Click("CALL_STACK_GOTO_SEQUENCE_FILE");
                 Pump(() => (opened = mForm.ActiveMdiChild as SequenceFileDocument) != null && opened.SequenceFile.Path == calleePath, 5);

@@ -406,6 +406,7 @@ namespace NationalInstruments.TestStand.Interop.UI
         public CaptionConnection ConnectCaption(object uiObj, CaptionSources source, bool longName)
         {
             var connection = new CaptionConnection(uiObj, source, longName, () => this.CaptionContext());
+            DropCaptions(uiObj);
             mCaptions.Add(connection);
             connection.Refresh();
             return connection;
@@ -414,6 +415,14 @@ namespace NationalInstruments.TestStand.Interop.UI
         internal CaptionContext CaptionContext()
         {
             return new CaptionContext { Engine = GetEngine(), File = SelectedPropertyObjectFile as SequenceFile };
+        }
+
+        // A pane or control shows the caption it was last connected to: its earlier connections, in any manager, go.
+        internal void DropCaptions(object uiObj)
+        {
+            mCaptions.RemoveAll(c => c.mTarget == uiObj);
+            foreach (SequenceFileViewMgr m in mSeqFileViewMgrs) m.mCaptions.RemoveAll(c => c.mTarget == uiObj);
+            foreach (ExecutionViewMgr m in mExecViewMgrs) m.mCaptions.RemoveAll(c => c.mTarget == uiObj);
         }
 
         internal void RefreshCaptions()
@@ -614,7 +623,7 @@ namespace NationalInstruments.TestStand.Interop.UI
                     break;
                 case UIMessageCodes.UIMsg_GotoLocation:
                     // A file location shows its sequence, step group and steps (those of every location of the set in
-                    // that sequence and group) in the view managers of that file.
+                    // that sequence, in any of its step groups) in the view managers of that file.
                     Locations locations = msg.ActiveXData as Locations;
                     Location loc = locations != null && locations.Count > 0 ? locations[0] : null;
                     if (loc == null || loc.Kind != LocationKinds.File_Location_Kind) break;
@@ -628,7 +637,7 @@ namespace NationalInstruments.TestStand.Interop.UI
                         for (int i = 0; i < locations.Count; i++)
                         {
                             Location l = locations[i];
-                            if (l.Kind == loc.Kind && l.FileId == loc.FileId && l.SequenceName == loc.SequenceName && l.StepGroup == loc.StepGroup
+                            if (l.Kind == loc.Kind && l.FileId == loc.FileId && l.SequenceName == loc.SequenceName
                                 && l.StepIndex >= 0 && l.StepIndex < seq.GetNumSteps(l.StepGroup))
                                 steps.Add(seq.GetStep(l.StepIndex, l.StepGroup));
                         }
