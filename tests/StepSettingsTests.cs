@@ -375,14 +375,15 @@ namespace SeqEdit.Tests
             }
         }
 
-        // A real click on the tab of a pane in the step settings pane's tab group; waits for the pane to become active.
+        // A real click on the tab of a pane in the step settings pane's tab group; lets the click run and waits for the pane
+        // to become active.
         void ClickPaneTab(Control paneControl)
         {
             var tabs = (TabControl)paneControl.Parent.Parent;
             System.Drawing.Rectangle rect = tabs.GetTabRect(tabs.TabPages.IndexOf((TabPage)paneControl.Parent));
             System.Drawing.Point point = tabs.PointToScreen(new System.Drawing.Point(rect.X + rect.Width / 2, rect.Y + rect.Height / 2));
             System.Diagnostics.Process.Start("xdotool", $"mousemove {point.X} {point.Y} click 1").WaitForExit();
-            for (int i = 0; i < 50 && mForm.dockManager.ActivePane?.Control != paneControl; i++)
+            for (int i = 0; i < 50 && (i < 5 || mForm.dockManager.ActivePane?.Control != paneControl); i++)
             {
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(20);
@@ -390,7 +391,8 @@ namespace SeqEdit.Tests
         }
 
         // The step-type tab of a step type with an edit substep shows the substep's button, also when the step was selected
-        // while the Call Stack pane's tab was in front and the pane is brought back by a click on its tab; the button runs
+        // while the Call Stack pane's tab was in front and the pane is brought back by a click on its tab (clicks on the other
+        // tab and back, and on the same tab twice, leave the pane active with no error: issue 96); the button runs
         // the substep (its dialog edits the step), one Undo takes the edit back and Redo brings it again. The Edit menu's
         // first panel-or-substep entry runs the same substep; cancelling its dialog changes nothing.
         [Fact]
@@ -404,6 +406,11 @@ namespace SeqEdit.Tests
                 ClickPaneTab(mForm.mCallStackCtrl);
                 StepDocuments.Select(doc, 0);
                 ClickPaneTab(mForm.StepSettingsControl);
+                ClickPaneTab(mForm.mCallStackCtrl);
+                ClickPaneTab(mForm.StepSettingsControl);
+                System.Threading.Thread.Sleep(SystemInformation.DoubleClickTime);
+                ClickPaneTab(mForm.StepSettingsControl);
+                Assert.Same(mForm.StepSettingsControl, mForm.dockManager.ActivePane?.Control);
                 Assert.Empty(mForm.StepSettingsControl.GetStepTypeTabs());
                 Assert.Equal(new[] { "Edit Wait Settings" }, mForm.StepSettingsControl.GetEditSubsteps().Select(s => s.Text).ToArray());
                 // The step type's tab, chosen as the user chooses it.

@@ -644,6 +644,9 @@ namespace Infragistics.Win.UltraWinDock
                     // may lay the group out anew.
                     mHost.BeginInvoke((Action)(() => ActivatePane(picked)));
                 };
+                // The tab control takes the focus on a click, which deactivates the pane; a click on the tab already picked
+                // activates its pane again once the click is over.
+                tabs.MouseDown += delegate { mHost.BeginInvoke((Action)(() => ActivatePane(group.SelectedTab))); };
                 return tabs;
             }
             // Split groups stack their panes top to bottom, sharing the height.

@@ -129,7 +129,9 @@ namespace Infragistics.Win.UltraWinDock
         internal DockablePaneBase(string key) { Key = key ?? ""; }
 
         public string Key { get; set; }
-        public virtual string Text { get { return mText ?? ""; } set { mText = value; mManager?.PaneTextChanged(this); } }
+        // Only a change is told: telling it lays the pane's tab group out anew, which would dispose the tab control being clicked
+        // when the pane's deactivation on that click sets the text the pane already has.
+        public virtual string Text { get { return mText ?? ""; } set { if (mText == value) return; mText = value; mManager?.PaneTextChanged(this); } }
         public string TextTab { get; set; }
         public string ToolTipTab { get; set; }
         public PaneSettings Settings { get; } = new PaneSettings();
