@@ -517,7 +517,7 @@ namespace SeqEdit.Tests
         // window on screen in a tab group of its own, the active one too, and each fills its group's part of the client,
         // so that none covers another; a real click on the tab of another group activates its window; CASCADE_WINDOWS
         // then gathers them into one group, which the active window fills. A window of a tab group offers no maximize box,
-        // and its title bar's close box closes it, also after a maximize.
+        // keeps its group's place and size after a maximize and a minimize, and its title bar's close box then closes it.
         [Fact]
         public void WindowListClickActivatesTheWindow()
         {
@@ -572,6 +572,15 @@ namespace SeqEdit.Tests
                 // nothing; one on the close box closes the window.
                 first.WindowState = FormWindowState.Maximized;
                 Application.DoEvents();
+                // Minimized as its window menu does it, the window is put back in its group's place and size too (issue 98).
+                first.WindowState = FormWindowState.Minimized;
+                for (int i = 0; i < 10; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Equal(FormWindowState.Normal, first.WindowState);
+                Assert.Equal(((MdiClient)MainFormHarness.Get(mForm, "mMdiClient")).ClientRectangle, first.Bounds);
                 bool maximized = false;
                 first.Resize += (s, e) => maximized |= first.WindowState == FormWindowState.Maximized;
                 rect = (System.Drawing.Rectangle)MainFormHarness.Get(MainFormHarness.Get(MainFormHarness.Get(MainFormHarness.Get(first, "window_manager"), "title_buttons"), "CloseButton"), "Rectangle");

@@ -421,9 +421,10 @@ namespace Infragistics.Win.UltraWinTabbedMdi
                 {
                     // A window maximized or minimized (from its window menu, or in code) is put back once Mono's change of its
                     // state is over: Mono lays the MDI client out midway through it, and a window put back there kept the
-                    // maximized window's title bar, whose close box does nothing.
+                    // maximized window's title bar, whose close box does nothing. Put back, it takes its group's place and size
+                    // again, which Mono leaves at the minimized window's bounds.
                     if (tab.Form.WindowState != FormWindowState.Normal)
-                        mParent.BeginInvoke((Action)(() => tab.Form.WindowState = FormWindowState.Normal));
+                        mParent.BeginInvoke((Action)(() => { tab.Form.WindowState = FormWindowState.Normal; Arrange(); }));
                     else
                         tab.Form.Bounds = r;
                 }
