@@ -596,8 +596,11 @@ namespace SeqEdit.Tests
             {
                 Assert.Empty(sBoxes);
                 Assert.NotNull(exe);
+                // The execution is paused before its break message is handled; the frame is picked after it.
+                int breaks = 0;
+                exe.mExecutionViewManager.Break += (s, e) => breaks++;
                 DebugClick(exe, "CommandKind_StepInto");
-                Pump(() => ListItems(mForm.mCallStackCtrl, "mCallStackListBox").Length == 2 && execution.RunState == ExecutionRunStates.ExecRunState_Paused);
+                Pump(() => ListItems(mForm.mCallStackCtrl, "mCallStackListBox").Length == 2 && breaks > 0);
                 Assert.Equal(new[] { "Sub - Inner", "MainSequence - Call Sub" }, ListItems(mForm.mCallStackCtrl, "mCallStackListBox"));
                 Assert.Contains(ListItems(mForm.mThreadListCtrl, "mThreadListBox"), item => item.Contains("Thread 0"));
                 Assert.DoesNotContain(mForm.MdiChildren.OfType<SequenceFileDocument>(), d => d.Visible && d.SequenceFile.Path == calleePath);
