@@ -190,8 +190,9 @@ namespace SeqEdit.Tests
             Application.DoEvents();
         }
 
-        // Steps inserted from the palette get unique names and the adapter picked on its adapter bar (issue 80); one Undo
-        // removes the last insert; closing the modified file asks to save it and No discards the changes.
+        // Steps inserted from the palette get unique names and the adapter picked on its adapter bar (issue 80), but a
+        // sequence call and a wait keep their own (issue 97); one Undo removes the last insert; closing the modified file
+        // asks to save it and No discards the changes.
         [Fact]
         public void InsertedStepsGetUniqueNamesAndUndoRemovesOne()
         {
@@ -201,15 +202,16 @@ namespace SeqEdit.Tests
             var adapters = (ToolStrip)MainFormHarness.Get(mForm.stepInsertPaneCtrl.mStepInsertCtrl, "mAdapterToolbar");
             adapters.Items.Cast<ToolStripItem>().First(i => i.Text == "C/C++ DLL").PerformClick();
             InsertFromPalette("Action");
+            InsertFromPalette("SequenceCall");
+            InsertFromPalette("Wait");
             adapters.Items.Cast<ToolStripItem>().First(i => i.Text == "<None>").PerformClick();
             InsertFromPalette("Action");
-            Assert.Equal(new[] { "Main (2)", "Action", "Action_2", "<End Group>" }, MainRows(doc));
+            Assert.Equal(new[] { "Main (4)", "Action", "SequenceCall", "Wait", "Action_2", "<End Group>" }, MainRows(doc));
             Sequence main = doc.SequenceFile.GetSequence(0);
-            Assert.Equal("C/C++ DLL", main.GetStep(0, StepGroups.StepGroup_Main).Adapter.DisplayName);
-            Assert.Equal("<None>", main.GetStep(1, StepGroups.StepGroup_Main).Adapter.DisplayName);
+            Assert.Equal(new[] { "C/C++ DLL", "Sequence", "<None>", "<None>" }, Enumerable.Range(0, 4).Select(i => main.GetStep(i, StepGroups.StepGroup_Main).Adapter.DisplayName));
 
             Click("CommandKind_Edit_Undo");
-            Assert.Equal(new[] { "Main (1)", "Action", "<End Group>" }, MainRows(doc));
+            Assert.Equal(new[] { "Main (3)", "Action", "SequenceCall", "Wait", "<End Group>" }, MainRows(doc));
 
             Click("FILE_CLOSE", "No");
             Assert.DoesNotContain(doc, mForm.MdiChildren);

@@ -117,13 +117,16 @@ namespace SeqEdit.Tests
         }
 
         // C also uses Locals.x: the new sequence takes x as a parameter, the call step that replaces A and B passes
-        // "Locals.x", the output pane reports it, and one undo restores all.
+        // "Locals.x", the output pane reports it, and one undo restores all; an adapter picked on the insertion palette
+        // leaves the call step a sequence call (issue 97).
         [Fact]
         public void LocalAlsoUsedByAnUnselectedStepBecomesAParameterPassedByTheCallStep()
         {
             SequenceFileDocument doc = Open(true, "Locals.x > 0", "Locals.x < 10", "Locals.x == 5");
             try
             {
+                var adapters = (ToolStrip)MainFormHarness.Get(mForm.stepInsertPaneCtrl.mStepInsertCtrl, "mAdapterToolbar");
+                adapters.Items.Cast<ToolStripItem>().First(i => i.Text == "<None>").PerformClick();
                 CreateFromAAndB(doc);
                 SequenceFile file = doc.SequenceFile;
                 Sequence sequence = file.GetSequence(0);

@@ -520,7 +520,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 step.Name = stepTypeName ?? "Step";
             }
             string designated = type?.DesignatedAdapterKeyName ?? "";
-            string key = string.IsNullOrEmpty(adapterKeyName) ? (designated.Length > 0 ? designated : DefaultAdapterKeyName) : adapterKeyName;
+            string key = designated.Length > 0 ? designated : string.IsNullOrEmpty(adapterKeyName) ? DefaultAdapterKeyName : adapterKeyName;
             step.AdapterKeyName = key;
             return step;
         }
@@ -609,6 +609,9 @@ namespace NationalInstruments.TestStand.Interop.API
                 var st = new StepType { Name = name };
                 st.DefaultNameExpr = "\"" + name + "\"";
                 st.IconName = name;
+                // A sequence call has the sequence adapter's module; a step type of no code module the none adapter.
+                if (name == "SequenceCall") st.DesignatedAdapterKeyName = AdapterKeys.Sequence;
+                else if (name != "Action" && !name.EndsWith("Test")) st.DesignatedAdapterKeyName = AdapterKeys.None;
                 if (name == "PassFailTest")
                 {
                     st.NewSubProperty("Result", PropertyValueTypes.Container, false, "", 0);
