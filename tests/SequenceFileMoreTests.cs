@@ -256,8 +256,8 @@ namespace SeqEdit.Tests
         }
 
         // Diff with the disk version hands the disk file and a copy of the file as edited to the file differ, which
-        // finds them the same until the file is edited (a click on a step is no edit); an untitled file has no disk
-        // version and the command does nothing.
+        // finds them the same until the file is edited (a click on a step is no edit, nor an adapter change taken back
+        // by Undo); an untitled file has no disk version and the command does nothing.
         [Fact]
         public void DiffWithDiskVersionHandsTheDiskFileAndTheEditedCopyToTheDiffer()
         {
@@ -270,9 +270,14 @@ namespace SeqEdit.Tests
                 SelectStep(ActiveDocument, "Alpha"); // the step settings pane reads its module (issue 81)
                 Click("DIFF_SEQUENCE_FILE_WITH_DISK_VERSION");
                 Assert.Equal(": same", DifferReport(log, 1)[2]);
+                object general = MainFormHarness.Get(MainFormHarness.Get(MainFormHarness.Get(mForm.StepSettingsControl, "mPropertiesTabPageControl"), "mPropertySettingsCtrl"), "mGeneralSettingsPanel");
+                Assert.True(((NationalInstruments.TestStand.SeqEdit.Support.TSComboBox)MainFormHarness.Get(general, "mAdapterComboBox")).SetControlText("C/C++ DLL"));
+                Click("CommandKind_Edit_Undo");
+                Click("DIFF_SEQUENCE_FILE_WITH_DISK_VERSION");
+                Assert.Equal(": same", DifferReport(log, 2)[2]); // issue 105
                 InsertFromPalette("Action");
                 Click("DIFF_SEQUENCE_FILE_WITH_DISK_VERSION");
-                string[] report = DifferReport(log, 2);
+                string[] report = DifferReport(log, 3);
                 Assert.Equal(path, report[0]);
                 Assert.True(FileHasStep(report[1], "Action"), report[1]);
                 Assert.False(FileHasStep(path, "Action"));

@@ -500,9 +500,9 @@ namespace NationalInstruments.TestStand.Interop.API
 
         public StepType NewStepType() => new StepType();
 
-        // The adapter picked on the insertion palette's adapter bar: a step made with no adapter key gets it, unless its
-        // type designates its own.
-        internal string DefaultAdapterKeyName = "";
+        // The adapter picked on the insertion palette's adapter bar (the none adapter until one is picked): a step made
+        // with no adapter key gets it. A step whose type designates an adapter gets that one.
+        internal string DefaultAdapterKeyName = AdapterKeys.None;
 
         public Step NewStep(string adapterKeyName, string stepTypeName)
         {
