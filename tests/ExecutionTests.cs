@@ -422,32 +422,16 @@ namespace SeqEdit.Tests
         }
 
         // Run Selected Steps runs only the selected step; its window, once closed, leaves the window list and the screen
-        // (the main window is under the pointer again where it was) and is kept hidden in the cache and reused (and listed again) for the next run, here the process model's first entry point
-        // (RUN_FIRST_EXE_ENTRYPT), which calls the file's MainSequence; RUN_SECOND_EXE_ENTRYPT runs the second entry point.
+        // (the main window is under the pointer again where it was) and is kept hidden in the cache and reused (and listed again) for the next run, here the
+        // first entry point of the model a new station has (RUN_FIRST_EXE_ENTRYPT, issue 103), which calls the file's MainSequence; RUN_SECOND_EXE_ENTRYPT
+        // runs the second entry point.
         [Fact]
         public void RunSelectedStepsAndEntryPointsReuseTheClosedExecutionWindow()
         {
-            Engine engine = MainForm.GetTSEngine();
-            string stationModel = engine.StationModelSequenceFilePath;
-            SequenceFile model = engine.NewSequenceFile();
-            foreach (string entryName in new[] { "Test UUTs", "Single Pass" })
-            {
-                Sequence entry = engine.NewSequence();
-                entry.Name = entryName;
-                entry.Type = SequenceTypes.SeqType_ExeEntryPoint;
-                model.InsertSequence(entry, model.NumSequences);
-                Step call = engine.NewStep("Sequence Adapter", "SequenceCall");
-                call.Name = "Call MainSequence";
-                ((SequenceCallModule)call.Module).SequenceName = "MainSequence";
-                model.GetSequenceByName(entryName).InsertStep(call, 0, StepGroups.StepGroup_Main);
-            }
-            string modelPath = Path.Combine(MainFormHarness.EngineFolder, "EntryModel.seq");
-            model.Save(modelPath);
             SequenceFileDocument doc = null;
             ExecutionDocument exe = null, reused = null;
             try
             {
-                engine.StationModelSequenceFilePath = modelPath;
                 doc = OpenFileWithSteps("Pick.seq", "A", "B", "C");
                 doc.SelectNewActiveStep(doc.SequenceFile.GetSequence(0).GetStep(1, StepGroups.StepGroup_Main));
                 Click("CommandKind_RunSelectedSteps");
@@ -497,28 +481,40 @@ namespace SeqEdit.Tests
             }
             finally
             {
-                engine.StationModelSequenceFilePath = stationModel;
                 CloseAll(mForm.MdiChildren.OfType<ExecutionDocument>().Where(d => d.Visible && d.mExecutionViewManager.Execution?.GetSequenceFile() == doc?.SequenceFile).ToArray());
                 CloseAll(doc);
             }
         }
 
         // Loop On Selected Steps asks for the number of loops: Cancel and a count that is no positive whole number run
-        // nothing (the count is refused with a message); 3 runs the selected step three times in one execution.
+        // nothing (the count is refused with a message); 3 runs the selected step three times in one execution. Using the
+        // entry point Test UUTs it asks too (issue 103), and 2 runs the step twice in the entry point's execution.
         [Fact]
         public void LoopOnSelectedStepsAsksTheCountAndRunsTheStepsThatOften()
         {
             SequenceFileDocument doc = OpenFileWithSteps("Loop.seq", "A", "B");
             doc.SelectNewActiveStep(doc.SequenceFile.GetSequence(0).GetStep(1, StepGroups.StepGroup_Main));
+            var usingEntryPoints = (PopupMenuTool)mForm.toolbarsMgr.Tools["CommandKind_LoopOnSelectedStepsUsingEntryPointsSubmenu"];
+            MainFormHarness.Call(mForm, "toolbarsMgr_BeforeToolDropdown", mForm.toolbarsMgr, new BeforeToolDropdownEventArgs(usingEntryPoints));
+            MainFormHarness.Call(mForm, "toolbarsMgr_AfterToolCloseup", mForm.toolbarsMgr, new ToolDropdownEventArgs(usingEntryPoints));
+            string testUuts = usingEntryPoints.Tools.Cast<ToolBase>().Single(t => t.SharedProps.Caption == "Test UUTs").Key;
             List<string> texts = MainFormHarness.AnswerDialogs(() => Click("CommandKind_LoopOnSelectedSteps"), "Cancel");
             texts.AddRange(MainFormHarness.AnswerDialogs(() => Click("CommandKind_LoopOnSelectedSteps"), "OK", edit: _ => "0"));
+            texts.AddRange(MainFormHarness.AnswerDialogs(() => Click(testUuts), "OK", edit: _ => "x"));
             Pump(() => false, 1);
             Assert.Null(ExecutionWindow(doc.SequenceFile));
-            Assert.Contains(texts.Concat(sBoxes), t => t.Contains("whole number"));
+            Assert.Equal(2, texts.Concat(sBoxes).Count(t => t.Contains("whole number")));
             MainFormHarness.AnswerDialogs(() => Click("CommandKind_LoopOnSelectedSteps"), "OK", edit: _ => "3");
             ExecutionDocument exe = null;
             Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && ReportText(exe).Contains("Result:"));
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(ReportText(exe), "B: Done").Count);
+            Assert.DoesNotContain("A: Done", ReportText(exe));
+            CloseAll(exe);
+            BringToFront(doc);
+            MainFormHarness.AnswerDialogs(() => Click(testUuts), "OK", edit: _ => "2");
+            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && ReportText(exe).Contains("Result:"));
+            Assert.Contains("Test UUTs / Main / Call MainSequence: Passed", ReportText(exe));
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(ReportText(exe), "B: Done").Count);
             Assert.DoesNotContain("A: Done", ReportText(exe));
             CloseAll(exe, doc);
         }

@@ -111,7 +111,8 @@ namespace NationalInstruments.TestStand.Interop.API
             // The installation's programs: the file differ the editor starts from the Bin folder.
             NationalInstruments.TestStand.FileDiffer.FileDifferProgram.Install(Path.Combine(mRoot, "Bin"));
             sCurrent = this;
-            StationOptions = new StationOptions();
+            // The station's process model ships with the installation, in its Components/Models folder.
+            StationOptions = new StationOptions { StationModelSequenceFilePath = Path.Combine(mRoot, "Components", "Models", "StationModel.seq") };
             CreateStandardTypes();
             // A station starts with one type palette of its own, as an installation's MyTypes palette.
             mPaletteFiles.Add(LoadOrNew(Path.Combine(ConfigDirectory, "MyTypes.ini"), () => new PropertyObjectFile(PropertyObjectFileTypes.FileType_TypePaletteFile)));

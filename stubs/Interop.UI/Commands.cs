@@ -424,8 +424,10 @@ namespace NationalInstruments.TestStand.Interop.UI
                     mApp.Run(File, EntryPoint.Sequence.Name, EntryPoint.ModelFile, null);
                     break;
                 case CommandKinds.CommandKind_RunEntryPointOnSelectedSteps:
-                case CommandKinds.CommandKind_LoopEntryPointOnSelectedSteps:
                     mApp.Run(FileMgr.SequenceFile, EntryPoint.Sequence.Name, EntryPoint.ModelFile, SelectedStepArgs());
+                    break;
+                case CommandKinds.CommandKind_LoopEntryPointOnSelectedSteps:
+                    LoopOnSelectedSteps();
                     break;
                 case CommandKinds.CommandKind_Break:
                     exec.Break();
@@ -515,7 +517,8 @@ namespace NationalInstruments.TestStand.Interop.UI
             }
         }
 
-        // Asks how many times to loop on the selected steps and runs them that often in one execution.
+        // Asks how many times to loop on the selected steps and runs them that often in one execution (the entry point's,
+        // when the command has one).
         private void LoopOnSelectedSteps()
         {
             string text = ApplicationMgr.Prompt("Loop On Selected Steps", "Number of loops:", "1");
@@ -528,7 +531,7 @@ namespace NationalInstruments.TestStand.Interop.UI
             }
             InteractiveArgs args = SelectedStepArgs();
             args.LoopCount = count;
-            mApp.Run(FileMgr.SequenceFile, FileMgr.Sequence.Name, null, args);
+            mApp.Run(FileMgr.SequenceFile, EntryPoint == null ? FileMgr.Sequence.Name : EntryPoint.Sequence.Name, EntryPoint?.ModelFile, args);
         }
 
         // True when the step is in the step group of the paused sequence, and, when current, is the step it is paused at.
