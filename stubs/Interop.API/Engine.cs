@@ -111,7 +111,8 @@ namespace NationalInstruments.TestStand.Interop.API
             // The installation's programs: the file differ the editor starts from the Bin folder.
             NationalInstruments.TestStand.FileDiffer.FileDifferProgram.Install(Path.Combine(mRoot, "Bin"));
             sCurrent = this;
-            StationOptions = new StationOptions();
+            // The station's process model ships with the installation, in its Components/Models folder.
+            StationOptions = new StationOptions { StationModelSequenceFilePath = Path.Combine(mRoot, "Components", "Models", "StationModel.seq") };
             CreateStandardTypes();
             // A station starts with one type palette of its own, as an installation's MyTypes palette.
             mPaletteFiles.Add(LoadOrNew(Path.Combine(ConfigDirectory, "MyTypes.ini"), () => new PropertyObjectFile(PropertyObjectFileTypes.FileType_TypePaletteFile)));
@@ -500,9 +501,9 @@ namespace NationalInstruments.TestStand.Interop.API
 
         public StepType NewStepType() => new StepType();
 
-        // The adapter picked on the insertion palette's adapter bar: a step made with no adapter key gets it, unless its
-        // type designates its own.
-        internal string DefaultAdapterKeyName = "";
+        // The adapter picked on the insertion palette's adapter bar (the none adapter until one is picked): a step made
+        // with no adapter key gets it. A step whose type designates an adapter gets that one.
+        internal string DefaultAdapterKeyName = AdapterKeys.None;
 
         public Step NewStep(string adapterKeyName, string stepTypeName)
         {
@@ -520,7 +521,7 @@ namespace NationalInstruments.TestStand.Interop.API
                 step.Name = stepTypeName ?? "Step";
             }
             string designated = type?.DesignatedAdapterKeyName ?? "";
-            string key = string.IsNullOrEmpty(adapterKeyName) ? (designated.Length > 0 ? designated : DefaultAdapterKeyName) : adapterKeyName;
+            string key = designated.Length > 0 ? designated : string.IsNullOrEmpty(adapterKeyName) ? DefaultAdapterKeyName : adapterKeyName;
             step.AdapterKeyName = key;
             return step;
         }
@@ -609,6 +610,9 @@ namespace NationalInstruments.TestStand.Interop.API
                 var st = new StepType { Name = name };
                 st.DefaultNameExpr = "\"" + name + "\"";
                 st.IconName = name;
+                // A sequence call has the sequence adapter's module; a step type of no code module the none adapter.
+                if (name == "SequenceCall") st.DesignatedAdapterKeyName = AdapterKeys.Sequence;
+                else if (name != "Action" && !name.EndsWith("Test")) st.DesignatedAdapterKeyName = AdapterKeys.None;
                 if (name == "PassFailTest")
                 {
                     st.NewSubProperty("Result", PropertyValueTypes.Container, false, "", 0);
