@@ -497,7 +497,8 @@ namespace SeqEdit.Tests
 
         // Loop On Selected Steps asks for the number of loops: Cancel and a count that is no positive whole number run
         // nothing (the count is refused with a message); 3 runs the selected step three times in one execution. Using the
-        // entry point Test UUTs it asks too (issue 103), and 2 runs the step twice in the entry point's execution.
+        // entry point Test UUTs it asks too (issue 103), and 2 runs the selected step, of another sequence, twice in the entry
+        // point's execution.
         [Fact]
         public void LoopOnSelectedStepsAsksTheCountAndRunsTheStepsThatOften()
         {
@@ -519,12 +520,27 @@ namespace SeqEdit.Tests
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(ReportText(exe), "B: Done").Count);
             Assert.DoesNotContain("A: Done", ReportText(exe));
             CloseAll(exe);
+            // The selected step of another sequence runs there, not MainSequence's step at its index (issue 110).
+            Engine engine = MainForm.GetTSEngine();
+            Sequence finish = engine.NewSequence();
+            finish.Name = "Finish";
+            doc.SequenceFile.InsertSequence(finish, 1);
+            foreach (string name in new[] { "P", "Q" })
+            {
+                Step step = engine.NewStep("", "Statement");
+                step.Name = name;
+                finish.InsertStep(step, finish.GetNumSteps(StepGroups.StepGroup_Main), StepGroups.StepGroup_Main);
+            }
+            doc.SequenceFile.Save("");
             BringToFront(doc);
+            doc.SelectNewActiveSequence(finish);
+            doc.SelectNewActiveStep(finish.GetStep(1, StepGroups.StepGroup_Main));
             MainFormHarness.AnswerDialogs(() => Click(testUuts), "OK", edit: _ => "2");
             Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && ReportText(exe).Contains("Result:"));
             Assert.Contains("Test UUTs / Main / Call MainSequence: Passed", ReportText(exe));
-            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(ReportText(exe), "B: Done").Count);
-            Assert.DoesNotContain("A: Done", ReportText(exe));
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(ReportText(exe), "Finish / Main / Q: Done").Count);
+            Assert.DoesNotContain("B: Done", ReportText(exe));
+            Assert.DoesNotContain("P: Done", ReportText(exe));
             CloseAll(exe, doc);
         }
 

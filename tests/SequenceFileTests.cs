@@ -191,8 +191,8 @@ namespace SeqEdit.Tests
         }
 
         // Steps inserted from the palette get unique names and the adapter picked on its adapter bar (issue 80), but a
-        // sequence call and a wait keep their own (issue 97); one Undo removes the last insert; closing the modified file
-        // asks to save it and No discards the changes.
+        // sequence call, a wait and a sweep loop with its End keep their own (issues 97, 111); one Undo removes the last
+        // insert; closing the modified file asks to save it and No discards the changes.
         [Fact]
         public void InsertedStepsGetUniqueNamesAndUndoRemovesOne()
         {
@@ -204,14 +204,16 @@ namespace SeqEdit.Tests
             InsertFromPalette("Action");
             InsertFromPalette("SequenceCall");
             InsertFromPalette("Wait");
+            InsertFromPalette("SweepLoop");
+            InsertFromPalette("End");
             adapters.Items.Cast<ToolStripItem>().First(i => i.Text == "<None>").PerformClick();
             InsertFromPalette("Action");
-            Assert.Equal(new[] { "Main (4)", "Action", "SequenceCall", "Wait", "Action_2", "<End Group>" }, MainRows(doc));
+            Assert.Equal(new[] { "Main (6)", "Action", "SequenceCall", "Wait", "Sweep Loop", "End", "Action_2", "<End Group>" }, MainRows(doc));
             Sequence main = doc.SequenceFile.GetSequence(0);
-            Assert.Equal(new[] { "C/C++ DLL", "Sequence", "<None>", "<None>" }, Enumerable.Range(0, 4).Select(i => main.GetStep(i, StepGroups.StepGroup_Main).Adapter.DisplayName));
+            Assert.Equal(new[] { "C/C++ DLL", "Sequence", "<None>", "<None>", "<None>", "<None>" }, Enumerable.Range(0, 6).Select(i => main.GetStep(i, StepGroups.StepGroup_Main).Adapter.DisplayName));
 
             Click("CommandKind_Edit_Undo");
-            Assert.Equal(new[] { "Main (3)", "Action", "SequenceCall", "Wait", "<End Group>" }, MainRows(doc));
+            Assert.Equal(new[] { "Main (5)", "Action", "SequenceCall", "Wait", "Sweep Loop", "End", "<End Group>" }, MainRows(doc));
 
             Click("FILE_CLOSE", "No");
             Assert.DoesNotContain(doc, mForm.MdiChildren);

@@ -457,18 +457,22 @@ namespace NationalInstruments.TestStand.Interop.API
                 if (call != null)
                 {
                     SequenceFile file = call.UseCurrentFile ? ctx.SequenceFile : call.LoadSequenceFile(ctx.SequenceFile);
-                    // A model sequence's call to a callback the client file overrides runs the client's sequence.
+                    // A model sequence's call to a callback the client file overrides runs the client's sequence; in a run
+                    // of selected steps, its call of MainSequence runs the sequence of those steps.
                     SequenceFile client = Execution.GetSequenceFile();
-                    bool toClient = file != null && file == Execution.GetModelSequenceFile() && client != null && client != file && ExecModel.FindSequence(client, call.SequenceName) != null;
+                    bool fromModel = file != null && file == Execution.GetModelSequenceFile() && client != null && client != file;
+                    string name = fromModel && call.SequenceName == "MainSequence" && Execution.Interactive?.SequenceName != null ? Execution.Interactive.SequenceName : call.SequenceName;
+                    bool toClient = fromModel && ExecModel.FindSequence(client, name) != null;
                     if (toClient) file = client;
-                    Sequence sub = file == null ? null : ExecModel.FindSequence(file, call.SequenceName);
+                    else name = call.SequenceName;
+                    Sequence sub = file == null ? null : ExecModel.FindSequence(file, name);
                     if (sub == null)
                     {
-                        throw new COMException("Sequence '" + call.SequenceName + "' not found.", (int)TSError.TS_Err_UnknownVariableOrProperty);
+                        throw new COMException("Sequence '" + name + "' not found.", (int)TSError.TS_Err_UnknownVariableOrProperty);
                     }
                     if (call.MultithreadingAndRemoteExecOption == AdapterAPI.SeqCallMultithreadOptions.SeqCallNewExecution)
                     {
-                        Execution started = Execution.Engine.NewExecution(file, call.SequenceName, null, false, 0);
+                        Execution started = Execution.Engine.NewExecution(file, name, null, false, 0);
                         if (call.WaitForNewExecution != AdapterAPI.SeqCallWaitForExecOptions.WaitForNewExecToComplete) return "Done";
                         started.WaitForEndEx(-1, false);
                         return started.ResultStatus;
@@ -656,6 +660,8 @@ namespace NationalInstruments.TestStand.Interop.API
         private readonly List<int> mStepIndexes = new List<int>();
 
         public StepGroups StepGroup { get; set; } = StepGroups.StepGroup_Main;
+        // The client's sequence whose steps are selected: an entry point's call of the client's MainSequence runs it.
+        internal string SequenceName { get; set; }
         // How many times the steps run (Loop On Selected Steps).
         internal int LoopCount { get; set; } = 1;
 

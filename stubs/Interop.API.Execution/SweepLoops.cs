@@ -15,7 +15,7 @@ namespace NationalInstruments.TestStand.Interop.API
 
         void CreateSweepLoopTypes()
         {
-            var sweep = new StepType { Name = SweepLoopTypeName, DefaultNameExpr = "\"Sweep Loop\"", IconName = SweepLoopTypeName };
+            var sweep = new StepType { Name = SweepLoopTypeName, DefaultNameExpr = "\"Sweep Loop\"", IconName = SweepLoopTypeName, DesignatedAdapterKeyName = AdapterKeys.None };
             sweep.NewSubProperty("SweepParameters", PropertyValueTypes.Container, true, "", 0);
             sweep.NewSubProperty("IsEditTimeSweepTableOpen", PropertyValueTypes.Boolean, false, "", 0);
             // The type's own settings tab, as "assembly|class" of the tab's specification in the editor.
@@ -24,7 +24,7 @@ namespace NationalInstruments.TestStand.Interop.API
             PropertyObject panels = sweep.GetPropertyObject("NI_Data.EditPanels", 0);
             panels.SetNumElements(1, 0);
             panels.SetValStringByOffset(0, 0, "SeqEdit.exe|NationalInstruments.TestStand.SeqEdit.Support.ParametricSweepEditPanelTabInfo");
-            var end = new StepType { Name = EndTypeName, DefaultNameExpr = "\"End\"", IconName = EndTypeName };
+            var end = new StepType { Name = EndTypeName, DefaultNameExpr = "\"End\"", IconName = EndTypeName, DesignatedAdapterKeyName = AdapterKeys.None };
             mTypesFile.TypeUsageList.InsertType(sweep, mTypesFile.TypeUsageList.NumTypes, TypeCategories.TypeCategory_Step);
             mTypesFile.TypeUsageList.InsertType(end, mTypesFile.TypeUsageList.NumTypes, TypeCategories.TypeCategory_Step);
         }

@@ -557,6 +557,7 @@ namespace NationalInstruments.TestStand.Interop.UI
         private InteractiveArgs SelectedStepArgs()
         {
             InteractiveArgs args = Engine.NewInteractiveArgs();
+            args.SequenceName = FileMgr.Sequence.Name;
             if (Steps.Count > 0) args.StepGroup = Steps[0].StepGroup;
             foreach (Step step in Steps)
             {
