@@ -45,9 +45,10 @@ namespace SeqEdit.Tests
         // Runs the action while a timer gives file dialogs the path and answers message boxes; returns the boxes' texts.
         static List<string> Answer(Action action, string path = null, string answer = "OK") => MainFormHarness.AnswerDialogs(action, answer, path);
 
-        // Opens the file, runs ANALYZER_START_ANALYSIS on it and waits for the analysis to end; returns the rows of the
-        // analyzer pane's tab for the file (severity, message, file, sequence, step, rule); then runs open on the list and
-        // the file's window before the window is closed.
+        // Opens the file, clicks its window's ANALYZER_START_ANALYSIS button where it is drawn, beside the Run button that
+        // shows an entry point (issue 109), and waits for the analysis to end; returns the rows of the analyzer pane's tab
+        // for the file (severity, message, file, sequence, step, rule); then runs open on the list and the file's window
+        // before the window is closed.
         ListViewItem[] Analyze(SequenceFile file, string name, Action<ListView, SequenceFileDocument> open = null)
         {
             file.Save(Path(name));
@@ -56,7 +57,11 @@ namespace SeqEdit.Tests
             {
                 doc.Activate();
                 Application.DoEvents();
-                Tool("ANALYZER_START_ANALYSIS");
+                var strip = (ToolStrip)doc.Controls.Find("SEQUENCE_FILE_TOOLBAR", true).Single();
+                ToolStripItem button = strip.Items["ANALYZER_START_ANALYSIS"];
+                Assert.Same(button, strip.GetItemAt(button.Bounds.X + 20, button.Bounds.Y + button.Height / 2));
+                button.PerformClick();
+                Application.DoEvents();
                 var manager = (AnalyzerUI.AnalyzerUIManager)MainFormHarness.Call(mForm.AnalyzerPane, "GetAnalyzerManagerForDocument", doc);
                 Assert.NotNull(manager);
                 for (DateTime end = DateTime.Now.AddSeconds(20); manager.IsAnalyzing && DateTime.Now < end;)

@@ -180,6 +180,18 @@ namespace Infragistics.Win.UltraWinToolbars
             return item;
         }
 
+        // A toolbar whose tool changed size or showed or hid takes the width its tools now need, and its row is laid out
+        // anew: Mono's strip keeps its width and moves the tools past it to its overflow, and a tool back from there keeps
+        // the overflow's bounds until the strip is laid out once more.
+        public static void Fit(ToolStrip strip)
+        {
+            if (!(strip?.Tag is UltraToolbar))
+                return;
+            strip.Width = strip.GetPreferredSize(Size.Empty).Width;
+            strip.PerformLayout();
+            strip.Parent?.PerformLayout();
+        }
+
         public static void ApplyState(ToolBase tool, ToolStripItem item)
         {
             SharedProps sp = tool.SharedProps;

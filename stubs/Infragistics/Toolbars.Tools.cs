@@ -122,7 +122,13 @@ namespace Infragistics.Win.UltraWinToolbars
             foreach (ToolBase t in AllCopies())
             {
                 foreach (ToolStripItem item in t.mItems)
+                {
+                    System.Drawing.Size size = item.Size;
+                    bool available = item.Available;
                     ToolbarRenderer.ApplyState(t, item);
+                    if (item.Size != size || item.Available != available)
+                        ToolbarRenderer.Fit(item.Owner);
+                }
             }
         }
 
