@@ -219,6 +219,14 @@ namespace SeqEdit.Tests
                 Assert.DoesNotContain("B: Done", report);
                 Assert.Contains(ListItems(mForm.mCallStackCtrl, "mCallStackListBox"), item => item.Contains("MainSequence"));
                 Assert.Contains(ListItems(mForm.mThreadListCtrl, "mThreadListBox"), item => item.Contains("Thread 0"));
+                // While its file runs, the file window shows Resume All and refuses edits but those of variables (issue 114).
+                ToolStrip fileBar = (ToolStrip)doc.Controls.Find("SEQUENCE_FILE_TOOLBAR", true).Single();
+                Assert.True(fileBar.Items["CommandKind_ResumeAll"].Available);
+                // Terminate All is on the toolbar where the steps pane shows it, or else in the toolbar's overflow.
+                ToolStripItem terminateAll = fileBar.Items["CommandKind_TerminateAll"];
+                Assert.True(terminateAll.Placement == ToolStripItemPlacement.Overflow || fileBar.Left + terminateAll.Bounds.Right <= fileBar.Parent.Width);
+                Assert.False(doc.CanEditSequenceFile(false));
+                Assert.True(doc.CanEditSequenceFile(true));
 
                 // Show In Variables selects the paused step in the variables tab, brought to the front; Show In List goes back.
                 exe.mExecutionViewManager.SelectedSteps.AddStep(b);
@@ -236,6 +244,9 @@ namespace SeqEdit.Tests
                 Pump(() => exe.mExecutionViewManager.Execution.RunState == ExecutionRunStates.ExecRunState_Stopped && ReportText(exe).Contains("Result:"));
                 Assert.Contains("C: Done", ReportText(exe));
                 Assert.DoesNotContain("B: Done", ReportText(exe));
+                Pump(() => !fileBar.Items["CommandKind_ResumeAll"].Available);
+                Assert.False(fileBar.Items["CommandKind_ResumeAll"].Available);
+                Assert.True(doc.CanEditSequenceFile(false));
             }
             finally
             {

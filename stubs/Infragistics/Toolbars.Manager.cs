@@ -143,8 +143,20 @@ namespace Infragistics.Win.UltraWinToolbars
     public class UltraToolbarsDockArea : ToolStripPanel
     {
         private UltraToolbarsManager mManager;
+        private int mFittedWidth;
 
         public UltraToolbarsDockArea() { Dock = DockStyle.Top; }
+
+        // A dock area whose width changed fits its toolbars to it anew.
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            if (mFittedWidth == Width)
+                return;
+            mFittedWidth = Width;
+            foreach (Control strip in new ArrayList(Controls))
+                ToolbarRenderer.Fit(strip as ToolStrip);
+        }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {

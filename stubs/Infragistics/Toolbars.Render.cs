@@ -68,10 +68,11 @@ namespace Infragistics.Win.UltraWinToolbars
         {
             foreach (ToolBase tool in tools)
             {
-                if (!tool.SharedProps.Visible)
+                // A toolbar holds its hidden tools too, shown once the tool is; a menu is filled anew as it opens.
+                if (inMenu && !tool.SharedProps.Visible)
                     continue;
                 if (tool.InstanceProps.IsFirstInGroup && items.Count > 0)
-                    items.Add(new ToolStripSeparator());
+                    items.Add(new ToolStripSeparator { Visible = tool.SharedProps.Visible });
                 if (inMenu && tool is ListTool list)
                     AddListItems(list, items);
                 else
@@ -180,14 +181,20 @@ namespace Infragistics.Win.UltraWinToolbars
             return item;
         }
 
-        // A toolbar whose tool changed size or showed or hid takes the width its tools now need, and its row is laid out
-        // anew: Mono's strip keeps its width and moves the tools past it to its overflow, and a tool back from there keeps
-        // the overflow's bounds until the strip is laid out once more.
+        // A toolbar whose tool changed size or showed or hid, or whose dock area changed width, takes the width its tools now
+        // need up to the area's right edge (the tools past it go to its overflow), and its row is laid out anew: Mono's
+        // strip keeps its width, and a tool back from the overflow keeps the overflow's bounds until the strip is laid out
+        // once more.
         public static void Fit(ToolStrip strip)
         {
             if (!(strip?.Tag is UltraToolbar))
                 return;
-            strip.Width = strip.GetPreferredSize(Size.Empty).Width;
+            strip.MaximumSize = Size.Empty;
+            int width = strip.GetPreferredSize(Size.Empty).Width;
+            if (strip.Parent != null && strip.Parent.Width > strip.Left)
+                width = Math.Min(width, strip.Parent.Width - strip.Left);
+            strip.MaximumSize = new Size(width, 0);
+            strip.Width = width;
             strip.PerformLayout();
             strip.Parent?.PerformLayout();
         }
@@ -201,6 +208,10 @@ namespace Infragistics.Win.UltraWinToolbars
             item.Text = tool.CaptionResolved;
             item.Enabled = sp.Enabled;
             item.Visible = sp.Visible;
+            // The separator that opens a tool's group shows and hides with the tool.
+            int index = item.Owner == null || !tool.InstanceProps.IsFirstInGroup ? -1 : item.Owner.Items.IndexOf(item);
+            if (index > 0 && item.Owner.Items[index - 1] is ToolStripSeparator separator)
+                separator.Visible = sp.Visible;
             item.ToolTipText = tool.CaptionResolved.Replace("&", "");
             if (tool.ToolbarsManager != null && tool.ToolbarsManager.ShowShortcutsInToolTips && sp.ShortcutResolved != Shortcut.None)
                 item.ToolTipText += " (" + sKeysConverter.ConvertToString((Keys)sp.ShortcutResolved) + ")";

@@ -365,6 +365,9 @@ namespace Infragistics.Win.UltraWinTree
         protected override void OnMouseDown(MouseEventArgs e)
         {
             mPressedNode = GetNodeFromPoint(e.Location);
+            // A click on the selected node begins a label edit only where edits are on: Mono's tree ends a refused edit by
+            // running the queued messages in the middle of the click, and one of them may rebuild the nodes under it.
+            LabelEdit = Override.LabelEdit == DefaultableBoolean.True;
             base.OnMouseDown(e);
         }
 

@@ -224,6 +224,7 @@ namespace NationalInstruments.TestStand.Interop.API
             }
             if (mFile != null)
             {
+                System.Threading.Interlocked.Increment(ref mFile.mExecutionCount);
                 Engine.PostUIMessage(this, ForegroundThread, UIMessageCodes.UIMsg_StartFileExecution, 0, "", mFile, false);
             }
             string status = "Passed";
@@ -254,6 +255,7 @@ namespace NationalInstruments.TestStand.Interop.API
             }
             if (mFile != null)
             {
+                System.Threading.Interlocked.Decrement(ref mFile.mExecutionCount);
                 Engine.PostUIMessage(this, ForegroundThread, UIMessageCodes.UIMsg_EndFileExecution, 0, "", mFile, false);
             }
             Engine.PostUIMessage(this, ForegroundThread, UIMessageCodes.UIMsg_EndExecution, 0, "", null, false);

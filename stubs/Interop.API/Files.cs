@@ -327,7 +327,9 @@ namespace NationalInstruments.TestStand.Interop.API
         internal string ModelPath { get => GetValString("ModelPath", 0); set => SetValString("ModelPath", 0, value); }
         public ModuleLoadOptions ModuleLoadOption { get => (ModuleLoadOptions)(int)GetValNumber("ModuleLoadOption", 0); set => SetValNumber("ModuleLoadOption", 0, (int)value); }
         public ModuleUnloadOptions ModuleUnloadOption { get => (ModuleUnloadOptions)(int)GetValNumber("ModuleUnloadOption", 0); set => SetValNumber("ModuleUnloadOption", 0, (int)value); }
-        public bool IsExecuting { get; set; }
+        // Counts the executions of this file that have started and not yet ended.
+        internal int mExecutionCount;
+        public bool IsExecuting => System.Threading.Volatile.Read(ref mExecutionCount) > 0;
 
         public Sequence GetSequence(int index) => (Sequence)SeqArray.mElements[index];
 
