@@ -15,6 +15,7 @@ namespace SeqEdit
 
         private SplashScreen mSplashScreen;
         private Thread _mUpdatingSplashScreenThread;
+        private readonly ManualResetEvent _mSplashShown = new ManualResetEvent(false);
         #endregion
 
 
@@ -51,9 +52,11 @@ namespace SeqEdit
         {
             // Close must be marshalled with BeginInvoke because the form belongs to the splash
             // thread, not the caller.
+            // Wait until the worker thread has set its fields and shown the form.
+            _mSplashShown.WaitOne();
             CloseSplashScreenOnUIThread();
-            // Cleanup relies on the worker thread having already set this field and created the
-            // form; calling it too soon after Create finds them null.
+            // The wait above ensures the worker thread has already set this field and created
+            // the form.
             _mUpdatingSplashScreenThread.Join();
         }
 
@@ -69,11 +72,14 @@ namespace SeqEdit
             updater.mSplashScreen = new SplashScreen(false);
             if (updater.mSplashScreen == null)
             {
+                updater._mSplashShown.Set();
                 return;
             }
+            updater.mSplashScreen.Shown += (sender, e) => updater._mSplashShown.Set();
             // Show the dialog.  This call will block until 
             // the splash screen is closed.
             updater.mSplashScreen.ShowDialog();
+            updater._mSplashShown.Set();
 
         }
 
