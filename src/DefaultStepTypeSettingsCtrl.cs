@@ -48,6 +48,8 @@ namespace SeqEdit
             // handler is still on the stack.
             if ((refreshReason & (RefreshReasons.StepSelectionChanged | RefreshReasons.ModelChanged)) != 0 && !this.mHandlingClickEvent)
             {
+                while (this.mFlowLayoutPanel.Controls.Count > 0)
+                    this.mFlowLayoutPanel.Controls[0].Dispose();
                 this.mFlowLayoutPanel.Controls.Clear();
                 AddEditButtons();
             }
@@ -171,7 +173,7 @@ namespace SeqEdit
                 // end or to aggregate.
                 if (beginEditSucceeded)
                 {
-                    int newUndoCount = undoStack.UndoItems.Count;
+                    int newUndoCount = (undoStack == null) ? 0 : undoStack.UndoItems.Count;
                     if (undoStack != null && changed)
                     {
                         // We want to wrap the Undo items we just created in a command.  We want to replace the Undo
