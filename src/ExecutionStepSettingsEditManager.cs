@@ -68,9 +68,9 @@ namespace SeqEdit
         {
             SequenceContext context = null;
 
-            // The execution view supplies an edit context only when the execution is stopped;
+            // The execution view supplies an edit context only when the execution is paused or stopped;
             // otherwise the base class context is used.
-            if (mExeViewMgr != null && mExeViewMgr.RunState == ExecutionRunStates.ExecRunState_Stopped)
+            if (mExeViewMgr != null && (mExeViewMgr.RunState == ExecutionRunStates.ExecRunState_Paused || mExeViewMgr.RunState == ExecutionRunStates.ExecRunState_Stopped))
             {
                 context = mExeViewMgr.NewEditContext();
             }
