@@ -240,10 +240,11 @@ namespace SeqEdit.RefactoringTools
 
 		internal void CompleteCreateSequence(bool createSequence)
 		{
-			// This always removes the preview sequence that was inserted earlier. On cancel that
-			// is all that happens; on commit the same sequence object is reinserted below under
-			// undo.
-			this.mSequenceFileViewMgr.SequenceFile.DeleteSequence(this.mSequenceIndexToInsert);
+			// This removes the preview sequence that was inserted earlier, if the creation got that
+			// far. On cancel that is all that happens; on commit the same sequence object is
+			// reinserted below under undo.
+			if (this.mNewSequence != null && this.mSequenceFileViewMgr.SequenceFile.SequenceNameExists(this.mNewSequence.Name))
+				this.mSequenceFileViewMgr.SequenceFile.DeleteSequence(this.mSequenceIndexToInsert);
 			if (createSequence)
 			{
 				// Posts the first undo item. The step edits below post a second one, and the two

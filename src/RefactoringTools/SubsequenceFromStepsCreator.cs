@@ -118,6 +118,7 @@ namespace SeqEdit.RefactoringTools
         private SubsequenceFromSteps mSubsequenceFromSteps;
         private ProgressDialog mProgressDialog;
         private NationalInstruments.TestStand.Interop.API.Engine mEngine;
+        private Exception mWorkerError;
         #endregion Private Members
 
         #region Constructors
@@ -155,6 +156,18 @@ namespace SeqEdit.RefactoringTools
             {
                 //Cancel the operation
                 mBackgroundWorker.CancelAsync();
+                // Wait until the worker has finished so the caller's rollback does not overlap it.
+                while (mBackgroundWorker != null && mBackgroundWorker.IsBusy)
+                {
+                    Application.DoEvents();
+                }
+            }
+            // A creation that failed on the worker thread is reported and treated as not kept.
+            if (mWorkerError != null)
+            {
+                string errorCaption = MiscUtil.RStringFormat(mEngine, "CREATE_SUBSEQUENCE", "CREATE_SUBSEQUENCE");
+                MessageBox.Show(mWorkerError.Message, errorCaption, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                result = DialogResult.Cancel;
             }
             return result;
         }
@@ -199,6 +212,7 @@ namespace SeqEdit.RefactoringTools
         /// </summary>
         private void mBackgroundWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            mWorkerError = e.Error;
             //Inform the UI via progress dialog that the operation has completed.
             mProgressDialog.WorkerCompleted(e.Cancelled);
             if (mBackgroundWorker != null)
