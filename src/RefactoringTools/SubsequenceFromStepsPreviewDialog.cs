@@ -202,8 +202,8 @@ namespace SeqEdit.RefactoringTools
             {
                 //half first column width.
                 mTreeList.Columns[0].Width = mTreeList.Columns[0].Width / 2;
-                // This is called only when mParametersNodeCount is 0, so index 0 is the
-                // placeholder row.
+                // This is called only while the placeholder row is shown, so index 0 is that
+                // row.
                 mTreeList.Nodes.RemoveAt(0);
             }
         }
@@ -349,7 +349,7 @@ namespace SeqEdit.RefactoringTools
         {
             int parametersCount = mSubsequenceFromStepsPreview.VariableReferencesList.Count;
             // The first real parameter replaces the placeholder row before any nodes are appended.
-            if (mParametersNodeCount == 0 && parametersCount > mParametersNodeCount)
+            if (mNoParametersInList && parametersCount > 0)
             {
                 UpdateTreeOnParametersChange(false);
             }
@@ -549,7 +549,7 @@ namespace SeqEdit.RefactoringTools
             object directoryHistoryList = Type.Missing;
             // Only .seq files are offered. The options value and the HideReadOnly flag are passed
             // to the TestStand file dialog unchanged.
-            bool open = mEngine.DisplayFileDialog(dlgTitle, okbtn, "", out selectedPaths, out fileNames, kFileDialogOptions, "udl", kHideReadOnlyWin32Flag, fileExtStrings + "|*.seq||", Type.Missing, ref filterIndex, ref directoryHistoryList);
+            bool open = mEngine.DisplayFileDialog(dlgTitle, okbtn, "", out selectedPaths, out fileNames, kFileDialogOptions, "seq", kHideReadOnlyWin32Flag, fileExtStrings + "|*.seq||", Type.Missing, ref filterIndex, ref directoryHistoryList);
 
             if (open && fileNames != null)
             {
@@ -800,7 +800,7 @@ namespace SeqEdit.RefactoringTools
                 SubsequenceFromStepsPreview.VariableReferences varReference = e.Node.Tag as SubsequenceFromStepsPreview.VariableReferences;
                 // Same rule as the checkbox drawing: a variable that is a parameter in both the
                 // new and the parent sequence must stay checked, so the toggle is refused.
-                if (varReference.mVariableGroup == SubsequenceFromSteps.VariableGroup.Parameters && varReference.mVariableGroup == varReference.mVariableGroupInParent)
+                if (varReference == null || (varReference.mVariableGroup == SubsequenceFromSteps.VariableGroup.Parameters && varReference.mVariableGroup == varReference.mVariableGroupInParent))
                 {
                     e.CanCheck = false;
                 }
