@@ -247,8 +247,8 @@ namespace SeqEdit
 			/// </summary>
 			public int Compare(object x, object y)
 			{
-				string xString = ((ListViewItem)x).SubItems[_column].Text;
-				string yString = ((ListViewItem)y).SubItems[_column].Text;
+				string xString = _column < ((ListViewItem)x).SubItems.Count ? ((ListViewItem)x).SubItems[_column].Text : "";
+				string yString = _column < ((ListViewItem)y).SubItems.Count ? ((ListViewItem)y).SubItems[_column].Text : "";
 				if (_sortOrder == SortOrder.Ascending)
 				{
 					return String.Compare(xString, yString, System.StringComparison.InvariantCulture);
