@@ -23,6 +23,8 @@ namespace SeqEdit
         /// resume.
         /// </summary>
         private DocumentBase mSuspendedActiveDocument;
+        // true when a document (possibly null) was set while suspended
+        private bool mSuspendedActiveDocumentPending;
         // returned by SelectedSteps when the selection manager is null
         private StepCollection mEmptyStepCollection;
 
@@ -58,7 +60,10 @@ namespace SeqEdit
                 // While suspended the switch is deferred, so the old document stays active and
                 // listeners see no change until resume.
                 if (mSelectionChangedEventsSuspendCount > 0)
+                {
                     mSuspendedActiveDocument = value;
+                    mSuspendedActiveDocumentPending = true;
+                }
                 else SetActiveDocument(value);
             }
         }
@@ -143,18 +148,21 @@ namespace SeqEdit
             // the pending document is then never applied.
             mSelectionChangedEventsSuspendCount--;
             DocumentBase suspendedActiveDocument = null;
+            bool pending = false;
             if (mSelectionChangedEventsSuspendCount == 0)
             {
                 suspendedActiveDocument = mSuspendedActiveDocument;
                 mSuspendedActiveDocument = null;
+                pending = mSuspendedActiveDocumentPending;
+                mSuspendedActiveDocumentPending = false;
             }
             // When a pending document is about to be applied, the old manager resumes without
             // notifying, since SetActiveDocument raises its own notification if the manager
             // changes.
-            bool notify = (suspendedActiveDocument == null);
+            bool notify = !pending;
             if (mStepSelectionManager != null)
                 mStepSelectionManager.ResumeSelectionChangedEvents(notify);
-            if (suspendedActiveDocument != null)
+            if (pending)
                 SetActiveDocument(suspendedActiveDocument);
         }
 
