@@ -134,6 +134,7 @@ namespace SeqEdit
 				bool bShowHidden = MainForm.GetTSEngine().ShowHiddenProperties;
 
 				int n = SequenceFile.NumSequences;
+				int listed = 0;
 				for (int i=0; i<n; i++)
 				{
 					NationalInstruments.TestStand.Interop.API.Sequence sequence = SequenceFile.GetSequence(i);
@@ -146,10 +147,11 @@ namespace SeqEdit
 					{
 						string name = sequence.Name;
 						mSequenceComboBox.Items.InsertItem(-1, new TSComboBoxItem(name));
+						listed++;
 					}
 				}
 
-				if (n > 0)
+				if (listed > 0)
 				{
 					// Selecting index 0 fires the combo box Changed event, which is what fills
 					// mSequenceName. The path is recorded here, so it belongs to the file that was
