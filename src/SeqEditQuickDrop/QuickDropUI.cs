@@ -463,7 +463,7 @@ namespace SeqEditQuickDrop
 		{
 			// If Up Key is pressed and the First Item in the List is selected,
 			// Go back to the Textbox.
-			if (e.KeyCode.Equals(Keys.Up) && mListView.FocusedItem.Index == 0)
+			if (e.KeyCode.Equals(Keys.Up) && mListView.FocusedItem != null && mListView.FocusedItem.Index == 0)
 			{
 				mSearchBox.Select();
 			}
