@@ -119,6 +119,7 @@ namespace SeqEdit
 
         private void mInstrumentConfigsViewControl_FileEdited(FileEditedEventArgs e)
         {
+            mConfigurationsModified = true;
             if (e.ValuesOnly)
                 MainForm.GetMainForm().RefreshAllViews(null, RefreshInfoFlags.ValueRefresh);
             else
