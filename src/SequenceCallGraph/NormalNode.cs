@@ -504,8 +504,12 @@ namespace SeqEdit.SequenceCallGraph
                 fileDoc = MainForm.GetMainForm().FindSequenceFileForm(mSequenceFileID);
 
             Sequence sequence =null;
-            // This assumes fileDoc is not null. OpenSequenceFileDoc and the ID lookup are not
-            // checked here.
+            // fileDoc is null when the file could not be opened or found by ID.
+            if (fileDoc == null)
+            {
+                MainForm.MsgBox(MainForm.RString("SEQUENCING ADAPTER", "UNABLE_TO_OPEN_SEQUENCE_CALL_MODULE_FILE"));
+                return;
+            }
             if (fileDoc.SequenceFile.SequenceNameExists(mSequenceName))
                 sequence = (Sequence)fileDoc.SequenceFile.GetSequenceByName(mSequenceName);
 
@@ -603,6 +607,11 @@ namespace SeqEdit.SequenceCallGraph
                 sequenceFileDoc = MainForm.GetMainForm().FindSequenceFileForm(mSequenceFileID);
 
             Sequence sequence = null;
+            if (sequenceFileDoc == null)
+            {
+                MainForm.MsgBox(MainForm.RString("SEQUENCING ADAPTER", "UNABLE_TO_OPEN_SEQUENCE_CALL_MODULE_FILE"));
+                return;
+            }
             if (sequenceFileDoc.SequenceFile.SequenceNameExists(mSequenceName))
                 sequence = (Sequence)sequenceFileDoc.SequenceFile.GetSequenceByName(mSequenceName);
 
