@@ -826,17 +826,9 @@ namespace SeqEdit.SequenceCallGraph
 
         public override int GetHashCode()
         {
-            string absolutePathName;
-            string displayName = "<Unsaved Sequence File>";
-            // The hash must not depend on the file ID, since Equals can match on path alone. For
-            // example, an unsaved file with an empty path gives 2^2 + 28^5 because the placeholder
-            // name is 23 characters long.
-            if (NationalInstruments.TestStand.TSUtils.TSPath.IsValidPath(mPath, false, out absolutePathName))
-            {
-                displayName = System.IO.Path.GetFileName(mPath);
-            }
-            double hashcode = (Math.Pow(mPath.Length + 2, 2) + Math.Pow(displayName.Length + 5, 5));
-            return (int)hashcode;
+            // The hash must depend on neither the file ID nor the path, since Equals can match on
+            // the ID alone or on the path alone, so every key gets the same hash.
+            return 0;
         }
 
         #region Overloaded == operator
