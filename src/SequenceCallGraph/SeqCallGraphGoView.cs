@@ -316,9 +316,9 @@ namespace SeqEdit.SequenceCallGraph {
                     return;
             }
             try {
-                // OpenWrite does not truncate an existing file, so saving over a larger file keeps
-                // its trailing bytes after the new image.
-                ostr = File.OpenWrite(filePath);
+                // Create replaces the contents of an existing file, so only the new image remains
+                // in it.
+                ostr = File.Create(filePath);
                 if (ostr != null) {
                     //Get the bitmap that represents what's on the view screen.
                     SeqCallGraphGoDocument seqCallGraphGoDoc = Document as SeqCallGraphGoDocument;
