@@ -392,6 +392,7 @@ namespace SeqEdit.SequenceCallGraph {
             // it is.
             if (mCurrentSeqCallGraphDisplayInfo.RootSequenceFileDocument != null) {
                 mSeqCallGraphGoView.BeginUpdate();
+                try {
                 // The selection is captured before ClearHierarchy, because clearing destroys the
                 // objects it points to.
                 List<SelectionState> selectionList = GetSelectionState();
@@ -420,7 +421,10 @@ namespace SeqEdit.SequenceCallGraph {
 				// Restoring by index works because the rebuild sorts names the same way and
 				// assigns the same root indexes.
 				RestoreSelectionState(selectionList, false);
-                mSeqCallGraphGoView.EndUpdate();
+                } finally {
+                    mDoingRefesh = false;
+                    mSeqCallGraphGoView.EndUpdate();
+                }
 			}
 		}
 
