@@ -1317,7 +1317,7 @@ namespace SeqEdit.SequenceCallGraph
 		        for (var i = list.Count-1; i >= 0; i--)
 		        {
 		            SeqCallGraphHistoryListEntry graphEntry = list[i] as SeqCallGraphHistoryListEntry;
-		            if (graphEntry != null && graphEntry.mSeqCallGraphDisplayInfo.RootSequenceFileDocument == seqFileDoc)
+		            if (graphEntry != null && graphEntry.mSeqCallGraphDisplayInfo != null && graphEntry.mSeqCallGraphDisplayInfo.RootSequenceFileDocument == seqFileDoc)
 		            {
 		                graphEntry.mSeqCallGraphDisplayInfo.RootSequenceFileDocument = null;
 		            }
