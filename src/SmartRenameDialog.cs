@@ -955,9 +955,16 @@ namespace SeqEdit
 							resultsToUpdate.Add(match);
 						}
 					}
-					// The comment entry is replaced with only the matches in this property, which
-					// may be an empty list.
-					filteredResults[SearchType.Comments] = resultsToUpdate;
+					// The comment entry is replaced with only the matches in this property, or
+					// removed when this property has none.
+					if (resultsToUpdate.Count > 0)
+					{
+						filteredResults[SearchType.Comments] = resultsToUpdate;
+					}
+					else
+					{
+						filteredResults.Remove(SearchType.Comments);
+					}
 				}
 			}
 			else
@@ -1480,9 +1487,9 @@ namespace SeqEdit
 						Locations undoLocations = mEngine.NewLocations();
 						Sequence seq = (mAppMgr.GetSequenceFileViewMgr(mSeqFile) as SequenceFileViewMgr).Sequence;
 						// The first modified object is the fallback location when no sequence view
-						// is active. This index assumes mObjectsModified is non-null, which holds
-						// whenever mUndo ended a batch edit.
-						PropertyObject sequenceContext = mObjectsModified[0];
+						// is active. When mUndo ended a single-object edit, the renamed object is
+						// used instead.
+						PropertyObject sequenceContext = (mObjectsModified != null) ? mObjectsModified[0] : mObjRenamed;
 						if (seq != null)
 						{
 							sequenceContext = seq.AsPropertyObject();
