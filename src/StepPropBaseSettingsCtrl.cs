@@ -47,12 +47,12 @@ namespace SeqEdit
             AutoScrollMinSize = size;
         }
         
-        [DefaultValue(true), Browsable(true)]
+        [DefaultValue(false), Browsable(true)]
         public bool ThemedBorder
         {
             get { return m_borderRenderer.RenderOptions == RenderOptions.ThemedBorder; }
-            // False chooses OriginalBorder, which is also what the constructor sets. This differs
-            // from the DefaultValue(true) attribute.
+            // False chooses OriginalBorder, which is also what the constructor sets. This matches
+            // the DefaultValue(false) attribute.
             set { m_borderRenderer.RenderOptions = value ? RenderOptions.ThemedBorder : RenderOptions.OriginalBorder; }
         }
 
