@@ -716,9 +716,9 @@ namespace SeqEdit
 					if (newUseCustom)
 					{
 						// A non-empty expression is what marks the step as using a custom
-						// condition (see GetUseCustom). "True" keeps that marker set and, as an
-						// expression, always takes the true branch.
-						step.CustomActionExpression = "True";
+						// condition (see GetUseCustom). This expression keeps that marker set and
+						// takes the true branch unless the step failed.
+						step.CustomActionExpression = "Step.Result.Status != \"Failed\"";
 						step.CustomTrueAction = step.PassAction;
 						step.CustomFalseAction = step.FailAction;
 						step.CustomTrueActionTargetByExpr = step.PassActionTargetByExpr;
