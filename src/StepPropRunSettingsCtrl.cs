@@ -461,10 +461,10 @@ namespace SeqEdit
 					bool hasSequenceCallStepsWithPostExprOperator = false;
 					foreach (API.Step step in SelectedSteps)
 					{
-						// Only sequence call steps whose own load option is not global are
+						// Only sequence call steps whose own load option is global are
 						// inspected; one match is enough to warn, so the loop stops early.
 						if (step.IsSequenceCall 
-                            && step.ModuleLoadOption != API.ModuleLoadOptions.mlGlobalModuleLoadOption)
+                            && step.ModuleLoadOption == API.ModuleLoadOptions.mlGlobalModuleLoadOption)
 						{
 							// The cast result is used without a null check, which relies on
 							// IsSequenceCall implying a SequenceCallModule.
