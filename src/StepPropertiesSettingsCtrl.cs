@@ -163,7 +163,7 @@ namespace SeqEdit
 			bool firstTime = (mAdditionalResultsSettingsPanel == null);
 			CreateSettingsPanel(ref mAdditionalResultsSettingsPanel, ref mAdditionalResultsSettingsPanelCreationFailed);
 			// If creation fails on the first call, the panel stays null here.
-			if (firstTime)
+			if (firstTime && mAdditionalResultsSettingsPanel != null)
 				mAdditionalResultsSettingsPanel.SetLayout(mPropertyLayout.mAdditionalResultsPanelLayout);
 		}
 
@@ -602,7 +602,8 @@ namespace SeqEdit
 		{
 			mTreeView.SelectedNode = mGeneralPropertiesNode;
 			// This relies on the AfterSelect from the line above having built the General panel.
-			mGeneralSettingsPanel.Focus();
+			if (mGeneralSettingsPanel != null)
+				mGeneralSettingsPanel.Focus();
 		}
 
 		/// <summary>
@@ -664,6 +665,8 @@ namespace SeqEdit
 			{
 				StepSettingsPanel panel = GetSettingsPanel(node);
 				// A panel whose creation failed gives null here.
+				if (panel == null)
+					continue;
 				location = panel.FindLocation(lookupString, element);
 				if (location != null)
 					break;
