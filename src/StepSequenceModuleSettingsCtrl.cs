@@ -853,7 +853,7 @@ namespace SeqEdit
 								if (file == null)
 									usesModel = true;
 								else
-									usesModel = (file.SequenceFileType != SequenceFileTypes.SeqFileType_Normal && file.ModelOption != ModelOptions.ModelOption_NoModel);
+									usesModel = (file.SequenceFileType == SequenceFileTypes.SeqFileType_Normal && file.ModelOption != ModelOptions.ModelOption_NoModel);
 							}
 							break;
 						case SeqCallNewExecModelOptions.seqCallNewExecSpecifyModel:
