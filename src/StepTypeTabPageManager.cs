@@ -472,8 +472,8 @@ namespace SeqEdit
 			}
 
 			int numberOfTypeTabs = NumTypeTabs;
-			// Starts at the count of requested panels, not at the count actually shown.
-			for (int tabindex = stepTypePanels.Count; tabindex < numberOfTypeTabs; ++tabindex) {
+			// Starts at the count of panels actually shown.
+			for (int tabindex = currentTabIndex - sFirstTypeTabIndex; tabindex < numberOfTypeTabs; ++tabindex) {
 				StepTypeTabPageCtrl editPanel = GetStepTypeTabPage(tabindex);
 				editPanel.SetVisible(false);
 			}
@@ -499,6 +499,8 @@ namespace SeqEdit
 			stepTypeTab.Visible = false;
 			tabCtrl.Controls.Add(stepTypeTabPage);
 			tabCtrl.Tabs.Add(stepTypeTab);
+			// The Properties tab stays last, after every type tab, hidden ones too.
+			stepTypeTab.VisibleIndex = tabCtrl.Tabs.Count - 2;
 
 			stepTypeTabPage.Visible = false;
 			stepTypeTabPage.ResumeLayout(false);
