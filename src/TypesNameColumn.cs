@@ -111,8 +111,8 @@ namespace SeqEdit
 				str = data.PropertyObject.Name;
 			}
 
-			// The shared marker is added in every context except Display.
-			if ((args.ValueContext != ValueContext.Display) && data.IsShared)
+			// The shared marker is added only in the Display context.
+			if ((args.ValueContext == ValueContext.Display) && data.IsShared)
 			{
 				str = str + " " +
 					MiscUtil.RString(data.VariablesViewControl.Engine, "VARIABLES_VIEW_CONTROL", "SHARED_OBJECT");
