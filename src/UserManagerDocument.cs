@@ -1340,7 +1340,7 @@ namespace SeqEdit
                             // Before unserializing, each format is checked again against this
                             // node, so a format that doesn't belong here, such as users under the
                             // templates group, is ignored.
-                            if (AcceptsDataObjectForInsertion(new DataObject(serializedObjects)))
+                            if (AcceptsDataObjectForInsertion(new DataObject(DataFormats.GetFormat("SeqEditor Variable Binary").Name, serializedObjects)))
                             {
                                 byte[] theBytes = new byte[serializedObjects.Length];
                                 serializedObjects.Read(theBytes, 0, (int)serializedObjects.Length);
@@ -1350,7 +1350,7 @@ namespace SeqEdit
 
                                 properties = RemoveDisallowedObjectsForInsertData(properties);
 
-                                InsertPropertyObjects(properties, insertionIndex, null, undoRedoLocations, locationsDetails);
+                                InsertPropertyObjects(properties, insertionIndex, undoItemCreator, undoRedoLocations, locationsDetails);
                             }
                         }
                         if (data.GetDataPresent(typeof(UsersView.UserClipboardData)))
