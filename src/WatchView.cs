@@ -738,7 +738,7 @@ namespace SeqEdit
 			string sequenceFilePath = watchObject.GetValString(ContainerSequenceFilePath, 0);
 			// Only the presence of a stored file path matters. The path itself is replaced with
 			// the current context's file, which needs a non-null EvaluationContext.
-			if (!string.IsNullOrEmpty(sequenceFilePath))
+			if (!string.IsNullOrEmpty(sequenceFilePath) && EvaluationContext != null)
 			{
 				// Pasted watches are set to use the sequence file of the current context.
 				string path = EvaluationContext.SequenceFile.Path;
@@ -753,7 +753,7 @@ namespace SeqEdit
 			// A stored sequence name, if present, is replaced with the current context's sequence
 			// name.
 			string seqName = watch.SequenceScope = watchObject.GetValString(ContainerSequenceName, 0);
-			if (!string.IsNullOrEmpty(seqName))
+			if (!string.IsNullOrEmpty(seqName) && EvaluationContext != null)
 			{
 				watch.SequenceScope = EvaluationContext.Sequence.Name;
 			}
@@ -1056,7 +1056,7 @@ namespace SeqEdit
 			// Get the kind of format the user wants to use.
 			string formatString = GetMenuNumericFormatString((sender as MenuItem).Text);
 			WatchExpressionData data = WndPropertyPanel.FirstSelectedItem as WatchExpressionData;
-			WatchEvaluator ExpressionEvaluator = data.Evaluator;
+			WatchEvaluator ExpressionEvaluator = (data != null) ? data.Evaluator : null;
 			if ((data != null) && data.CanEditNumericFormat)
 			{
 				// For the custom format, a temporary number hosts the format dialog. If the dialog
@@ -3620,8 +3620,7 @@ namespace SeqEdit
 				// "Engine" gives "Bad(Engine)".
 				if (e.Source.Length > 0)
 				{
-					mErrorInfo += "({0})";
-					mErrorInfo = String.Format(System.Globalization.CultureInfo.InvariantCulture, mErrorInfo,
+					mErrorInfo += String.Format(System.Globalization.CultureInfo.InvariantCulture, "({0})",
 						e.Source);
 				}
 			}
