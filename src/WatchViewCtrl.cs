@@ -54,8 +54,8 @@ namespace SeqEdit
         }
 
         /// <summary>
-        /// Drops the connections to the previous document only while it is still alive, then
-        /// connects to the new one; passing null just clears the old association.
+        /// Drops the connections to the previous document, then connects to the new one;
+        /// passing null just clears the old association.
         /// </summary>
         public void AssociateWithDocument(ExecutionDocument exeDoc)
         {
@@ -63,9 +63,9 @@ namespace SeqEdit
             // connection, so that the watches keep the values they compare the next ones with.
             if (exeDoc == mCurrentAssociatedDoc)
                 return;
-            // A document that is disposing or already disposed is skipped, so no clearing is
-            // attempted against its torn-down view manager.
-            if (mCurrentAssociatedDoc != null && !mCurrentAssociatedDoc.Disposing && !mCurrentAssociatedDoc.IsDisposed)
+            // Connections are cleared even when the document is disposing or already disposed,
+            // so the view does not stay attached to its torn-down view manager.
+            if (mWatchView.IsConnected)
             {
                 mWatchView.ClearConnections();
             }
