@@ -184,6 +184,9 @@ namespace SeqEdit.SequenceCallGraph {
 				if (seqCallGraphInfo.SequenceFilePath != "") {
 					// Try to open sequence file
 					seqCallGraphInfo.RootSequenceFileDocument = MainForm.GetMainForm().OpenSequenceFileDoc(seqCallGraphInfo.SequenceFilePath);
+					// The open has already reported why a moved or deleted file could not be opened.
+					if (seqCallGraphInfo.RootSequenceFileDocument == null)
+						return;
 					SeqCallGraphDocument.Activate();
 				} else {
 					// Sequence File is unsaved.  We can no lonager display
