@@ -875,6 +875,9 @@ namespace SeqEdit
             mPropertiesTabPageControl.SelectCustomPropertiesPanel();
             // Focus is given before navigating, so the panel can place its own selection.
             // Navigation happens only if the panel reports that it holds the location.
+            // The panel is null when its creation failed.
+            if (mPropertiesTabPageControl.CustomPropertiesPanel == null)
+                return;
             mPropertiesTabPageControl.CustomPropertiesPanel.Focus();
             if (mPropertiesTabPageControl.CustomPropertiesPanel.HasLocation(locations))
                 mPropertiesTabPageControl.CustomPropertiesPanel.GotoLocation(locations);
