@@ -213,11 +213,17 @@ namespace SeqEdit.Tests
 
         // With the preview open, the precondition's node shows both references renamed; an edit of its expression is
         // validated and kept, OK closes the dialog without an error and one Undo restores the name and the precondition.
+        // With comments ticked, an edit that takes the name out of one comment, while another step's comment still
+        // holds it, is kept too, and the Undo restores that comment.
         [Fact]
         public void PreviewKeepsAnEditedExpressionAndOneUndoRestoresEverything()
         {
             SequenceFileDocument doc = OpenExampleFile(out Step step);
             step.Precondition = "Locals.Count < Locals.Other + Locals.Count";
+            Step other = MainForm.GetTSEngine().NewStep("", "Action");
+            other.Name = "Keep";
+            other.Comment = "Locals.Count is kept";
+            doc.SequenceFile.GetSequence(0).InsertStep(other, 1, StepGroups.StepGroup_Main);
             try
             {
                 string shown = null;
@@ -228,6 +234,7 @@ namespace SeqEdit.Tests
                     try
                     {
                         Control<TextBox>(dlg, "mNewNameTextBox").Text = "Counter";
+                        Control<CheckBox>(dlg, "mProcessCommentsCheckBox").Checked = true;
                         Control<Button>(dlg, "mPreviewButton").PerformClick();
                         var tree = Control<TreeView>(dlg, "mReferenceTreeView");
                         tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag is NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType t && t == NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType.ResolvedEmbeddedReferences).Nodes[0];
@@ -236,8 +243,16 @@ namespace SeqEdit.Tests
                         MainFormHarness.Call(dlg, "mNewExpressionTextBox_Enter", expression, EventArgs.Empty);
                         expression.Text = "Locals.Counter < Locals.Other + Locals.Counter + 1";
                         MainFormHarness.Call(dlg, "mNewExpressionTextBox_Validating", expression, new System.ComponentModel.CancelEventArgs());
+                        tree.SelectedNode = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag is NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType t && t == NationalInstruments.TestStand.Shared.TSDotNetLib.SmartRename.SearchType.Comments).Nodes.Cast<TreeNode>().Single(n => n.Text.Contains("Check"));
+                        MainFormHarness.Call(dlg, "mNewExpressionTextBox_Enter", expression, EventArgs.Empty);
+                        expression.Text = "This holds the count";
+                        MainFormHarness.Call(dlg, "mNewExpressionTextBox_Validating", expression, new System.ComponentModel.CancelEventArgs());
                         Control<Button>(dlg, "mOKButton").PerformClick();
                         result = dlg.DialogResult;
+                    }
+                    catch (System.Reflection.TargetInvocationException e)
+                    {
+                        messages.Add(e.InnerException.GetType().Name + ": " + e.InnerException.Message);
                     }
                     finally
                     {
@@ -249,9 +264,11 @@ namespace SeqEdit.Tests
                 Assert.Equal("Locals.Counter < Locals.Other + Locals.Counter", shown);
                 Assert.Equal(DialogResult.OK, result);
                 Assert.Equal("Locals.Counter < Locals.Other + Locals.Counter + 1", step.Precondition);
+                Assert.Equal(new[] { "This holds the count", "Locals.Counter is kept" }, new[] { step.Comment, other.Comment });
                 Tool("CommandKind_Edit_Undo");
                 Assert.True(doc.SequenceFile.GetSequence(0).Locals.Exists("Count", 0));
                 Assert.Equal("Locals.Count < Locals.Other + Locals.Count", step.Precondition);
+                Assert.Equal(new[] { "Locals.Count holds the count", "Locals.Count is kept" }, new[] { step.Comment, other.Comment });
             }
             finally
             {
@@ -302,6 +319,34 @@ namespace SeqEdit.Tests
                 Tool("CommandKind_Edit_Undo");
                 Assert.True(doc.SequenceFile.GetSequence(0).Locals.Exists("Count", 0));
                 Assert.Equal(new[] { "Locals.Count * 2 > Locals.Count + Locals.Other", "Count * 2 > 0" }, new[] { step.Precondition, other.Precondition });
+
+                // A local nothing refers to: the preview finds no references, a second name applied in it and OK still
+                // close without an error, and one Undo restores the first name.
+                PropertyObject locals = doc.SequenceFile.GetSequence(0).Locals;
+                locals.NewSubProperty("Spare", PropertyValueTypes.Number, false, "", 0);
+                doc.VariablesViewControl.Rebuild();
+                var messages = new List<string>();
+                SmartRename(doc, "Spare", dlg => messages.AddRange(MessageBoxes(() =>
+                {
+                    try
+                    {
+                        Control<TextBox>(dlg, "mNewNameTextBox").Text = "Extra";
+                        Control<Button>(dlg, "mPreviewButton").PerformClick();
+                        Control<TextBox>(dlg, "mNewNameTextBox").Text = "Unused";
+                        Control<Button>(dlg, "mRefreshPreviewButton").PerformClick();
+                        Control<Button>(dlg, "mOKButton").PerformClick();
+                    }
+                    finally
+                    {
+                        if (dlg.Visible && dlg.DialogResult == DialogResult.None)
+                            Control<Button>(dlg, "mCancelButton").PerformClick();
+                    }
+                })));
+                Assert.Empty(messages);
+                Assert.True(locals.Exists("Unused", 0));
+                Tool("CommandKind_Edit_Undo");
+                Assert.True(locals.Exists("Spare", 0));
+                Assert.False(locals.Exists("Extra", 0));
             }
             finally
             {
