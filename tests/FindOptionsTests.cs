@@ -173,8 +173,9 @@ namespace SeqEdit.Tests
         }
 
         // Find in files on the open file, limited to instances of the type chosen in the Select Types dialog (which
-        // lists the open file's own types too), finds "World" inside Locals.Err (an Error) and not in Locals.Msg; the
-        // next dialog shows the type; reset to defaults turns the type filter off and string values back on.
+        // lists the open file's own types too, and sorts by category though one type's category shows no text) finds
+        // "World" inside Locals.Err (an Error) and not in Locals.Msg; the next dialog shows the type; reset to defaults
+        // turns the type filter off and string values back on.
         [Fact]
         public void FindInFilesLimitsToInstancesOfTheSelectedTypeAndResetsToDefaults()
         {
@@ -189,7 +190,11 @@ namespace SeqEdit.Tests
                 PropertyObject rocket = MainForm.GetTSEngine().NewPropertyObject(PropertyValueTypes.Container, false, "", 0);
                 rocket.Name = "Rocket" + Guid.NewGuid().ToString("N").Substring(0, 8);
                 file.TypeUsageList.InsertType(rocket, 0, TypeCategories.TypeCategory_Custom);
-                string[] listedTypes = null;
+                PropertyObject cluster = MainForm.GetTSEngine().NewPropertyObject(PropertyValueTypes.Container, false, "", 0);
+                cluster.Name = "Cluster" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                file.TypeUsageList.InsertType(cluster, 1, TypeCategories.TypeCategory_ADE);
+                string[] listedTypes = null, sortedTypes = null, sortedCategories = null;
+                Exception sortError = null;
                 Tool("FIND_IN_FILES", f =>
                 {
                     FindInFilesOptions(f, "World", "mOpenedFileRadioBtn");
@@ -199,6 +204,10 @@ namespace SeqEdit.Tests
                         select.Show();
                         var list = (ListView)MainFormHarness.Get(select, "mTypesListView");
                         listedTypes = list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                        // The Category column header clicked while the cluster type has no category.
+                        sortError = Record.Exception(() => MainFormHarness.Call(select, "mTypesListView_ColumnClick", list, new ColumnClickEventArgs(1)));
+                        sortedCategories = list.Items.Cast<ListViewItem>().Select(i => i.SubItems.Count > 1 ? i.SubItems[1].Text : "").ToArray();
+                        sortedTypes = list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
                         list.Items.Cast<ListViewItem>().First(i => i.Text == "Error").Selected = true;
                         MainFormHarness.Call(select, "mOkBtn_Click", null, EventArgs.Empty);
                         ((TextBox)MainFormHarness.Get(f, "mFilterByTypeEdit")).Text = select.mSelectedTypes;
@@ -209,6 +218,10 @@ namespace SeqEdit.Tests
                 });
                 Assert.Contains("Error", listedTypes);
                 Assert.Contains(rocket.Name, listedTypes);
+                Assert.Null(sortError);
+                Assert.Equal(listedTypes.OrderBy(t => t), sortedTypes.OrderBy(t => t));
+                Assert.Equal(sortedCategories.OrderBy(c => c, StringComparer.InvariantCulture), sortedCategories);
+                Assert.Equal("", sortedCategories[Array.IndexOf(sortedTypes, cluster.Name)]);
                 Assert.Equal(1, Results.ItemCount);
                 Assert.Contains("Err.Msg", Row(0)[2]);
                 Assert.Contains(Path.GetFileName(file.Path), Row(0)[1]);

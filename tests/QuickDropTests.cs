@@ -197,23 +197,29 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Words that match nothing leave an empty list: the group box is disabled and Enter inserts nothing.
+        // Words that match nothing leave an empty list: the group box is disabled, Up in the empty list (clicked into)
+        // leaves the dialog open and Enter inserts nothing.
         [Fact]
         public void EnterWithNoMatchingItemInsertsNothing()
         {
             SequenceFileDocument document = OpenFileWithThreeSteps(out Sequence sequence);
             try
             {
-                bool groupEnabled = true, openAfterEnter = false;
+                bool groupEnabled = true, openAfterUp = false, openAfterEnter = false;
                 LaunchQuickDrop(dialog =>
                 {
                     TypeText(dialog, "num zzqx");
                     groupEnabled = ((ComboBox)MainFormHarness.Get(dialog, "mGroupToDrop")).Enabled;
                     Assert.Empty(ListedNames(dialog));
+                    var list = (ListView)MainFormHarness.Get(dialog, "mListView");
+                    list.Select();
+                    MainFormHarness.Call(dialog, "mListToFilter_PreviewKeyDown", list, new PreviewKeyDownEventArgs(Keys.Up));
+                    openAfterUp = dialog.Visible;
                     Key(dialog, '\r');
                     openAfterEnter = dialog.Visible;
                 });
                 Assert.False(groupEnabled);
+                Assert.True(openAfterUp);
                 Assert.True(openAfterEnter);
                 Assert.Equal(3, sequence.GetNumSteps(StepGroups.StepGroup_Main));
             }

@@ -81,7 +81,8 @@ namespace SeqEdit.Tests
         }
 
         // Choosing the called sequence in the sequence call panel's list, as the user picks it there, stores it on the
-        // step and loads its parameters from the sequence's prototype into the grid.
+        // step and loads its parameters from the sequence's prototype into the grid. The Load Prototype dialog, given a
+        // file whose only sequence is hidden (hidden properties not shown), lists nothing and keeps OK disabled.
         [Fact]
         public void SequenceCallLoadsParametersFromThePrototype()
         {
@@ -120,10 +121,32 @@ namespace SeqEdit.Tests
                 Assert.Equal("", module.Parameters[1].ValueExpr);
                 Assert.True(grid.Focused);
                 Assert.Equal(new[] { 1 }, grid.SelectedRows.CreateOrderedIndexList());
+
+                SequenceFile hidden = MainForm.GetTSEngine().NewSequenceFile();
+                hidden.GetSequence(0).AsPropertyObject().SetFlags("", 0, 0x18);
+                hidden.Save(Path.Combine(MainFormHarness.EngineFolder, "Hidden.seq"));
+                Assert.False(MainForm.GetTSEngine().ShowHiddenProperties);
+                Exception pathError = null;
+                int listed = -1;
+                bool okEnabled = true;
+                using (StepDocuments.WhenShown(f => f is SeqCallLoadPrototypeDlg && f.Visible, f =>
+                {
+                    ((CheckBox)MainFormHarness.Get(f, "mUseCurrentFileCheckBox")).Checked = false;
+                    pathError = Record.Exception(() => ((PathControl)MainFormHarness.Get(f, "mFilePathnameControl")).ComboBox.SetControlText("Hidden.seq"));
+                    listed = ((TSComboBox)MainFormHarness.Get(f, "mSequenceComboBox")).Items.Count;
+                    okEnabled = ((Button)MainFormHarness.Get(f, "mOkButton")).Enabled;
+                    ((Button)MainFormHarness.Get(f, "mCancelButton")).PerformClick();
+                }))
+                    MainFormHarness.Call(panel, "mLoadPrototypeButton_Click", null, EventArgs.Empty);
+                Assert.Null(pathError);
+                Assert.Equal(0, listed);
+                Assert.False(okEnabled);
+                Assert.Equal("Measure", module.SequenceName);
             }
             finally
             {
                 StepDocuments.Close(mForm, doc);
+                File.Delete(Path.Combine(MainFormHarness.EngineFolder, "Hidden.seq"));
             }
         }
 
@@ -189,9 +212,10 @@ namespace SeqEdit.Tests
             }
         }
 
-        // The sequence call's execution options: a new thread, a new execution with its process model option, and a
-        // remote computer whose host name comes from this machine's setting (the computer browser); remote execution
-        // with the current file first warns and turns the current file off.
+        // The sequence call's execution options: a new thread, a new execution with its process model option (the current
+        // file's model, which this file uses, enables the model section), and a remote computer whose host name comes
+        // from this machine's setting (the computer browser); remote execution with the current file first warns and
+        // turns the current file off.
         [Fact]
         public void SequenceCallInANewThreadANewExecutionOrOnARemoteComputer()
         {
@@ -226,6 +250,9 @@ namespace SeqEdit.Tests
                 Assert.False(thread.Visible);
                 Assert.True(execution.ProcessModelOptionCmb.SetControlValue(SeqCallNewExecModelOptions.seqCallNewExecUseCurrentFile));
                 Assert.Equal(SeqCallNewExecModelOptions.seqCallNewExecUseCurrentFile, module.NewExecutionModelOption);
+                Application.DoEvents();
+                Assert.NotEqual(ModelOptions.ModelOption_NoModel, doc.SequenceFile.ModelOption);
+                Assert.True(((Control)MainFormHarness.Get(panel, "mModelControl")).Enabled);
 
                 bool warned = false;
                 using (StepDocuments.WhenShown(f => f.GetType().Name == "MessageBoxForm", f => { warned = true; f.Close(); }))
