@@ -412,13 +412,30 @@ namespace SeqEdit.Tests
         }
 
         // A sequence with no locals and no parameters still gives a new sequence and a call step; a second creation, whose
-        // default name is taken, gets a numbered name of its own.
+        // default name is taken, gets a numbered name of its own. Previewed first, the tree shows only the no-parameters row,
+        // which Space leaves as it is, and cancelling leaves the file as it was.
         [Fact]
         public void SequenceWithoutLocalsAndParametersIsHandledAndEachNewSequenceGetsAUniqueName()
         {
             SequenceFileDocument doc = Open(false, null, null, null);
+            var shown = new System.Collections.Generic.List<string>();
             try
             {
+                CreateFromAAndB(doc, "CREATE_SEQUENCE_PREVIEW", dialog =>
+                {
+                    var tree = (DevExpress.XtraTreeList.TreeList)MainFormHarness.Get(dialog, "mTreeList");
+                    Func<string> rows = () => string.Join(", ", tree.Nodes.Select(n => (n.Checked ? "[x] " : "[ ] ") + n.GetDisplayText(0)));
+                    shown.Add(rows());
+                    tree.FocusedNode = tree.Nodes[0];
+                    Exception pressed = Record.Exception(() => MainFormHarness.Call(tree, "OnKeyDown", new KeyEventArgs(Keys.Space)));
+                    shown.Add(pressed != null ? pressed.InnerException.GetType().Name + " in " + pressed.InnerException.TargetSite.Name : rows());
+                    ((Button)MainFormHarness.Get(dialog, "mCancelButton")).PerformClick();
+                });
+                Assert.Contains("NO_PARAMETERS_MESSAGE", shown[0]);
+                Assert.Equal(new[] { shown[0], shown[0] }, shown);
+                Assert.Equal(1, doc.SequenceFile.NumSequences);
+                Assert.Equal(new[] { "A", "B", "C" }, MainStepNames(doc.SequenceFile.GetSequence(0)));
+
                 CreateFromAAndB(doc);
                 Sequence sequence = doc.SequenceFile.GetSequence(0);
                 Assert.Equal(new[] { "A", "B" }, MainStepNames(doc.SequenceFile.GetSequence(1)));
