@@ -15,7 +15,8 @@ namespace SeqEdit.Tests
     {
         // DISPLAY_HIERARCHY_FOR_SEQUENCE on Sub1 (calling b.seq's Sub2 and a sequence a.seq lacks) graphs Sub1's calls only,
         // with a node for the missing sequence and one for a call by expression; the legend names the link type present, the overview shows the same graph;
-        // New Hierarchy From Node on Sub2 opens b.seq and a graph of Sub2 alone with its self-link.
+        // New Hierarchy From Node on Sub2 opens b.seq and a graph of Sub2 alone with its self-link; with the first graph in
+        // its history, closing another file leaves both graphs open.
         [Fact]
         public void HierarchyForSequenceLegendOverviewAndNewHierarchyFromNode()
         {
@@ -54,6 +55,11 @@ namespace SeqEdit.Tests
                 GoDocument second = ViewDocument(fromNode, "mGraphGoView");
                 Assert.Equal(new[] { "Sub2" }, second.OfType<NormalNode>().Select(n => n.SequenceName));
                 Assert.Contains(second.OfType<TSLabeledNormalLink>(), l => l.FromNode == l.ToNode);
+
+                SequenceFileDocument other = mForm.OpenSequenceFileDoc(Path("graph5-a.seq"));
+                Assert.Empty(MainFormHarness.AnswerDialogs(() => Close(null, other)));
+                Assert.True(other.IsDisposed);
+                Assert.True(graphDoc.Visible && fromNode.Visible);
             }
             finally
             {

@@ -154,7 +154,8 @@ namespace SeqEdit.Tests
 
         // Collapse All leaves only the root shown and Expand All brings the callees back; the layout and direction
         // picked in the window are kept in the configuration, so the next hierarchy window starts with them and lays
-        // the callees out the other way; Save writes the graph with its legend as a PNG image.
+        // the callees out the other way; Save writes the graph with its legend as a PNG image, in place of the larger file
+        // already there (the replacement confirmed), which leaves nothing of it after the image.
         [Fact]
         public void CollapseExpandLayoutAndDirectionKeptInTheConfigurationAndSaveAsPng()
         {
@@ -163,6 +164,7 @@ namespace SeqEdit.Tests
             GraphDirectionOptions direction = config.SequenceCallGraphDirection;
             SequenceFileDocument fileDoc = mForm.OpenSequenceFileDoc(WriteFiles("graph4-", false));
             SequenceCallGraphDocument graphDoc = ShowHierarchy(fileDoc), second = null;
+            string png = Path("graph4.png");
             try
             {
                 System.Func<SequenceCallGraphDocument, string[]> shown = d => ViewDocument(d, "mGraphGoView").OfType<NormalNode>().Where(n => n.Visible).Select(n => n.SequenceName).OrderBy(n => n).ToArray();
@@ -189,19 +191,21 @@ namespace SeqEdit.Tests
                 else
                     Assert.True(callee.X > root.X, root + " " + callee);
 
-                string png = Path("graph4.png");
+                System.IO.File.WriteAllBytes(png, new byte[1 << 20]);
                 second.Activate();
                 SaveAs(() => MainFormHarness.Call(mForm, "toolbarsMgr_ToolClick", mForm.toolbarsMgr, new ToolClickEventArgs(mForm.toolbarsMgr.Tools["SAVE_CURRENT"], null)), png);
+                byte[] saved = System.IO.File.ReadAllBytes(png);
+                Assert.Equal(new byte[] { 0, 0, 0, 0, (byte)'I', (byte)'E', (byte)'N', (byte)'D', 0xAE, 0x42, 0x60, 0x82 }, saved.Skip(saved.Length - 12));
                 using (var image = System.Drawing.Image.FromFile(png))
                 {
                     Assert.Equal(System.Drawing.Imaging.ImageFormat.Png.Guid, image.RawFormat.Guid);
                     Assert.True(image.Width > 50 && image.Height > 50, image.Size.ToString());
                 }
-                // Mono's file dialog deadlocks making thumbnails of images in its folder: no image stays behind.
-                System.IO.File.Delete(png);
             }
             finally
             {
+                // Mono's file dialog deadlocks making thumbnails of images in its folder: no image stays behind.
+                System.IO.File.Delete(png);
                 config.SequenceCallGraphLayout = layout;
                 config.SequenceCallGraphDirection = direction;
                 Close(graphDoc ?? second, fileDoc);
@@ -210,7 +214,7 @@ namespace SeqEdit.Tests
             }
         }
 
-        // Runs the action while a timer gives the save dialog that comes up the path.
+        // Runs the action while a timer gives the save dialog that comes up the path and confirms replacing a file there.
         static void SaveAs(System.Action action, string path)
         {
             const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
@@ -224,7 +228,11 @@ namespace SeqEdit.Tests
                             continue;
                         var dialog = (System.Windows.Forms.FileDialog)form.GetType().GetField("owner", Private).GetValue(form);
                         ((System.Windows.Forms.ComboBox)typeof(System.Windows.Forms.FileDialog).GetField("fileNameComboBox", Private).GetValue(dialog)).Text = path;
-                        ((System.Windows.Forms.Button)typeof(System.Windows.Forms.FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick();
+                        form.BeginInvoke(new System.Windows.Forms.MethodInvoker(((System.Windows.Forms.Button)typeof(System.Windows.Forms.FileDialog).GetField("openSaveButton", Private).GetValue(dialog)).PerformClick));
+                        // Queued after the click, this runs inside the prompt to replace the file, if one comes up.
+                        form.BeginInvoke(new System.Windows.Forms.MethodInvoker(() => System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
+                            .Where(f => f.GetType().Name == "MessageBoxForm").SelectMany(f => f.Controls.OfType<System.Windows.Forms.Button>())
+                            .FirstOrDefault(b => b.Text.Replace("&", "") == "OK")?.PerformClick()));
                     }
                 };
                 timer.Start();
