@@ -891,16 +891,15 @@ namespace SeqEdit.Tests
         }
 
         // Watch pane editing: an expression typed into the empty insertion line adds a watch, the hexadecimal numeric
-        // format shows the value in hex, Copy and Paste duplicate a watch, Delete removes the selected one and Delete
-        // All the last one.
+        // format shows the value in hex (a format picked for a focused but deselected row changes nothing), Copy and
+        // Paste duplicate a watch, Delete removes the selected one and Delete All the last one. An expression that
+        // doesn't parse shows its error; a watch scoped to the paused sequence, copied, is pasted while the run goes on.
         [Fact]
         public void WatchFormatCopyPasteAndDelete()
         {
-            SequenceFileDocument doc = OpenFileWithSteps("WatchEdit.seq", "One");
             Click("CommandKind_BreakOnFirstStep");
-            Click("CommandKind_RunCurrentSequence");
-            ExecutionDocument exe = null;
-            Pump(() => (exe = ExecutionWindow(doc.SequenceFile)) != null && DebugTool(exe, "RESTART_EXECUTION").Caption == "Resume");
+            ExecutionDocument exe = RunWithWaitFirst("WatchEdit.seq", "30", out SequenceFileDocument doc);
+            Pump(() => exe != null && DebugTool(exe, "RESTART_EXECUTION").Caption == "Resume");
             Execution execution = exe?.mExecutionViewManager.Execution;
             var view = (WatchView)MainFormHarness.Get(mForm.mWatchViewCtrl, "mWatchView");
             const string expression = "Locals.x + 10";
@@ -927,7 +926,11 @@ namespace SeqEdit.Tests
                 view.WndPropertyPanel.SelectSingleRow(WatchRow(view, expression));
                 ContextMenuClick(view, MainForm.RString("NUMERIC_FORMAT_DLG", "TYPE_HEX"));
                 Assert.Equal("0xa", WatchCell(view, expression, 1, out color));
+                panel.SelectedRows.SetRowHilite(WatchRow(view, expression), false);
+                ContextMenuClick(view, MainForm.RString("NUMERIC_FORMAT_DLG", "TYPE_DEFAULT"));
+                Assert.Equal("0xa", WatchCell(view, expression, 1, out color));
 
+                view.WndPropertyPanel.SelectSingleRow(WatchRow(view, expression));
                 ContextMenuClick(view, "Copy");
                 ContextMenuClick(view, "Paste");
                 Assert.Equal(2, count());
@@ -938,6 +941,21 @@ namespace SeqEdit.Tests
                 Assert.Equal(1, count());
                 ContextMenuClick(view, MainForm.RString("WATCH_VIEW_CONTROL", "MENU_ITEM_DELETE_ALL"));
                 Assert.Equal(0, count());
+
+                view.InsertNewWatch(null, "{Locals.x}", WatchView.InsertOptions.Nothing);
+                Assert.Contains("{", WatchCell(view, "{Locals.x}", 1, out color));
+
+                view.InsertNewWatch(null, expression, WatchView.InsertOptions.Nothing);
+                // Ticking its Attached box scopes the watch to the paused sequence.
+                int row = WatchRow(view, expression);
+                Assert.True(panel.GetRowData(row).SetNumericValue(CellArgs(panel, row, 4), 1));
+                view.WndPropertyPanel.SelectSingleRow(WatchRow(view, expression));
+                ContextMenuClick(view, "Copy");
+                DebugClick(exe, "RESTART_EXECUTION");
+                Pump(() => execution.RunState == ExecutionRunStates.ExecRunState_Running && view.EvaluationContext == null, 5);
+                Assert.Equal(ExecutionRunStates.ExecRunState_Running, execution.RunState);
+                ContextMenuClick(view, "Paste");
+                Assert.Equal(2, count());
             }
             finally
             {

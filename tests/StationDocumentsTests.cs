@@ -250,7 +250,8 @@ namespace SeqEdit.Tests
 
         // Users through the context menu: Insert User adds one to the users list and opens its name editor, which
         // refuses bob's name; Insert User Template adds a group; on group G's member list Add Member adds the new user
-        // and Remove Member removes bob; deleting the new user removes it from G too.
+        // and Remove Member removes bob; bob's privilege RunTests copied and pasted among the new user's privileges
+        // grants it to the new user; deleting the new user removes it from G too.
         [Fact]
         public void UserInsertMembersAndDeleteThroughTheContextMenu()
         {
@@ -259,6 +260,7 @@ namespace SeqEdit.Tests
             User bob = engine.NewUser(null);
             bob.LoginName = "bob";
             bob.Privileges.SetValBoolean("GrantAll", 0, true);
+            bob.Privileges.SetValBoolean("RunTests", 1, true);
             User group = engine.NewUser(null);
             group.LoginName = "G";
             group.Members.SetValStringByOffset(0, 1, "bob");
@@ -307,6 +309,14 @@ namespace SeqEdit.Tests
                 Focus(view, bobMember);
                 MenuEntry(view, MainForm.RString("SEQEDIT_USER_DOC", "REMOVE_MEMBER")).PerformClick();
                 Assert.Equal(new[] { newName }, members());
+
+                view.RefreshViews(false);
+                var usersRow = Child(view.Root, MainForm.RString("SEQEDIT_USER_DOC", "USERS"));
+                Focus(view, Child(Child(Child(usersRow, "bob"), "Privileges"), "RunTests"));
+                MenuEntry(view, "Copy").PerformClick();
+                Focus(view, Child(Child(Child(usersRow, newName), "Privileges"), "Debug"));
+                MenuEntry(view, "Paste").PerformClick();
+                Assert.True(((User)users.UserList.GetPropertyObjectByOffset(userIndex(newName), 0)).HasPrivilege("RunTests"));
 
                 view.RefreshViews(false);
                 Focus(view, Child(Child(view.Root, MainForm.RString("SEQEDIT_USER_DOC", "USERS")), newName));

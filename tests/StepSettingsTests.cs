@@ -225,8 +225,9 @@ namespace SeqEdit.Tests
             }
         }
 
-        // The Post Actions panel: a custom condition moves the pass and fail actions to the true and false actions;
-        // "Goto" a step and "Callback" a sequence store their targets on both steps and show their target boxes.
+        // The Post Actions panel: a custom condition moves the pass and fail actions to the true and false actions under
+        // a condition that is true unless the step failed; "Goto" a step and "Callback" a sequence store their targets
+        // on both steps and show their target boxes.
         [Fact]
         public void PostActionsCustomConditionGotoAStepAndCallbackASequence()
         {
@@ -241,6 +242,15 @@ namespace SeqEdit.Tests
                 StepDocuments.Select(doc, 0, 1);
                 object panel = ShowCategory("PostActions", "mPostActionSettingsPanel");
                 Assert.True(((TSCheckBox)MainFormHarness.Get(panel, "mCustomConditionCheckBox")).SetControlValue(true));
+                // The condition the box starts with keeps the step's behaviour: true (the former pass action) when the
+                // step passed, false (the former fail action) when it failed.
+                PropertyObject context = MainForm.GetTSEngine().NewPropertyObject(PropertyValueTypes.PropValType_Container, false, "", 0);
+                Func<int, string, bool> condition = (i, status) =>
+                {
+                    context.SetValString("Step.Result.Status", 1, status);
+                    return context.Evaluate(StepDocuments.MainStep(doc, i).CustomActionExpression).GetValBoolean("", 0);
+                };
+                Assert.All(new[] { 0, 1 }, i => Assert.True(condition(i, "Passed") && !condition(i, "Failed")));
                 Assert.True(((TSExprTextBox)MainFormHarness.Get(panel, "mCustomExpressionTextBox")).SetControlValue("RunState.LoopIndex > 1"));
                 Assert.True(((TSComboBox)MainFormHarness.Get(panel, "mCustomTrueActionComboBox")).SetControlValue("Goto"));
                 var gotoTarget = (TSComboBox)MainFormHarness.Get(panel, "mCustomTrueGotoTargetComboBox");
