@@ -1207,32 +1207,32 @@ namespace SeqEdit {
 			mMatchWholeWordCheckbox.Enabled					= !mRegExprCheckbox.Checked;
 			
 			// Filter
-			bool foo;
+			bool parentChecked;
 			// Each parent checkbox enables or disables its child options. The children keep their
 			// check state, so it is still saved on OK.
-			foo 											= mValuesCheckbox.Checked;					// Update Values and sub-Values dimming
-			mStringCheckbox.Enabled 						= foo;
-			mNumberCheckbox.Enabled 						= foo;
-			mBooleanCheckbox.Enabled 						= foo;
-			foo 											= mVariablesCheckbox.Checked;				// Update Variables and sub-Variables dimming
-			mLocalsCheckbox.Enabled 						= foo;
-			mParametersCheckbox.Enabled 					= foo;
-			mFileGlobalsCheckbox.Enabled 					= foo;
-			foo 											= mStepsCheckbox.Checked;					// Update Steps and sub-steps dimming
-			mCustomStepPropsCheckbox.Enabled 				= foo;
-			mBuiltinStepPropsCheckbox.Enabled 				= foo;
-			mModuleStepPropsCheckbox.Enabled 				= foo;
-			mAdapterLabel.Enabled 							= foo;
-			mAdapterCombobox.Enabled 						= foo;
-			foo 											= mTypeDefsCheckbox.Checked;				// Update TypeDefs and sub-TypeDefs dimming
-			mStepTypesCheckbox.Enabled 						= foo;
-			mCustomTypesCheckbox.Enabled 					= foo;
-			mStandardTypesCheckbox.Enabled 					= foo;
-			foo 											= mFilterByNameCheckbox.Checked;			// Update Filter By Name
-			mFilterByNameEdit.Enabled 						= foo;
-			foo 											= mFilterByTypeCheckbox.Checked;			// Update Filter By Type
-			mFilterByTypeEdit.Enabled 						= foo;
-			mSelectTypesBtn.Enabled 						= foo;
+			parentChecked 											= mValuesCheckbox.Checked;					// Update Values and sub-Values dimming
+			mStringCheckbox.Enabled 						= parentChecked;
+			mNumberCheckbox.Enabled 						= parentChecked;
+			mBooleanCheckbox.Enabled 						= parentChecked;
+			parentChecked 											= mVariablesCheckbox.Checked;				// Update Variables and sub-Variables dimming
+			mLocalsCheckbox.Enabled 						= parentChecked;
+			mParametersCheckbox.Enabled 					= parentChecked;
+			mFileGlobalsCheckbox.Enabled 					= parentChecked;
+			parentChecked 											= mStepsCheckbox.Checked;					// Update Steps and sub-steps dimming
+			mCustomStepPropsCheckbox.Enabled 				= parentChecked;
+			mBuiltinStepPropsCheckbox.Enabled 				= parentChecked;
+			mModuleStepPropsCheckbox.Enabled 				= parentChecked;
+			mAdapterLabel.Enabled 							= parentChecked;
+			mAdapterCombobox.Enabled 						= parentChecked;
+			parentChecked 											= mTypeDefsCheckbox.Checked;				// Update TypeDefs and sub-TypeDefs dimming
+			mStepTypesCheckbox.Enabled 						= parentChecked;
+			mCustomTypesCheckbox.Enabled 					= parentChecked;
+			mStandardTypesCheckbox.Enabled 					= parentChecked;
+			parentChecked 											= mFilterByNameCheckbox.Checked;			// Update Filter By Name
+			mFilterByNameEdit.Enabled 						= parentChecked;
+			parentChecked 											= mFilterByTypeCheckbox.Checked;			// Update Filter By Type
+			mFilterByTypeEdit.Enabled 						= parentChecked;
+			mSelectTypesBtn.Enabled 						= parentChecked;
 
 			// Search In
 			if ((MainForm.GetMainForm().WorkspaceFileHolder == null) || (MainForm.GetMainForm().WorkspaceFileHolder.FileObject == null)) {			// if no workspace file, then disable that option

@@ -1036,13 +1036,13 @@ namespace SeqEdit
 								if (undoItemDataList.Count > 0)
 								{
 									// push replacegroup as new item on current undo stack
-									IUndoItem ucuir = new ReplaceUndoItem(this, undoItemDataList, replaceValue);
+									IUndoItem replaceUndoItem = new ReplaceUndoItem(this, undoItemDataList, replaceValue);
 									// The engine items posted by the single replacements are
 									// already on this stack. Pushing this item and then
 									// aggregating Count + 1 items folds those engine items plus
 									// this pane item into one named entry, assuming each
 									// successful replacement posted exactly one engine item.
-									undoDataOwner.UndoStack.Push(ucuir);
+									undoDataOwner.UndoStack.Push(replaceUndoItem);
 									string comboDescription = replaceValue ? MainForm.RString("FIND_DIALOG", "UNDO_REPLACE_VALUE")
 										: MainForm.RString("FIND_DIALOG", "UNDO_REPLACE_TEXT");
 									// %1 in the undo description becomes the replacement text.
@@ -1054,28 +1054,28 @@ namespace SeqEdit
 								undoDataOwner = fileDoc;
 								undoItemDataList = new List<ReplaceUndoItemData>();
 							}
-							ReplaceUndoItemData lcuir;
+							ReplaceUndoItemData undoItemData;
 							if (fileDoc is ExecutionDocument)
 							{
 								currReplaceFailed = !DoReplaceAtLocationInExecution(sortedIndex, fileDoc as ExecutionDocument,
 									prevValue, match.GetPropertyPath(false), match.GetPropertyPath(true), matchElement, match.TypeCategoryOfMatch,
-									strContainingMatch, oldEnd, oldLength, applyToInstances, out lcuir);
+									strContainingMatch, oldEnd, oldLength, applyToInstances, out undoItemData);
 								// This is the execution branch. No pane-side undo data is kept for
 								// it, so nothing from an execution is added to the undo list.
-								lcuir = null;
+								undoItemData = null;
 							}
 							else
 							{
 								currReplaceFailed = !DoReplaceAtLocationInFile(sortedIndex, fileDoc.FileHolder, prevValue, match.GetPropertyPath(false),
 									match.GetPropertyPath(true), matchElement, match.TypeCategoryOfMatch, strContainingMatch, oldEnd, oldLength, 
-									applyToInstances, out lcuir);
+									applyToInstances, out undoItemData);
 							}
 
 							if (!currReplaceFailed)
 							{
-								if (lcuir != null)
+								if (undoItemData != null)
 								{
-									undoItemDataList.Add(lcuir);
+									undoItemDataList.Add(undoItemData);
 								}
 
 								// The match is updated only after the document edit succeeded, so
@@ -1158,8 +1158,8 @@ namespace SeqEdit
 					if (undoItemDataList.Count > 0)
 					{
 						// push replacegroup as new item on current undo stack
-						IUndoItem ucuir = new ReplaceUndoItem(this, undoItemDataList, replaceValue);
-						undoDataOwner.UndoStack.Push(ucuir);
+						IUndoItem replaceUndoItem = new ReplaceUndoItem(this, undoItemDataList, replaceValue);
+						undoDataOwner.UndoStack.Push(replaceUndoItem);
 						String comboDescription;
 						if (replaceValue)
 						{
@@ -2316,8 +2316,8 @@ namespace SeqEdit
 						if (match.TypeCategoryOfMatch == TypeCategories.TypeCategory_N_A)
 						{
 							// this is from the sequence file data prop obj
-							string locWithLooInDataString = MiscUtil.AddLookupStrings("Data", locationStr);
-							locationsColl.AddFileLocation(fileDoc.PropertyObjectFile, locWithLooInDataString, element, startChar, endChar);
+							string locationInData = MiscUtil.AddLookupStrings("Data", locationStr);
+							locationsColl.AddFileLocation(fileDoc.PropertyObjectFile, locationInData, element, startChar, endChar);
 						}
 						else
 						{

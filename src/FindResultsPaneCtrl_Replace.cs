@@ -281,10 +281,10 @@ namespace SeqEdit
 
                     if (MiscUtil.IsArrayElement(matchedObject))
                     {
-                        string referencedName, computedName;
-                        int currOffset;
+                        string lowerBounds, upperBounds;
+                        int numDimensions;
                         PropertyValueTypes matchedStringVPParentType;
-                        matchedObjectParent.GetDimensions("", 0, out referencedName, out computedName, out currOffset, out matchedStringVPParentType);
+                        matchedObjectParent.GetDimensions("", 0, out lowerBounds, out upperBounds, out numDimensions, out matchedStringVPParentType);
                         // An element of a container array addressed by an index marks a file whose
                         // data is an array. That case relaxes the type-instance name rule below
                         // and lets names be validated as array elements.
@@ -320,10 +320,10 @@ namespace SeqEdit
                     case mcSearchElement_NumericValue:
                     case mcSearchElement_BooleanValue:
                         // for enumerations matched on their number, compare against the numeric text
-                        bool match0IsFromVariantType = false;
-                        bool val0IsExprPend = false;
+                        bool isObject = false;
+                        bool isArray = false;
                         string val0TypeName;
-                        PropertyValueTypes val0Types = matchedObject.GetType("", 0, out match0IsFromVariantType, out val0IsExprPend, out val0TypeName);
+                        PropertyValueTypes val0Types = matchedObject.GetType("", 0, out isObject, out isArray, out val0TypeName);
                         // An enumeration matched on its number is compared by numeric text, not by
                         // name.
                         if (val0Types == PropertyValueTypes.PropertyValueType_Enum && matchElement == mcSearchElement_NumericValue)
@@ -481,8 +481,8 @@ namespace SeqEdit
                         }
 
                         string localTypeName;
-                        bool isExpr;
-                        PropertyValueTypes matchedObjTypeToReplace = matchedObject.GetType("", 0, out dummy, out isExpr, out localTypeName);
+                        bool isArray;
+                        PropertyValueTypes matchedObjTypeToReplace = matchedObject.GetType("", 0, out dummy, out isArray, out localTypeName);
 
                         // For enumerations, the number is tried first with a fall back to the
                         // name, or the name first with a fall back to the number, depending on the

@@ -273,7 +273,7 @@ namespace SeqEdit
                     // The painting disabler made here is disposed only when the matching
                     // post-command handler runs for the same command kind, so the two cases must
                     // stay paired.
-                    this.majikCommandPaintDisabler = new DisablePainting();
+                    this.mCommandPaintDisabler = new DisablePainting();
                     break;
 
                 case (CommandKinds)207:
@@ -362,8 +362,8 @@ namespace SeqEdit
                 case (CommandKinds)23:
                     // This assumes the pre-command handler created the disabler; if a post event
                     // arrives without the matching pre event, this dereferences null.
-                    this.majikCommandPaintDisabler.Dispose();
-                    this.majikCommandPaintDisabler = null;
+                    this.mCommandPaintDisabler.Dispose();
+                    this.mCommandPaintDisabler = null;
                     break;
 
                 case (CommandKinds)207:

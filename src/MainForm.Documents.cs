@@ -614,7 +614,7 @@ namespace SeqEdit
                     // A type palette document checks only its type palette file holders; every
                     // other non-sequence document checks all of its holders. Sequence files are
                     // reloaded through the application manager above.
-                    bool onlYTypePalettes = (frm is TypePalettesDocument);
+                    bool isTypePalettesDoc = (frm is TypePalettesDocument);
                     DocumentBase doc = frm as DocumentBase;
                     // ToArray takes a snapshot because a reload may change AllFileHolders while
                     // the loop runs.
@@ -622,7 +622,7 @@ namespace SeqEdit
 
                     foreach (ITSFileHolder fileHolder in fileHolders)
                     {
-                        if (onlYTypePalettes == false || fileHolder is TypePaletteFilesHolder)
+                        if (isTypePalettesDoc == false || fileHolder is TypePaletteFilesHolder)
                         {
                             // Check to see if it's modified on disk and if it is, do a revert if no unsaved changes.
                             if (fileHolder.ReloadIfModifiedDiskFile(ReloadOptions.ReloadOptions_None))
@@ -817,11 +817,11 @@ namespace SeqEdit
 
         private void NotifyDoc_GetModifiedFileHolderList(ITSDocument doc, object dataObj, ref bool stop)
         {
-            bool onlYTypePalettes = (doc is TypePalettesDocument);
+            bool isTypePalettesDoc = (doc is TypePalettesDocument);
             NotifyDoc_GetModifiedFileHolderListData data = (NotifyDoc_GetModifiedFileHolderListData)dataObj;
             foreach (ITSFileHolder fileHolder in doc.AllFileHolders)
             {
-                if (onlYTypePalettes == false || fileHolder is TypePaletteFilesHolder)
+                if (isTypePalettesDoc == false || fileHolder is TypePaletteFilesHolder)
                 {
                     if (fileHolder.IsModified)
                     {

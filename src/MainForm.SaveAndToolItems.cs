@@ -211,11 +211,11 @@ namespace SeqEdit
 		{
 			foreach (ITSFileHolder modifiedFile in modifiedFiles)
 			{
-				bool flag = !modifiedFile.CurrentUserHasSavePrivilege;
-				bool flag2 = modifiedFile.IsReadOnly;
+				bool noSavePrivilege = !modifiedFile.CurrentUserHasSavePrivilege;
+				bool isReadOnly = modifiedFile.IsReadOnly;
 				// The non-short-circuit & still evaluates both operands, which here only matters
 				// for the property getters being called.
-				if (flag || (!modifiedFile.IsModifiedByUser & flag2))
+				if (noSavePrivilege || (!modifiedFile.IsModifiedByUser & isReadOnly))
 				{
 					return true;
 				}
@@ -376,11 +376,11 @@ namespace SeqEdit
 				return new NonCommandToolItemInfo(customCaption, currTool.SharedProps.AppearancesSmall.Appearance.Image as string, customToggleState, customEnabled);
 			}
 			NonCommandToolItemInfo nonCommandToolItemInfo = new NonCommandToolItemInfo(currTool.SharedProps.Caption, currTool.SharedProps.AppearancesSmall.Appearance.Image as string, currTool is StateButtonTool ? ((StateButtonTool)currTool).Checked : false, currTool.SharedProps.Enabled);
-			bool flag;
+			bool found;
 			// A localized caption replaces the tool's stored caption only when the string is
 			// found; the cases below can override it again.
-			string text = RString("SEQEDIT_MENUS", currTool.Key, out flag);
-			if (flag)
+			string text = RString("SEQEDIT_MENUS", currTool.Key, out found);
+			if (found)
 			{
 				nonCommandToolItemInfo.Caption = text;
 			}
@@ -650,12 +650,12 @@ namespace SeqEdit
 		{
 			// Each button and its drop-down list share one enabled state, based on whether the
 			// list is empty.
-			bool flag = GetCurrentDocNavList(backList: true).Count > 0;
-			bool flag2 = GetCurrentDocNavList(backList: false).Count > 0;
-			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_BACK"].SharedProps.Enabled = flag;
-			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_BACK_LIST"].SharedProps.Enabled = flag;
-			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_FORWARD"].SharedProps.Enabled = flag2;
-			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_FORWARD_LIST"].SharedProps.Enabled = flag2;
+			bool canGoBack = GetCurrentDocNavList(backList: true).Count > 0;
+			bool canGoForward = GetCurrentDocNavList(backList: false).Count > 0;
+			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_BACK"].SharedProps.Enabled = canGoBack;
+			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_BACK_LIST"].SharedProps.Enabled = canGoBack;
+			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_FORWARD"].SharedProps.Enabled = canGoForward;
+			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_FORWARD_LIST"].SharedProps.Enabled = canGoForward;
 		}
 
 		public void UpdateNonCommandToolItem(ToolBase currTool)

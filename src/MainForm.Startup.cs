@@ -184,8 +184,8 @@ namespace SeqEdit
                 if (components != null)
                     components.Dispose();
 
-                if (majikCommandPaintDisabler != null)
-                    majikCommandPaintDisabler.Dispose();
+                if (mCommandPaintDisabler != null)
+                    mCommandPaintDisabler.Dispose();
             }
 
             base.Dispose(disposing);

@@ -407,18 +407,18 @@ namespace SeqEdit
 		void TileCascadeMDIWindows(PropertyObject uiMsgData, bool cascade)
 		{
 			PropertyObject refArrayObj = null;
-			bool found;
+			bool isObject;
 			bool isArray;
 			string typeString;
 			if (uiMsgData != null)
 			{
-				uiMsgData.GetType("", 0, out found, out isArray, out typeString);
+				uiMsgData.GetType("", 0, out isObject, out isArray, out typeString);
 				if (isArray)
 				{
 					int numDim;
-					string name, dimensionList;
+					string lowerBounds, upperBounds;
 					PropertyValueTypes valType;
-					uiMsgData.GetDimensions("", 0, out name, out dimensionList, out numDim, out valType);
+					uiMsgData.GetDimensions("", 0, out lowerBounds, out upperBounds, out numDim, out valType);
 					// Only an array of references restricts the forms. Any other data leaves
 					// refArrayObj null, so all eligible forms are arranged.
 					if (valType == PropertyValueTypes.PropValType_Reference)
@@ -743,15 +743,15 @@ namespace SeqEdit
 			PropertyObject refArray = tsObject as PropertyObject;
 			if (refArray != null)
 			{
-				bool found = false;
+				bool isObject = false;
 				bool isArray = false;
 				String typeString;
-				PropertyValueTypes valType = refArray.GetType("", 0, out found, out isArray, out typeString);
+				PropertyValueTypes valType = refArray.GetType("", 0, out isObject, out isArray, out typeString);
 				if (isArray)
 				{
 					int numDim;
-					String name, dimensionList;
-					refArray.GetDimensions("", 0, out name, out dimensionList, out numDim, out valType);
+					String lowerBounds, upperBounds;
+					refArray.GetDimensions("", 0, out lowerBounds, out upperBounds, out numDim, out valType);
 					if (valType == PropertyValueTypes.PropValType_Reference)
 					{
 						for (int i = 0; i < numDim; i++)
@@ -787,15 +787,15 @@ namespace SeqEdit
 			PropertyObject refArray = tsObject as PropertyObject;
 			if (refArray != null)
 			{
-				bool found = false;
+				bool isObject = false;
 				bool isArray = false;
 				String typeString;
-				PropertyValueTypes valType = refArray.GetType("", 0, out found, out isArray, out typeString);
+				PropertyValueTypes valType = refArray.GetType("", 0, out isObject, out isArray, out typeString);
 				if (isArray)
 				{
 					int numDim;
-					String name, dimensionList;
-					refArray.GetDimensions("", 0, out name, out dimensionList, out numDim, out valType);
+					String lowerBounds, upperBounds;
+					refArray.GetDimensions("", 0, out lowerBounds, out upperBounds, out numDim, out valType);
 					if (valType == PropertyValueTypes.PropValType_Reference)
 					{
 						for (int i = 0; i < numDim; i++)

@@ -139,7 +139,7 @@ namespace SeqEdit
         private int mTSAppMgr_Wait_Count;
         private DocumentBase _pendingMdiChildToActivate;
         private bool mSkipNextActivateCallbackForDisplayedException;
-        private MainForm.DisablePainting majikCommandPaintDisabler;
+        private MainForm.DisablePainting mCommandPaintDisabler;
         private int mNumWorkers;
         private Cursor mPreviousCursorBefore_TSAppMgr_Wait = Cursors.Default;
         private bool mAllowWorkers = true;

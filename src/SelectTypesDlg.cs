@@ -46,13 +46,13 @@ namespace SeqEdit
 			mCancelBtn.Text = MainForm.RString ("COMMON_DLG", "CANCEL_BTN_LABEL");
 
 			// Columns
-			int ys = Math.Max (mTypesListView.ClientSize.Width / 2, 50);
+			int nameColumnWidth = Math.Max (mTypesListView.ClientSize.Width / 2, 50);
 			// The name column takes half the client width, at least 50. The category column takes
 			// the rest minus a vertical scroll bar, at least 10. For example, width 400 with a
 			// 17-pixel scroll bar gives 200 and 183.
-			mTypesListView.Columns.Add (MainForm.RString ("SELECT_TYPES_DLG", "TYPE_NAMES_HDR"), ys, HorizontalAlignment.Left);
+			mTypesListView.Columns.Add (MainForm.RString ("SELECT_TYPES_DLG", "TYPE_NAMES_HDR"), nameColumnWidth, HorizontalAlignment.Left);
 			mTypesListView.Columns.Add (MainForm.RString ("SELECT_TYPES_DLG", "TYPE_CATEGORY_HDR"), 
-				Math.Max (mTypesListView.ClientSize.Width - (ys + SystemInformation.VerticalScrollBarWidth), 10), HorizontalAlignment.Left);
+				Math.Max (mTypesListView.ClientSize.Width - (nameColumnWidth + SystemInformation.VerticalScrollBarWidth), 10), HorizontalAlignment.Left);
 
 			// Insert the types available, which are obtained from the TestStand engine
 			string[] typesAvailable = MainForm.GetTSEngine().GetTypeNames();

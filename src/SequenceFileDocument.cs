@@ -1629,8 +1629,8 @@ namespace SeqEdit
                     else if (seqFile.SequenceNameExists(locations[0].SequenceName) && locations[0].StepIndex < 0 && !isAttributesValid && locations.CanDisplayDialog)
                     {
                         NationalInstruments.TestStand.Interop.API.Sequence seq = seqFile.GetSequenceByName(locations[0].SequenceName);
-                        string locDesch = propObject.GetLocation(seq as NationalInstruments.TestStand.Interop.API.PropertyObject);
-                        MainForm.GetTSEngine().SetLocationForNextDialog(locDesch, propertyElement, locations[0].SelStart, locations[0].SelLength);
+                        string locationString = propObject.GetLocation(seq as NationalInstruments.TestStand.Interop.API.PropertyObject);
+                        MainForm.GetTSEngine().SetLocationForNextDialog(locationString, propertyElement, locations[0].SelStart, locations[0].SelLength);
                         bool unused;
                         MainForm.GetTSEngine().DisplaySequencePropDialog("", seq, false/*displayAsError*/, false/*disableTabs*/, false /*disableCheckbox*/, out unused);
                         locations.LocationFound = true;
@@ -3051,8 +3051,8 @@ namespace SeqEdit
             {
                 try
                 {
-                    SeqEdit.SequenceCallGraph.SequenceCallGraphDocument wfDoc = mSequenceCallGraphList[i];
-                    wfDoc.Close();
+                    SeqEdit.SequenceCallGraph.SequenceCallGraphDocument callGraphDoc = mSequenceCallGraphList[i];
+                    callGraphDoc.Close();
                 }
                 catch (Exception e)
                 {

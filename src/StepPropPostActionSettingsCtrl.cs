@@ -125,8 +125,8 @@ namespace SeqEdit
 		/// </summary>
 		protected override void DelayedRefreshContents(StepSettingsPanel.RefreshReasons refreshReason)
 		{
-			bool flag = this.mCustomConditionCheckBox.CheckState == CheckState.Checked;
-			if (flag)
+			bool useCustomCondition = this.mCustomConditionCheckBox.CheckState == CheckState.Checked;
+			if (useCustomCondition)
 			{
 				this.UpdateCustomTrueGotoTargetComboBox();
 				this.UpdateCustomFalseGotoTargetComboBox();
@@ -420,16 +420,16 @@ namespace SeqEdit
 			SequenceFile sequenceFile = this.SelectedSteps.EditManager.EditContext.SequenceFile;
 			// A locked file with the hidden-contents protection mode never lists flagged
 			// sequences, even when hidden properties are shown.
-			bool flag = ((int) sequenceFile.AsPropertyObjectFile().Protection == HiddenContentsProtectionMode) && sequenceFile.AsPropertyObjectFile().Locked;
+			bool lockedWithHiddenContents = ((int) sequenceFile.AsPropertyObjectFile().Protection == HiddenContentsProtectionMode) && sequenceFile.AsPropertyObjectFile().Locked;
 			bool showHiddenProperties = MainForm.GetTSEngine().ShowHiddenProperties;
 			int numSequences = sequenceFile.NumSequences;
 			for (int i = 0; i < numSequences; i++)
 			{
 				Sequence sequence = sequenceFile.GetSequence(i);
-				// Sequences with any of these flag bits are listed only when hidden properties are
+				// Sequences with any of these lockedWithHiddenContents bits are listed only when hidden properties are
 				// shown and the file is not locked with hidden contents.
-				bool flag3 = (sequence.AsPropertyObject().GetFlags("", 0) & 0x18) != 0;
-				if (!flag3 || (showHiddenProperties && !flag))
+				bool isHidden = (sequence.AsPropertyObject().GetFlags("", 0) & 0x18) != 0;
+				if (!isHidden || (showHiddenProperties && !lockedWithHiddenContents))
 				{
 					string name = sequence.Name;
 					string resultName = MiscUtil.ConvertStringToExpression(name);
@@ -528,14 +528,14 @@ namespace SeqEdit
 			this.mCustomConditionCheckBox.RefreshControlValue();
 			// An indeterminate check state, from mixed selected steps, counts as not checked, so
 			// the pass/fail group stays visible.
-			bool flag = this.mCustomConditionCheckBox.CheckState == CheckState.Checked;
-			this.mPassGroupBox.Visible = !flag;
-			this.mFailGroupBox.Visible = !flag;
-			this.mCustomTrueGroupBox.Visible = flag;
-			this.mCustomFalseGroupBox.Visible = flag;
-			this.mCustomExpressionTextBox.Enabled = flag;
+			bool useCustomCondition = this.mCustomConditionCheckBox.CheckState == CheckState.Checked;
+			this.mPassGroupBox.Visible = !useCustomCondition;
+			this.mFailGroupBox.Visible = !useCustomCondition;
+			this.mCustomTrueGroupBox.Visible = useCustomCondition;
+			this.mCustomFalseGroupBox.Visible = useCustomCondition;
+			this.mCustomExpressionTextBox.Enabled = useCustomCondition;
 			this.mCustomExpressionTextBox.RefreshControlValue();
-			if (flag)
+			if (useCustomCondition)
 			{
 				this.mCustomTrueActionComboBox.RefreshControlValue();
 				this.mCustomFalseActionComboBox.RefreshControlValue();
@@ -547,13 +547,13 @@ namespace SeqEdit
 				// In the pass/fail branch the box is either unchecked or indeterminate. The
 				// indeterminate case disables editing, so actions are never applied to steps whose
 				// modes differ.
-				bool flag2 = this.mCustomConditionCheckBox.CheckState == CheckState.Unchecked;
-				this.mPassActionComboBox.Enabled = flag2;
-				this.mFailActionComboBox.Enabled = flag2;
-				this.mPassGotoTargetComboBox.Enabled = flag2;
-				this.mFailGotoTargetComboBox.Enabled = flag2;
-				this.mPassGotoSequenceExprTextBox.Enabled = flag2;
-				this.mFailGotoSequenceExprTextBox.Enabled = flag2;
+				bool useStandardActions = this.mCustomConditionCheckBox.CheckState == CheckState.Unchecked;
+				this.mPassActionComboBox.Enabled = useStandardActions;
+				this.mFailActionComboBox.Enabled = useStandardActions;
+				this.mPassGotoTargetComboBox.Enabled = useStandardActions;
+				this.mFailGotoTargetComboBox.Enabled = useStandardActions;
+				this.mPassGotoSequenceExprTextBox.Enabled = useStandardActions;
+				this.mFailGotoSequenceExprTextBox.Enabled = useStandardActions;
 			}
 		}
 

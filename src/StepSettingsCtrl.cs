@@ -943,11 +943,11 @@ namespace SeqEdit
                     {
                         if (steppanel.SettingsPanel != null)
                         {
-                            IHelpSupport helpsuper = steppanel.SettingsPanel as IHelpSupport;
-                            if (helpsuper != null)
+                            IHelpSupport helpSupport = steppanel.SettingsPanel as IHelpSupport;
+                            if (helpSupport != null)
                             {
-                                helpFilePath = helpsuper.HelpFilePath;
-                                helpId = helpsuper.HelpID;
+                                helpFilePath = helpSupport.HelpFilePath;
+                                helpId = helpSupport.HelpID;
                             }
                             else
                             {

@@ -186,8 +186,8 @@ namespace SeqEdit
 						SequenceContext context = (SequenceContext)SelectedSteps.EditManager.EditContext;
 						try
 						{
-							PropertyObject pot = (PropertyObject)context.AsPropertyObject().Evaluate(textExpr);
-							text = pot.GetValString("", 0);
+							PropertyObject evaluatedText = (PropertyObject)context.AsPropertyObject().Evaluate(textExpr);
+							text = evaluatedText.GetValString("", 0);
 						}
 						catch (System.Runtime.InteropServices.COMException)
 						{

@@ -348,10 +348,10 @@ namespace SeqEdit
         /// </summary>
         public static void CreateInitialDockLayout()
         {
-            TypePalettesDocument annInitialDoc = new TypePalettesDocument(true);
-            annInitialDoc.SaveDockLayoutAsCurrent();
-            annInitialDoc.Close();
-            annInitialDoc.Dispose();
+            TypePalettesDocument initialDoc = new TypePalettesDocument(true);
+            initialDoc.SaveDockLayoutAsCurrent();
+            initialDoc.Close();
+            initialDoc.Dispose();
         }
 
         public override void SaveDockLayoutAsCurrent()

@@ -95,13 +95,13 @@ namespace SeqEdit
 			}
 			else if (data.IsArrayElement)
 			{
-				bool writeProtect = false;
-				bool isIndexed = false;
-				string baseName = "";
-				data.PropertyObject.GetType("", 0, out isIndexed, out writeProtect, out baseName);
-				// A named indexed element shows its name; otherwise the index text comes from the
+				bool isArray = false;
+				bool isObject = false;
+				string typeName = "";
+				data.PropertyObject.GetType("", 0, out isObject, out isArray, out typeName);
+				// An element that is a named object shows its name; otherwise the index text comes from the
 				// parent array.
-				if (isIndexed && (data.PropertyObject.Name != ""))
+				if (isObject && (data.PropertyObject.Name != ""))
 					str = data.PropertyObject.Name;
 				else
 					str = (data.GetParentData() as VariablesViewData).PropertyObject.GetArrayIndex("", 0, data.Index);

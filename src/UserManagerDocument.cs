@@ -609,7 +609,7 @@ namespace SeqEdit
 
                 VariablesViewData firstSelectedVariablesViewData = WndPropertyPanel.GetRowData(FocusCellRow) as VariablesViewData;
                 VariablesViewData parent = firstSelectedVariablesViewData.GetParentData() as VariablesViewData;
-                DataObject vban = new DataObject();
+                DataObject dataObject = new DataObject();
                 // Rows directly under a top-level group go onto the clipboard as typed objects:
                 // users with their group names, templates without. Deeper rows, such as
                 // privileges, use the generic serialized format.
@@ -642,11 +642,11 @@ namespace SeqEdit
                             // InsertData relies on that alignment when it pastes.
                             groupMemberships.Add(groupNames);
                         }
-                        vban.SetData(new UserClipboardData(groupMemberships, propertyObjects, Engine));
+                        dataObject.SetData(new UserClipboardData(groupMemberships, propertyObjects, Engine));
                     }
                     else
                     {
-                        vban.SetData(new UserGroupClipboardData(propertyObjects, Engine));
+                        dataObject.SetData(new UserGroupClipboardData(propertyObjects, Engine));
                     }
                 }
                 else
@@ -659,9 +659,9 @@ namespace SeqEdit
                     UnicodeEncoding enc = new UnicodeEncoding();
                     byte[] serializedProperyObjectBytes = enc.GetBytes(serializedPropertyObjects);
                     MemoryStream theMemStream = new MemoryStream(serializedProperyObjectBytes);
-                    vban.SetData(serializedFormat.Name, false, theMemStream);
+                    dataObject.SetData(serializedFormat.Name, false, theMemStream);
                 }
-                return vban;
+                return dataObject;
             }
 
             public override bool AcceptsInsertions(out string objectToInsertInto)
@@ -1474,9 +1474,9 @@ namespace SeqEdit
                 PropertyObject array = PropertyObject.GetPropertyObject("", 0);
                 VariablesViewData data = this;
                 bool isArray = false;
-                bool isReference = false;
-                string attributeString = "";
-                PropertyValueTypes type = array.GetType("", 0, out isReference, out isArray, out attributeString);
+                bool isObject = false;
+                string typeName = "";
+                PropertyValueTypes type = array.GetType("", 0, out isObject, out isArray, out typeName);
                 PropertyObject propObj = null;
                 if (isArray)
                 {

@@ -716,10 +716,10 @@ namespace SeqEdit
 		public void ConvertWatchObjectToWatchExpression(PropertyObject watchObject, ref WatchExpression watch)
 		{
 			// A string holds just the expression; a container holds a serialized watch expression.
-			bool isWriteAccess;
-			bool isReadAccess;
-			string strName;
-			PropertyValueTypes type = watchObject.GetType("", 0, out isReadAccess, out isWriteAccess, out strName);
+			bool isArray;
+			bool isObject;
+			string typeName;
+			PropertyValueTypes type = watchObject.GetType("", 0, out isObject, out isArray, out typeName);
 			// A string object holds just the expression and carries no scope or format. Any other
 			// non-container type is ignored.
 			if (type != PropertyValueTypes.PropValType_Container)
@@ -1129,7 +1129,7 @@ namespace SeqEdit
 		{
 			// Text format gets one expression per line. The custom format gets the serialized
 			// watches.
-			StringBuilder dsb = new StringBuilder();
+			StringBuilder textBuilder = new StringBuilder();
 
 			// Determine the number of propertyObject elements that need to be in the propertyObject array.
 			// Do not make element for array elements (index handles those) or non-root expressions (object handles these).
@@ -1143,14 +1143,14 @@ namespace SeqEdit
 				{
 					if (!(usedForCutting && !(currentData.IsCuttable)))
 					{
-						bool readAccess = false;
-						bool writeAccess = true;
-						string name = "";
+						bool isArray = false;
+						bool isObject = true;
+						string typeName = "";
 						if (currentData.PropertyObject != null)
 						{
-							currentData.PropertyObject.GetType("", 0, out writeAccess, out readAccess, out name);
+							currentData.PropertyObject.GetType("", 0, out isObject, out isArray, out typeName);
 						}
-						if (!currentData.IsSubProperty || writeAccess)
+						if (!currentData.IsSubProperty || isObject)
 						{
 							numPropObjs++;
 						}
@@ -1169,22 +1169,22 @@ namespace SeqEdit
 				{
 					if (!(usedForCutting && !(currentData.IsCuttable)))
 					{
-						if (dsb.Length != 0)
+						if (textBuilder.Length != 0)
 						{
-							dsb.Append(Environment.NewLine);
+							textBuilder.Append(Environment.NewLine);
 						}
 						if (currentData.IsSubProperty)
 						{
-							string propavp = GetPropertyObjectPathExpression(currentData);
-							dsb.Append(propavp);
-							bool isArrayElement = false;
-							bool readAccess = false;
-							string name = "";
-							currentData.PropertyObject.GetType("", 0, out readAccess, out isArrayElement, out name);
-							if (readAccess)
+							string pathExpression = GetPropertyObjectPathExpression(currentData);
+							textBuilder.Append(pathExpression);
+							bool isArray = false;
+							bool isObject = false;
+							string typeName = "";
+							currentData.PropertyObject.GetType("", 0, out isObject, out isArray, out typeName);
+							if (isObject)
 							{
 								propObjs[seqArrayIndex] = Engine.NewPropertyObject(PropertyValueTypes.PropValType_String, false, "", 0);
-								propObjs[seqArrayIndex].SetValString("", 0, propavp);
+								propObjs[seqArrayIndex].SetValString("", 0, pathExpression);
 								seqArrayIndex++;
 							}
 						}
@@ -1192,14 +1192,14 @@ namespace SeqEdit
 						{
 							propObjs[seqArrayIndex] = ConvertWatchExpressionToWatchObject(currentData.Evaluator.WatchExpression);
 							seqArrayIndex++;
-							dsb.Append(currentData.Evaluator.WatchExpression.Expression);
+							textBuilder.Append(currentData.Evaluator.WatchExpression.Expression);
 						}
 					}
 				}
 			}
 
 			DataObject data = new DataObject();
-			data.SetData(DataFormats.Text, true, dsb.ToString());
+			data.SetData(DataFormats.Text, true, textBuilder.ToString());
 
 			// The custom format is added only when there is at least one object to serialize.
 			// Otherwise the clipboard holds text only.
@@ -1285,22 +1285,22 @@ namespace SeqEdit
 
 		public virtual DataObject CreateDataObjectForValueCopy()
 		{
-			StringBuilder dsb = new StringBuilder();
+			StringBuilder textBuilder = new StringBuilder();
 			WatchExpressionData currentData = null;
 			foreach (int rowIndex in SelectedRows)
 			{
 				currentData = WndPropertyPanel.GetRowData(rowIndex) as WatchExpressionData;
 				if (currentData.IsCopyable)
 				{
-					if (dsb.Length != 0)
+					if (textBuilder.Length != 0)
 					{
-						dsb.Append(Environment.NewLine);
+						textBuilder.Append(Environment.NewLine);
 					}
-					dsb.Append(currentData.GetValueDisplayString(true));
+					textBuilder.Append(currentData.GetValueDisplayString(true));
 				}
 			}
 			DataObject data = new DataObject();
-			data.SetData(DataFormats.Text, true, dsb.ToString());
+			data.SetData(DataFormats.Text, true, textBuilder.ToString());
 			return data;
 		}
 		#endregion
@@ -1313,10 +1313,10 @@ namespace SeqEdit
 				// Update the watch view with the context from the trace event, but only
 				// if there are any watch expressions to show, because refreshing on every trace
 				// can be a large performance hit.
-				WatchExpressions wats = Engine.GetWatchExpressions(ClientFile, (SequenceContext)null, WatchMatchBaseFlags);
+				WatchExpressions watchExpressions = Engine.GetWatchExpressions(ClientFile, (SequenceContext)null, WatchMatchBaseFlags);
 				// Refreshing on every trace is costly, so it happens only when the client file has
 				// at least one watch.
-				if (wats.Count > 0)
+				if (watchExpressions.Count > 0)
 				{
 					Enabled = true;
 					// The trace context is valid only for this refresh. It is cleared right after,
@@ -1576,7 +1576,7 @@ namespace SeqEdit
 				if (GetInputWindow(data) == InputWindowType.IWT_ExpressionEdit)
 				{
 					VariableExpressionTextInputWindowEx expressionEditWindow;
-					object iseq;
+					object userData;
 					// Without a context, the editor works against a fresh edit context instead.
 					if ((data.VariablesViewControl as WatchView).mValidContext != null)
 					{
@@ -1587,7 +1587,7 @@ namespace SeqEdit
 					else
 					{
 						expressionEditWindow = new VariableExpressionTextInputWindowEx(createStruct,
-							new TIWExpressionEditArgs(data.VariablesViewControl.Engine.NewEditContext(null, null, out iseq) as PropertyObject, true, false),
+							new TIWExpressionEditArgs(data.VariablesViewControl.Engine.NewEditContext(null, null, out userData) as PropertyObject, true, false),
 							new TIWElementArgs((short)ElementStates.Element_Locked, (short)ElementStates.Element_Locked, (short)ElementStates.Element_Visible));
 					}
 
@@ -3346,10 +3346,10 @@ namespace SeqEdit
 						PropertyValueTypes typeNeedingFormat = PropertyValueTypes.PropValType_Container;
 						if (IsArray)
 						{
-							string cluster;
-							string fullname;
-							int valType;
-							PropertyObject.GetDimensions("", 0, out cluster, out fullname, out valType, out typeNeedingFormat);
+							string lowerBounds;
+							string upperBounds;
+							int numDimensions;
+							PropertyObject.GetDimensions("", 0, out lowerBounds, out upperBounds, out numDimensions, out typeNeedingFormat);
 						}
 						if (VariablesViewNet.HasNumericFormat(PropertyValueType)
 							|| (PropertyValueType == PropertyValueTypes.PropValType_Container)
@@ -3560,14 +3560,14 @@ namespace SeqEdit
 					bool isArrayElement;
 					bool isRef;
 					int numDimensions;
-					int newnewIndex = 0;
+					int childIndex = 0;
 					foreach (WatchExpressionData child in oldData.GetCreatedChildren())
 					{
 						index = child.GetIndex();
 						if (index < newData.GetNumChildren())
 						{
-							newnewIndex = index;
-							newPropObj = ((VariablesViewData)newData).GetChildPropertyObject(ref newnewIndex, out isInsertionLine, out isArrayElement, out isRef, out numDimensions);
+							childIndex = index;
+							newPropObj = ((VariablesViewData)newData).GetChildPropertyObject(ref childIndex, out isInsertionLine, out isArrayElement, out isRef, out numDimensions);
 
 							// ditch the old one and (Cache) the evals.
 							if (parentValueChanged)
@@ -3582,7 +3582,7 @@ namespace SeqEdit
 							}
 
 							newChild = new WatchExpressionData(child, newPropObj);
-							((VariablesViewData)newData).InitializeChildData(newChild, newnewIndex, isInsertionLine, isArrayElement, isRef, numDimensions);
+							((VariablesViewData)newData).InitializeChildData(newChild, childIndex, isInsertionLine, isArrayElement, isRef, numDimensions);
 
 							Data replace = newChild;
 							((VariablesViewData)newData).ReplaceChild(index, ref replace);

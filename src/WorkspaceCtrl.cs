@@ -1140,12 +1140,12 @@ namespace SeqEdit
         /// </summary>
         void LoadProperties(UltraTreeNode myNode, WorkspaceObject myObj)
         {
-            bool sync;
-            bool editable;
-            string unused;
-            myObj.AsPropertyObject().GetType("", 0, out sync, out editable, out unused);
+            bool isObject;
+            bool isArray;
+            string typeName;
+            myObj.AsPropertyObject().GetType("", 0, out isObject, out isArray, out typeName);
 
-            if (sync == true)
+            if (isObject == true)
             {
                 int numChildren = myObj.NumContainedObjects;
                 for (int i = 0; i < numChildren; i++)
@@ -2513,10 +2513,10 @@ namespace SeqEdit
             }
 
 
-            PropertyObjectFile mPevFile = parentObj.ProjectFile;
+            PropertyObjectFile projectFile = parentObj.ProjectFile;
             int flags = 653;
             int exFlags = 4100;
-            String projectDir = Path.GetDirectoryName(mPevFile.Path);
+            String projectDir = Path.GetDirectoryName(projectFile.Path);
             bool result = MainForm.GetTSEngine().DisplayFileDialog(caption,
                          "",
                          projectDir,
@@ -2525,7 +2525,7 @@ namespace SeqEdit
                          flags,
                          "",
                          exFlags,
-                         "", mPevFile, ref missing, ref missing2);
+                         "", projectFile, ref missing, ref missing2);
 
             if (result)
             {
@@ -2841,11 +2841,11 @@ namespace SeqEdit
 
             String caption = MainForm.RString("SEQEDIT_DIALOGS", "ADD_FILES_TITLE");
 
-            PropertyObjectFile mPevFile = parentObj.ProjectFile;
+            PropertyObjectFile projectFile = parentObj.ProjectFile;
 
             int flags = 2181;
             int exFlags = 4612;
-            String path = mPevFile.Path;
+            String path = projectFile.Path;
 
             path = TSPath.SetFileName(path, "*");
 
@@ -2857,7 +2857,7 @@ namespace SeqEdit
                                              flags,
                                              "seq",
                                              exFlags,
-                                             filter, mPevFile, ref missing, ref missing2);
+                                             filter, projectFile, ref missing, ref missing2);
 
             if (result)
             {

@@ -61,15 +61,15 @@ namespace SeqEdit.RefactoringTools
 				// step. With 20 steps and 5 selected it gets 90*15/20 = 67. totalNumberOfSteps
 				// must be nonzero.
 				this.mProgressPercentageForParametersInLocals = 90 * (totalNumberOfSteps - numberOfSelectedSteps) / totalNumberOfSteps;
-				int num = 90 - this.mProgressPercentageForParametersInLocals;
+				int remainingPercentage = 90 - this.mProgressPercentageForParametersInLocals;
 				// The rest of the 90 is split between parameters and locals by how many of each
 				// exist. With 23 left, 3 parameters and 7 locals, parameters get 23*3/10 = 6 and
 				// locals 17. With no locals and no parameters, both shares are 0.
-				this.mProgressPercentageForParameters = (noOfLocals + noOfParameters) == 0 ? 0 : num * noOfParameters / (noOfLocals + noOfParameters);
+				this.mProgressPercentageForParameters = (noOfLocals + noOfParameters) == 0 ? 0 : remainingPercentage * noOfParameters / (noOfLocals + noOfParameters);
 				// Locals take the remainder so that the three shares always add up to exactly 90,
 				// whatever integer division drops. With the fixed 10 for creation, a finished run
 				// reports 100.
-				this.mProgressPercentageForLocals = num - this.mProgressPercentageForParameters;
+				this.mProgressPercentageForLocals = remainingPercentage - this.mProgressPercentageForParameters;
 				this.InitResourceStrings();
 			}
 
@@ -91,31 +91,31 @@ namespace SeqEdit.RefactoringTools
 				if (this.mBackgroundWorker != null)
 				{
 					string userState = "";
-					int num = 0;
+					int phasePercentage = 0;
 					if (status == ProgressStatus.CreateSequenceandSteps)
 					{
 						userState = this.mCreateNewSequenceAndSteps;
 						// Same value as ProgressPercentageForCreateSequenceAndSteps.
-						num = 10;
+						phasePercentage = 10;
 					}
 					else if (status == ProgressStatus.IdentifyReferencedLocals)
 					{
 						userState = this.mIdentifyLocalsStatus;
-						num = this.mProgressPercentageForLocals;
+						phasePercentage = this.mProgressPercentageForLocals;
 					}
 					else if (status == ProgressStatus.IdentifyReferencedParameters)
 					{
 						userState = this.mIdentifyParametersStatus;
-						num = this.mProgressPercentageForParameters;
+						phasePercentage = this.mProgressPercentageForParameters;
 					}
 					else if (status == ProgressStatus.IdentifyParametersInLocals)
 					{
 						userState = this.mIdentifyParametersInLocalsStatus;
-						num = this.mProgressPercentageForParametersInLocals;
+						phasePercentage = this.mProgressPercentageForParametersInLocals;
 					}
 					if (progressMode == ProgressMode.UpdateProgress)
 					{
-						this.mProgressPercentage += num;
+						this.mProgressPercentage += phasePercentage;
 					}
 					this.mBackgroundWorker.ReportProgress(this.mProgressPercentage, userState);
 				}
@@ -202,8 +202,8 @@ namespace SeqEdit.RefactoringTools
 			int count = this.mSequenceFileViewMgr.SelectedSteps.Count;
 			// Only Setup, Main and Cleanup steps are counted, which matches the groups searched by
 			// VariableReferencedByUnselectedSteps.
-			int num = this.mSequenceFileViewMgr.Sequence.GetNumSteps(StepGroups.StepGroup_Setup) + this.mSequenceFileViewMgr.Sequence.GetNumSteps(StepGroups.StepGroup_Main) + this.mSequenceFileViewMgr.Sequence.GetNumSteps(StepGroups.StepGroup_Cleanup);
-			this.mProgress = new Progress(engine, count, num, this.mSequenceFileViewMgr.Sequence.Locals.GetNumSubProperties(""), this.mSequenceFileViewMgr.Sequence.Parameters.GetNumSubProperties(""));
+			int numSteps = this.mSequenceFileViewMgr.Sequence.GetNumSteps(StepGroups.StepGroup_Setup) + this.mSequenceFileViewMgr.Sequence.GetNumSteps(StepGroups.StepGroup_Main) + this.mSequenceFileViewMgr.Sequence.GetNumSteps(StepGroups.StepGroup_Cleanup);
+			this.mProgress = new Progress(engine, count, numSteps, this.mSequenceFileViewMgr.Sequence.Locals.GetNumSubProperties(""), this.mSequenceFileViewMgr.Sequence.Parameters.GetNumSubProperties(""));
 			this.mSelectedStepsLocationList = new List<string>();
 			// Selected step locations are recorded now, relative to the sequence, so that later
 			// passes can tell selected steps from unselected ones by location string.
@@ -437,16 +437,16 @@ namespace SeqEdit.RefactoringTools
 
 		protected bool VariableReferencedByUnselectedSteps(SmartRename smartRename, PropertyObject variable)
 		{
-			bool flag = this.VariableReferencedByUnselectedSteps(smartRename, variable, StepGroups.StepGroup_Main);
-			if (!flag)
+			bool referenced = this.VariableReferencedByUnselectedSteps(smartRename, variable, StepGroups.StepGroup_Main);
+			if (!referenced)
 			{
-				flag = this.VariableReferencedByUnselectedSteps(smartRename, variable, StepGroups.StepGroup_Setup);
+				referenced = this.VariableReferencedByUnselectedSteps(smartRename, variable, StepGroups.StepGroup_Setup);
 			}
-			if (!flag)
+			if (!referenced)
 			{
-				flag = this.VariableReferencedByUnselectedSteps(smartRename, variable, StepGroups.StepGroup_Cleanup);
+				referenced = this.VariableReferencedByUnselectedSteps(smartRename, variable, StepGroups.StepGroup_Cleanup);
 			}
-			return flag;
+			return referenced;
 		}
 
 		/// <summary>
@@ -606,21 +606,21 @@ namespace SeqEdit.RefactoringTools
 		{
 			bool result = false;
 			int flags = localObject.GetFlags("", 0);
-			bool flag = (flags & 1) != 0;
-			bool flag2 = (flags & 4194304) != 0;
-			bool flag3 = localObject.IsAliasObject("", 0) && (flags & 131072) != 0;
-			if (!flag && !flag2 && !flag3)
+			bool notEditable = (flags & 1) != 0;
+			bool notDeletable = (flags & 4194304) != 0;
+			bool sharedAlias = localObject.IsAliasObject("", 0) && (flags & 131072) != 0;
+			if (!notEditable && !notDeletable && !sharedAlias)
 			{
 				result = true;
 			}
 			else
 			{
 				string msg = "";
-				if (flag)
+				if (notEditable)
 				{
 					msg = MiscUtil.RStringFormat(this.mEngine, "PropDescr_PropFlags", "PropFlags_NotEditable");
 				}
-				else if (flag2)
+				else if (notDeletable)
 				{
 					msg = MiscUtil.RStringFormat(this.mEngine, "PropDescr_PropFlags", "PropFlags_NotDeletable");
 				}

@@ -280,9 +280,9 @@ namespace SeqEdit.SequenceCallGraph
                                         if (propObj != null)
                                         {
                                             bool isArray;
-                                            bool isCollection;
+                                            bool isObject;
                                             string overloadedTypeName;
-                                            NationalInstruments.TestStand.Interop.API.PropertyValueTypes valueType = propObj.GetType("", 0, out isCollection, out isArray, out overloadedTypeName);
+                                            NationalInstruments.TestStand.Interop.API.PropertyValueTypes valueType = propObj.GetType("", 0, out isObject, out isArray, out overloadedTypeName);
                                             if (!isArray && valueType == NationalInstruments.TestStand.Interop.API.PropertyValueTypes.PropValType_String)
                                             {
                                                 clientSequenceParameter = propObj.GetValString("", 0);

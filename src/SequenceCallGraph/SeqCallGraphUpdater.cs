@@ -892,9 +892,9 @@ namespace SeqEdit.SequenceCallGraph {
                     } else {
                         // Resolve the filePathExpression
                         if (seqInfo.SequenceContext == null) {
-                            object exiStatement;
+                            object userData;
                             seqInfo.SequenceContext = MainForm.GetTSEngine().NewEditContext(step.AsPropertyObject(),
-                                null, out exiStatement);
+                                null, out userData);
                             seqInfo.SequenceContext.ProcessModelClient = sequenceFile;
                         }
                         PropertyObject propObj = seqInfo.SequenceContext.AsPropertyObject();

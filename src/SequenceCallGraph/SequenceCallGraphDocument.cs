@@ -995,12 +995,12 @@ namespace SeqEdit.SequenceCallGraph
 				//Apply move editing changes to all current graphs
 				foreach (Form f in MainForm.GetMainForm().MdiChildren)
 				{
-					SequenceCallGraphDocument ganttDoc = f as SequenceCallGraphDocument;
-					if (ganttDoc != null)
+					SequenceCallGraphDocument callGraphDoc = f as SequenceCallGraphDocument;
+					if (callGraphDoc != null)
 					{
                         // The updater of each document is reached directly, since the setting is
                         // static and no single instance owns it.
-                        ganttDoc.mSeqCallGraphUpdater.AllowNodeMoving(sAllowEditing);
+                        callGraphDoc.mSeqCallGraphUpdater.AllowNodeMoving(sAllowEditing);
 					}
 				}
 			}
