@@ -23,7 +23,6 @@ using Infragistics.Win.UltraWinDock;
 
 using DragonNet;
 using DragonNet.WndPropertyPanel;
-using Utility = NationalInstruments.TestStand.TSUtils.MiscUtil;
 
 namespace SeqEdit
 {
@@ -858,21 +857,21 @@ namespace SeqEdit
 		{
 			// Matching is done on the localized menu text, so these resource strings must stay
 			// equal to the menu items.
-			if (menuText == Utility.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_REAL"))
+			if (menuText == MiscUtil.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_REAL"))
 				return "%f";
-			if (menuText == Utility.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_INTEGER"))
+			if (menuText == MiscUtil.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_INTEGER"))
 				return "%i";
-			if (menuText == Utility.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_UNSIGNED_INTEGER"))
+			if (menuText == MiscUtil.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_UNSIGNED_INTEGER"))
 				return "%u";
-			if (menuText == Utility.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_HEX"))
+			if (menuText == MiscUtil.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_HEX"))
 				return "%#x";
-			if (menuText == Utility.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_OCTAL"))
+			if (menuText == MiscUtil.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_OCTAL"))
 				return "%#o";
-			if (menuText == Utility.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_BINARY"))
+			if (menuText == MiscUtil.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_BINARY"))
 				return "%#b";
-			if (menuText == Utility.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_DEFAULT"))
+			if (menuText == MiscUtil.RString(Engine, "NUMERIC_FORMAT_DLG", "TYPE_DEFAULT"))
 				return "";
-			if (menuText == Utility.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_FORMAT_CUSTOM"))
+			if (menuText == MiscUtil.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_FORMAT_CUSTOM"))
 				return CustomNumericFormat;
 
 			// Text that matches no item is returned as InvalidNumericFormat and still gets
@@ -1007,10 +1006,10 @@ namespace SeqEdit
 			base.BuildContextMenu(contextMenu, false);
 			WatchExpressionData data = WndPropertyPanel.FirstSelectedItem as WatchExpressionData;
 			contextMenu.MenuItems.Add(new MenuItem("-"));
-			contextMenu.MenuItems.Add(new MenuItem(Utility.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_MODIFY_VALUE"), DoModfiyValue)
+			contextMenu.MenuItems.Add(new MenuItem(MiscUtil.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_MODIFY_VALUE"), DoModfiyValue)
 				{ Enabled = data != null && !data.IsInsertionLine && data.PropertyObject != null });
-			contextMenu.MenuItems.Add(new MenuItem(Utility.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_DELETE_ALL"), DeleteAll) { Enabled = CanDeleteAll() });
-			contextMenu.MenuItems.Add(new MenuItem(Utility.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_SHOW_ALL_WATCHES"), DoShowAllWatches) { Checked = mShowAllWatches });
+			contextMenu.MenuItems.Add(new MenuItem(MiscUtil.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_DELETE_ALL"), DeleteAll) { Enabled = CanDeleteAll() });
+			contextMenu.MenuItems.Add(new MenuItem(MiscUtil.RString(Engine, "WATCH_VIEW_CONTROL", "MENU_ITEM_SHOW_ALL_WATCHES"), DoShowAllWatches) { Checked = mShowAllWatches });
 		}
 
 		public void DeleteAll(object sender, EventArgs e)
@@ -1613,12 +1612,12 @@ namespace SeqEdit
 				if (args.ControlID == ElementId.Id_TtxExpressionButton)
 				{
 					args.ValueContext = ValueContext.ValCntxt_EditHeaderString;
-					return Utility.RString(data.VariablesViewControl.Engine, "VARIABLES_VIEW_CONTROL", "BROWSE_EXPRESSION");
+					return MiscUtil.RString(data.VariablesViewControl.Engine, "VARIABLES_VIEW_CONTROL", "BROWSE_EXPRESSION");
 				}
 				else if (args.ControlID == ElementId.Id_TxtEvaluateButton)
 				{
 					args.ValueContext = ValueContext.ValCntxt_EditHeaderString;
-					return Utility.RString(data.VariablesViewControl.Engine, "VARIABLES_VIEW_CONTROL", "EVALUATE_EXPRESSION");
+					return MiscUtil.RString(data.VariablesViewControl.Engine, "VARIABLES_VIEW_CONTROL", "EVALUATE_EXPRESSION");
 				}
 				if (!data.IsInsertionLine)
 				{
@@ -1846,7 +1845,7 @@ namespace SeqEdit
 				if (args.ControlID == ElementId.Id_TtxExpressionButton)
 				{
 					args.ValueContext = ValueContext.ValCntxt_EditHeaderString;
-					return Utility.RString(data.VariablesViewControl.Engine, "VARIABLES_VIEW_CONTROL", "RELEASE_OBJECT");
+					return MiscUtil.RString(data.VariablesViewControl.Engine, "VARIABLES_VIEW_CONTROL", "RELEASE_OBJECT");
 				}
 
 				WatchExpressionData watchData = data as WatchExpressionData;
@@ -2404,7 +2403,7 @@ namespace SeqEdit
 				}
 				catch (System.Runtime.InteropServices.COMException e)
 				{
-					Utility.DisplayException(VariablesViewControl.Engine, e);
+					MiscUtil.DisplayException(VariablesViewControl.Engine, e);
 				}
 				return null;
 			}
@@ -3479,7 +3478,7 @@ namespace SeqEdit
 					bool valueChanged = mWatchExpressionData.ValueChanged;
 					// A named-type value always takes the full rebuild path below, even when the
 					// compare reports no change.
-					bool containerChange = Utility.GetPropertyObjectType(mValue) == PropertyValueTypes.PropValType_NamedType;
+					bool containerChange = MiscUtil.GetPropertyObjectType(mValue) == PropertyValueTypes.PropValType_NamedType;
 					bool containerChanged = mWatchExpressionData.UpdateValueChanged(true, checkCurrentValueAgainstOldValue, mValue,
 						mWatchExpressionData.CurrentValueObject, mWatchExpressionData.PreviousValueObject);
 					

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Infragistics.Win.UltraWinDock;
 using Infragistics.Win.UltraWinStatusBar;
 
-using Hashtable = System.Collections.Specialized.HybridDictionary;
 using NationalInstruments.TestStand.TSUtils;
 
 using NationalInstruments.TestStand.Interop.AdapterAPI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Collections;
 using Infragistics.Win;
-using OutlookBarRes = Infragistics.Win.UltraWinExplorerBar;
 
 namespace SeqEdit.SequenceCallGraph
 {

@@ -7,7 +7,6 @@ using System.Xml;
 using System.Diagnostics;
 using System.Collections;
 using Infragistics.Win;
-using OutlookBarRes = Infragistics.Win.UltraWinExplorerBar;
 using NationalInstruments.TestStand.Interop.AdapterAPI;
 using NationalInstruments.TestStand.Interop.UI;
 using NationalInstruments.TestStand.TSUtils;
