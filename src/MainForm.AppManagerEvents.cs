@@ -253,14 +253,14 @@ namespace SeqEdit
             {
                 // Logout must first get every modified file saved or closed; cancelling the prompt
                 // cancels the command so the user stays logged in.
-                case (CommandKinds)26:
+                case CommandKinds.CommandKind_Logout:
                     if (!this.PromptToSaveModifiedFilesAndCloseAll(PromptToSaveModifiedFilesDlg.Reason.ForLogout))
                     {
                         e.cancel = true;
                     }
                     break;
 
-                case (CommandKinds)216:
+                case CommandKinds.CommandKind_Edit_EditCode:
                     SequenceFileDocument seqFileDoc = this.ActiveMdiChild as SequenceFileDocument;
                     if (seqFileDoc != null && seqFileDoc.CurrentStepHasSequenceModule)
                     {
@@ -276,29 +276,29 @@ namespace SeqEdit
                     this.mCommandPaintDisabler = new DisablePainting();
                     break;
 
-                case (CommandKinds)207:
+                case CommandKinds.InsertStepItem:
                     // The flag stays set only between the pre and post events of this command, so
                     // NotifyOfInsertStep can tell an insert from other edits.
                     this.mIsPerformingInsertStep = true;
                     break;
 
-                case (CommandKinds)200:
-                case (CommandKinds)201:
+                case CommandKinds.CommandKind_Edit_Undo:
+                case CommandKinds.CommandKind_Edit_Redo:
                     // Set before undo or redo runs and cleared in the post handler; ReportError
                     // also clears it so a failed command does not leave it stuck on.
                     MiscUtil.IsPerformingUndoOrRedo = true;
                     break;
 
-                case (CommandKinds)46:
-                case (CommandKinds)48:
+                case CommandKinds.CommandKind_RunSequence:
+                case CommandKinds.CommandKind_Restart:
                     // Cancelling here blocks the run when the user cancels the save prompt, a save
                     // fails or analysis says to stop.
                     e.cancel = !this.PerformChecksBeforeRunning();
                     break;
 
-                case (CommandKinds)40:
-                case (CommandKinds)44:
-                case (CommandKinds)45:
+                case CommandKinds.CommandKind_RunCurrentSequence:
+                case CommandKinds.CommandKind_RunSelectedSteps:
+                case CommandKinds.CommandKind_LoopOnSelectedSteps:
                     // Output messages are cleared only when the run really goes ahead, so a
                     // cancelled run keeps the previous output.
                     e.cancel = !this.PerformChecksBeforeRunning();
@@ -308,8 +308,8 @@ namespace SeqEdit
                     }
                     break;
 
-                case (CommandKinds)42:
-                case (CommandKinds)43:
+                case CommandKinds.CommandKind_RunEntryPointOnSelectedSteps:
+                case CommandKinds.CommandKind_LoopEntryPointOnSelectedSteps:
                     // These entry points run the save and analyze checks only when their sequence
                     // asks for it.
                     if (e.command.EntryPoint.Sequence.EntryPointCheckToSaveTitledSeqFiles)
@@ -318,14 +318,14 @@ namespace SeqEdit
                     }
                     break;
 
-                case (CommandKinds)41:
+                case CommandKinds.CommandKind_RunEntryPoint:
                     if (e.command.EntryPoint.Sequence.EntryPointCheckToSaveTitledSeqFiles)
                     {
                         e.cancel = !this.PerformChecksBeforeRunning();
                     }
                     // Output is cleared only for one sequence type and only if the run was not
                     // cancelled above.
-                    if (!e.cancel && e.command.EntryPoint.Sequence.Type == (SequenceTypes)3)
+                    if (!e.cancel && e.command.EntryPoint.Sequence.Type == SequenceTypes.SeqType_CfgEntryPoint)
                     {
                         this.DeleteExecutionOutputMessages();
                     }
@@ -337,23 +337,23 @@ namespace SeqEdit
         {
             switch (e.command.Kind)
             {
-                case (CommandKinds)92:
+                case CommandKinds.CommandKind_ConfigureSearchDirectories:
                     PathControl.UpdateOnSearchDirectoriesChange();
                     break;
 
-                case (CommandKinds)80:
+                case CommandKinds.CommandKind_ToggleBreakpoint:
                     if (this.ActiveDocument is ExecutionDocument)
                     {
                         this.RefreshWatchView(RefreshWatchKind.FullRebuild);
                     }
                     break;
 
-                case (CommandKinds)90:
+                case CommandKinds.CommandKind_ConfigureAdapters:
                     this.RefreshViews(DocTypes.SeqFileDoc, null, RefreshInfoFlags.RefreshInfoFlags_FullRefresh);
                     this.stepInsertPaneCtrl.mStepInsertCtrl.RefreshAdapterToolbar();
                     break;
 
-                case (CommandKinds)91:
+                case CommandKinds.CommandKind_ConfigureStationOptions:
                     this.RefreshAllViews(null, RefreshInfoFlags.RefreshInfoFlags_FullRefresh);
                     this.stepInsertPaneCtrl.UpdateDimState();
                     this.stepInsertPaneCtrl.ClearCachedStepTypeTreeNodesAndUpdate();
@@ -366,16 +366,16 @@ namespace SeqEdit
                     this.mCommandPaintDisabler = null;
                     break;
 
-                case (CommandKinds)207:
+                case CommandKinds.InsertStepItem:
                     this.mIsPerformingInsertStep = false;
                     break;
 
-                case (CommandKinds)200:
-                case (CommandKinds)201:
+                case CommandKinds.CommandKind_Edit_Undo:
+                case CommandKinds.CommandKind_Edit_Redo:
                     MiscUtil.IsPerformingUndoOrRedo = false;
                     break;
 
-                case (CommandKinds)70:
+                case CommandKinds.CommandKind_SetNextStep:
                     ExecutionDocument executionDoc = this.FindExecutionForm(e.command.ExecutionViewMgr.Execution);
                     if (executionDoc != null)
                     {
@@ -383,7 +383,7 @@ namespace SeqEdit
                     }
                     break;
 
-                case (CommandKinds)28:
+                case CommandKinds.CommandKind_UnloadAllModules:
                     this.mAnalyzerSupport.UnloadAllAnalyzerModules();
                     IOConfigurationManager.GetInstance(GetTSEngine()).CallCleanupForPlugins();
                     this.StepSettingsControl.RefreshContents();

@@ -251,7 +251,7 @@ namespace SeqEdit
             DoGCNow(false);
             try
             {
-                sFile = GetTSEngine().GetSequenceFileEx(seqFilePath, flags, (TypeConflictHandlerTypes)3);
+                sFile = GetTSEngine().GetSequenceFileEx(seqFilePath, flags, TypeConflictHandlerTypes.TypeConflictHandler_Replace);
 
             }
             catch (COMException ex)

@@ -113,7 +113,7 @@ namespace SeqEdit
 						// view is refreshed before the file is written.
 						RefreshAllViews(null, RefreshInfoFlags.None);
 					}
-					cfg.WriteFile((WriteFileFormat)1);
+					cfg.WriteFile(WriteFileFormat.WriteFileFormat_Ini);
 					anythingWritten = true;
 				}
 				catch (COMException ex)

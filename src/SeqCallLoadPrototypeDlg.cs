@@ -209,7 +209,7 @@ namespace SeqEdit
 				mSequenceFile = mEngine.GetSequenceFileEx(
 					mFilePathnameControl.AbsolutePath, 
 					18, 
-					(TypeConflictHandlerTypes)4);
+					TypeConflictHandlerTypes.TypeConflictHandlerTypes_Skip);
 
 				LoadSequences(mSequenceFile);
 			}

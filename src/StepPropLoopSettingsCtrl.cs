@@ -736,9 +736,9 @@ namespace SeqEdit
             bool hasSimpleInitExpr =
                 loopInitExpr.NumTokens == 5
                 && loopInitExpr.IsTokenIdentifier(0, "RunState")
-                && loopInitExpr.IsTokenCode(1, (TokenCode)40)
+                && loopInitExpr.IsTokenCode(1, TokenCode.TokenDot)
                 && loopInitExpr.IsTokenIdentifier(2, "LoopIndex")
-                && loopInitExpr.IsTokenCode(3, (TokenCode)27)
+                && loopInitExpr.IsTokenCode(3, TokenCode.TokenCode_Assignment)
                 && loopInitExpr.IsTokenNumber(4)
                 && loopInitExpr.GetNumberConstant(4) == 0.0;
             if (hasSimpleInitExpr)
@@ -746,9 +746,9 @@ namespace SeqEdit
                 bool hasSimpleIncExpr =
                     loopIncExpr.NumTokens == 5
                     && loopIncExpr.IsTokenIdentifier(0, "RunState")
-                    && loopIncExpr.IsTokenCode(1, (TokenCode)40)
+                    && loopIncExpr.IsTokenCode(1, TokenCode.TokenDot)
                     && loopIncExpr.IsTokenIdentifier(2, "LoopIndex")
-                    && loopIncExpr.IsTokenCode(3, (TokenCode)28)
+                    && loopIncExpr.IsTokenCode(3, TokenCode.TokenCode_PlusAssignment)
                     && loopIncExpr.IsTokenNumber(4)
                     && loopIncExpr.GetNumberConstant(4) == 1;
                 return (hasSimpleIncExpr && hasSimpleInitExpr);

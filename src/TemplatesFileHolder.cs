@@ -109,7 +109,7 @@ namespace SeqEdit
                         {
                             // The type-conflict handler value is passed as a raw cast because no
                             // named member of TypeConflictHandlerTypes is used here.
-                            FileObject.ReadFile((TypeConflictHandlerTypes)3);
+                            FileObject.ReadFile(TypeConflictHandlerTypes.TypeConflictHandler_Replace);
                             // Bumping the change count marks the reloaded contents as a new
                             // revision for anything comparing change counts.
                             FileObject.IncChangeCount();

@@ -258,7 +258,7 @@ namespace SeqEdit.SequenceCallGraph
 
 				mSequenceFile				= mEngine.GetSequenceFileEx(mPathControl.AbsolutePath,
 					18,
-					(TypeConflictHandlerTypes)4);
+					TypeConflictHandlerTypes.TypeConflictHandlerTypes_Skip);
 
 				LoadSequences(mSequenceFile);
 			}
