@@ -94,7 +94,7 @@ namespace SeqEdit
         /// <summary>
         /// This error code is used only to look up the caption for the invalid-pattern message box.
         /// </summary>
-        private const TSError InvalidRegularExpressionError = (TSError) (-17342);
+        private const TSError InvalidRegularExpressionError = TSError.TS_Err_InvalidRegularExpression;
  
         private Button mOkBtn;
         private Button mCancelBtn;
@@ -146,18 +146,18 @@ namespace SeqEdit
                 this.mDoc = doc;
             }
             this.mLimitSearchToCombobox.ImageList = TSImages.ImageList;
-            this.mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(this.mMatchCaseCheckbox, 1));
-            this.mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(this.mMatchWholeWordCheckbox, 2));
-            this.mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(this.mRegExprCheckbox, 4));
-            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mValuesCheckbox, 1));
-            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mStringCheckbox, 2));
-            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mNumberCheckbox, 4));
-            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mBooleanCheckbox, 8));
-            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mNamesCheckbox, 0x10));
-            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mTypeNamesCheckbox, 0x800000));
-            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mCommentsCheckbox, 0x20));
-            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mAttributesCheckbox, 0x400000));
-            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mLimitSearchToCheckbox, 0x200000));
+            this.mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(this.mMatchCaseCheckbox, ConfigFile.Find_SearchFor_MatchCase));
+            this.mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(this.mMatchWholeWordCheckbox, ConfigFile.Find_SearchFor_WholeWordOnly));
+            this.mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(this.mRegExprCheckbox, ConfigFile.Find_SearchFor_RegExpression));
+            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mValuesCheckbox, ConfigFile.Find_Filter_Values));
+            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mStringCheckbox, ConfigFile.Find_Filter_StringVals));
+            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mNumberCheckbox, ConfigFile.Find_Filter_NumberVals));
+            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mBooleanCheckbox, ConfigFile.Find_Filter_BoolVals));
+            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mNamesCheckbox, ConfigFile.Find_Filter_Names));
+            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mTypeNamesCheckbox, ConfigFile.Find_Filter_TypeNames));
+            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mCommentsCheckbox, ConfigFile.Find_Filter_Comments));
+            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mAttributesCheckbox, ConfigFile.Find_Filter_Attributes));
+            this.mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(this.mLimitSearchToCheckbox, ConfigFile.Find_Filter_SpecificViewOnly));
             this.Text = MainForm.RString("FIND_DIALOG", "FIND_TITLE");
             // The title gets the file's display name if there is one, otherwise the document text
             // if it is not empty. A null doc keeps the bare title.

@@ -209,42 +209,42 @@ namespace SeqEdit {
 			//    To make it easier to save/recall config file settings, this table maps avaliable search+filter options 
 			//    to config file settings and appropreate controls.
 			//
-			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mMatchCaseCheckbox,						1u));
-			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mMatchWholeWordCheckbox,				2u));
-			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mRegExprCheckbox,						4u));
-			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mOpenedFileRadioBtn,					8u));
-			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mAllSeqFileUnderDirRadioBtn,			32u));
-			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mSpecificSeqFilesRadioBtn,				64u));
-			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mAllOpenSeqFilesRadioBtn,				16u));
-			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mAllSeqFilesInWorkspaceRadioBtn,		128u));
-			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mRecursiveSearchCheckbox,				512u));
+			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mMatchCaseCheckbox,						ConfigFile.Find_SearchFor_MatchCase));
+			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mMatchWholeWordCheckbox,				ConfigFile.Find_SearchFor_WholeWordOnly));
+			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mRegExprCheckbox,						ConfigFile.Find_SearchFor_RegExpression));
+			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mOpenedFileRadioBtn,					ConfigFile.Find_SearchFor_SelectedFile));
+			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mAllSeqFileUnderDirRadioBtn,			ConfigFile.Find_SearchFor_AllFilesUnderDirectory));
+			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mSpecificSeqFilesRadioBtn,				ConfigFile.Find_SearchFor_FilesOnDisk));
+			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mAllOpenSeqFilesRadioBtn,				ConfigFile.Find_SearchFor_AllOpenFiles));
+			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mAllSeqFilesInWorkspaceRadioBtn,		ConfigFile.Find_SearchFor_AllFilesInWorkspace));
+			mCheckBoxSearchForOptionsMap.Add(new CheckBoxOptionMapEntry(mRecursiveSearchCheckbox,				ConfigFile.Find_SearchFor_Subsequences));
 
 			// Filter Options Map
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mValuesCheckbox,							1u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mStringCheckbox,							2u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mNumberCheckbox,							4u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mBooleanCheckbox,							8u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mNamesCheckbox,							16u));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mValuesCheckbox,							ConfigFile.Find_Filter_Values));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mStringCheckbox,							ConfigFile.Find_Filter_StringVals));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mNumberCheckbox,							ConfigFile.Find_Filter_NumberVals));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mBooleanCheckbox,							ConfigFile.Find_Filter_BoolVals));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mNamesCheckbox,							ConfigFile.Find_Filter_Names));
 			// Type names and attributes use high bits (8388608, 4194304) because they came after
 			// the lower bits were already taken. Any new option needs a bit that is still free.
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mTypeNamesCheckbox,						8388608u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mCommentsCheckbox,							32u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mAttributesCheckbox,						4194304u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mVariablesCheckbox,						64u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mLocalsCheckbox,							128u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mParametersCheckbox,						256u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mFileGlobalsCheckbox,						512u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mStepsCheckbox,							1024u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mCustomStepPropsCheckbox,					2048u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mModuleStepPropsCheckbox,					8192u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mBuiltinStepPropsCheckbox,					4096u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mTypeDefsCheckbox,							16384u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mStepTypesCheckbox,						32768u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mCustomTypesCheckbox,						65536u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mStandardTypesCheckbox,					131072u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mBuiltinSeqAndSeqFilePropertiesCheckbox,	1048576u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mFilterByNameCheckbox,						262144u));
-			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mFilterByTypeCheckbox,						524288u));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mTypeNamesCheckbox,						ConfigFile.Find_Filter_TypeNames));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mCommentsCheckbox,							ConfigFile.Find_Filter_Comments));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mAttributesCheckbox,						ConfigFile.Find_Filter_Attributes));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mVariablesCheckbox,						ConfigFile.Find_Filter_Variables));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mLocalsCheckbox,							ConfigFile.Find_Filter_Locals));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mParametersCheckbox,						ConfigFile.Find_Filter_Parameters));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mFileGlobalsCheckbox,						ConfigFile.Find_Filter_SFGlobals));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mStepsCheckbox,							ConfigFile.Find_Filter_StepsAndStepProps));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mCustomStepPropsCheckbox,					ConfigFile.Find_Filter_StepCustomProps));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mModuleStepPropsCheckbox,					ConfigFile.Find_Filter_StepModuleProps));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mBuiltinStepPropsCheckbox,					ConfigFile.Find_Filter_StepBuiltinProps));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mTypeDefsCheckbox,							ConfigFile.Find_Filter_TypeDefs));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mStepTypesCheckbox,						ConfigFile.Find_Filter_StepTypes));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mCustomTypesCheckbox,						ConfigFile.Find_Filter_CustomDataTypes));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mStandardTypesCheckbox,					ConfigFile.Find_Filter_StandardDataTypes));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mBuiltinSeqAndSeqFilePropertiesCheckbox,	ConfigFile.Find_Filter_BuiltinSeqAndSeqFileProps));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mFilterByNameCheckbox,						ConfigFile.Find_Filter_LimitSearchToProps));
+			mCheckBoxFilterOptionsMap.Add(new CheckBoxOptionMapEntry(mFilterByTypeCheckbox,						ConfigFile.Find_Filter_LimitSearchToTypes));
 
 			this.Text								= MainForm.RString("FIND_DIALOG", "FIND_IN_FILES_TITLE");
 			mSearchForTab.Tab.Text					= MainForm.RString("FIND_DIALOG", "SEARCH_FOR_TAB");
@@ -1273,7 +1273,7 @@ namespace SeqEdit {
 				String msgBoxTitle;
 				// The message box title comes from the engine's error text for this code; the
 				// validator's message is the body.
-				MainForm.GetTSEngine().GetErrorString(unchecked((NationalInstruments.TestStand.Interop.API.TSError) (-17342)), out msgBoxTitle);
+				MainForm.GetTSEngine().GetErrorString(NationalInstruments.TestStand.Interop.API.TSError.TS_Err_InvalidRegularExpression, out msgBoxTitle);
 				System.Windows.Forms.MessageBox.Show(this, errStr, msgBoxTitle);
 				mTabCtrl.SelectedTab = mSearchForTab.Tab;
 				mFindStringCombo.Select();

@@ -41,12 +41,13 @@ namespace SeqEdit
             static int sUpdatingCount = 0;
             // Set by the constructor that pauses one control, which is redrawn on its own, apart from the count.
             Control mControl;
+            const int WM_SETREDRAW = 0xB;
 
             public DisablePainting(Control control)
             {
                 mControl = control;
                 if (control.IsHandleCreated)
-                    Win32Interop.WindowsFunction.SendMessage(new HandleRef(control, control.Handle), 0xB, IntPtr.Zero, IntPtr.Zero);
+                    Win32Interop.WindowsFunction.SendMessage(new HandleRef(control, control.Handle), WM_SETREDRAW, IntPtr.Zero, IntPtr.Zero);
             }
 
             public DisablePainting()
@@ -57,11 +58,8 @@ namespace SeqEdit
                 if (sUpdatingCount == 0 && sMainForm.mMdiClient.IsHandleCreated)
                 {
                     HandleRef hWndClient = new HandleRef(sMainForm.mMdiClient, sMainForm.mMdiClient.Handle);
-                    IntPtr wParam = IntPtr.Zero;
-                    IntPtr lParam = IntPtr.Zero;
-                    const int WM_SETREDRAW = 0xB;
                     // WM_SETREDRAW with wParam zero turns redrawing off for the client window.
-                    Win32Interop.WindowsFunction.SendMessage(hWndClient, WM_SETREDRAW, wParam, lParam);
+                    Win32Interop.WindowsFunction.SendMessage(hWndClient, WM_SETREDRAW, IntPtr.Zero, IntPtr.Zero);
                 }
                 sUpdatingCount++;
             }
@@ -71,7 +69,7 @@ namespace SeqEdit
                 if (mControl != null)
                 {
                     if (mControl.IsHandleCreated)
-                        Win32Interop.WindowsFunction.SendMessage(new HandleRef(mControl, mControl.Handle), 0xB, new IntPtr(-1), IntPtr.Zero);
+                        Win32Interop.WindowsFunction.SendMessage(new HandleRef(mControl, mControl.Handle), WM_SETREDRAW, new IntPtr(-1), IntPtr.Zero);
                     mControl.Invalidate(true);
                     return;
                 }
@@ -80,10 +78,7 @@ namespace SeqEdit
                 {
                     HandleRef hWndClient = new HandleRef(sMainForm.mMdiClient, sMainForm.mMdiClient.Handle);
                     // Any nonzero wParam turns redrawing back on.
-                    IntPtr wParam = new IntPtr(-1);
-                    IntPtr lParam = IntPtr.Zero;
-                    const int WM_SETREDRAW = 0xB;
-                    Win32Interop.WindowsFunction.SendMessage(hWndClient, WM_SETREDRAW, wParam, lParam);
+                    Win32Interop.WindowsFunction.SendMessage(hWndClient, WM_SETREDRAW, new IntPtr(-1), IntPtr.Zero);
 
                     // Changes made while redrawing was off were not painted, so the client and its
                     // children are invalidated to repaint them.

@@ -379,8 +379,8 @@ namespace SeqEdit
 				Form form = (Form)formEnumerator.Current;
 
 				// Size the form.
-				form.Height = Math.Min(form.Height, Math.Max(clientRect.Height - (windowCount * 33), 200));
-				form.Width = Math.Min(form.Width, Math.Max(clientRect.Width - (windowCount * 33), 300));
+				form.Height = Math.Min(form.Height, Math.Max(clientRect.Height - (windowCount * CascadingWindowLocationOffsetY), 200));
+				form.Width = Math.Min(form.Width, Math.Max(clientRect.Width - (windowCount * CascadingWindowLocationOffsetX), 300));
 
 				// Determine the new location.
 				Rectangle formRect = form.Bounds;
@@ -389,7 +389,7 @@ namespace SeqEdit
 				// Cascade the form.
 				if (clientRect.Contains(formRect))
 				{
-					nextLocation.Offset(33, 33);
+					nextLocation.Offset(CascadingWindowLocationOffsetX, CascadingWindowLocationOffsetY);
 				}
 				else
 				{

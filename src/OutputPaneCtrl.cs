@@ -67,8 +67,7 @@ namespace SeqEdit
         /// </summary>
         bool mDeleteOnStartingExecution = true;  // Default for deleting output on start execution.
         /// <summary>
-        /// Bit flags for the severities that are shown. The literals 0x1, 0x2 and 0x4 used
-        /// elsewhere must stay equal to these members.
+        /// Bit flags for the severities that are shown.
         /// </summary>
         [Flags]
         enum SeverityFilters
@@ -346,13 +345,13 @@ namespace SeqEdit
             miSev1.Name = MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_GENERIC");
             // if the filter for this severity is on, have the menu item checked, otherwise the item is unchecked.
             // The severity filters are a bitfield, so and bitwise to determine if the filter is on or off.
-            miSev1.Checked = ((mSeverityFilterMask & 0x1) != 0);
+            miSev1.Checked = ((mSeverityFilterMask & (int)SeverityFilters.Generic) != 0);
             MenuItem miSev2 = new MenuItem(MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_WARNING"), new EventHandler(MenuItemFilterSeverity_Click));
             miSev2.Name = MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_WARNING");
-            miSev2.Checked = ((mSeverityFilterMask & 0x2) != 0);
+            miSev2.Checked = ((mSeverityFilterMask & (int)SeverityFilters.Warning) != 0);
             MenuItem miSev3 = new MenuItem(MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_ERROR"), new EventHandler(MenuItemFilterSeverity_Click));
             miSev3.Name = MainForm.RString("OUTPUT_WINDOW", "MENU_ITEM_ERROR");
-            miSev3.Checked = ((mSeverityFilterMask & 0x4) != 0);
+            miSev3.Checked = ((mSeverityFilterMask & (int)SeverityFilters.Error) != 0);
 
             menuItemShowSeverity.MenuItems.AddRange(new MenuItem[] {
                                                     miSev1, 
@@ -1473,13 +1472,13 @@ namespace SeqEdit
             switch (severity)
             {
                 case OutputMessageSeverityTypes.OutputMsgSev_Error:
-                    pass = ((mSeverityFilterMask & 0x4) != 0);
+                    pass = ((mSeverityFilterMask & (int)SeverityFilters.Error) != 0);
                     break;
                 case OutputMessageSeverityTypes.OutputMsgSev_Information:
-                    pass = ((mSeverityFilterMask & 0x1) != 0);
+                    pass = ((mSeverityFilterMask & (int)SeverityFilters.Generic) != 0);
                     break;
                 case OutputMessageSeverityTypes.OutputMsgSev_Warning:
-                    pass = ((mSeverityFilterMask & 0x2) != 0);
+                    pass = ((mSeverityFilterMask & (int)SeverityFilters.Warning) != 0);
                     break;
             }
 
@@ -1591,7 +1590,7 @@ namespace SeqEdit
         /// </summary>
         private void UpdateSeverityMessages()
         {
-            if ((mSeverityFilterMask & 0x1) != 0)
+            if ((mSeverityFilterMask & (int)SeverityFilters.Generic) != 0)
             {
                 ShowSeverityMessages(OutputMessageSeverityTypes.OutputMsgSev_Information);
             }
@@ -1600,7 +1599,7 @@ namespace SeqEdit
                 HideSeverityMessages(OutputMessageSeverityTypes.OutputMsgSev_Information);
             }
 
-            if ((mSeverityFilterMask & 0x2) != 0)
+            if ((mSeverityFilterMask & (int)SeverityFilters.Warning) != 0)
             {
                 ShowSeverityMessages(OutputMessageSeverityTypes.OutputMsgSev_Warning);
             }
@@ -1609,7 +1608,7 @@ namespace SeqEdit
                 HideSeverityMessages(OutputMessageSeverityTypes.OutputMsgSev_Warning);
             }
 
-            if ((mSeverityFilterMask & 0x4) != 0)
+            if ((mSeverityFilterMask & (int)SeverityFilters.Error) != 0)
             {
                 ShowSeverityMessages(OutputMessageSeverityTypes.OutputMsgSev_Error);
             }

@@ -95,8 +95,7 @@ namespace SeqEdit.RefactoringTools
 					if (status == ProgressStatus.CreateSequenceandSteps)
 					{
 						userState = this.mCreateNewSequenceAndSteps;
-						// Same value as ProgressPercentageForCreateSequenceAndSteps.
-						phasePercentage = 10;
+						phasePercentage = ProgressPercentageForCreateSequenceAndSteps;
 					}
 					else if (status == ProgressStatus.IdentifyReferencedLocals)
 					{
