@@ -765,25 +765,25 @@ namespace SeqEdit
             e.CustomizerForm.Icon = this.Icon;
 
             // Ref# 1154559
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["DefaultExeEntryPointLoc"].SharedProps.Visible = true;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["ExeEntryPointLoc"].SharedProps.Visible = true;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["DefaultConfigEntryPointLoc"].SharedProps.Visible = true;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["ConfigEntryPointLoc"].SharedProps.Visible = true;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["RunSelectedStepsUsingEntryPointsLoc"].SharedProps.Visible = true;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["LoopOnSelectedStepsUsingEntryPointsLoc"].SharedProps.Visible = true;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["DisplayHierarchyUsingEntryPointsLoc"].SharedProps.Visible = true;
+            this.toolbarsMgr.Tools["DefaultExeEntryPointLoc"].SharedProps.Visible = true;
+            this.toolbarsMgr.Tools["ExeEntryPointLoc"].SharedProps.Visible = true;
+            this.toolbarsMgr.Tools["DefaultConfigEntryPointLoc"].SharedProps.Visible = true;
+            this.toolbarsMgr.Tools["ConfigEntryPointLoc"].SharedProps.Visible = true;
+            this.toolbarsMgr.Tools["RunSelectedStepsUsingEntryPointsLoc"].SharedProps.Visible = true;
+            this.toolbarsMgr.Tools["LoopOnSelectedStepsUsingEntryPointsLoc"].SharedProps.Visible = true;
+            this.toolbarsMgr.Tools["DisplayHierarchyUsingEntryPointsLoc"].SharedProps.Visible = true;
         }
 
         private void toolbarsMgr_AfterCustomizeDialogClosed(object sender, EventArgs e)
         {
             // Ref# 1154559
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["DefaultExeEntryPointLoc"].SharedProps.Visible = false;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["ExeEntryPointLoc"].SharedProps.Visible = false;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["DefaultConfigEntryPointLoc"].SharedProps.Visible = false;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["ConfigEntryPointLoc"].SharedProps.Visible = false;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["RunSelectedStepsUsingEntryPointsLoc"].SharedProps.Visible = false;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["LoopOnSelectedStepsUsingEntryPointsLoc"].SharedProps.Visible = false;
-            ((ToolsCollectionBase)this.toolbarsMgr.Tools)["DisplayHierarchyUsingEntryPointsLoc"].SharedProps.Visible = false;
+            this.toolbarsMgr.Tools["DefaultExeEntryPointLoc"].SharedProps.Visible = false;
+            this.toolbarsMgr.Tools["ExeEntryPointLoc"].SharedProps.Visible = false;
+            this.toolbarsMgr.Tools["DefaultConfigEntryPointLoc"].SharedProps.Visible = false;
+            this.toolbarsMgr.Tools["ConfigEntryPointLoc"].SharedProps.Visible = false;
+            this.toolbarsMgr.Tools["RunSelectedStepsUsingEntryPointsLoc"].SharedProps.Visible = false;
+            this.toolbarsMgr.Tools["LoopOnSelectedStepsUsingEntryPointsLoc"].SharedProps.Visible = false;
+            this.toolbarsMgr.Tools["DisplayHierarchyUsingEntryPointsLoc"].SharedProps.Visible = false;
             // Toolbars are refreshed after the tools are hidden again so the document toolbars
             // match the visible set.
             mMenuManager.RefreshDocumentToolbars();

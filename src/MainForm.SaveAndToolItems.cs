@@ -652,10 +652,10 @@ namespace SeqEdit
 			// list is empty.
 			bool canGoBack = GetCurrentDocNavList(backList: true).Count > 0;
 			bool canGoForward = GetCurrentDocNavList(backList: false).Count > 0;
-			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_BACK"].SharedProps.Enabled = canGoBack;
-			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_BACK_LIST"].SharedProps.Enabled = canGoBack;
-			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_FORWARD"].SharedProps.Enabled = canGoForward;
-			((ToolsCollectionBase)toolbarsMgr.Tools)["NAV_FORWARD_LIST"].SharedProps.Enabled = canGoForward;
+			toolbarsMgr.Tools["NAV_BACK"].SharedProps.Enabled = canGoBack;
+			toolbarsMgr.Tools["NAV_BACK_LIST"].SharedProps.Enabled = canGoBack;
+			toolbarsMgr.Tools["NAV_FORWARD"].SharedProps.Enabled = canGoForward;
+			toolbarsMgr.Tools["NAV_FORWARD_LIST"].SharedProps.Enabled = canGoForward;
 		}
 
 		public void UpdateNonCommandToolItem(ToolBase currTool)

@@ -337,15 +337,15 @@ namespace SeqEdit
 							{
 								// The help file path is built from the TestStand install
 								// directory, e.g. "<dir>\Doc\Help\TSHelp.chm".
-								string helpPath = ((IEngine)GetTSEngine()).TestStandDirectory;
+								string helpPath = GetTSEngine().TestStandDirectory;
 								helpPath += @"\Doc\Help";
 								helpPath += @"\TSHelp.chm";
-								((IEngine)GetTSEngine()).DisplayHelpFile("", helpPath, "", "", "", "");
+								GetTSEngine().DisplayHelpFile("", helpPath, "", "", "", "");
 								break;
 							}
 						case "GUIDE_TO_DOCUMENTATION":
 							{
-								string helpPath = ((IEngine)GetTSEngine()).TestStandDirectory;
+								string helpPath = GetTSEngine().TestStandDirectory;
 								helpPath += @"\Doc\Help";
 								helpPath += @"\TSHelp.chm";
 								// 9420 is the help topic id passed for the guide-to-documentation
@@ -364,10 +364,10 @@ namespace SeqEdit
 							break;
 						case "PATENTS":
 							{
-								string text = ((IEngine)GetTSEngine()).TestStandDirectory;
+								string text = GetTSEngine().TestStandDirectory;
 								text += @"\Doc";
 								text += @"\patents.txt";
-								((IEngine)GetTSEngine()).LaunchExternalViewer(text);
+								GetTSEngine().LaunchExternalViewer(text);
 								break;
 							}
 						case "ABOUT_BOX":
@@ -523,7 +523,7 @@ namespace SeqEdit
 								// path first and the temporary copy second.
 								string sourceFilePath = seqDoc.CreateTempCopyOfFileForDiffing();
 								string args = "\"" + seqDoc.SequenceFile.Path + "\" \"" + sourceFilePath + "\"";
-								string diffPgmPath = ((IEngine)this.Engine).GetTestStandPath(TestStandPaths.Application) + @"\FileDiffer.exe";
+								string diffPgmPath = this.Engine.GetTestStandPath(TestStandPaths.Application) + @"\FileDiffer.exe";
 								Process.Start(diffPgmPath, args);
 								break;
 							}
@@ -613,7 +613,7 @@ namespace SeqEdit
 								// The selected file is passed first and the active document's file
 								// second, the same order as the disk-version diff above.
 								string args = "\"" + outOpenFilePath + "\" \"" + sourceFilePath + "\"";
-								string diffPgmPath = ((IEngine)this.Engine).GetTestStandPath(TestStandPaths.Application) + @"\FileDiffer.exe";
+								string diffPgmPath = this.Engine.GetTestStandPath(TestStandPaths.Application) + @"\FileDiffer.exe";
 								Process.Start(diffPgmPath, args);
 								break;
 							}

@@ -39,7 +39,7 @@ namespace SeqEdit
 		{
 			get
 			{
-				return ((IEngine)MainForm.GetTSEngine()).CurrentUserHasPrivilege("EditUsers");
+				return MainForm.GetTSEngine().CurrentUserHasPrivilege("EditUsers");
 			}
 		}
 

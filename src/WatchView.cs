@@ -347,7 +347,7 @@ namespace SeqEdit
 
 						// The engine's change count also covers edits made to the watch set
 						// outside this view, so a new count forces a full rebuild.
-						int updateChangeCount = ((IEngine)Engine).GetWatchExpressionsChangeCount();
+						int updateChangeCount = Engine.GetWatchExpressionsChangeCount();
 						if (mWatchChangeCount != updateChangeCount)
 						{
 							mWatchChangeCount = updateChangeCount;
@@ -2345,7 +2345,7 @@ namespace SeqEdit
 						stream.Read(buffer, 0, (int)stream.Length);
 						UnicodeEncoding UEncode = new UnicodeEncoding();
 						string serializedData = UEncode.GetString(buffer);
-						objs = (VariablesViewControl.Engine as IEngine).UnserializeObjectsAndTypes(serializedData, out typeList, 0, TypeConflictHandlerTypes.TypeConflictHandler_UseExisting);
+						objs = VariablesViewControl.Engine.UnserializeObjectsAndTypes(serializedData, out typeList, 0, TypeConflictHandlerTypes.TypeConflictHandler_UseExisting);
 
 						if (ChildToInsertBefore.IsInsertionLine)
 						{
