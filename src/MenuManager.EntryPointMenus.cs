@@ -191,7 +191,7 @@ namespace SeqEdit
                                         // same index was already selected, so the checked item is
                                         // set again.
                                         doNotExecute_WorkAround_StateButtonToolBug = true;
-                                        // We use a WorkAround because ListTools with state buttons have a bug. Bug #72140 submit to UI support.
+                                        // We use a WorkAround because ListTools with state buttons have a bug.
                                         listTool.SelectedItemIndex = -1; // temporarily select a different item so that we can set the desired item to true.
                                         listTool.SelectedItemIndex = checkedItemIndex;
                                         doNotExecute_WorkAround_StateButtonToolBug = false;

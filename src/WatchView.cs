@@ -2002,7 +2002,7 @@ namespace SeqEdit
 				if (data.IsInsertionLine)
 					return "";
 				WatchExpressionData watchData = data as WatchExpressionData;
-				// As a result of bug 129768, I need to evaluate the data value here for the Type column.
+				// The data value is evaluated here for the Type column.
 				// This is because, upon insert, the Type must be retrieved instantly. In other
 				// columns this is done lazily (when the items are expanded), but the Type string doesn't
 				// evaluate until GetStringValue is performed.
