@@ -62,7 +62,7 @@ namespace SeqEdit
         {
             // Painting is suspended while the items are removed, and resumes when the object is
             // disposed.
-            using (var disablePaintWhileUpdating = new DisablePaintWhileUpdating())
+            using (new DisablePaintWhileUpdating())
             {
                 DeleteAllDynamicMenuItems();
                 DeleteAllEntryPointMenuItems();
@@ -195,7 +195,7 @@ namespace SeqEdit
                 }
 
                 UltraToolbarsManager toolbarsMgr = MainForm.GetMainForm().toolbarsMgr;
-                using (var disablePaintWhileUpdating = new DisablePaintWhileUpdating())
+                using (new DisablePaintWhileUpdating())
                 {
                     if (removeTools)
                     {
@@ -707,7 +707,7 @@ namespace SeqEdit
         {
             // Entry point items are deleted before the shortcut update and rebuilt by it, with
             // painting held off to avoid flicker.
-            using (var disablePaintWhileUpdating = new DisablePaintWhileUpdating()) // Disable WM_PAINT messages while updating the toolbars manager
+            using (new DisablePaintWhileUpdating()) // Disable WM_PAINT messages while updating the toolbars manager
             {
                 DeleteAllEntryPointMenuItems();
                 Internal_UpdateTools(MainForm.GetMainForm().toolbarsMgr.Tools, false, true);

@@ -908,9 +908,7 @@ namespace SeqEdit
 			{
                 object value = Modules.MultithreadingAndRemoteExecOptionAccessor.Value;
 
-                bool value2 = value != null && (SeqCallMultithreadOptions)value == SeqCallMultithreadOptions.seqCallMultithreadNone;
-
-                return value2;
+                return value != null && (SeqCallMultithreadOptions)value == SeqCallMultithreadOptions.seqCallMultithreadNone;
             }
 		}
 		public bool UsesNewExecution
@@ -919,9 +917,7 @@ namespace SeqEdit
 			{
                 object value = Modules.MultithreadingAndRemoteExecOptionAccessor.Value;
 
-                bool value2 = value != null && (SeqCallMultithreadOptions)value == SeqCallMultithreadOptions.seqCallMultithreadNewExecution;
-
-                return value2;
+                return value != null && (SeqCallMultithreadOptions)value == SeqCallMultithreadOptions.seqCallMultithreadNewExecution;
             }
 		}
 		public bool UsesNewThread
@@ -985,9 +981,7 @@ namespace SeqEdit
 			{
                 bool value;
 
-                bool value2 = (Modules.SpecifyByExpressionAccessor.TryGetValue(out value) && value == true);
-
-                return value2;
+                return (Modules.SpecifyByExpressionAccessor.TryGetValue(out value) && value == true);
 			}
 		}
 
@@ -1010,9 +1004,7 @@ namespace SeqEdit
 			{
                 bool value;
 
-                bool value2 = (Modules.UseCurrentFileAccessor.TryGetValue(out value) && value == true);
-
-                return value2;
+                return (Modules.UseCurrentFileAccessor.TryGetValue(out value) && value == true);
 			}
 		}
 		public bool DoesNotUseCurrentFile
@@ -1021,9 +1013,7 @@ namespace SeqEdit
 			{
                 bool value;
 
-                bool value2 = (Modules.UseCurrentFileAccessor.TryGetValue(out value) && value == false);
-
-                return value2;
+                return (Modules.UseCurrentFileAccessor.TryGetValue(out value) && value == false);
 			}
 		}
 
@@ -1050,9 +1040,7 @@ namespace SeqEdit
 			{
                 bool value;
 
-                bool value2 = ((SelectedSteps.GetPropertyAccessor(ModuleUtilities.UsesModelPropertySpecifier).TryGetValue(out value)) && (value == true));
-
-                return value2;
+                return ((SelectedSteps.GetPropertyAccessor(ModuleUtilities.UsesModelPropertySpecifier).TryGetValue(out value)) && (value == true));
 			}
 		}
 		public bool DoesNotUseModel

@@ -477,11 +477,10 @@ namespace SeqEditQuickDrop
 
         private static QuickDropItem CreateCustomVariableItems(string itemName)
         {
-            string name = itemName;
-            PropertyObject myVariable = MainForm.GetTSEngine().GetTypeDefinition(name);
-            PropertyObjectType tmpVarType = myVariable.Type;
-            PropertyValueTypes valueType = tmpVarType.ValueType;
-            PropertyRepresentations representation = tmpVarType.Representation;
+            PropertyObject myVariable = MainForm.GetTSEngine().GetTypeDefinition(itemName);
+            PropertyObjectType variableType = myVariable.Type;
+            PropertyValueTypes valueType = variableType.ValueType;
+            PropertyRepresentations representation = variableType.Representation;
             string iconName = GetVariableIconName(valueType, representation);
             return new QuickDropItem(itemName, ItemType.Variables, ItemType.Variables,
                 GetIcon(iconName), String.Empty, itemName, false, true);
