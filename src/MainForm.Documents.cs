@@ -142,10 +142,10 @@ namespace SeqEdit
 
             string defaultExt = "";
 
-            object fileDialogAttchPanel = Type.Missing;
-            object invocation = Type.Missing;
-            bool result = Engine.DisplayFileDialog("", "", "", out string[] paths, out string[] filterIndexFilters,
-                dialogOptions, defaultExt, win32Flags, filter, null, ref fileDialogAttchPanel, ref invocation);
+            object fileFilterIndex = Type.Missing;
+            object directoryHistoryList = Type.Missing;
+            bool result = Engine.DisplayFileDialog("", "", "", out string[] paths, out string[] absolutePaths,
+                dialogOptions, defaultExt, win32Flags, filter, null, ref fileFilterIndex, ref directoryHistoryList);
             // The paths are copied even when the dialog returns false, so a cancelled dialog still
             // gives the caller a list, not null.
             selectedPaths = new List<string>(paths);

@@ -1295,11 +1295,11 @@ namespace SeqEdit
 				"|" + Translator.Translate("ALL_FILES", "COMMON_DLG") + " (*.*)|*.*|" + "|";
 			string dlgTitle = Translator.Translate("SELECT_TLB");
 			string[] fileNames, filePaths;
-			int dialogFlags = 131;
-			int options = OfnFileMustExist | OfnHideReadOnly;
+			int dialogOptions = 131;
+			int win32Flags = OfnFileMustExist | OfnHideReadOnly;
 			object empty = Type.Missing;
 			if (Engine.DisplayFileDialog(dlgTitle, "", "", out fileNames, out filePaths,
-					dialogFlags, "", options, filter, empty, ref empty, ref empty))
+					dialogOptions, "", win32Flags, filter, empty, ref empty, ref empty))
 			{
 				bool exists;
 				string serverId;

@@ -1808,9 +1808,8 @@ namespace SeqEdit
                                               VariablesViewNet.VariablesViewUndoItemCreator undoItemCreator,
                                               ref DialogResult dialogResult)
         {
-            // Despite its name, dataIsDeletable records whether any item asks for a warning. The
-            // confirmation appears only in that case and only when not skipped.
-            bool canDelete = true, dataIsDeletable = false;
+            // The confirmation appears only when an item asks for a warning and it is not skipped.
+            bool canDelete = true, anyWantsDeleteWarning = false;
             foreach (VariablesViewData viewData in dataToDeleteList)
             {
                 // A single undeletable item cancels the whole delete, and dialogResult is then
@@ -1822,12 +1821,12 @@ namespace SeqEdit
                 }
 
                 if (viewData.DisplayWarningOnDelete)
-                    dataIsDeletable = true;
+                    anyWantsDeleteWarning = true;
             }
 
             if (canDelete)
             {
-                if (!skipWarning && dataIsDeletable)
+                if (!skipWarning && anyWantsDeleteWarning)
                 {
                     dialogResult = MessageBox.Show(
                             MiscUtil.RString(Engine, "SEQEDIT_DIALOGS", "CONFIRM_DELETE"),

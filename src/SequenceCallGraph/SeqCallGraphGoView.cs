@@ -284,13 +284,13 @@ namespace SeqEdit.SequenceCallGraph {
         private string GetFilePathToSaveGraph(out bool saveAsPNG) {
             string[] filesSelected, pathsSelected;
             int options = 4291;
-            int seqFileIndex = 4;
+            int win32Flags = 4;
             object fileTypeIndex = 1;
-            object ehr = Type.Missing;
+            object directoryHistoryList = Type.Missing;
             string filters = "PNG (*.png)|*.png|Bitmap Files (*.bmp)|*.bmp||";
             string fileName = Filename;
             saveAsPNG = true;
-            if (MainForm.GetTSEngine().DisplayFileDialog("", "", fileName, out filesSelected, out pathsSelected, options, "png", seqFileIndex, filters, Type.Missing, ref fileTypeIndex, ref ehr)) {
+            if (MainForm.GetTSEngine().DisplayFileDialog("", "", fileName, out filesSelected, out pathsSelected, options, "png", win32Flags, filters, Type.Missing, ref fileTypeIndex, ref directoryHistoryList)) {
                 // The filter index is 1-based, so 1 is the PNG entry and any other choice is saved
                 // as BMP.
                 saveAsPNG = ((int)fileTypeIndex == 1);
