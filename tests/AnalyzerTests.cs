@@ -46,7 +46,7 @@ namespace SeqEdit.Tests
         static List<string> Answer(Action action, string path = null, string answer = "OK") => MainFormHarness.AnswerDialogs(action, answer, path);
 
         // Opens the file, clicks its window's ANALYZER_START_ANALYSIS button where it is drawn, beside the Run button that
-        // shows an entry point (issue 109), and waits for the analysis to end; returns the rows of the analyzer pane's tab
+        // shows an entry point, and waits for the analysis to end; returns the rows of the analyzer pane's tab
         // for the file (severity, message, file, sequence, step, rule); then runs open on the list and the file's window
         // before the window is closed.
         ListViewItem[] Analyze(SequenceFile file, string name, Action<ListView, SequenceFileDocument> open = null)

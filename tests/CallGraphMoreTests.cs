@@ -208,7 +208,7 @@ namespace SeqEdit.Tests
         // up is closed after a while); moved from Blend down onto Stir, which Blend's tip covers, a click then only selects
         // Stir; moved from a blank spot straight onto Dose, a double click at once opens doser.seq at Dose. The tip, a window
         // of its own under Mono, must not lie under the pointer, where it would take the presses. First the pointer rests on
-        // doser.seq in the legend, whose tip (the view's own) shows the file's path (issue 78).
+        // doser.seq in the legend, whose tip (the view's own) shows the file's path.
         [Fact]
         public void RealDoubleClickOnANodeGoesToItsSequenceWithItsTipShown()
         {

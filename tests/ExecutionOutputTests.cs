@@ -19,7 +19,7 @@ namespace SeqEdit.Tests
         }
 
         // Output pane: shown by a real click on its tab, a real click on the Message column header sorts the messages
-        // ascending, a second click descending (the header stays on top of the rows, issue 86), and Copy puts the
+        // ascending, a second click descending (the header stays on top of the rows), and Copy puts the
         // selected messages on the clipboard as tab separated lines in the order shown.
         [Fact]
         public void OutputPaneSortsByAColumnAndCopiesTheSelectedMessages()

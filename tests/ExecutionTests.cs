@@ -165,7 +165,7 @@ namespace SeqEdit.Tests
             Assert.Contains("MainSequence / Main / Second: Done", report);
             Assert.Contains("Result: Passed", report);
 
-            // Once its execution window is closed, the file window's status bar shows the file's selection and steps (issue 99).
+            // Once its execution window is closed, the file window's status bar shows the file's selection and steps.
             BringToFront(exe);
             CloseAll(exe);
             BringToFront(doc);
@@ -177,7 +177,7 @@ namespace SeqEdit.Tests
         }
 
         // SHOW_PROFILER runs the MainSequence of the profiler's launcher found in the engine's folders: the button is
-        // disabled while that execution runs and enabled again once it has ended (issue 92).
+        // disabled while that execution runs and enabled again once it has ended.
         [Fact]
         public void ProfilerButtonRunsTheLauncherAndIsDisabledWhileItRuns()
         {
@@ -219,7 +219,7 @@ namespace SeqEdit.Tests
                 Assert.DoesNotContain("B: Done", report);
                 Assert.Contains(ListItems(mForm.mCallStackCtrl, "mCallStackListBox"), item => item.Contains("MainSequence"));
                 Assert.Contains(ListItems(mForm.mThreadListCtrl, "mThreadListBox"), item => item.Contains("Thread 0"));
-                // While its file runs, the file window shows Resume All and refuses edits but those of variables (issue 114).
+                // While its file runs, the file window shows Resume All and refuses edits but those of variables.
                 ToolStrip fileBar = (ToolStrip)doc.Controls.Find("SEQUENCE_FILE_TOOLBAR", true).Single();
                 Assert.True(fileBar.Items["CommandKind_ResumeAll"].Available);
                 // Terminate All is on the toolbar where the steps pane shows it, or else in the toolbar's overflow.
@@ -443,7 +443,7 @@ namespace SeqEdit.Tests
 
         // Run Selected Steps runs only the selected step; its window, once closed, leaves the window list and the screen
         // (the main window is under the pointer again where it was) and is kept hidden in the cache and reused (and listed again) for the next run, here the
-        // first entry point of the model a new station has (RUN_FIRST_EXE_ENTRYPT, issue 103), which calls the file's MainSequence; RUN_SECOND_EXE_ENTRYPT
+        // first entry point of the model a new station has (RUN_FIRST_EXE_ENTRYPT), which calls the file's MainSequence; RUN_SECOND_EXE_ENTRYPT
         // runs the second entry point.
         [Fact]
         public void RunSelectedStepsAndEntryPointsReuseTheClosedExecutionWindow()
@@ -508,7 +508,7 @@ namespace SeqEdit.Tests
 
         // Loop On Selected Steps asks for the number of loops: Cancel and a count that is no positive whole number run
         // nothing (the count is refused with a message); 3 runs the selected step three times in one execution. Using the
-        // entry point Test UUTs it asks too (issue 103), and 2 runs the selected step, of another sequence, twice in the entry
+        // entry point Test UUTs it asks too, and 2 runs the selected step, of another sequence, twice in the entry
         // point's execution.
         [Fact]
         public void LoopOnSelectedStepsAsksTheCountAndRunsTheStepsThatOften()
@@ -531,7 +531,7 @@ namespace SeqEdit.Tests
             Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(ReportText(exe), "B: Done").Count);
             Assert.DoesNotContain("A: Done", ReportText(exe));
             CloseAll(exe);
-            // The selected step of another sequence runs there, not MainSequence's step at its index (issue 110).
+            // The selected step of another sequence runs there, not MainSequence's step at its index.
             Engine engine = MainForm.GetTSEngine();
             Sequence finish = engine.NewSequence();
             finish.Name = "Finish";
@@ -627,12 +627,12 @@ namespace SeqEdit.Tests
                 Assert.Equal(new[] { "Sub - Inner", "MainSequence - Call Sub" }, ListItems(mForm.mCallStackCtrl, "mCallStackListBox"));
                 Assert.Contains(ListItems(mForm.mThreadListCtrl, "mThreadListBox"), item => item.Contains("Thread 0"));
                 Assert.DoesNotContain(mForm.MdiChildren.OfType<SequenceFileDocument>(), d => d.Visible && d.SequenceFile.Path == calleePath);
-                // The panes' lists take clicks while the execution is connected to them (issue 85).
+                // The panes' lists take clicks while the execution is connected to them.
                 Assert.True(((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Enabled);
                 Assert.True(((Control)MainFormHarness.Get(mForm.mThreadListCtrl, "mThreadListBox")).Enabled);
 
-                // The execution window marks the step it is paused at (issue 102). A click on the caller's frame makes it
-                // the execution view's context: its steps, the variables pane and the watch pane follow (issue 104).
+                // The execution window marks the step it is paused at. A click on the caller's frame makes it
+                // the execution view's context: its steps, the variables pane and the watch pane follow.
                 Assert.Contains("> Inner", ListItems(exe, "mStepsList"));
                 var list = (ListView)((Control)MainFormHarness.Get(mForm.mCallStackCtrl, "mCallStackListBox")).Controls[0];
                 Click("VIEW_CALLSTACK_PANE");

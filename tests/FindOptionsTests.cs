@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Find (issue 20): the Find dialog's scope list and element filters, Find Results 2, the options kept in the configuration.
+    // Find: the Find dialog's scope list and element filters, Find Results 2, the options kept in the configuration.
     public partial class FindTests
     {
         // MainSequence holds Locals.Msg = "Hello World", a second sequence "Other" holds Locals.Msg2 = "Big World",

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Find (issue 20): the Find dialog on the active sequence file, the results in Find Results 1, find next, replace.
+    // Find: the Find dialog on the active sequence file, the results in Find Results 1, find next, replace.
     [Collection("MainForm")]
     public partial class FindTests
     {
@@ -133,7 +133,7 @@ namespace SeqEdit.Tests
         // "World" in string values finds Locals.Msg only; with comments also the step's comment; with Match case
         // "world" finds nothing; "Gree" with names finds the step's name. The results show in Find Results 1; find next walks them and wraps; replacing
         // the text of the value's match with the shorter "Sea" is undone, the row then replaced with "Earth" gives "Hello Earth";
-        // a shorter Replace Value is undone too (issue 52); the step's name takes a replace with a space (issue 82).
+        // a shorter Replace Value is undone too; the step's name takes a replace with a space.
         [Fact]
         public void FindListsMatchesInFindResults1AndReplaceEditsTheValue()
         {
@@ -229,7 +229,7 @@ namespace SeqEdit.Tests
         // With no row selected find previous goes to the last result and find next to the first; both wrap at
         // the ends; each step goes to the result's location (Locals.Msg is focused in the variables view; the
         // step's comment opens in its dialog, which closed without a change leaves the file unmodified; an attribute
-        // added there marks it modified and one Undo takes it back, issue 45).
+        // added there marks it modified and one Undo takes it back).
         [Fact]
         public void FindNextAndPreviousWrapAtBothEndsAndGoToEachLocation()
         {
@@ -263,7 +263,7 @@ namespace SeqEdit.Tests
                 Tool("CommandKind_Edit_Undo");
                 Assert.False(step.Exists("Attributes.Note", 0));
 
-                // Shown again after going to a step, the pane's header takes a real click, which sorts (issue 90).
+                // Shown again after going to a step, the pane's header takes a real click, which sorts.
                 Tool("VIEW_FIND_RESULTS_1_PANE");
                 Func<object> sortColumn = () => MainFormHarness.Get(mForm.GetFindResultsPaneCtrl(), "m_lastSortColumn");
                 ExecutionTests.RealClick(Results, Results.Columns[2].Width / 2, 6, () => (int)sortColumn() == 2);
@@ -359,7 +359,7 @@ namespace SeqEdit.Tests
         }
 
         // A value edited since the search is refused by replace (a warning, the value kept); after a new search the
-        // replace of both rows of the value goes through (issue 45), and one Undo restores the value.
+        // replace of both rows of the value goes through, and one Undo restores the value.
         [Fact]
         public void ReplaceRefusesAValueEditedSinceTheSearchAndUndoRestoresAReplace()
         {

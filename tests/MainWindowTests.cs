@@ -572,7 +572,7 @@ namespace SeqEdit.Tests
                 // nothing; one on the close box closes the window.
                 first.WindowState = FormWindowState.Maximized;
                 Application.DoEvents();
-                // Minimized as its window menu does it, the window is put back in its group's place and size too (issue 98).
+                // Minimized as its window menu does it, the window is put back in its group's place and size too.
                 first.WindowState = FormWindowState.Minimized;
                 for (int i = 0; i < 10; i++)
                 {

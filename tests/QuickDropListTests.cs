@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Issue 22: what the QuickDrop list offers, how typed words filter it, the group box, inserting a variable.
+    // What the QuickDrop list offers, how typed words filter it, the group box, inserting a variable.
     public partial class QuickDropTests
     {
         static string QuickDropString(string symbol) => MiscUtil.RString(MainForm.GetTSEngine(), "QUICK_DROP", symbol);
@@ -99,7 +99,7 @@ namespace SeqEdit.Tests
                 PropertyObject added = sequence.Locals.GetNthSubProperty("", locals, 0);
                 Assert.Equal(PropertyValueTypes.PropValType_Number, added.Type.ValueType);
 
-                // A number dropped on a number array focused in the view goes into it as an element (issue 53).
+                // A number dropped on a number array focused in the view goes into it as an element.
                 LaunchQuickDrop(dialog => { TypeText(dialog, QuickDropString("ARRAY_PREFIX") + TypeString("Num")); Key(dialog, '\r'); });
                 PropertyObject array = sequence.Locals.GetNthSubProperty("", locals + 1, 0);
                 panel.FocusCellRow = Enumerable.Range(0, panel.GetNumberOfLines()).First(i => (panel.GetRowData(i) as VariablesViewData)?.PropertyObject == array);
@@ -113,9 +113,9 @@ namespace SeqEdit.Tests
         }
 
         // With the focus on Locals and the group box set to Parameters, an array of a named type from the list and a
-        // variable template go into Parameters, the last one selected; one Undo takes the template back out, of the pane too
-        // (issue 89), Redo puts it back. With the focus on Parameters a string goes into Locals above it, then a number into
-        // StationGlobals, the last group (issue 46).
+        // variable template go into Parameters, the last one selected; one Undo takes the template back out, of the pane too,
+        // Redo puts it back. With the focus on Parameters a string goes into Locals above it, then a number into
+        // StationGlobals, the last group.
         [Fact]
         public void GroupBoxPutsVariablesIntoGroupsOtherThanTheFocusedOne()
         {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Issue 22: QuickDrop inserts a step by typing its name; Esc closes it; its place is kept in the user's settings.
+    // QuickDrop inserts a step by typing its name; Esc closes it; its place is kept in the user's settings.
     [Collection("MainForm")]
     public partial class QuickDropTests
     {

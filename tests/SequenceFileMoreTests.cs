@@ -267,14 +267,14 @@ namespace SeqEdit.Tests
                 string log = Path.Combine(MainForm.GetTSEngine().GetTestStandPath(TestStandPaths.Application), "FileDiffer.log");
                 File.Delete(log);
                 Click("FILE_OPEN", path);
-                SelectStep(ActiveDocument, "Alpha"); // the step settings pane reads its module (issue 81)
+                SelectStep(ActiveDocument, "Alpha"); // the step settings pane reads its module
                 Click("DIFF_SEQUENCE_FILE_WITH_DISK_VERSION");
                 Assert.Equal(": same", DifferReport(log, 1)[2]);
                 object general = MainFormHarness.Get(MainFormHarness.Get(MainFormHarness.Get(mForm.StepSettingsControl, "mPropertiesTabPageControl"), "mPropertySettingsCtrl"), "mGeneralSettingsPanel");
                 Assert.True(((NationalInstruments.TestStand.SeqEdit.Support.TSComboBox)MainFormHarness.Get(general, "mAdapterComboBox")).SetControlText("C/C++ DLL"));
                 Click("CommandKind_Edit_Undo");
                 Click("DIFF_SEQUENCE_FILE_WITH_DISK_VERSION");
-                Assert.Equal(": same", DifferReport(log, 2)[2]); // issue 105
+                Assert.Equal(": same", DifferReport(log, 2)[2]);
                 InsertFromPalette("Action");
                 Click("DIFF_SEQUENCE_FILE_WITH_DISK_VERSION");
                 string[] report = DifferReport(log, 3);

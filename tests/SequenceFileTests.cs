@@ -190,8 +190,8 @@ namespace SeqEdit.Tests
             Application.DoEvents();
         }
 
-        // Steps inserted from the palette get unique names and the adapter picked on its adapter bar (issue 80), but a
-        // sequence call, a wait and a sweep loop with its End keep their own (issues 97, 111); one Undo removes the last
+        // Steps inserted from the palette get unique names and the adapter picked on its adapter bar, but a
+        // sequence call, a wait and a sweep loop with its End keep their own; one Undo removes the last
         // insert; closing the modified file asks to save it and No discards the changes.
         [Fact]
         public void InsertedStepsGetUniqueNamesAndUndoRemovesOne()

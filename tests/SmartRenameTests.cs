@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Smart rename of a variable (issue 21): Ctrl+F2 on a local in the file's variables view opens the Smart Rename
+    // Smart rename of a variable: Ctrl+F2 on a local in the file's variables view opens the Smart Rename
     // dialog; OK renames the variable and the expressions that use it, one Undo takes it all back.
     [Collection("MainForm")]
     public class SmartRenameTests
@@ -278,7 +278,7 @@ namespace SeqEdit.Tests
 
         // A bare "Count" in an expression is an unresolved reference: OK keeps the dialog open on the preview with it
         // unticked and both references of the other expression renamed; a new name in the open preview renames them
-        // again (issue 45); ticking it and OK again writes the qualified new name there too, and one Undo restores everything.
+        // again; ticking it and OK again writes the qualified new name there too, and one Undo restores everything.
         [Fact]
         public void UnresolvedReferenceOpensThePreviewAndATickedOneIsRenamed()
         {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Issue 24: station globals, the types window and the user manager, run through the main form's tools.
+    // Station globals, the types window and the user manager, run through the main form's tools.
     [Collection("MainForm")]
     public class StationDocumentsTests
     {

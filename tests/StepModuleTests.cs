@@ -108,7 +108,7 @@ namespace SeqEdit.Tests
                 Assert.Equal(2, grid.GetNumberOfLines());
 
                 // A value typed into the grid (its Default box cleared first), then undone: Undo shows the grid, the keyboard on the
-                // edit's row (issue 106).
+                // edit's row.
                 grid.StartEditing(1, 3);
                 grid.EndEditing(true);
                 Application.DoEvents();

@@ -43,7 +43,7 @@ namespace SeqEdit.Tests
         }
 
         // Eight selected steps: the caption names five, then "..." and the last; a comment typed in the General panel lands
-        // on all eight, and one Undo takes it back from all of them, which stay selected (issue 79).
+        // on all eight, and one Undo takes it back from all of them, which stay selected.
         [Fact]
         public void SelectedStepsFillTheCaptionAndOneEditLandsOnEveryStep()
         {
@@ -71,7 +71,7 @@ namespace SeqEdit.Tests
                 Assert.Equal("", comment.Text);
                 Assert.Equal("Step Settings - A, B, C, D, E, ..., H", mForm.StepSettingsPane.Text);
 
-                // With a Setup step among them and another step selected since, Undo selects the steps of both groups (issue 100).
+                // With a Setup step among them and another step selected since, Undo selects the steps of both groups.
                 var list = (ListView)doc.StepsList.Controls[0];
                 list.Items[doc.StepsList.StepToItemIndex(StepGroups.StepGroup_Setup, 0)].Selected = true;
                 Application.DoEvents();
@@ -393,7 +393,7 @@ namespace SeqEdit.Tests
                 Assert.Equal("Wait", tabs.SelectedTab.Text);
                 StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
                 Assert.Equal(2, seq.GetNumSteps(StepGroups.StepGroup_Main));
-                // The step that Undo took out is no longer selected (issue 75).
+                // The step that Undo took out is no longer selected.
                 Assert.Empty(doc.mSeqFileMgr.SelectedSteps);
             }
             finally
@@ -419,7 +419,7 @@ namespace SeqEdit.Tests
 
         // The step-type tab of a step type with an edit substep shows the substep's button, also when the step was selected
         // while the Call Stack pane's tab was in front and the pane is brought back by a click on its tab (clicks on the other
-        // tab and back, and on the same tab twice, leave the pane active with no error: issue 96); the button runs
+        // tab and back, and on the same tab twice, leave the pane active with no error); the button runs
         // the substep (its dialog edits the step), one Undo takes the edit back and Redo brings it again. The Edit menu's
         // first panel-or-substep entry runs the same substep; cancelling its dialog changes nothing.
         [Fact]

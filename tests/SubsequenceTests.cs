@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Issue 23: the selected steps become a new sequence, called from where they were, in one undo item.
+    // The selected steps become a new sequence, called from where they were, in one undo item.
     [Collection("MainForm")]
     public class SubsequenceTests
     {
@@ -118,7 +118,7 @@ namespace SeqEdit.Tests
 
         // C also uses Locals.x: the new sequence takes x as a parameter, the call step that replaces A and B passes
         // "Locals.x", the output pane reports it, and one undo restores all; an adapter picked on the insertion palette
-        // leaves the call step a sequence call (issue 97).
+        // leaves the call step a sequence call.
         [Fact]
         public void LocalAlsoUsedByAnUnselectedStepBecomesAParameterPassedByTheCallStep()
         {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Issues 19 and 36: the sweep loop step from the palette, its parameters on its step-type tab, and the test vectors
+    // The sweep loop step from the palette, its parameters on its step-type tab, and the test vectors
     // pane its command opens: the edit-time table of its value combinations, and the rows a run's sweep messages add.
     [Collection("MainForm")]
     public class SweepLoopTests
@@ -291,7 +291,7 @@ namespace SeqEdit.Tests
                 add.PerformClick();
                 EditCell(parameters, 0, 0, "Locals.V");
                 EditCell(parameters, 0, 1, "3.3, 5, 12");
-                // Return ends an expression cell's edit, keeping its value; Escape ends it, putting the old value back (issue 84).
+                // Return ends an expression cell's edit, keeping its value; Escape ends it, putting the old value back.
                 EditCell(parameters, 1, 0, "Locals.Mode", "Return");
                 EditCell(parameters, 1, 0, "Locals.Lable", "Escape");
                 EditCell(parameters, 1, 1, "\"low\", \"high\"");
@@ -309,7 +309,7 @@ namespace SeqEdit.Tests
                 StepDocuments.ClickTool(mForm, "CommandKind_Edit_Undo");
                 Assert.Equal("\"low\", \"high\"", sweep.AsPropertyObject().GetPropertyObject("SweepParameters", 0).GetPropertyObjectByOffset(1, 0).GetValString("Values", 0));
                 Assert.Equal(ExampleRows, Tables(pane).Values.Single());
-                // Undo goes to where the edit was made: the sweep tab's table, its row selected and the keyboard in it (issue 106).
+                // Undo goes to where the edit was made: the sweep tab's table, its row selected and the keyboard in it.
                 var tabs = (UltraTabControl)MainFormHarness.Get(mForm.StepSettingsControl, "mSettingsTabControl");
                 Assert.Equal("StepTypeTabPageCtrl", tabs.SelectedTab.TabPage.GetType().Name);
                 Assert.True(parameters.PropertyPanelControl.Focused);

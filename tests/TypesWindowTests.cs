@@ -12,7 +12,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Issue 24, the types window: customizing the palette list, the per-file type groups and "All Types", and the
+    // The types window: customizing the palette list, the per-file type groups and "All Types", and the
     // view's context menu (insert step type, insert standard type, lock and unlock types).
     [Collection("MainForm")]
     public class TypesWindowTests
@@ -227,7 +227,7 @@ namespace SeqEdit.Tests
                 Assert.Equal(R("TYPE_DEFAULT_NAME") + "2", inserted.Name);
                 Assert.Equal(PropertyValueTypes.String, inserted.Type.ValueType);
                 Assert.Same(view.WndPropertyPanel.GetRowData(view.SelectedRows.FirstSelectedRow), view.WndPropertyPanel.ActiveInputWindow?.RowData);
-                // Named in its editor, the type is known by its new name in the Type column and the saved file (issue 53).
+                // Named in its editor, the type is known by its new name in the Type column and the saved file.
                 ((DragonNet.TextInputWindow)view.WndPropertyPanel.ActiveInputWindow).TextBox.Text = "Armed";
                 Assert.Empty(MainFormHarness.AnswerDialogs(() => view.WndPropertyPanel.EndEditing(true)));
                 Assert.Equal("Armed", view.VariablesViewColumns.OfType<TypeColumn>().Single().GetStringValue(Child(Child(view.Root, R("CUSTOM_TYPES")), "Armed"), new DragonNet.TIWValueArgs()));

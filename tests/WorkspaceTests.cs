@@ -11,7 +11,7 @@ using Xunit;
 
 namespace SeqEdit.Tests
 {
-    // Issue 25: the workspace pane and source control, run through the main form's tools and the pane's menu handlers.
+    // The workspace pane and source control, run through the main form's tools and the pane's menu handlers.
     [Collection("MainForm")]
     public class WorkspaceTests
     {
