@@ -469,7 +469,7 @@ namespace SeqEdit
 			public void RestoreStateForUndo(object stepObject, object stateObject)
 			{
 				// Undo restores by writing the saved value through SetValue. A null state, saved
-				// from a step whose expressions were not valid, would fail at the cast there.
+				// from a step whose expressions were not valid, leaves that step unchanged there.
 				this.SetValue(stepObject, stateObject);
 			}
 
@@ -523,11 +523,11 @@ namespace SeqEdit
 			public void SetValue(object stepObject, object newValue)
 			{
 				NationalInstruments.TestStand.Interop.API.Step step = this.GetStep(stepObject);
-				int maxNumLoops = (int) newValue;
 
 				mLoopWhileExpr.Text = step.LoopWhileExpression;
 				if (PassFailLoopExpressionsValidator.IsValidWhileExpr(mLoopWhileExpr))
 				{
+					int maxNumLoops = (int) newValue;
 					mLoopWhileExpr.SetNumberConstant(WhileMaxNumLoopsTokenIndex, maxNumLoops);
 					step.LoopWhileExpression = mLoopWhileExpr.Text;
 				}
