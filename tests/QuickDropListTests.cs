@@ -31,6 +31,10 @@ namespace SeqEdit.Tests
             template.Name = "find2Template";
             int templateIndex = templates.GetNumElements();
             templates.SetPropertyObjectByOffset(templateIndex, 0, template);
+            Step stepTemplate = MainForm.GetTSEngine().NewStep("", "Action");
+            stepTemplate.Name = "StepTemplate";
+            templates.SetPropertyObjectByOffset(templateIndex + 1, 0, stepTemplate);
+            SequenceFileDocument withoutSequences = null;
             try
             {
                 string[] listed = null, upper = null, reversed = null;
@@ -57,10 +61,26 @@ namespace SeqEdit.Tests
                 Assert.NotEmpty(upper);
                 Assert.All(upper, n => Assert.Contains("NumericLimitTest", n));
                 Assert.Equal(upper, reversed);
+                Assert.Contains(QuickDropString("TEMPLATE_PREFIX") + "StepTemplate", listed);
+
+                // In a file without sequences the step template is not offered, as a variable neither.
+                SequenceFile empty = MainForm.GetTSEngine().NewSequenceFile();
+                while (empty.NumSequences > 0)
+                    empty.RemoveSequence(0);
+                string path = Path.Combine(MainFormHarness.EngineFolder, "QuickDropNoSequences.seq");
+                empty.Save(path);
+                mForm.mApplicationManager.OpenSequenceFile(path);
+                Application.DoEvents();
+                withoutSequences = (SequenceFileDocument)mForm.ActiveMdiChild;
+                Assert.Null(withoutSequences.mSeqFileMgr.Sequence);
+                LaunchQuickDrop(dialog => listed = ListedNames(dialog));
+                Assert.Contains(QuickDropString("TEMPLATE_PREFIX") + "find2Template", listed);
+                Assert.DoesNotContain(QuickDropString("TEMPLATE_PREFIX") + "StepTemplate", listed);
             }
             finally
             {
-                templates.DeleteElements(templateIndex, 1, 0);
+                templates.DeleteElements(templateIndex, 2, 0);
+                withoutSequences?.Close();
                 CloseDiscarding(document);
             }
         }

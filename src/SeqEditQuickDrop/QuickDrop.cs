@@ -594,7 +594,7 @@ namespace SeqEditQuickDrop
                     templates.Add(new QuickDropItem(tempPrefix + tempName, tempObject, ItemType.Template, ItemType.Sequences, 
                         GetIcon(icon))); 
                 }
-                else
+                else if (!(tempObject is Step))
                 {
                     PropertyValueTypes valueType = tempObject.Type.ValueType;
                     PropertyRepresentations representation = tempObject.Type.Representation;
