@@ -96,7 +96,10 @@ namespace SeqEdit.Tests
                 LaunchQuickDrop(dialog =>
                 {
                     TypeText(dialog, "num lim");
-                    ((ComboBox)MainFormHarness.Get(dialog, "mGroupToDrop")).SelectedIndex = 0;
+                    var groups = (ComboBox)MainFormHarness.Get(dialog, "mGroupToDrop");
+                    groups.SelectedIndex = 0;
+                    // The box binds its items' Value members: the selected value is the group itself.
+                    Assert.Equal("Setup", groups.SelectedValue.ToString());
                     Key(dialog, '\r');
                 });
                 Assert.Equal(1, sequence.GetNumSteps(StepGroups.StepGroup_Setup));

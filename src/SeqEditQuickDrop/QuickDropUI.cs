@@ -789,9 +789,9 @@ namespace SeqEditQuickDrop
 			Value = value;
 		}
 
-		internal string Text { get; set; }
+		public string Text { get; set; }
 		
-		internal object Value { get; set; }
+		public object Value { get; set; }
 
 		public override string ToString()
 		{
