@@ -64,14 +64,11 @@ namespace SeqEdit.Tests
                 Assert.Contains(QuickDropString("TEMPLATE_PREFIX") + "StepTemplate", listed);
 
                 // In a file without sequences the step template is not offered, as a variable neither.
-                SequenceFile empty = MainForm.GetTSEngine().NewSequenceFile();
-                while (empty.NumSequences > 0)
-                    empty.RemoveSequence(0);
-                string path = Path.Combine(MainFormHarness.EngineFolder, "QuickDropNoSequences.seq");
-                empty.Save(path);
-                mForm.mApplicationManager.OpenSequenceFile(path);
-                Application.DoEvents();
-                withoutSequences = (SequenceFileDocument)mForm.ActiveMdiChild;
+                withoutSequences = StepDocuments.Open(mForm, "QuickDropNoSequences.seq", (engine, file) =>
+                {
+                    while (file.NumSequences > 0)
+                        file.RemoveSequence(0);
+                });
                 Assert.Null(withoutSequences.mSeqFileMgr.Sequence);
                 LaunchQuickDrop(dialog => listed = ListedNames(dialog));
                 Assert.Contains(QuickDropString("TEMPLATE_PREFIX") + "find2Template", listed);
